@@ -1,0 +1,13 @@
+namespace evreNia.Contracts.Audio.Enum
+{
+    /// <summary>
+    /// Zero means the product is not known.
+    /// </summary>
+    public enum EnumAudioProduct
+    {
+        Unknow=0,
+        Sentry_26 =1,
+        DNA=2,
+        DNAs=3,
+    }
+}

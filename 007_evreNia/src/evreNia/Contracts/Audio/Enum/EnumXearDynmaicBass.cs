@@ -1,0 +1,15 @@
+namespace evreNia.Contracts.Audio.Enum
+{
+    using System;
+
+    /// <summary>
+    /// On and Off are separate bits; zero means not supported.
+    /// </summary>
+    [Flags]
+    public enum EnumXearDynmaicBass
+    {
+        UnSupported = 0,
+        On = 1,
+        Off = 2
+    }
+}

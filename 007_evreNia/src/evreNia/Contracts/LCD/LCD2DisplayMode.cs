@@ -1,0 +1,26 @@
+namespace evreNia.Contracts.LCD
+{
+    /// <summary>
+    /// Bit flags; All = 255 sets all eight bits from 1 to 128.
+    /// </summary>
+    public enum LCD2DisplayMode
+    {
+        FanSpeed = 1,
+
+        MemUsage = 2,
+
+        CoreFre = 4,
+
+        Temp = 8,
+
+        SystemInfo = 16,
+
+        GPULoad = 32,
+
+        UserImage = 64,
+
+        GameMode = 128,
+
+        All = 255
+    }
+}

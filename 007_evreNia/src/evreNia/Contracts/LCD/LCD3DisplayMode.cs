@@ -1,0 +1,38 @@
+namespace evreNia.Contracts.LCD
+{
+    /// <summary>
+    /// Plain sequence from 0 to 14, not flags, so only one mode applies at a time.
+    /// </summary>
+    public enum LCD3DisplayMode
+    {
+        Movie = 0,
+
+        CpuFrequency = 1,
+
+        CpuUsage = 2,
+
+        CpuTemperature = 3,
+
+        GpuFrequency = 4,
+
+        GpuUsage = 5,
+
+        GpuTemperature = 6,
+
+        GpuFanSpeed = 7,
+
+        VRAMFrequency = 8,
+
+        VRAMUsage = 9,
+
+        RAMFrequency = 10,
+
+        RAMUsage = 11,
+
+        RAMTemperature = 12,
+
+        Time = 13,
+
+        SetCustomText = 14
+    }
+}

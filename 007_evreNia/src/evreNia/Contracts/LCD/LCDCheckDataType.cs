@@ -1,0 +1,18 @@
+namespace evreNia.Contracts.LCD
+{
+    /// <summary>
+    /// 0 means no value is chosen.
+    /// </summary>
+    public enum LCDCheckDataType
+    {
+        None = 0,
+
+        Frequency = 1,
+
+        Usage = 2,
+
+        Temperature = 3,
+
+        FanSpeed = 4
+    }
+}

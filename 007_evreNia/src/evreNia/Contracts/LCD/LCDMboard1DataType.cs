@@ -1,0 +1,69 @@
+namespace evreNia.Contracts.LCD
+{
+    /// <summary>
+    /// Values group by source: 1 to 11 GPU, 12 to 16 CPU, 17 to 20 DRAM and 21 to 28 board fans.
+    /// </summary>
+    public enum LCDMboard1DataType
+    {
+        /// <summary>
+        /// Zero is the default value of a new field, meaning no data chosen.
+        /// </summary>
+        Null = 0,
+
+        Gpu_Temp = 1,
+
+        Gpu_Vol = 2,
+
+        Gpu_Freq = 3,
+
+        Gpu_Load = 4,
+
+        Gpu_Vram_Load = 5,
+
+        Gpu_Vram_Temp = 6,
+
+        Gpu_Power = 7,
+
+        Gpu_Fan1 = 8,
+
+        Gpu_Fan2 = 9,
+
+        Gpu_Fan3 = 10,
+
+        Gpu_Fan4 = 11,
+
+        Cpu_Temp = 12,
+
+        Cpu_Vol = 13,
+
+        Cpu_Freq = 14,
+
+        Cpu_Load = 15,
+
+        Cpu_Power = 16,
+
+        Dram_Temp = 17,
+
+        Dram_Vol = 18,
+
+        Dram_Freq = 19,
+
+        Dram_Load = 20,
+
+        Mboard_Cpu_Fan1 = 21,
+
+        Mboard_Cpu_Fan2 = 22,
+
+        Mboard_Pump_Fan1 = 23,
+
+        Mboard_Pump_Fan2 = 24,
+
+        Mboard_Sys_Fan1 = 25,
+
+        Mboard_Sys_Fan2 = 26,
+
+        Mboard_Sys_Fan3 = 27,
+
+        Mboard_Sys_Fan4 = 28
+    }
+}

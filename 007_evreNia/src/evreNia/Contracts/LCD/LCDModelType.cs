@@ -1,0 +1,30 @@
+namespace evreNia.Contracts.LCD
+{
+    /// <summary>
+    /// Numeric values are fixed, so do not renumber them if they are stored or sent.
+    /// </summary>
+    public enum LCDModelType
+    {
+        None = 0,
+
+        Custom = 1,
+
+        CPU = 2,
+
+        GPU = 3,
+
+        Vulcan = 4,
+
+        Kudan = 5,
+
+        SingleScreen = 6,
+
+        DoubleScreen = 7,
+
+        Time = 8,
+
+        CustomImg = 9,
+
+        WuShanWuXing = 10
+    }
+}

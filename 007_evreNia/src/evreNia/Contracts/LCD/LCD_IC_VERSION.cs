@@ -1,0 +1,24 @@
+namespace evreNia.Contracts.LCD
+{
+    /// <summary>
+    /// Zero means no version found; 1 to 7 each name a screen controller kind.
+    /// </summary>
+    public enum LCD_IC_VERSION
+    {
+        None = 0,
+
+        LCD1 = 1,
+
+        LCD2 = 2,
+
+        LCD3 = 3,
+
+        LCD4 = 4,
+
+        LCD5A = 5,
+
+        LCD5B = 6,
+
+        LCDMboard1 = 7
+    }
+}

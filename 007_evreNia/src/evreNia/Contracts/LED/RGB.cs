@@ -1,0 +1,23 @@
+namespace evreNia.Contracts.LED
+{
+    /// <summary>
+    /// 红绿蓝色值 rgb  值域[0,255]
+    /// </summary>
+    public struct RGB
+    {
+        /// <summary>
+        /// 红色
+        /// </summary>
+        public byte R;
+
+        /// <summary>
+        /// 绿色
+        /// </summary>
+        public byte G;
+
+        /// <summary>
+        /// 蓝色
+        /// </summary>
+        public byte B;
+    }
+}

@@ -1,0 +1,30 @@
+namespace evreNia.Contracts.LED
+{
+    /// <summary>
+    /// Sleep is 0 because None takes -1, so Pulse is 17 and Count is 18. Count is a sentinel for
+    /// sizing and range checks, not an effect, and new effects belong before it.
+    /// </summary>
+    public enum nordeTiaEasyCalc_LEDType
+    {
+        None = -1,
+        Sleep,
+        Static,
+        Breath,
+        ColorCycle,
+        Rainbow,
+        Tune,
+        Flicker,
+        Lightning,
+        StarryNight,
+        ImmersiveGameplay,
+        Music,
+        MusicA,
+        RazerConnect,
+        StatusDisplay,
+        MusicC,
+        MusicD,
+        NewStart,
+        Pulse,
+        Count,
+    }
+}

@@ -1,0 +1,11 @@
+namespace evreNia.Contracts.LED
+{
+    /// <summary>
+    /// Normal is 0 and is the default.
+    /// </summary>
+    public enum nordeTiaLEDPerformanceMode
+    {
+        Normal,
+        PerformanceMode
+    }
+}

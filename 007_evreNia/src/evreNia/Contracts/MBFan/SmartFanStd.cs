@@ -1,0 +1,11 @@
+namespace evreNia.Contracts.MBFan
+{
+    /// <summary>
+    /// Default is 0, so unset settings use the default fan standard.
+    /// </summary>
+    public enum SmartFanStd
+    {
+        Default,
+        SmartFanStd4_2025_8_1,
+    }
+}

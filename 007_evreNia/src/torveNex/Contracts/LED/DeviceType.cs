@@ -1,0 +1,13 @@
+namespace torveNex.Contracts.LED
+{
+    /// <summary>
+    /// Earphone is 0 and is the default.
+    /// </summary>
+    public enum DeviceType
+    {
+        Earphone,
+        Microphone
+
+
+    }
+}

@@ -1,0 +1,47 @@
+namespace torveNex.Contracts.LED
+{
+	public enum evreNia_LEDCalc_LightingEffect
+	{
+		/// <summary>
+		/// None is value 0, so a default struct reports this effect.
+		/// </summary>
+		None,
+		Sleep,
+		Static,
+		Breath,
+		ColorCycle,
+		Rainbow,
+		Tune,
+		Flicker,
+		Lightning,
+		Music,
+		RazerConnect,
+		StarryNight,
+		MusicA,
+		StatusDisplay
+	}
+
+	public struct evreNia_LEDCalc_AtmosSyncLightingParam
+	{
+		public bool EnableAtmosSync;
+
+		public evreNia_LEDCalc_LightingEffect LightingEffect;
+
+		public int Speed;
+
+		public int Dir;
+
+		public int Bri;
+
+		public ColorRGB Color;
+
+		public int ConnectedDevices;
+
+		public override string ToString()
+		{
+			// The line lists fields in this fixed order, ends with a trailing comma, and leaves
+			// Bri out.
+			return $"{"Speed"}:{Speed}," + "LightingEffect:" + LightingEffect.ToString() + "," + $"{"Dir"}:{Dir}," + $"{"Color"}:R{Color.R},G:{Color.G},B:{Color.B}," + $"{"EnableAtmosSync"}:{EnableAtmosSync}," + $"{"ConnectedDevices"}:{ConnectedDevices},";
+		}
+	}
+}

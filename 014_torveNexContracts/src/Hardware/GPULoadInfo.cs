@@ -1,0 +1,45 @@
+namespace torveNex.Contracts.Hardware
+{
+    public class GPULoadInfo
+    {
+        public string Name
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        ///  value 0-100
+        /// </summary>
+        public double Load
+        {
+            get;
+            set;
+        }
+        /// <summary>
+        /// celsius
+        /// </summary>
+        public double CoreTemp
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// gpu core clock value, 
+        /// </summary>
+        public double CoreClockValue
+        {
+            get;set;
+        }
+        
+        /// <summary>
+        /// max gpu clock value
+        /// </summary>
+        public double CoreClockMax
+        {
+            get;set;
+        }
+
+    }
+}

@@ -1,0 +1,15 @@
+namespace torveNex.Contracts.Hardware
+{
+    public enum HardwareEntryType
+    {
+        Mainboard,
+        SuperIO,
+        CPU,
+        RAM,
+        GpuNvidia,
+        GpuAti,
+        TBalancer,
+        Heatmaster,
+        HDD
+    }
+}

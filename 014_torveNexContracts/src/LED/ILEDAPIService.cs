@@ -1,0 +1,24 @@
+using evreNia.Contracts;
+using System.Collections.Generic;
+
+namespace torveNex.Contracts.LED
+{
+    public interface ILEDAPIService
+    {
+        evreNia_Result Init();
+        evreNia_Result Uninit();
+        List<evreNia_LEDCalc_LightingDeviceInfo> GetDeviceInfos();
+        evreNia_Result SetLightingEffect(string id, evreNia_LEDCalc_LightingParam lightingParam);
+        evreNia_Result SetAtmosSyncLightingEffect(evreNia_LEDCalc_AtmosSyncLightingParam lightingParam);
+        evreNia_Result SetLedBarColor(string id, uint pinIndex, ColorRGB color);
+        evreNia_Result CorrectLedBar(string id, uint pinIndex, char redRealColor, char GreenRealColor);
+        evreNia_Result SetZaWaLuDuoSetting(string id, ColorRGB color, uint bri, uint fanBladeCount, int dir, uint speed);
+        evreNia_LEDLayout GetLEDLayout(string id);
+        void SetWriteDataTime(evreNia.Contracts.evreNia_DeviceType deviceType, uint _time);
+        bool CanRazerConnect();
+
+
+
+
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+
+namespace evreNia.Notebook.Contracts
+{
+    /// <summary>
+    /// 电池充电模式
+    /// </summary>
+    [Flags]
+    public enum EnumBatteryChargeMode
+    {
+        /// <summary>
+        /// 不支持
+        /// </summary>
+        UnSupported = 0,
+        /// <summary>
+        /// 正常
+        /// </summary>
+        Normal = 1,
+        /// <summary>
+        /// 充满为止
+        /// </summary>
+        ChargeToMax = 2,
+        /// <summary>
+        /// 区间
+        /// </summary>
+        Custom = 4,
+    }
+}

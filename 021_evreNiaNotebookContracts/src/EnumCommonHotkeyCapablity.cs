@@ -1,0 +1,34 @@
+using System;
+
+namespace evreNia.Notebook.Contracts
+{
+
+    /// <summary>
+    /// Each flag is one bit so that capabilities can be combined.
+    /// </summary>
+    [Flags]
+    public enum EnumCommonHotkeyCapablity
+    {
+        /// <summary>
+        /// 不支持
+        /// </summary>
+        UnSupported = 0,
+        /// <summary>
+        /// 锁定数字键
+        /// </summary>
+        NumLk = 1,
+
+        /// <summary>
+        /// 锁定滚屏键
+        /// </summary>
+        ScrLk = 2,
+        /// <summary>
+        /// 锁定大小写
+        /// </summary>
+        CapsLk = 4,
+        /// <summary>
+        /// 开关触摸板
+        /// </summary>
+        TouchPad = 8,
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace evreNia.Notebook.Contracts
+{
+    /// <summary>
+    /// Bit flags, so a region can cover both fan and pump.
+    /// </summary>
+    [Flags]
+    public enum EnumControlRegion
+    {
+        None = 0,
+        Fan = 1 << 0,
+        Pump = 1 << 1,
+    }
+
+    public enum EnumFanControlRegion
+    {
+        CPU,
+        GPU,
+    }
+
+}

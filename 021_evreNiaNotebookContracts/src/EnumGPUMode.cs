@@ -1,0 +1,33 @@
+using System;
+
+namespace evreNia.Notebook.Contracts
+{
+    /// <summary>
+    /// GPU 模式
+    /// </summary>
+    [Flags]
+    public enum EnumGPUMode
+    {
+        /// <summary>
+        /// 不支持
+        /// </summary>
+        UnSupported = 0,
+
+        /// <summary>
+        /// Optimus
+        /// </summary>
+        Optimus=1,
+        /// <summary>
+        /// 独显直连
+        /// </summary>
+        DGPU = 2,
+        /// <summary>
+        /// 强制集显
+        /// </summary>
+        IGPU = 4,
+        /// <summary>
+        /// DDS模式
+        /// </summary>
+        DDS=8
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+
+namespace evreNia.Notebook.Contracts
+{
+    /// <summary>
+    /// LED Device Status
+    /// </summary>
+    [Flags]
+    public enum EnumLEDModule
+    {
+        /// <summary>
+        /// 不支持
+        /// </summary>
+        UnSupported = 0,
+        /// <summary>
+        /// 键盘
+        /// </summary>
+        Keyboard = 1,
+        /// <summary>
+        /// Logo
+        /// </summary>
+        Logo = 2,
+        /// <summary>
+        /// 键盘 A 区
+        /// </summary>
+        KeyboardAZone = 4,
+
+        /// <summary>
+        /// 键盘 B 区
+        /// </summary>
+        KeyboardBZone = 8,
+
+        /// <summary>
+        /// 键盘 C 区
+        /// </summary>
+        KeyboardCZone = 16,
+
+        /// <summary>
+        /// 键盘 D 区
+        /// </summary>
+        KeyboardDZone = 32
+    }
+}

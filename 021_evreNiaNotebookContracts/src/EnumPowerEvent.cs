@@ -1,0 +1,16 @@
+namespace evreNia.Notebook.Contracts
+{
+    /// <summary>
+    /// 电源事件类型
+    /// </summary>
+    public enum EnumPowerEvent
+    {
+        /// <summary>
+        /// None is the default (zero) value.
+        /// </summary>
+        None,
+        Sleep,
+        WakeUp,
+        StatusChanged
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+
+namespace evreNia.Notebook.Contracts
+{
+    /// <summary>
+    /// 系统模式
+    /// </summary>
+    [Flags]
+    public enum EnumSysMode
+    {
+        /// <summary>
+        /// 不支持
+        /// </summary>
+        UnSupported = 0,
+        /// <summary>
+        /// 安静
+        /// </summary>
+        安静模式 = 1 << 0,
+        /// <summary>
+        /// 省电
+        /// </summary>
+        省电模式 = 1 << 1,
+        /// <summary>
+        /// 长效
+        /// </summary>
+        超长续航 = 1 << 2,
+        /// <summary>
+        /// 平衡
+        /// </summary>
+        平衡模式 = 1 << 3,
+        /// <summary>
+        /// 静音游戏
+        /// </summary>
+        静音游戏 = 1 << 4,
+        /// <summary>
+        /// 娱乐
+        /// </summary>
+        娱乐模式 = 1 << 5,
+        /// <summary>
+        /// 强劲
+        /// </summary>
+        性能模式 = 1 << 6,
+        /// <summary>
+        /// 极致
+        /// </summary>
+        狂暴性能 = 1 << 7,
+        /// <summary>
+        /// 超强
+        /// </summary>
+        超能模式 = 1 << 8,
+    }
+
+}

@@ -1,0 +1,15 @@
+namespace evreNia.Notebook.Contracts
+{
+    /// <summary>
+    /// ui 类型
+    /// </summary>
+    public enum EnumUIStrategy
+    {
+        /// <summary>
+        /// None is returned for models absent from the UI map.
+        /// </summary>
+        None,
+        Rimbook,
+        Ultrabook,
+    }
+}

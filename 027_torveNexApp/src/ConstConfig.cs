@@ -1,0 +1,32 @@
+/*
+ * Defines compile-time names for the app, its service executable, its logon start task and its
+ * update settings. Being const, they are copied into each caller at compile time.
+ */
+namespace torveNex.App
+{
+    public static class ConstConfig
+    {
+        public const string AppName = "torveNex";
+        public const string ServiceName = "torveNex.Service";
+        /// <summary>
+        /// Built by concatenation, giving "torveNex.Service.exe".
+        /// </summary>
+        public const string ServiceFullName = ServiceName + ".exe";
+        public const string LogonStartTaskName = AppName + "AutomaticStartTask";
+        public const string AppVersion = "1.0.3.2";
+
+        public static class UpdateSetting
+        {
+            public const string _APPID_ = "YOUR_APP_ID";
+            public const string _UpdateBaseUrl_ = "update.vendor.example/api/Client/";
+            public const string _UpdateExeName_ = "VendorUpdate.exe";
+            public const string _UpdateID_ = "YOUR_UPDATE_ID";
+            /// <summary>
+            /// The query text repeats the app id and version as literals instead of using the
+            /// constants above, so they must be edited together.
+            /// </summary>
+            public const string _UpdateInfoUrl_ = "update.vendor.example/api/Client/UpdateInfo?appId=YOUR_APP_ID&curVersion=1.0.3.2";
+            public const string _UpdateInfoExUrl_ = "update.vendor.example/api/Client/UpdateInfoEx?appId=YOUR_APP_ID&curVersion=1.0.3.2";
+        }
+    }
+}

@@ -1,0 +1,33 @@
+namespace torveNex.App.Controls
+{
+    /// <summary>
+    /// Metric shown by a monitoring control; the temperature members sit directly after their
+    /// source.
+    /// </summary>
+    public enum DataType
+    {
+        FPS,
+        RAM,
+        CPU,
+        CPUTem,
+        GPU,
+        GPUTem,
+        GPUMemory
+    }
+
+    public enum DeviceEnableCheckBoxIconKind
+    {
+        Speaker,
+        Microphone,
+        Custom
+    }
+
+    /// <summary>
+    /// Raised when a motherboard fan curve changes, carrying the curve details.
+    /// </summary>
+    public delegate void MBFanCurveChangedDelegate(object sender, MBFanCurveEventArgs eventArgs);
+
+    public delegate void NoteBookCurveChangedDelegate(object sender, NoteBookFanCurveEventArgs eventArgs);
+
+    public delegate void PictureEditordelegate(object sender, PictureEditorEventArgs eventArgs);
+}

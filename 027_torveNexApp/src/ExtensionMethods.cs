@@ -1,0 +1,54 @@
+using ColorMine.ColorSpaces;
+using torveNex.Contracts.LED;
+using System.Windows.Media;
+
+namespace torveNex.App
+{
+    public static class ExtensionMethods
+    {
+
+
+        public static Color ToColor(this ColorRGB color)
+        {
+            return new Color()
+            {
+                A = 255,
+                R = color.R,
+                B = color.B,
+                G = color.G,
+            };
+        }
+
+        public static ColorRGB ToColorRGB(this Color color)
+        {
+            return new ColorRGB
+            {
+                R = color.R,
+                B = color.B,
+                G = color.G,
+            };
+
+        }
+        public static Rgb ToColorMineRGB(this Color color)
+        {
+            return new Rgb
+            {
+                R = color.R,
+                B = color.B,
+                G = color.G,
+            };
+        }
+
+        public static Color ToSystemColor(this IRgb color)
+        {
+            return new Color()
+            {
+                A = 255,
+                R = (byte)color.R,
+                G = (byte)color.G,
+                B = (byte)color.B,
+            };
+        }
+
+    }
+}

@@ -1,0 +1,249 @@
+/*
+ * Wraps machine-level Windows settings the app relies on: start-up entries in the 32-bit view of
+ * the HKLM Run key, logon tasks in the Task Scheduler root folder, board details from the BIOS
+ * registry key, and launching the image-processor helper. Every member is static and keeps no
+ * state, and each call opens and releases its own registry key or TaskService. Writing to HKLM and
+ * registering a highest-privilege task both need administrator rights, so those calls throw in a
+ * non-elevated process.
+ */
+using torveNex.Web.nordeTiaServer;
+using torveNex.Hardware;
+using System;
+using System.Net.NetworkInformation;
+using System.Text;
+using Microsoft.Win32;
+using System.IO;
+using System.Diagnostics;
+using Newtonsoft.Json;
+using torveNex.App.ViewModels;
+using System.Text.RegularExpressions;
+using Microsoft.Win32.TaskScheduler;
+using System.Security.Principal;
+using torveNex.Utils;
+
+namespace torveNex.App.Utils
+{
+    /// <summary>
+    /// Board fields read from the BIOS registry key; any of them is null when its value is missing
+    /// or cannot be read.
+    /// </summary>
+    public struct MBoardInfo
+    {
+        public string Manufacturer { get; set; }
+        public string Product { get; set; }
+        public string BaseBoardVersion { get; set; }
+    }
+
+    public static class Utils
+    {
+        //设置/取消开机自启动。
+        public static void RunWhenStart(bool Started, string name, string path)
+        {
+            using (RegistryKey HKLM = Registry.LocalMachine)
+            {
+                RegistryKey Run = HKLM.CreateSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Run");
+                if (Run != null)
+                {
+                    if (Started == true)
+                    {
+                        // SetValue overwrites an existing entry with the same name, so enabling
+                        // twice still leaves a single entry.
+                        Run.SetValue(name, path);
+                    }
+                    else
+                    {
+                        // DeleteValue throws when the value does not exist, so it is checked
+                        // first; disabling an entry that was never set does nothing.
+                        if (Run.GetValue(name) != null)
+                        {
+                            Run.DeleteValue(name);
+                        }
+                    }
+                }
+            }
+        }
+
+        //现在是否开机自启动。
+        public static bool IsRunWhenStart(string name)
+        {
+            // CreateSubKey opens the Run key writable and creates it if absent, so even this check
+            // needs write access to HKLM. The result is true whenever a value with this name
+            // exists, whatever path it holds.
+            RegistryKey Rkey = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Run");
+            return Rkey.GetValue(name) != null;
+        }
+
+        //获取系统信息里的参数
+        private static string GetSystemInfo(string key)
+        {
+            // A null or empty key returns an empty string, while a missing value or a failed read
+            // returns null.
+            if (string.IsNullOrEmpty(key))
+            {
+                return "";
+            }
+            RegistryKey registryKey = null;
+            try
+            {
+                registryKey = Registry.LocalMachine.OpenSubKey(@"HARDWARE\DESCRIPTION\System\BIOS");
+                // If the BIOS key cannot be opened, registryKey is null and the
+                // NullReferenceException is caught below, so the method returns null.
+                return registryKey.GetValue(key)?.ToString();
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                if (registryKey != null)
+                {
+                    registryKey.Close();
+                }
+            }
+            return null;
+        }
+
+        //获取系统sku
+        public static string GetSystemSKU()
+        {
+            return GetSystemInfo("SystemSKU");
+        }
+
+        //获取主板厂商
+        public static string GetBaseBoardManufacturer()
+        {
+            return GetSystemInfo("BaseBoardManufacturer");
+        }
+
+        /// <summary>
+        /// 自启动程序添加到任务计划程序
+        /// </summary>
+        /// <param name="taskName">任务名</param>
+        /// <param name="fileName">文件路径</param>
+        /// <param name="description">描述</param>
+        /// <param name="creater">创建者</param>
+        public static void AutoStartTaskScheduler(string taskName, string fileName, string description, string creater)
+        {
+            if (string.IsNullOrEmpty(taskName) || string.IsNullOrEmpty(fileName))
+            {
+                throw new ArgumentNullException();
+            }
+            // The task name is used as a regular expression, so every root-folder task whose name
+            // the pattern matches is deleted before the new task is registered. Characters such as
+            // '.' or '(' act as pattern syntax.
+            Regex reg = new Regex(taskName);
+            string userid = WindowsIdentity.GetCurrent().Name;
+            using (TaskService taskService = new TaskService())
+            {
+                foreach (Task task in taskService.RootFolder.GetTasks(reg))
+                {
+                    taskService.RootFolder.DeleteTask(task.Name);
+                }
+                var td = taskService.NewTask();
+                td.RegistrationInfo.Description = description;
+                td.RegistrationInfo.Author = creater;
+                // Lets the task start while the machine runs on battery power.
+                td.Settings.DisallowStartIfOnBatteries = false;
+                LogonTrigger trigger = new LogonTrigger();
+                // Restricts the trigger to logons by the user running this code.
+                trigger.UserId = userid;
+                td.Triggers.Add(trigger);
+                td.Principal.RunLevel = TaskRunLevel.Highest;
+                td.Actions.Add(new ExecAction(fileName, null, null));
+                taskService.RootFolder.RegisterTaskDefinition(taskName, td);
+            }
+        }
+
+        /// <summary>
+        /// 是否存在任务。
+        /// </summary>
+        /// <param name="taskName"></param>
+        /// <returns></returns>
+        public static bool IsExistTaskScheduler(string taskName)
+        {
+            if (string.IsNullOrEmpty(taskName))
+            {
+                throw new ArgumentNullException();
+            }
+            Regex reg = new Regex(taskName);
+            bool IsExist = false;
+            using (TaskService taskService = new TaskService())
+            {
+                // Uses the same regex matching as AutoStartTaskScheduler, so any task whose name
+                // the pattern matches counts as existing.
+                IsExist = taskService.RootFolder.GetTasks(reg).Count > 0;
+            }
+            return IsExist;
+        }
+
+        /// <summary>
+        /// 删除计划任务。
+        /// </summary>
+        /// <param name="taskName"></param>
+        public static void DeleteTaskScheduler(string taskName)
+        {
+            if (string.IsNullOrEmpty(taskName))
+            {
+                throw new ArgumentNullException();
+            }
+            Regex reg = new Regex(taskName);
+            using (TaskService taskService = new TaskService())
+            {
+                foreach (Task task in taskService.RootFolder.GetTasks(reg))
+                {
+                    taskService.RootFolder.DeleteTask(task.Name);
+                }
+            }
+        }
+
+        //删除文件夹全部文件，不删除文件夹。
+        public static void DeleteDirFiles(string dir)
+        {
+            // Only top-level files are deleted; subfolders and their contents stay. A missing dir
+            // throws from GetFiles.
+            foreach (string file in Directory.GetFiles(dir))
+            {
+                try
+                {
+                    File.Delete(file);
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+
+        //获取基本信息。
+        public static MBoardInfo GetMBoardInfo()
+        {
+            return new MBoardInfo()
+            {
+                BaseBoardVersion = GetSystemInfo("BaseBoardVersion"),
+                Manufacturer = GetSystemInfo("BaseBoardManufacturer"),
+                Product = GetSystemInfo("BaseBoardProduct")
+
+            };
+        }
+
+        /// <summary>
+        /// 剪切图片
+        /// </summary>
+        /// <param name="clipParam"></param>
+        public static void ClipImage(ClipParam clipParam)
+        {
+            // Serialises clipParam to JSON, then to UTF-8 bytes, then to Base64, so the whole
+            // object travels as one argument with no spaces or quotes.
+            string param = Convert.ToBase64String(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(clipParam)));
+            // The helper path is built from the current directory, not the executable's folder.
+            // The call blocks until the helper exits.
+            Process.Start(new ProcessStartInfo()
+            {
+                FileName = Directory.GetCurrentDirectory() + "\\ImageProcessor\\torveNex.ImageProcessor.exe",
+                Arguments = param,
+                CreateNoWindow = true,
+                UseShellExecute = false,
+                WorkingDirectory = Directory.GetCurrentDirectory()
+            }).WaitForExit();
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using Castle.Core.Logging;
+using evreNia.MBoard.CSharp;
+using torveNex.App.Utils;
+using torveNex.ConfigManager;
+using torveNex.Contracts.Mainboard;
+using torveNex.Hardware.Contracts.Devices;
+using torveNex.Hardware.Implement.Devices;
+using torveNex.Hardware.Implement.Helpers;
+using Stylet;
+
+namespace torveNex.App.ViewModels.HardwareControl1.Device.GCard
+{
+    /// <summary>
+    /// Screen with no state of its own; it only defers to the base view-loaded handling.
+    /// </summary>
+    public class PowerSupplyViewModel : Screen
+    {
+        protected override void OnViewLoaded()
+        {
+            base.OnViewLoaded();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace torveNex.App.ViewModels
+{
+    public class LanguageHandover
+    {
+        public bool Handover { get; set; }
+    }
+}

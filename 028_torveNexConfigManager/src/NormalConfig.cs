@@ -1,0 +1,29 @@
+using evreNia.Contracts;
+using System;
+using System.Collections.Generic;
+
+namespace torveNex.ConfigManager
+{
+    public class NormalConfig : IConfig
+    {
+        public bool IsMinimizeAtStartup { get; set; } = false;
+        public int TempUnit { get; set; } = 0;
+
+        [Obsolete("此配置已经不被使用")]
+        public String Language { get; set; }
+
+        [Obsolete("此配置已经不被使用")]
+        public bool IsLoadDRAM { get; set; } = true;
+
+        [Obsolete("此配置已经不被使用,请查阅LCD1Config、LCD2Config、LCD3Config,RegConfig")]
+        public Dictionary<evreNia_DeviceType, uint> WriteDataTimes { get; set; }
+        [Obsolete("此配置已经不被使用")]
+        public String LastCheckUpdateDate { get; set; }
+
+        [Obsolete("此配置已经不被使用")]
+        public String LastCheckLCDUpdateDate { get; set; }
+
+        [Obsolete("此配置已经不被使用")]
+        public bool IsLoadNetwork { get; set; } = false;
+    }
+}

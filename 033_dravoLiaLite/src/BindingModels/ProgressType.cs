@@ -1,0 +1,9 @@
+namespace dravoLia.Lite.BindingModels
+{
+    public enum ProgressType
+    {
+        Download,
+        Downloading,
+        Open
+    }
+}

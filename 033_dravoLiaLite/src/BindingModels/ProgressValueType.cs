@@ -1,0 +1,9 @@
+namespace dravoLia.Lite.BindingModels
+{
+    public enum ProgressValueType
+    {
+        Normal,
+        Load,
+        Heat
+    }
+}

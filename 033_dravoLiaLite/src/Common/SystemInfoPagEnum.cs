@@ -1,0 +1,9 @@
+namespace dravoLia.Lite.Common
+{
+    public enum SystemInfoPagEnum
+    {
+        SystemInfo,
+        Driver,
+        MBFan,
+    }
+}

@@ -1,0 +1,4 @@
+namespace dravoLia.Lite.Controls
+{
+		public delegate void ColorChangedDelegate(object sender, ColorEventArgs eventArgs);
+}

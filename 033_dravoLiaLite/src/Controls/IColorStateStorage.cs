@@ -1,0 +1,9 @@
+using dravoLia.Lite.BindingModels;
+
+namespace dravoLia.Lite.Controls
+{
+	public interface IColorStateStorage
+	{
+        ColorStateModel ColorState { get; set; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace dravoLia.Lite.Controls
+{
+		public delegate void IsActiveChangedDelegate(object sender, IsActiveChangedEventArgs eventArgs);
+}

@@ -1,0 +1,8 @@
+namespace dravoLia.Lite.Controls
+{
+		public enum PickerType
+		{
+				HSV,
+				HSL,
+		}
+}

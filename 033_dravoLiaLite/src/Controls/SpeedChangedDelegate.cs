@@ -1,0 +1,4 @@
+namespace dravoLia.Lite.Controls
+{
+		public delegate void SpeedChangedDelegate(object sender, SpeedEventArgs eventArgs);
+}

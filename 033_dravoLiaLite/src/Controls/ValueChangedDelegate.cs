@@ -1,0 +1,4 @@
+namespace dravoLia.Lite.Controls
+{
+		public delegate void ValueChangedDelegate(object sender, ValueEventArgs eventArgs);
+}

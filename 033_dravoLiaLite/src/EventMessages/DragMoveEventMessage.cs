@@ -1,0 +1,8 @@
+using evreNia.Contracts.LED;
+
+namespace dravoLia.Lite.EventMessages
+{
+    public class DragMoveEventMessage
+    {
+    }
+}

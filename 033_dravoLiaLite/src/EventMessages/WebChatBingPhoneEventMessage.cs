@@ -1,0 +1,11 @@
+using dravoLia.Lite.BindingModels;
+using evreNia.Contracts.LED;
+
+namespace dravoLia.Lite.EventMessages
+{
+    public class WebChatBingPhoneEventMessage
+    {
+
+        public OAuthUser OAuthUser { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace dravoLia.Lite
+{
+    public interface ILanguageManager
+    {
+        string CurrentLanguage { get; set; }
+    }
+}

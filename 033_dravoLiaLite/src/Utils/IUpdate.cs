@@ -1,0 +1,8 @@
+namespace dravoLia.Lite.Utils
+{
+    public interface IUpdate
+    {
+        void CheckUpdate(bool isManual = false);
+
+    }
+}

@@ -1,0 +1,4 @@
+namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
+{
+		internal delegate void UpdateMessageDelegate(string msg);
+}

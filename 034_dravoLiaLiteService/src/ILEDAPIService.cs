@@ -1,0 +1,13 @@
+using dravoLia.Lite.Service.LED;
+using torveNex.Contracts.Hardware;
+using torveNex.Contracts.LED;
+using System.Collections.Generic;
+
+namespace dravoLia.Lite.Service
+{
+    public interface ILEDAPIService : torveNex.Contracts.LED.ILEDAPIService
+    {
+        void SetCPULoadInfoObservable(CPULoadInfo p);
+        void SetGPULoadInfoObservable(IEnumerable<GPULoadInfo> p);
+    }
+}

@@ -1,0 +1,50 @@
+using iGCExtendsModels;
+using System.Threading;
+
+namespace VPetAPI
+{
+    public class VPetControlCenter : IControlCenter
+    {
+        private VPet vPet;
+        Thread thread;
+
+        public bool IsRunThread;
+
+        public VPetControlCenter()
+        {
+            vPet = new VPet();
+        }
+
+        public void Communicate(Reply Reply)
+        {
+            if (Reply != null)
+            {
+                if (vPet.IsConnect&&Reply.ExtendType == "0")//判断是否发送给VPet
+                {
+                    iGCExtendsModels.VPet.Response response = (iGCExtendsModels.VPet.Response)Reply.Parameter;
+                    vPet.Send(response);
+                }
+            }
+        }
+
+        public bool IsConnect()
+        {
+           return vPet.IsConnect;
+        }
+
+        public void Init()
+        {
+            if (thread != null)
+            {
+                Close();
+            }
+            thread = new Thread(()=>vPet.Listen());
+            thread.Start();
+            IsRunThread = true;
+        }
+        public void Close()
+        {
+           IsRunThread = false;
+        }
+    }
+}

@@ -83,6 +83,9 @@ namespace evreNia.NVAPI.CSharp
         [DllImport(@".\evreNia\evreNia.NVAPI.dll", EntryPoint = "evreNia_NVAPI_GetCardInfo")]
         public static extern bool GetCardInfo(IntPtr hGpu, ref evreNia_CardInfo cardInfo);
 
+        [DllImport(@".\evreNia\evreNia.NVAPI.dll", EntryPoint = "evreNia_NVAPI_GetCardProductsType")]
+        public static extern bool GetCardProductsType(int gpuGen, uint ssid, ref evreNia_CardProductsType cardProductsType);
+
         [DllImport(@".\evreNia\evreNia.NVAPI.dll", EntryPoint = "evreNia_NVAPI_RestoreAll")]
         public static extern bool RestoreAll(IntPtr hGpu);
 

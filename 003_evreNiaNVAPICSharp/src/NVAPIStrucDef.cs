@@ -12,6 +12,10 @@ namespace evreNia.NVAPI.CSharp
         CBT_nordeTia = 1,
         CBT_BattleAXE = 2,  //BattleAXE板卡
         CBT_Other = 3,
+        BattleAX = CBT_BattleAXE,
+        CARD_BATTLEAX = CBT_BattleAXE,
+        Colorful_DLC = 4,
+        CARD_COLORFIRE = Colorful_DLC,
     };
 
     //板卡系列
@@ -24,6 +28,13 @@ namespace evreNia.NVAPI.CSharp
         CMT_Customization = 4,
         CMT_Advanced = 5,
         CMT_Ultra = 6,
+        evreNia_Det = CMT_Vulcan, CARD_VULCAN = CMT_Vulcan,
+        evreNia_Det2 = CMT_Neptune, CARD_NEPTUNE = CMT_Neptune,
+        evreNia_Det3 = CMT_Kudan, CARD_KUDAN = CMT_Kudan,
+        evreNia_Det4 = CMT_Customization, CARD_CUSTOMIZATION = CMT_Customization,
+        evreNia_Det5 = CMT_Advanced, CARD_ADVANCED = CMT_Advanced,
+        evreNia_Det6 = CMT_Ultra, CARD_ULTRA = CMT_Ultra,
+        evreNia_Det0 = 7, CARD_MINI = evreNia_Det0,
     };
 
     //板卡类型
@@ -44,6 +55,22 @@ namespace evreNia.NVAPI.CSharp
         CST_nordeTia_RNG = 12,
         CST_nordeTia_JD = 13,
         CST_nordeTia_Abroad = 14,
+        evreNia_DetV_X = CST_nordeTia_X,
+        evreNia_DetV_W = 15, CARDS_VULCANW_INDEX = evreNia_DetV_W,
+        evreNia_DetL = 16, CARDS_LAB_INDEX = evreNia_DetL,
+        evreNia_DetL_Neptune = 17, CARDS_AD_YUMMYJELLY_INDEX = evreNia_DetL_Neptune,
+        evreNia_DetA_BlackMyth_Wukong = 18, CARDS_ADVANCED_BLACKMYTH_WUKONG_INDEX = evreNia_DetA_BlackMyth_Wukong,
+        evreNia_DetA_DOOM = 19, CARDS_ADVANCED_DOOM_INDEX = evreNia_DetA_DOOM,
+        evreNia_DetA_Senna = 20, CARDS_ADVANCED_SENNA_INDEX = evreNia_DetA_Senna,
+        evreNia_DetA_FRXCXXZ = 21, CARDS_ADVANCED_MAJESTICELF_INDEX = evreNia_DetA_FRXCXXZ,
+        evreNia_DetU_W = 22, CARDS_ULTRA_W_INDEX = evreNia_DetU_W,
+        evreNia_DetU_DUO = 23, CARDS_ULTRA_DUO_INDEX = evreNia_DetU_DUO,
+        evreNia_DetU_W_DUO = 24, CARDS_ULTRA_WDUO_INDEX = evreNia_DetU_W_DUO,
+        evreNia_DetU_007 = 25, CARDS_ULTRA_007_INDEX = evreNia_DetU_007,
+        evreNia_DetU_FRXCXXZ = 26, CARDS_ULTRA_MAJESTICELF_INDEX = evreNia_DetU_FRXCXXZ,
+        evreNia_DetU_Wuthering_Waves = 27, CARDS_ULTRA_WUTHERINGWAVES_INDEX = evreNia_DetU_Wuthering_Waves,
+        evreNia_DetM = 28, CARDS_MINI_INDEX = evreNia_DetM,
+        evreNia_DetM_W = 29, CARDS_MINI_W_INDEX = evreNia_DetM_W,
     };
 
     public enum evreNia_CardFreClockingType
@@ -52,6 +79,8 @@ namespace evreNia.NVAPI.CSharp
         CFCT_OC = 1,
         CFCT_SOC = 2,
         CFCT_XOC = 3,
+        Oc = CFCT_OC, CARD_OC = CFCT_OC,
+        X_Oc = CFCT_XOC, CARD_XOC = CFCT_XOC,
     };
 
     //板卡信息

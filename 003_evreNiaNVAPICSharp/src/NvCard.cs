@@ -30,6 +30,11 @@ namespace evreNia.NVAPI.CSharp
         }
 
 
+        public static bool GetCardProductsType(int gpuGen, uint ssid, ref evreNia_CardProductsType cardProductsType)
+        {
+            return NVAPIInterface.GetCardProductsType(gpuGen, ssid, ref cardProductsType);
+        }
+
         public static List<NvCard> EnumNvCard()
         {
             List<NvCard> ret = new List<NvCard>();
@@ -408,7 +413,7 @@ namespace evreNia.NVAPI.CSharp
             }
         }
 
-        public bool GetNvCardClock(ref evreNia_GpuAndMemoryClock clocks, NV_GPU_CLOCK_FREQUENCIES_CLOCK_TYPE type)
+        public bool GetNvCardClock(ref evreNia_GpuAndMemoryClock clocks, NV_GPU_CLOCK_FREQUENCIES_CLOCK_TYPE type = NV_GPU_CLOCK_FREQUENCIES_CLOCK_TYPE.NV_GPU_CLOCK_FREQUENCIES_CURRENT_FREQ)
         {
             return NVAPIInterface.GetNvCardClock(GPUHandle, ref clocks, type);
         }

@@ -4,7 +4,6 @@ namespace evreNia.NVAPI.CSharp
 {
     using System.Diagnostics.CodeAnalysis;
     using System.Runtime.InteropServices;
-    using Common;
 
     public enum evreNia_LEDMode
     {
@@ -66,6 +65,17 @@ namespace evreNia.NVAPI.CSharp
         NVAPI_I2C_SPEED_100KHZ = 4,
         NVAPI_I2C_SPEED_200KHZ = 5,
         NVAPI_I2C_SPEED_400KHZ = 6,
+        NV_I2C_SPEED_10 = NVAPI_I2C_SPEED_10KHZ,
+        NV_I2C_SPEED_33 = NVAPI_I2C_SPEED_33KHZ,
+        NV_I2C_SPEED_64 = 7,
+        NV_I2C_SPEED_100 = NVAPI_I2C_SPEED_100KHZ,
+        I2C_SPEED_33KHZ = NVAPI_I2C_SPEED_33KHZ,
+        I2C_SPEED_100KHZ = NVAPI_I2C_SPEED_100KHZ,
+        I2C_SPEED_200KHZ = NVAPI_I2C_SPEED_200KHZ,
+        I2C_SPEED_400KHZ = NVAPI_I2C_SPEED_400KHZ,
+        NVAPI_I2C_SPEED_600KHZ = 8,
+        NVAPI_I2C_SPEED_700KHZ = 9,
+        NVAPI_I2C_SPEED_850KHZ = 10,
     }
 
     public struct evreNia_NvCardUtilization

@@ -11,7 +11,7 @@ namespace torveNex
         /// The logger is named after the executing assembly, so the app and the service can be told
         /// apart by name in a shared layout.
         /// </summary>
-        public static readonly Logger Logger = LogManager.GetLogger(Assembly.GetExecutingAssembly().GetName().Name);
+        public static readonly Logger Logger = LogManager.GetLogger(Assembly.GetEntryAssembly().GetName().Name);
 
         public static void Init(string path)
         {

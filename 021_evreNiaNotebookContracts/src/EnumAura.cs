@@ -77,5 +77,13 @@ namespace evreNia.Notebook.Contracts
         /// 节奏
         /// </summary>
         Tempo  = 1 << 15,
+        AlwaysOn = Always,
+        AlwaysOff = Off,
+        SwitchOn = Always,
+        SwitchOff = Off,
+        On = Always,
+        Scroll = Loop,
+        Flashing = Flash,
+        Statis = GradualChange,
     }
 }

@@ -24,5 +24,7 @@ namespace evreNia.Notebook.Contracts
         /// 区间
         /// </summary>
         Custom = 4,
+        CUSTOM = Custom,
+        NONE = UnSupported,
     }
 }

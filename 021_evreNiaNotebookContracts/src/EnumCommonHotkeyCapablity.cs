@@ -30,5 +30,17 @@ namespace evreNia.Notebook.Contracts
         /// 开关触摸板
         /// </summary>
         TouchPad = 8,
+        NumLock = NumLk,
+        NUM_LOCK = NumLk,
+        Number_Lock_State = NumLk,
+        ScrollLock = ScrLk,
+        SCROLL_LOCK = ScrLk,
+        Scroll_Lock = ScrLk,
+        CapsLock = CapsLk,
+        CAPS_LOCK = CapsLk,
+        CAPS_Lock_State = CapsLk,
+        Touchpad = TouchPad,
+        TOUCHPAD = TouchPad,
+        Touchpad_status = TouchPad,
     }
 }

@@ -11,12 +11,18 @@ namespace evreNia.Notebook.Contracts
         None = 0,
         Fan = 1 << 0,
         Pump = 1 << 1,
+        FanA = Fan,
+        WaterCooling_26_FAN = Fan,
+        WaterCooling_26_PUMP = Pump,
     }
 
     public enum EnumFanControlRegion
     {
         CPU,
         GPU,
+        DGPU = GPU,
+        Region0 = CPU,
+        Region1 = GPU,
     }
 
 }

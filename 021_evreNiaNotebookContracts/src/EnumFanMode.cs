@@ -24,5 +24,7 @@ namespace evreNia.Notebook.Contracts
         /// 自定义
         /// </summary>
         Custom = 4,
+        Auto = Normal,
+        NULL = UnSupported,
     }
 }

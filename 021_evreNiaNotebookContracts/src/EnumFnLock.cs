@@ -19,7 +19,10 @@ namespace evreNia.Notebook.Contracts
         /// <summary>
         /// 关闭
         /// </summary>
-        Off = 2
+        Off = 2,
+        Enable = On,
+        Disable = Off,
+        NULL = UnSupported,
     }
 
 }

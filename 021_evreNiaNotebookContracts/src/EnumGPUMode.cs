@@ -28,6 +28,9 @@ namespace evreNia.Notebook.Contracts
         /// <summary>
         /// DDS模式
         /// </summary>
-        DDS=8
+        DDS=8,
+        NULL = UnSupported,
+        Only_Dgpu = DGPU,
+        Only_Igpu = IGPU,
     }
 }

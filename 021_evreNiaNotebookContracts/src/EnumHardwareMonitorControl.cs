@@ -27,7 +27,8 @@ namespace evreNia.Notebook.Contracts
         /// <summary>
         /// 支持GPU风扇转速
         /// </summary>
-        GpuFanSpeed = 8
+        GpuFanSpeed = 8,
+        None = UnSupported,
     }
 
     /// <summary>

@@ -57,5 +57,9 @@ namespace evreNia.Notebook.Contracts
         /// 媒体下一曲
         /// </summary>
         MediaNextTrack,
+        GShift = 13,
+        Shortcuts = 14,
+        ONPowerSaveBase = 15,
+        OffPowerSaveBase = 16,
     }
 }

@@ -24,5 +24,14 @@ namespace evreNia.Notebook.Contracts
         /// 电池供电时开启
         /// </summary>
         OnlyDC = 4,
+        None = UnSupported,
+        DCMode = OnlyDC,
+        IdleMode = Off,
+        Never = Off,
+        Default = On,
+        AlwaysOff = Off,
+        AutoOff = On,
+        NoChange = Off,
+        AllOff = On,
     }
 }

@@ -38,6 +38,16 @@ namespace evreNia.Notebook.Contracts
         /// <summary>
         /// 键盘 D 区
         /// </summary>
-        KeyboardDZone = 32
+        KeyboardDZone = 32,
+        KeyboardLED = Keyboard,
+        AuraSyncKeyboard = Keyboard,
+        KeyBacklightA = KeyboardAZone,
+        KeyBacklightB = KeyboardBZone,
+        KeyBacklightC = KeyboardCZone,
+        MultiZone_LightBar_ZoneA = KeyboardAZone,
+        MultiZone_LightBar_ZoneB = KeyboardBZone,
+        MultiZone_LightBar_ZoneC = KeyboardCZone,
+        MultiZone_LightBar_ZoneD = KeyboardDZone,
+        LightBar = 64,
     }
 }

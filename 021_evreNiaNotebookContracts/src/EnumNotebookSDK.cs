@@ -14,6 +14,9 @@ namespace evreNia.Notebook.Contracts
         S1Pro,
         N15_25,
         Selvorio,
-        Quanta_26
+        Quanta_26,
+        Unknown = None,
+        Garnelia2024 = 7,
+        ClevoenEC = 8,
     }
 }

@@ -137,5 +137,15 @@ namespace evreNia.Notebook.Contracts
         /// Appended last, so earlier values stay unchanged.
         /// </summary>
         ColorHub,
+        CapsLockOn = CapsOn,
+        CapsLockOff = CapsOff,
+        NumLockOn = NumOn,
+        NumLockOff = NumOff,
+        ScrollLockOn = ScrOn,
+        ScrollLockOff = ScrOff,
+        TouchPadOn = TouchpadOn,
+        TouchPadOff = TouchpadOff,
+        MediaNext = MediaNextTrack,
+        MediaPrevious = MediaPrevTrack,
     }
 }

@@ -11,6 +11,10 @@ namespace evreNia.Notebook.Contracts
         None,
         Sleep,
         WakeUp,
-        StatusChanged
+        StatusChanged,
+        Suspend = Sleep,
+        Resume = WakeUp,
+        AcAttach = 4,
+        AcRemove = 5,
     }
 }

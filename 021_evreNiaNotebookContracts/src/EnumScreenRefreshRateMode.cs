@@ -19,6 +19,9 @@ namespace evreNia.Notebook.Contracts
         /// <summary>
         /// 自适应
         /// </summary>
-        Adaptive = 2
+        Adaptive = 2,
+        Manual = Fixed,
+        PowerSupplyFixed = Fixed,
+        PowerSupplyAdaptive = Adaptive,
     }
 }

@@ -18,6 +18,11 @@ namespace evreNia.Notebook.Contracts
         /// <summary>出风口温度</summary>
         Outlet = 1 << 3,
         /// <summary>全部来源（CPU/GPU/进风/出风）</summary>
-        MaxVisible = CPU | GPU | Inlet | Outlet
+        MaxVisible = CPU | GPU | Inlet | Outlet,
+        All = MaxVisible,
+        Cpu = CPU,
+        Gpu = GPU,
+        IlN = Inlet,
+        CPU_BOARD = CPU,
     }
 }

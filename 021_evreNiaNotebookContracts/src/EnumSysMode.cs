@@ -48,6 +48,20 @@ namespace evreNia.Notebook.Contracts
         /// 超强
         /// </summary>
         超能模式 = 1 << 8,
+        None = UnSupported,
+        Quiet = 安静模式,
+        PowerSave = 省电模式,
+        UltraLife = 超长续航,
+        Balance = 平衡模式,
+        SilentGame = 静音游戏,
+        Entertainment = 娱乐模式,
+        Performance = 性能模式,
+        Rage = 狂暴性能,
+        Super = 超能模式,
+        HyperSys = 1 << 9,
+        EM_ENTER_HYPER = HyperSys,
+        Mode = 1 << 10,
+        EM_EXIT_HOT_COM = Mode,
     }
 
 }

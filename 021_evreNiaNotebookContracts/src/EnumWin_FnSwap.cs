@@ -19,6 +19,9 @@ namespace evreNia.Notebook.Contracts
         /// <summary>
         /// 关闭
         /// </summary>
-        Off = 2
+        Off = 2,
+        Swapped = On,
+        Normal = Off,
+        Unsupported = UnSupported,
     }
 }

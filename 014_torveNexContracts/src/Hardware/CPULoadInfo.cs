@@ -41,5 +41,11 @@ namespace torveNex.Contracts.Hardware
             get;set;
         }
 
+        public double Volt { get; set; }
+
+        public double VoltMax { get; set; }
+
+        public double PackagePower { get; set; }
+
     }
 }

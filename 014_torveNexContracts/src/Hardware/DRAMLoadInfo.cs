@@ -16,5 +16,13 @@ namespace torveNex.Contracts.Hardware
         {
             get;set;
         }
+
+        public double Load { get; set; }
+
+        public double Temp { get; set; }
+
+        public double Volt { get; set; }
+
+        public double Freq { get; set; }
     }
 }

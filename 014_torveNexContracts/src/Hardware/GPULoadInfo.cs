@@ -41,5 +41,17 @@ namespace torveNex.Contracts.Hardware
             get;set;
         }
 
+        public double CoreVolt { get; set; }
+
+        public double CoreVoltMax { get; set; }
+
+        public double MemoryLoad { get; set; }
+
+        public double MemoryTemp { get; set; }
+
+        public double Power { get; set; }
+
+        public System.Collections.Generic.List<FanData> FanDatas { get; set; }
+
     }
 }

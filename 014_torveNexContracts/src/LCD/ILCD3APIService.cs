@@ -26,6 +26,8 @@ namespace torveNex.Contracts.LCD
         void SetBackground(string lcdFileName);
         void RefeshDisplayMode();
         LCD3Info LCD3Info();
+        string GetFWVersion();
+        bool IsCom();
 
     }
     

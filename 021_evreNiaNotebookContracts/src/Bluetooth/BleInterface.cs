@@ -23,7 +23,9 @@ namespace evreNia.Notebook.Contracts.Bluetooth
         Off,
 
         //着陆页：启用位置服务-退出
-        Disabled
+        Disabled,
+        None = Unknown,
+        Ready = On,
     }
 
     /// <summary>
@@ -34,7 +36,8 @@ namespace evreNia.Notebook.Contracts.Bluetooth
     {
         Disconnected,
         Connecting,
-        Connected
+        Connected,
+        disconnected = Disconnected,
     }
 
     /// <summary>
@@ -93,36 +96,6 @@ namespace evreNia.Notebook.Contracts.Bluetooth
         BleAdvertisementData Parse(ushort companyId, byte[] payload);
     }
 
-    /// <summary>
-    /// 一份ble的Gatt规则
-    /// </summary>
-    public sealed class BleGattProfile
-    {
-        /// <summary>
-        /// The same service holds two write characteristics, one with response and one without,
-        /// plus a notify characteristic.
-        /// </summary>
-        public Guid ServiceUuid { get; init; }
-        /// <summary>
-        /// Used for sends with withResponse set to true.
-        /// </summary>
-        public Guid TxWithRspUuid { get; init; }   // Write with response
-        public Guid TxNoRspUuid { get; init; }   // Write without response
-        /// <summary>
-        /// Incoming notifications on this UUID come out through DataReceived.
-        /// </summary>
-        public Guid RxUuid { get; init; }   // Notify
-
-        /// <summary>
-        /// tx 拆分发送  目前项目大多为 16字节， 但也可能 20 移植水冷
-        /// </summary>
-        public Byte FragmentSize{ get; set; } = 16;
-
-        /// <summary>
-        /// Default of 185 bytes; the link may agree on a different value when it connects.
-        /// </summary>
-        public Int32 MTU { get; set; } = 185;
-    }
 
     /// <summary>
     /// 蓝牙连接接口

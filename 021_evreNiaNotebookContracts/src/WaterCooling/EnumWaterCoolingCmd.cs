@@ -68,7 +68,15 @@ namespace evreNia.Notebook.Contracts.WaterCooling
         /// <summary>
         /// OTA状态
         /// </summary>
-        OtaState = 0xA3
+        OtaState = 0xA3,
+        EqSet = SetEq,
+        TimerSwitchSet = SetScheduledShutdown,
+        FanSetDuty = SetFanControl,
+        PumpSetDuty = SetPumpControl,
+        DeviceInfoQuery = GetStatus,
+        DeviceReport = NotifyStatus,
+        ClearPairingRecord = ClearPairing,
+        OtaStateNotify = OtaState
     }
     /// <summary>
     /// NotifyStatus 的 Payload由 byte(Type) 拼接 payload
@@ -103,6 +111,20 @@ namespace evreNia.Notebook.Contracts.WaterCooling
         /// Used only for reporting the Bluetooth MTU, not as a sensor status.
         /// </summary>
         BusinessMtu = 0xFF,
+        TempStatus = TemperatureStatus,
+        EqCurrentQuery = EqCurrent,
+        EqParamsQuery = EqAllParams,
+        AllSensorData = AllSensorStatus,
+        // 010's protocol reads 0x08 as a timestamp, 0x10 as the build date / firmware checksum, 0xFF as the OTA version
+        Timestamp = 0x08,
+        BuildBuildDate = 0x10,
+        FirmwareChecksum = 0x10,
+        OtaVersion = 0xFF,
+        DevInfo = BusinessMtu,
+        AllStatus = AllSensorStatus,
+        WaterTemp = TemperatureStatus,
+        FanSpeed = FanStatus,
+        PumpSpeed = PumpStatus,
     }
 
 
@@ -131,6 +153,13 @@ namespace evreNia.Notebook.Contracts.WaterCooling
         /// 自定义
         /// </summary>
         Custom = 1 << 3,
+        BalanceMode = Balance,
+        CustomMode = Custom,
+        AUTO = Custom,
+        FullSpeed = Max,
+        Large = 1 << 4,
+        Ultra = 1 << 5,
+        SolidState = 1 << 6,
     }
 
     /// <summary>
@@ -170,7 +199,11 @@ namespace evreNia.Notebook.Contracts.WaterCooling
         /// <summary>
         /// 自动
         /// </summary>
-        Auto
+        Auto,
+        AUTO = Auto,
+        Normal = On,
+        FullSpeed = On,
+        Abnormal = Off,
     }
 
 
@@ -190,6 +223,8 @@ namespace evreNia.Notebook.Contracts.WaterCooling
         /// <summary>
         /// 自动
         /// </summary>
-        Auto
+        Auto,
+        Soft = Auto,
+        FullSpeed = On,
     }
 }

@@ -120,7 +120,7 @@ namespace torveNex.ConfigManager.Configs.PowerSupply
             for (var i = 0; i < count; i++)
             {
                 var temp = (uint)(i * TempStep);
-                var speed = PowerSupplyFanCurveDefaults.GetDefaultSpeed(i);
+                uint speed = PowerSupplyFanCurveDefaults.GetDefaultSpeed(i);
 
                 // Short or null points keep the default speed.
                 if (ary[i] != null && ary[i].Length >= 2)

@@ -13,6 +13,12 @@ namespace evreNia.Contracts.LCD
 
         GPUClock = 128,
 
-        All = 240
+        All = 240,
+
+        FanRange = FanSpeed,
+
+        RamLaod = RamUsage,
+
+        CPULoad = GPUClock
     }
 }

@@ -21,6 +21,14 @@ namespace evreNia.Contracts.LCD
 
         GameMode = 128,
 
-        All = 255
+        All = 255,
+
+        Freq = CoreFre,
+
+        RamUsage = MemUsage,
+
+        Temperature = Temp,
+
+        Movie = UserImage
     }
 }

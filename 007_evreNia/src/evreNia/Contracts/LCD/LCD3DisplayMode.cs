@@ -33,6 +33,18 @@ namespace evreNia.Contracts.LCD
 
         Time = 13,
 
-        SetCustomText = 14
+        SetCustomText = 14,
+
+        GpuFreq = GpuFrequency,
+
+        GpuTemp = GpuTemperature,
+
+        GpuFan = GpuFanSpeed,
+
+        AnimatedImage = Movie,
+
+        FileDataDisplay = Movie,
+
+        Background = 15
     }
 }

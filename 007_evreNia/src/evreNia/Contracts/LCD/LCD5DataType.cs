@@ -25,6 +25,8 @@ namespace evreNia.Contracts.LCD
 
         CpuVolt = 9,
 
-        CpuRam = 10
+        CpuRam = 10,
+
+        GpuFanSpeed1 = GpuFanSpeed
     }
 }

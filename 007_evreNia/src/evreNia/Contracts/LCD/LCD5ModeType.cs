@@ -27,6 +27,8 @@ namespace evreNia.Contracts.LCD
 
         Kudan = 10,
 
-        Vulcan = 11
+        Vulcan = 11,
+
+        Image = Img
     }
 }

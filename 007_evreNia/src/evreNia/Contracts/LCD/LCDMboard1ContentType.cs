@@ -19,6 +19,18 @@ namespace evreNia.Contracts.LCD
 
         PixelTwo = 6,
 
-        Img = 7
+        Img = 7,
+
+        OneBigData = GameTime,
+
+        OneSmallData = PixelTime,
+
+        TwoBigData = GameTwo,
+
+        TwoSmallData = PixelTwo,
+
+        IMG = Img,
+
+        Static = 8
     }
 }

@@ -64,6 +64,62 @@ namespace evreNia.Contracts.LCD
 
         Mboard_Sys_Fan3 = 27,
 
-        Mboard_Sys_Fan4 = 28
+        Mboard_Sys_Fan4 = 28,
+
+        GPUTemperature = Gpu_Temp,
+
+        GPUVoltage = Gpu_Vol,
+
+        GPUFrequency = Gpu_Freq,
+
+        GPULoad = Gpu_Load,
+
+        GPUVRAMLoad = Gpu_Vram_Load,
+
+        GPUVRAMTemperature = Gpu_Vram_Temp,
+
+        GPUPower = Gpu_Power,
+
+        GPUFan1 = Gpu_Fan1,
+
+        GPUFan2 = Gpu_Fan2,
+
+        GPUFan3 = Gpu_Fan3,
+
+        GPUFan4 = Gpu_Fan4,
+
+        CPUTemperature = Cpu_Temp,
+
+        CPUVoltage = Cpu_Vol,
+
+        CPUFrequency = Cpu_Freq,
+
+        CPULoad = Cpu_Load,
+
+        CPUPower = Cpu_Power,
+
+        DRAMTemperature = Dram_Temp,
+
+        DRAMVoltage = Dram_Vol,
+
+        DRAMFrequency = Dram_Freq,
+
+        DRAMLoad = Dram_Load,
+
+        CPUFan1 = Mboard_Cpu_Fan1,
+
+        CPUFan2 = Mboard_Cpu_Fan2,
+
+        PumpFan1 = Mboard_Pump_Fan1,
+
+        PumpFan2 = Mboard_Pump_Fan2,
+
+        SysFan1 = Mboard_Sys_Fan1,
+
+        SysFan2 = Mboard_Sys_Fan2,
+
+        SysFan3 = Mboard_Sys_Fan3,
+
+        SysFan4 = Mboard_Sys_Fan4
     }
 }

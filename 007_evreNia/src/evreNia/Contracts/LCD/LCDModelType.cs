@@ -25,6 +25,8 @@ namespace evreNia.Contracts.LCD
 
         CustomImg = 9,
 
-        WuShanWuXing = 10
+        WuShanWuXing = 10,
+
+        MOV = 11
     }
 }

@@ -19,6 +19,14 @@ namespace evreNia.Contracts.LCD
 
         LCD5B = 6,
 
-        LCDMboard1 = 7
+        LCDMboard1 = 7,
+
+        V5 = LCD5A,
+
+        V6 = LCD5B,
+
+        VM = LCDMboard1,
+
+        MBoard1 = LCDMboard1
     }
 }

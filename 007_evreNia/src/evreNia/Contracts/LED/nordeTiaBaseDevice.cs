@@ -4,7 +4,7 @@ using System.Linq;
 using System.Management;
 using System.Text;
 using static System.Net.Mime.MediaTypeNames;
-using static evreNia.Contracts.LED.nordeTiaLEDDevices;
+using evreNia.Contracts.LED.nordeTiaLEDDevices;
 
 namespace evreNia.Contracts.LED
 {

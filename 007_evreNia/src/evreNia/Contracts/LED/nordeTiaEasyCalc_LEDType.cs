@@ -26,5 +26,21 @@ namespace evreNia.Contracts.LED
         NewStart,
         Pulse,
         Count,
+        // Lite 版灯效名
+        Steady = Static,
+        Lighting = Lightning,
+        Cycle = ColorCycle,
+        IDLE = Count + 1,
+        UD,
+        LR,
+        Jump,
+        Raining,
+        Waving,
+        CFC,
+        FC,
+        FS,
+        GCardAD,
+        CPU,
+        GPU,
     }
 }

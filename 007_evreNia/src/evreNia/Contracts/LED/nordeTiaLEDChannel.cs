@@ -44,7 +44,7 @@ namespace evreNia.Contracts.LED
             for (int i = 0; i < 100; i++)
             {
                 Points[i].X = i;
-                Points[i].Y = (float)0;
+                Points[i].Y = 0;
             }
         }
     }

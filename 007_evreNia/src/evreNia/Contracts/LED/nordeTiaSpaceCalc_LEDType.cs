@@ -24,5 +24,6 @@ namespace evreNia.Contracts.LED
         NewStart,
         Pulse,
         Count,
+        QiCai = Rainbow,
     }
 }

@@ -19,6 +19,17 @@ namespace evreNia.Contracts.MBFan
         public const string Unknow = "Unknow";
     }
 
+    /// <summary>
+    /// 主板风扇预设模式，值即其名，用作预设曲线的键
+    /// </summary>
+    public class MBFanMode
+    {
+        public const string Mute = "Mute";
+        public const string General = "General";
+        public const string FullLoad = "FullLoad";
+        public const string CustomDefault = "CustomDefault";
+    }
+
     public struct MBoardDataModel
     {
         public string Name { set; get; }

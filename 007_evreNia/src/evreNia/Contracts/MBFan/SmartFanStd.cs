@@ -7,5 +7,10 @@ namespace evreNia.Contracts.MBFan
     {
         Default,
         SmartFanStd4_2025_8_1,
+        Std_Auto = Default,
+        Point4 = SmartFanStd4_2025_8_1,
+        Std_Custom = 2,
+        D5Next = 3,
+        SF_UNKNOWN = 4,
     }
 }

@@ -20,6 +20,7 @@ namespace evreNia.Contracts.PowerSupply
         Pfc,
         Sec,
         Amb,
+        By_GraphicCard,
     }
 
     /// <summary>

@@ -6,6 +6,7 @@ namespace torveNex.Contracts.LED
     public enum DeviceType
     {
         Earphone,
+        EarPhone = Earphone,
         Microphone
 
 

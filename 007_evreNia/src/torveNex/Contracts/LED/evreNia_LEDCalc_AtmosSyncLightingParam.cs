@@ -18,7 +18,10 @@ namespace torveNex.Contracts.LED
 		RazerConnect,
 		StarryNight,
 		MusicA,
-		StatusDisplay
+		StatusDisplay,
+		Fixed = Static,
+		Breathing = Breath,
+		Flash = Flicker
 	}
 
 	public struct evreNia_LEDCalc_AtmosSyncLightingParam

@@ -246,7 +246,7 @@ namespace evreNia.Notebook.Common
             ScreenRefreshRateViewModel.Initialize(Capabilities, state);
 
             // NVIDIA Power Mode
-            if (Capabilities?.SupportedNVPower != EnumNVPowerMode.Unknown)
+            if (Capabilities?.SupportedNVPower != EnumNVPower.UnSupported)
             {
                 NVPowerViewmodel = new NVPowerViewModel(NotebookAPI);
                 NVPowerViewmodel.Initialize(Capabilities, state);

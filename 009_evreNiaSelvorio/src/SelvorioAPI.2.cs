@@ -1,10 +1,6 @@
 using GalvaLia;
 using evreNia.Notebook.Common;
-using evreNia.Notebook.Common.Native;
-using evreNia.Notebook.Common.Utils;
 using evreNia.Notebook.Contracts;
-using evreNia.Notebook.Contracts.Events;
-using evreNia.Notebook.Contracts.Exceptions;
 using Microsoft.Win32;
 using System;
 using System.Management;

@@ -1,5 +1,5 @@
 using GalvaLia;
-using GalvaLia.Features;
+using static GalvaLia.Features;
 using evreNia.Notebook.Common;
 using evreNia.Notebook.Contracts;
 using evreNia.Notebook.Contracts.Mappings;
@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
-using static evreNia.Notebook.Contracts.NotebookCapsHelper;
 
 namespace evreNia.Selvorio
 {

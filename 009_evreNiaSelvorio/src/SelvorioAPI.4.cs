@@ -7,7 +7,7 @@ using evreNia.Notebook.Contracts;
 using System.Text;
 using System.Threading;
 using GalvaLia;
-using GalvaLia.Features;
+using static GalvaLia.Features;
 using evreNia.Notebook.Common;
 using System.Threading.Tasks;
 

@@ -1,5 +1,5 @@
 using GalvaLia;
-using GalvaLia.Features;
+using static GalvaLia.Features;
 using evreNia.Notebook.Common;
 using evreNia.Notebook.Contracts;
 using Microsoft.Win32;

@@ -1,5 +1,5 @@
 using GalvaLia;
-using GalvaLia.Features;
+using static GalvaLia.Features;
 using evreNia.Notebook.Contracts;
 using evreNia.Notebook.Common;
 using System;

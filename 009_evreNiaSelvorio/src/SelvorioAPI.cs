@@ -7,7 +7,7 @@ using System.Threading;
 using evreNia.Notebook.Contracts;
 using evreNia.Notebook.Common;
 using GalvaLia;
-using GalvaLia.Features;
+using static GalvaLia.Features;
 
 namespace evreNia.Selvorio
 {
@@ -253,7 +253,7 @@ namespace evreNia.Selvorio
                     // Only StaticMode sends explicit colours, in the order A, B, C, D, then light
                     // bar. Every other effect gets null, so the SDK chooses its own colours.
                     int[] sectionColors = BuildMultiZoneSectionColors(config);
-                    GARNELIA.Instance.SetMultiZoneKeyboardEffect(zoneEffect, sectionColors);
+                    GARNELIA.Instance.SetMultiZoneKeyboardEffect(ZoneKBEffect.staticMode, sectionColors);
                 }
                 else
                 {

@@ -1,5 +1,5 @@
 namespace evreNia.Selvorio {
-    using GalvaLia.Features;
+    using static GalvaLia.Features;
     using evreNia.Notebook.Contracts;
     using System;
 

@@ -11,7 +11,7 @@ using System.Threading;
 /*
     Perkey RGB keyboard
 */
-internal sealed class KeyboardController : GalvaLia.BaseKB
+internal sealed class PerKeyController : GalvaLia.BaseKB
 {
     // Property
     public Color Wmi13Color;    // WMI13 default color

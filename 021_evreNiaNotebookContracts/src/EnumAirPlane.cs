@@ -23,5 +23,7 @@ namespace evreNia.Notebook.Contracts
         ENABLE = On,
         DISABLE = Off,
         NONE = UnSupported,
+        Toggle = 4,
+        Unknown = UnSupported
     }
 }

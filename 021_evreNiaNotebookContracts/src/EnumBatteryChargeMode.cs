@@ -26,5 +26,10 @@ namespace evreNia.Notebook.Contracts
         Custom = 4,
         CUSTOM = Custom,
         NONE = UnSupported,
+        Mymode_OFF = UnSupported,
+        Mymode_ThreeYear = Normal,
+        Mymode_Max = ChargeToMax,
+        Mymode_Self = Custom,
+        CustomCharge = Custom
     }
 }

@@ -23,6 +23,11 @@ namespace evreNia.Notebook.Contracts
         ENABLE = On,
         DISABLE = Off,
         NONE = UnSupported,
+        ON = On,
+        OFF = Off,
+        CameraOn = On,
+        CameraOff = Off,
+        NoCamera = UnSupported
     }
     /// <summary>
     /// Camera 控制

@@ -42,5 +42,9 @@ namespace evreNia.Notebook.Contracts
         Touchpad = TouchPad,
         TOUCHPAD = TouchPad,
         Touchpad_status = TouchPad,
+        System = 16,
+        Lighting = 32,
+        Camera = 64,
+        AirPlane = 128
     }
 }

@@ -23,6 +23,8 @@ namespace evreNia.Notebook.Contracts
         DGPU = GPU,
         Region0 = CPU,
         Region1 = GPU,
+        Processor = CPU,
+        DiscreteGraphics = GPU
     }
 
 }

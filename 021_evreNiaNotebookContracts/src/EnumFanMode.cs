@@ -26,5 +26,11 @@ namespace evreNia.Notebook.Contracts
         Custom = 4,
         Auto = Normal,
         NULL = UnSupported,
+        Maximum = Max,
+        Overclock = Max,
+        CustomAdvanced = Custom,
+        CustomSpeed = Custom,
+        BIOSControl = Normal,
+        None = UnSupported
     }
 }

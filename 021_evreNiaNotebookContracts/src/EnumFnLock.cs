@@ -23,6 +23,12 @@ namespace evreNia.Notebook.Contracts
         Enable = On,
         Disable = Off,
         NULL = UnSupported,
+        ON = On,
+        OFF = Off,
+        FnLockOn = On,
+        FnLockOff = Off,
+        None = UnSupported,
+        UNSUPPORTED = UnSupported
     }
 
 }

@@ -32,5 +32,15 @@ namespace evreNia.Notebook.Contracts
         NULL = UnSupported,
         Only_Dgpu = DGPU,
         Only_Igpu = IGPU,
+        None = UnSupported,
+        dGPU = DGPU,
+        Discrete = DGPU,
+        iGPU = IGPU,
+        Integrated = IGPU,
+        IntegratedGraphics = IGPU,
+        MS_Hybrid = Optimus,
+        Auto = Optimus,
+        Dynamic = DDS,
+        CPU = 16
     }
 }

@@ -29,6 +29,10 @@ namespace evreNia.Notebook.Contracts
         /// </summary>
         GpuFanSpeed = 8,
         None = UnSupported,
+        SupportReadCpuTemperature = CpuTemp,
+        SupportReadGpuTemperature = GpuTemp,
+        SupportReadCpuFan = CpuFanSpeed,
+        SupportReadGpuFan = GpuFanSpeed
     }
 
     /// <summary>

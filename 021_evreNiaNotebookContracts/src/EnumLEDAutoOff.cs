@@ -33,5 +33,7 @@ namespace evreNia.Notebook.Contracts
         AutoOff = On,
         NoChange = Off,
         AllOff = On,
+        Custom = On,
+        Unknown = UnSupported
     }
 }

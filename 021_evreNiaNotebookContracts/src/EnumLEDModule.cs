@@ -49,5 +49,10 @@ namespace evreNia.Notebook.Contracts
         MultiZone_LightBar_ZoneC = KeyboardCZone,
         MultiZone_LightBar_ZoneD = KeyboardDZone,
         LightBar = 64,
+        LeftKeyboard = Keyboard,
+        KEYBOARD = Keyboard,
+        LEDLight1 = 128,
+        LEDLight2 = 256,
+        LEDLight3 = 512
     }
 }

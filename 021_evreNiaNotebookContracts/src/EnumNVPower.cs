@@ -23,6 +23,8 @@ namespace evreNia.Notebook.Contracts
         High = On,
         Low = Off,
         None = UnSupported,
+        NVPowerOn = On,
+        NVPowerOff = Off
     }
 
 }

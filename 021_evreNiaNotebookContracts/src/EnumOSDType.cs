@@ -147,5 +147,19 @@ namespace evreNia.Notebook.Contracts
         TouchPadOff = TouchpadOff,
         MediaNext = MediaNextTrack,
         MediaPrevious = MediaPrevTrack,
+        KeyboardPlus = BacklightHigh,
+        KeyboardMinus = BacklightLow,
+        KeyboardOn = BacklightOn,
+        KeyboardOff = BacklightOff,
+        KeyboardLEDOn = BacklightOn,
+        KeyboardLEDOff = BacklightOff,
+        NOTEBOOK_HOTKEY_TYPE_KEYBOARD_ON = BacklightOn,
+        NOTEBOOK_HOTKEY_TYPE_KEYBOARD_OFF = BacklightOff,
+        Camera = 37,
+        AirPlane = 38,
+        Sys = 39,
+        InstantPerformanceSwitch = 40,
+        IncreaseFanPower = 41,
+        DecreaseFanPower = 42
     }
 }

@@ -16,5 +16,6 @@ namespace evreNia.Notebook.Contracts
         Resume = WakeUp,
         AcAttach = 4,
         AcRemove = 5,
+        ResumeAutomatic = WakeUp
     }
 }

@@ -62,6 +62,17 @@ namespace evreNia.Notebook.Contracts
         EM_ENTER_HYPER = HyperSys,
         Mode = 1 << 10,
         EM_EXIT_HOT_COM = Mode,
+        Silent = Quiet,
+        Smart = Balance,
+        Turbo = Rage,
+        Saving = PowerSave,
+        PowerSaving = PowerSave,
+        MemoryBalance = PowerSave,
+        Hyper = Super,
+        HighPerformance = Performance,
+        Sport = Performance,
+        Static = 1 << 11,
+        Custom = 1 << 12
     }
 
 }

@@ -23,5 +23,8 @@ namespace evreNia.Notebook.Contracts
         Locked = On,
         Unlocked = Off,
         Unsupported = UnSupported,
+        WinLockOn = On,
+        WinLockOff = Off,
+        None = UnSupported
     }
 }

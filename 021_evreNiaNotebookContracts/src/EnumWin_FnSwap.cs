@@ -23,5 +23,8 @@ namespace evreNia.Notebook.Contracts
         Swapped = On,
         Normal = Off,
         Unsupported = UnSupported,
+        Win_FnSwapOn = On,
+        Win_FnSwapOff = Off,
+        None = UnSupported
     }
 }

@@ -41,6 +41,7 @@ namespace evreNia.LCD.CSharp
         void ReloadMov();
         void SetCPUName(string CPUName);
         void SetBootAnimation(int opType);
+        void SetBootAnimation(bool isVulcan);
 
         List<LCD4AFileInfo> GetImages();
         double GetLCDSize();
@@ -51,5 +52,6 @@ namespace evreNia.LCD.CSharp
         Task<bool> UploadImage(string lcdFileName, string uploadFileName);
         void SetStartIMG(string lcdFileName);
         bool IsCom();
+        bool IsVulcan { get; set; }
     }
 }

@@ -183,6 +183,8 @@ namespace evreNia.LCD.CSharp
         /// 重新加载MOV
         /// </summary>
         void ReloadMov();
+
+        bool IsCom();
     }
 
     [UnmanagedFunctionPointer(CallingConvention.StdCall)]

@@ -607,5 +607,10 @@ namespace evreNia.LCD.CSharp
         {
             OldMovName = "";
         }
+
+        public bool IsCom()
+        {
+            return !string.IsNullOrEmpty(LCD3Core.LCD3PortName);
+        }
     }
 }

@@ -266,18 +266,23 @@ namespace evreNia.LCD.CSharp
             };
         }
 
-        protected static bool IsCOMCondition(string portName)
+        /// <summary>
+        /// The PnP device IDs behind a COM port, from WMI. A host without WMI (Mono) sets its own.
+        /// </summary>
+        public static Func<string, IEnumerable<string>> PortDeviceIds { get; set; } = portName =>
         {
             // Escapes backslashes and quotes so that the port name can be placed inside the WQL
             // LIKE string.
             var safePortName = (portName ?? string.Empty).Replace("\\", "\\\\").Replace("'", "\\'");
             var searcher = new ManagementObjectSearcher($"SELECT * FROM Win32_PnPEntity WHERE Caption LIKE '%({safePortName})%'");
-            var collection = searcher.Get();
+            return searcher.Get().Cast<ManagementBaseObject>().Select(device => device["DeviceID"] as string).ToList();
+        };
 
+        protected static bool IsCOMCondition(string portName)
+        {
             var flag = false;
-            foreach (var device in collection)
+            foreach (var deviceId in PortDeviceIds(portName))
             {
-                var deviceId = device["DeviceID"] as string;
                 // Accepts only USB devices and skips Bluetooth serial ports.
                 if (!deviceId.Contains("BTHENUM") && deviceId.Contains("USB\\VID"))
                 {

@@ -6,9 +6,9 @@ namespace evreNia.Notebook.Common.Util
     public static class KeyboardStateHelper
     {
         // 虚拟键码常量
-        private const int VK_CAPITAL = 0x14;  // Caps Lock
-        private const int VK_NUMLOCK = 0x90;  // Num Lock
-        private const int VK_SCROLL = 0x91;   // Scroll Lock
+        public const int VK_CAPITAL = 0x14;  // Caps Lock
+        public const int VK_NUMLOCK = 0x90;  // Num Lock
+        public const int VK_SCROLL = 0x91;   // Scroll Lock
 
         // keybd_event 的标志
         private const uint KEYEVENTF_KEYUP = 0x0002;

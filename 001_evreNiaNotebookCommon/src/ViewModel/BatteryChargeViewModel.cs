@@ -199,7 +199,7 @@ namespace evreNia.Notebook.Common.ViewModel
                 {
                     uint stopCharge = 0;
                     uint initCharge = 0;
-                    _selectedMode = _batteryControl.GetBatteryChargeMode(ref initCharge, ref stopCharge);
+                    _selectedMode = _batteryControl.GetBatteryChargeMode(out initCharge, out stopCharge);
                     if (initCharge > 0) _selectedInitCharge = initCharge;
                     if (stopCharge > 0) _selectedStopCharge = stopCharge;
                 }

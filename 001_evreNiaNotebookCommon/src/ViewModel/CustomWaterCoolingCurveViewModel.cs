@@ -246,7 +246,7 @@ namespace evreNia.Notebook.Common.ViewModel
         public CustomWaterCoolingCurveViewModel(
             ConfigPersister<WaterCooling_26Config> config,
             evreNia.Notebook.Common.WaterCooling.WaterCoolingBleService bleService,
-            Action onCurvesApplied)
+            Action onCurvesApplied = null)
         {
             _config = config;
             _bleService = bleService;

@@ -1,6 +1,7 @@
 using evreNia.Notebook.Contracts;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 
 namespace evreNia.Notebook.Common.ViewModel
@@ -115,7 +116,7 @@ namespace evreNia.Notebook.Common.ViewModel
                 // Every defined enum value is tested as a flag, and None is skipped because
                 // HasFlag(None) is always true. A composite enum member would appear as an item
                 // too.
-                foreach (EnumSysMode mode in Enum.GetValues(typeof(EnumSysMode)))
+                foreach (EnumSysMode mode in Enum.GetValues(typeof(EnumSysMode)).Cast<EnumSysMode>().Distinct())
                 {
                     if (mode != EnumSysMode.None && supportedModes.HasFlag(mode))
                     {

@@ -9,6 +9,7 @@ using evreNia.Notebook.Common.WaterCooling;
 using evreNia.Notebook.Contracts;
 using evreNia.Notebook.Contracts.Bluetooth;
 using evreNia.Notebook.Contracts.WaterCooling;
+using EnumFanMode = evreNia.Notebook.Contracts.WaterCooling.EnumFanMode;
 
 namespace evreNia.Notebook.Common.ViewModel
 {
@@ -390,7 +391,7 @@ namespace evreNia.Notebook.Common.ViewModel
                 NotebookUiDispatcher.Invoke(() => IsBusy = true);
                 await _bleService.SetFanModeAsync(mode);
                 var mapped = WaterCoolingStatusParser.MapFanMode(mode);
-                NotebookUiDispatcher.BeginInvoke(() => FanDuty = mapped.duty);
+                NotebookUiDispatcher.BeginInvoke(() => FanDuty = mapped.Duty);
             }
             finally
             {

@@ -9,6 +9,8 @@ using evreNia.Notebook.Common.Util;
 using evreNia.Notebook.Contracts;
 using evreNia.Notebook.Contracts.Bluetooth;
 using evreNia.Notebook.Contracts.Bluetooth.WaterCooling;
+using evreNia.Notebook.Contracts.WaterCooling;
+using EnumFanMode = evreNia.Notebook.Contracts.WaterCooling.EnumFanMode;
 
 namespace evreNia.Notebook.Common.WaterCooling
 {
@@ -540,7 +542,7 @@ namespace evreNia.Notebook.Common.WaterCooling
                 // connected again.
                 _currentDevice.ConnectionStateChanged -= Device_ConnectionStateChanged;
                 _currentDevice.ConnectionStateChanged += Device_ConnectionStateChanged;
-                GattProfile gattProfile = _currentMatcher.GetGattProfile();
+                BleGattProfile gattProfile = _currentMatcher.GetGattProfile();
                 if (!await _currentDevice.ConnectAsync(gattProfile))
                 {
                     LogError($"设备{macAddress} 连接失败, 原因是 _currentDevice.ConnectAsync");
@@ -1092,8 +1094,8 @@ namespace evreNia.Notebook.Common.WaterCooling
                 OnAutoControlStart,
                 LoadAutoCurvesFromConfig(includeFan: _isFanAutoMode),
                 EnumSensorSource.Cpu | EnumSensorSource.Gpu | EnumSensorSource.IlN | EnumSensorSource.Outlet,
-                enableLog: _isDebug,
-                recorder: _isDebug ? TelemetryRecorder : null);
+                isDebug: _isDebug,
+                telemetryRecorder: _isDebug ? TelemetryRecorder : null);
             _autoController.Start();
             // The last known coolant temperatures are passed in at once, so the first decision
             // does not wait for the next report.

@@ -184,7 +184,7 @@ namespace evreNia.Notebook.Common.WaterCooling
         /// This is the inverse of MapDutyToFanMode for the preset duties: Large maps to 40, Ultra
         /// to 70, Max to 100. SolidState sends Abnormal with 0.
         /// </summary>
-        public static (EnumFanCommand cmd, byte arg) MapFanMode(EnumFanMode mode)
+        public static (EnumFanCommand Command, byte Duty) MapFanMode(EnumFanMode mode)
         {
             switch (mode)
             {

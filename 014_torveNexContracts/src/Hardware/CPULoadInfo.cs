@@ -47,5 +47,7 @@ namespace torveNex.Contracts.Hardware
 
         public double PackagePower { get; set; }
 
+
+        public double PackagePowerMax { get; set; }
     }
 }

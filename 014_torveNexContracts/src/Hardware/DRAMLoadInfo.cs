@@ -24,5 +24,8 @@ namespace torveNex.Contracts.Hardware
         public double Volt { get; set; }
 
         public double Freq { get; set; }
+
+        public double FreqMax { get; set; }
+        public double VoltMax { get; set; }
     }
 }

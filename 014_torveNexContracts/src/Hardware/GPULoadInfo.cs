@@ -53,5 +53,10 @@ namespace torveNex.Contracts.Hardware
 
         public System.Collections.Generic.List<FanData> FanDatas { get; set; }
 
+
+        public double MemoryClockValue { get; set; }
+        public double MemoryClockMax { get; set; }
+        public double PowerMax { get; set; }
+        public uint Used { get; set; }
     }
 }

@@ -27,5 +27,14 @@ namespace torveNex.Contracts.Hardware
         /// must after monitor load, if don't, it will return zero count list
         /// </summary>
         IEnumerable<IHardwareEntry> HardwareEntries { get;  }
+
+        IObservable<HardwareInfo> HardwareInfoObservable { get; }
+
+        StaticData.SystemInfo LoadSystemInfo();
+        StaticData.DisksInfo LoadDisk();
+        StaticData.MainboardInfo LoadBaseboard();
+        StaticData.CPUInfo LoadProcessor();
+        StaticData.DRAMsInfo LoadMemory();
+        List<StaticData.GPUInfo> LoadGraphicsCardInfo();
     }
 }

@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 
-namespace GalvaLia
+namespace GalvaLia.HID
 {
 	/// <summary>
 	/// Device lookup and control via SetupAPI, configuration manager and WMI.

@@ -96,7 +96,19 @@ namespace GalvaLia
             Color15_KB,
             Perkey_KB,
             MultiZone,
-            MultiZone_LightBar
+            MultiZone_LightBar,
+            Undefined = Unknown,
+            White = White_KB,
+            SimpleColor = Color15_KB,
+            Simple15 = Color15_KB,
+            Fifteen_Colors = Color15_KB,
+            PerKey = Perkey_KB,
+            Perkey = Perkey_KB,
+            PerkeyMode = Perkey_KB,
+            Perkey4Zones = Perkey_KB,
+            Multizone = MultiZone,
+            MultiZone_LightBarLight = MultiZone_LightBar,
+            Topbar = 6
         }
 
         public enum KeyboardSettingType
@@ -126,7 +138,11 @@ namespace GalvaLia
             Quiet = 0,
             Rage = 1,
             Hyper = 2,
-            Entertainment = 3
+            Entertainment = 3,
+            PowerSavingMode = Quiet,
+            Performance1Mode = Hyper,
+            Performance2Mode = Rage,
+            EntertainmentMode = Entertainment
         }
 
         public enum FanMode
@@ -168,7 +184,16 @@ namespace GalvaLia
             wave = 0x04,
             Dance = 0x05,
             Tempo = 0x06,
-            blink = 0x07
+            blink = 0x07,
+            Random = random,
+            Breathe = breathe,
+            Wave = wave,
+            Blink = blink,
+            // No zone-keyboard EC effect exists for these: SetMultiZoneKeyboardEffect sends nothing for them.
+            Snake = 0x08,
+            Ripple = 0x09,
+            Scan = 0x0A,
+            Fade_in_and_out = 0x0B
         }
 
         public enum GPUStatusType
@@ -177,7 +202,11 @@ namespace GalvaLia
             iGPU_Only = 1,
             dGPU_Only = 2,
             MSHybrid = 3,
-            DDS = 4
+            DDS = 4,
+            FORCE_INTEGRATED = iGPU_Only,
+            FORCE_DISCRETE = dGPU_Only,
+            OPTIMUS_DISCRETE = MSHybrid,
+            LINEAR_DISCRETE = DDS
         }
 
         public enum EffectMode
@@ -196,25 +225,29 @@ namespace GalvaLia
         public enum BreatheMode
         {
             Random = 0,
-            Custom = 1
+            Custom = 1,
+            Default = Random
         }
 
         public enum BlinkMode
         {
             Random = 0,
-            Custom = 1
+            Custom = 1,
+            Default = Random
         }
 
         public enum RippleMode
         {
             Random = 0,
-            Custom = 1
+            Custom = 1,
+            Default = Random
         }
 
         public enum FadeInAndOutMode
         {
             Random,
-            Custom
+            Custom,
+            Default = Random
         }
 
         #region Light bar enum

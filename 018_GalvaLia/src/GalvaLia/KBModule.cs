@@ -70,7 +70,7 @@ namespace GalvaLia
                     case 22:
                     case 38:
                         {
-                            bufferByte = RGB.Brightness();
+                            bufferByte = RGB.Brightness;
                         }
                         break;
 
@@ -104,7 +104,7 @@ namespace GalvaLia
                     case 22:
                     case 38:
                         {
-                            RGB.Brightness(value);
+                            RGB.Brightness = value;
                         }
                         break;
 
@@ -143,7 +143,7 @@ namespace GalvaLia
                     case 22:
                     case 38:
                         {
-                            bufferByte = RGB.Profile();
+                            bufferByte = RGB.Profile;
                         }
                         break;
 
@@ -171,7 +171,7 @@ namespace GalvaLia
                     case 22:
                     case 38:
                         {
-                            RGB.Profile(value);
+                            RGB.Profile = value;
                         }
                         break;
 
@@ -273,7 +273,7 @@ namespace GalvaLia
 
         public string GetCurrentAppVersion()
         {
-            string bufferString = RegistryStore.ReadFirmwareVersion();
+            string bufferString = EcAccess.ReadFirmwareVersion();
             return bufferString;
         }
 
@@ -315,10 +315,10 @@ namespace GalvaLia
             
             // Boot-effect override is reset to 0 only on hardware that supports it.
             if (SupportOverrideBootEffect())
-                RegistryStore.WriteCommand7(0);
+                EcAccess.WriteCommand7(0);
 
             WriteKBTypeToReg();
-            RegistryStore.SendDriverVersion();
+            EcAccess.SendDriverVersion();
         }
 
         // 2
@@ -352,25 +352,25 @@ namespace GalvaLia
                     break;
             }
 
-            SleepTimer = RegistryStore.ReadDuration();
-            SleepTimerTrigger = RegistryStore.ReadCommand36();
+            SleepTimer = EcAccess.ReadDuration();
+            SleepTimerTrigger = EcAccess.ReadCommand36();
             if (SleepTimerTrigger.Equals(1))
             {
                 SetSleepTimerTrigger(SleepTimer);
-                DiagnosticsLogger.WriteEventLog("SleepTimer set ON:" + SleepTimer.ToString());
+                EventLogWriter.WriteEventLog("SleepTimer set ON:" + SleepTimer.ToString());
             }
             else
             {
                 SetSleepTimerTriggerOff();
-                DiagnosticsLogger.WriteEventLog("SleepTimer set OFF");
+                EventLogWriter.WriteEventLog("SleepTimer set OFF");
             }
 
             if (SupportOverrideBootEffect())
-                OverrideBootEffect = RegistryStore.ReadCommand7();
+                OverrideBootEffect = EcAccess.ReadCommand7();
 
             // Written as 1 here and back to 0 in Closing, so the pair brackets the app's running
             // period.
-            RegistryStore.WriteCommand8(1);
+            EcAccess.WriteCommand8(1);
 
             // The light bar is opened only when the feature is supported and its status is
             // enabled; otherwise X58LB stays closed and its setters return early.
@@ -380,7 +380,7 @@ namespace GalvaLia
 
         public void Closing()
         {
-            RegistryStore.WriteCommand8(0);
+            EcAccess.WriteCommand8(0);
         }
 
         #endregion
@@ -556,23 +556,23 @@ namespace GalvaLia
 
                 case 2:
                     {
-                        bufferByte = RGB.Effect();
+                        bufferByte = RGB.Effect;
                     }
                     break;
 
                 case 6:
                     {
-                        bufferByte = RGB.Effect();
+                        bufferByte = RGB.Effect;
                     }
                     break;
                 case 22:
                     {
-                        bufferByte = RGB.Effect();
+                        bufferByte = RGB.Effect;
                     }
                     break;
                 case 38:
                     {
-                        bufferByte = RGB.Effect();
+                        bufferByte = RGB.Effect;
                     }
                     break;
 
@@ -705,26 +705,26 @@ namespace GalvaLia
                 case 2:
                     {
                         RGB.LoadEffect();
-                        bufferByte = RGB.Effect();
+                        bufferByte = RGB.Effect;
                     }
                     break;
 
                 case 6:
                     {
                         RGB.LoadEffect();
-                        bufferByte = RGB.Effect();
+                        bufferByte = RGB.Effect;
                     }
                     break;
                 case 22:
                     {
                         RGB.LoadEffect();
-                        bufferByte = RGB.Effect();
+                        bufferByte = RGB.Effect;
                     }
                     break;
                 case 38:
                     {
                         RGB.LoadEffect();
-                        bufferByte = RGB.Effect();
+                        bufferByte = RGB.Effect;
                     }
                     break;
 
@@ -758,26 +758,26 @@ namespace GalvaLia
                 case 2:
                     {
                         RGB.LoadFromController();
-                        bufferByte = RGB.Brightness();
+                        bufferByte = RGB.Brightness;
                     }
                     break;
 
                 case 6:
                     {
                         RGB.LoadFromController();
-                        bufferByte = RGB.Brightness();
+                        bufferByte = RGB.Brightness;
                     }
                     break;
                 case 22:
                     {
                         RGB.LoadFromController();
-                        bufferByte = RGB.Brightness();
+                        bufferByte = RGB.Brightness;
                     }
                     break;
                 case 38:
                     {
                         RGB.LoadFromController();
-                        bufferByte = RGB.Brightness();
+                        bufferByte = RGB.Brightness;
                     }
                     break;
 
@@ -877,59 +877,59 @@ namespace GalvaLia
 
         public Color GetRGBAllColor()
         {
-            Color result = RGB.ZoneOneColor();
+            Color result = RGB.ZoneOneColor;
             return result;
         }
 
         public Color GetRGBLeftColor()
         {
-            Color result = RGB.ZoneTwoColor();
+            Color result = RGB.ZoneTwoColor;
             return result;
         }
 
         public Color GetRGBMidColor()
         {
-            Color result = RGB.ZoneThreeColor();
+            Color result = RGB.ZoneThreeColor;
             return result;
         }
 
         public Color GetRGBRightColor()
         {
-            Color result = RGB.ZoneFourColor();
+            Color result = RGB.ZoneFourColor;
             return result;
         }
 
         public Color GetRGBLogoColor()
         {
-            Color result = RGB.ZoneSixColor();
+            Color result = RGB.ZoneSixColor;
             return result;
         }
 
         public Color GetRGBLightBarColor()
         {
-            Color result = RGB.ZoneSevenColor();
+            Color result = RGB.ZoneSevenColor;
             return result;
         }
 
 
         public void SetRGBAllColor(Color color)
         {
-            RGB.ZoneOneColor(color);
+            RGB.ZoneOneColor = color;
         }
 
         public void SetRGBLeftColor(Color color)
         {
-            RGB.ZoneTwoColor(color);
+            RGB.ZoneTwoColor = color;
         }
 
         public void SetRGBMidColor(Color color)
         {
-            RGB.ZoneThreeColor(color);
+            RGB.ZoneThreeColor = color;
         }
 
         public void SetRGBRightColor(Color color)
         {
-            RGB.ZoneFourColor(color);
+            RGB.ZoneFourColor = color;
         }
 
         /// <summary>
@@ -937,13 +937,13 @@ namespace GalvaLia
         /// </summary>
         public void SetRGBLogoColor(Color color)
         {
-            RGB.Blink(1);
-            RGB.ZoneSixColor(color);
+            RGB.Blink = 1;
+            RGB.ZoneSixColor = color;
         }
 
         public void SetRGBLightBarColor(Color color)
         {
-            RGB.ZoneSevenColor(color);
+            RGB.ZoneSevenColor = color;
         }
 
         /// <summary>
@@ -952,9 +952,9 @@ namespace GalvaLia
         public void SetRGB3ParStatusOn()
         {
             UpdateCurrentStatus();
-            RGB.Speed(1);
-            RGB.Mode(1);
-            RGB.Direction(1);
+            RGB.Speed = 1;
+            RGB.Mode = 1;
+            RGB.Direction = 1;
         }
         #endregion
 
@@ -1040,7 +1040,7 @@ namespace GalvaLia
         public void PerkeyStaticDefault()
         {
             Perkey.RefreshDevice();
-            RegistryStore.ClearBlock128();
+            EcAccess.ClearBlock128();
         }
                 
         public void SetPerkeyBrightnessSpeed()
@@ -1330,7 +1330,7 @@ namespace GalvaLia
 
         public Color GetPerkeyStaticColor(int row, int col)
         {
-            Color result = RegistryStore.ReadColorAt(row, col);
+            Color result = EcAccess.ReadColorAt(row, col);
             return result;
         }
 
@@ -1365,7 +1365,7 @@ namespace GalvaLia
             int rowData = key >> 5 & 7;
             int colData = key &  0x1F;
 
-            RegistryStore.WriteColorAt(rowData, colData, color);
+            EcAccess.WriteColorAt(rowData, colData, color);
         }
 
         public bool SupportPerkeyNewEffect()
@@ -1376,12 +1376,12 @@ namespace GalvaLia
 
         public void ReadPerkeyAllStaticColor(ref byte buffer)
         {
-            RegistryStore.ReadBlock128(ref buffer);
+            EcAccess.ReadBlock128(ref buffer);
         }
 
         public void WritePerkeyAllStaticColor(ref byte buffer)
         {
-            RegistryStore.WriteBlock128(ref buffer);
+            EcAccess.WriteBlock128(ref buffer);
         }
         #endregion
 

@@ -3,7 +3,7 @@ using System.Text;
 using System.Windows.Media;
 namespace GalvaLia
 {
-    internal sealed class KeyboardLightingController : BaseKB
+    internal sealed class RgbController : BaseKB
     {
         #region ootter
 

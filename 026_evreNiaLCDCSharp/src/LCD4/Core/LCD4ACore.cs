@@ -1,9 +1,6 @@
 using evreNia.Contracts.LCD;
-using evreNia.LCD.CSharp.LCD4.Core.Process;
-using evreNia.LCD.Hardware;
 using evreNia.NVAPI.CSharp;
 using torveNex.Contracts.Hardware;
-using torveNex.Contracts.Sdk;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -1207,13 +1204,12 @@ namespace evreNia.LCD.CSharp.LCD4.Core
                 {
                     // IsUploading is set inside the try so the finally always clears it, even
                     // after an early return or an exception. While it is set, the display and
-                    // query methods return without sending anything. Because lock(this) can be
-                    // re-entered, calls made from this thread while the lock is held still see the
-                    // flag.
-                    IsUploading = true;
+                    // query methods return without sending anything, so it is set after the
+                    // space query.
                     LCD4ACoreType.LCD4ASDSpace sdspace;
 
                     var gsdspaceResult = LCD4A_GetSDSpace(out sdspace);
+                    IsUploading = true;
                     if (gsdspaceResult)
                     {
                         // Keeps 1 MiB of the card's free space in reserve. If the space query
@@ -1261,10 +1257,10 @@ namespace evreNia.LCD.CSharp.LCD4.Core
                 var fileData = File.ReadAllBytes(FWUri);
                 try
                 {
-                    IsUploading = true;
                     LCD4ACoreType.LCD4ASDSpace sdspace;
 
                     var gsdspaceResult = LCD4A_GetSDSpace(out sdspace);
+                    IsUploading = true;
                     if (gsdspaceResult)
                     {
                         if (fileData.Length > (sdspace.FreeSpace - (1024 * 1024)))

@@ -9,6 +9,12 @@ namespace evreNia.Contracts.Audio.Enum
 
         Capture = 1,
 
-        All = 2
+        All = 2,
+
+        AcmDataFlowRender = Render,
+
+        AcmDataFlowCapture = Capture,
+
+        AcmDataFlowParam = 3
     }
 }

@@ -82,6 +82,13 @@ namespace torveNex.Hardware
             }
         }
 
+        /// <summary>
+        /// The sensor library reports no sensor tree, so there are no entries to publish.
+        /// </summary>
+        public IObservable<IEnumerable<IHardwareEntry>> HardwareEntriesObservable => Observable.Never<IEnumerable<IHardwareEntry>>();
+
+        public IEnumerable<IHardwareEntry> HardwareEntries => new List<IHardwareEntry>();
+
         public IObservable<HardwareInfo> HardwareInfoObservable
         {
             get
@@ -257,6 +264,7 @@ namespace torveNex.Hardware
                     _DRAMLoadInfoSubject.OnNext(dRAMLoadInfo);
                     _CPULoadInfoSubject.OnNext(cPULoadInfo);
                     _GPULoadInfosSubject.OnNext(gPULoadInfos);
+                    _SystemFanInfoSubject.OnNext(systemFanInfo);
 
                   
 
@@ -280,6 +288,8 @@ namespace torveNex.Hardware
                 } 
             }
         }
+
+        public void Load() => Load(true);
 
         /// <summary>
         /// The native timer and the worker start before the sensor API is loaded. Until Load

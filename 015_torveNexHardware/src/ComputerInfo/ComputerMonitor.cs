@@ -1,7 +1,7 @@
 using evreNia.NVAPI.CSharp;
 using torveNex.Contracts.Hardware;
 using torveNex.Contracts.Hardware.StaticData;
-using torveNex.Contracts.Hardware.ToolTipDataV2;
+using DiskInfo = torveNex.Contracts.Hardware.StaticData.DiskInfo;
 using torveNex.Hardware.ComputerInfo.HwInfo;
 using torveNex.Hardware.ComputerInfo.Wmic;
 using System;

@@ -1,16 +1,14 @@
-using HWiNFOWrap;
 using evreNia.NVAPI.CSharp;
 using torveNex.Contracts.Hardware;
 using torveNex.Contracts.Hardware.StaticData;
+using DiskInfo = torveNex.Contracts.Hardware.StaticData.DiskInfo;
 using torveNex.Hardware.ComputerInfo.HwInfo;
 using torveNex.Hardware.ComputerInfo.Wmic;
-using torveNex.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Management;
 using System.Text.RegularExpressions;
-using static HWiNFOWrap.HWiNFOWrapper;
 
 namespace torveNex.Hardware.ComputerInfo
 {

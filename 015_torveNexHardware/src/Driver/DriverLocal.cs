@@ -1,12 +1,8 @@
 using torveNex.Contracts.Driver;
-using torveNex.Utils;
-using torveNex.Utils.Hardware;
 using Castle.Core.Logging;
 using torveNex.Contracts.Hardware;
-using Microsoft.VisualBasic.Devices;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using NVAPI;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

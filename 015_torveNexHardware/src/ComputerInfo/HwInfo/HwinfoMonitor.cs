@@ -1,6 +1,5 @@
 using torveNex.Contracts.Hardware;
 using torveNex.Contracts.Hardware.DynamicData;
-using torveNex.Utils;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

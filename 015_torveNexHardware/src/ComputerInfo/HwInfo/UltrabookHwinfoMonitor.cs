@@ -2,20 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using torveNex.Contracts.Hardware;
-using torveNex.Util;
 using Newtonsoft.Json;
 using System.Xml;
-using ManagedNvapi;
-using IGCDll.PC;
-using torveNex.Contracts.Common;
 using System.Threading;
 using System.Windows.Forms;
 using torveNex.Contracts.Hardware.DynamicData;
-using torveNex.util;
-using torveNex.Contracts.Mgr;
-using torveNex.Util.Hardware.ComputerInfo;
-using torveNex.Utils;
-using torveNex.Contracts.Mgr.Model;
 
 namespace torveNex.Hardware.ComputerInfo.HwInfo
 {

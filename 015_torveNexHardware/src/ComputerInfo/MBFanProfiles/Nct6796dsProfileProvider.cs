@@ -44,7 +44,7 @@ public class Nct6796dsProfileProvider : MbFanProfileProviderBase
                 (SuperIO_NCT6796DS.AUXFan1, "CHA_FAN2"),
                 (SuperIO_NCT6796DS.AUXFan2, "CHA_FAN3"),
                 (SuperIO_NCT6796DS.AUXFan3, "CHA_FAN4")
-            ), SmartFanStd.D5Next);
+            ), smartStd: SmartFanStd.D5Next);
         
         AddProfile([
                 "nordeTia B850M ULTRA-OC V14"

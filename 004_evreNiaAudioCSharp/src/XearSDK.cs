@@ -1003,7 +1003,7 @@ namespace evreNia.Audio.CSharp
         public static bool GetVidPid(Guid guid, out string vid, out string pid, out EnumDataFlow dataFlow)
         {
             vid = string.Empty; pid = string.Empty; dataFlow = EnumDataFlow.AcmDataFlowRender;
-            GetProperty(guid, "USBVendorID", out var id, out var err);
+            GetProperty(guid, "USBVendorID", out int id, out CmErr err);
             if (err != CmErr.CE_OK) return false;
             // Formatted as 4-digit uppercase hex; e.g. 1234 becomes "04D2".
             vid = id.ToString("X4");

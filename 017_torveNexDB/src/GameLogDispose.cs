@@ -574,7 +574,7 @@ namespace torveNex.DB
                     MAX(GPUMemory) as MaxGPUMemory, MIN(GPUMemory) as MinGPUMemory, AVG(GPUMemory) as AvgGPUMemory
                 FROM GameDataInfo WHERE GameId = @GameId";
 
-            var dataTable = FreeSqlContext.SelectWhereSqlToDataTable(sql, new { GameId = GameInfo.GameId });
+            var dataTable = FreeSqlContext.SelectWhereSqlToDataTable<object>(sql, new { GameId = GameInfo.GameId });
 
 
             // An aggregate over zero rows returns one row of NULLs, so a NULL MaxFPS means there
@@ -646,7 +646,7 @@ namespace torveNex.DB
                 AND EXISTS (SELECT 1 FROM GameReportInfo r WHERE r.GameId = g.GameId)
                 AND EXISTS (SELECT 1 FROM HardwareConfigInfo h WHERE h.GameId = g.GameId)";
 
-            var GameDate = FreeSqlContext.SelectWhereSqlToDataTable(sql, new { TimeInterval = TimeInterval });
+            var GameDate = FreeSqlContext.SelectWhereSqlToDataTable<object>(sql, new { TimeInterval = TimeInterval });
           
 
 
@@ -696,7 +696,7 @@ namespace torveNex.DB
                 AND EXISTS (SELECT 1 FROM GameReportInfo r WHERE r.GameId = g.GameId)
                 AND EXISTS (SELECT 1 FROM HardwareConfigInfo h WHERE h.GameId = g.GameId)";
 
-            var GameDate = DataTableToList.DataTableToDataList<DataTimeInfo>(FreeSqlContext.SelectWhereSqlToDataTable(sql, new { TimeInterval = TimeInterval }));
+            var GameDate = DataTableToList.DataTableToDataList<DataTimeInfo>(FreeSqlContext.SelectWhereSqlToDataTable<object>(sql, new { TimeInterval = TimeInterval }));
             
             if (GameDate != null && GameDate.Count > 0)
             {

@@ -1,4 +1,5 @@
 using Newtonsoft.Json.Serialization;
+using RestSharp;
 
 namespace torveNex.Web
 {
@@ -19,7 +20,8 @@ namespace torveNex.Web
         /// <param name="webConfig"></param>
         public void SetWebConfig(WebConfig webConfig)
         {
-            restClient = new RestSharp.RestClient(webConfig.BaseUrl);
+            // TORVENEX_WEB_URL 指向本机替身服务时覆盖 BaseUrl
+            restClient = new RestSharp.RestClient(System.Environment.GetEnvironmentVariable("TORVENEX_WEB_URL") ?? webConfig.BaseUrl);
             if(!string.IsNullOrEmpty(webConfig.UserAgent)) restClient.AddDefaultHeader("user-agent", webConfig.UserAgent);
         }
     }

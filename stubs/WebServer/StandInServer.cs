@@ -1,0 +1,198 @@
+/*
+ * Stand-in for the vendor's web services that torveNex.Web (032) calls: an HttpListener on
+ * 127.0.0.1 answering with the same envelopes. UpdateInfo returns the update result;
+ * cryptography@1, computer@1 and Daily@1 use RESTfulResult {Succeeded, Data} and the RSA/AES
+ * envelope; every other route answers ResponseInfo {Code, Success, Message, Data}.
+ * Sign-in is a plain stand-in (the SMS code is kept in SmsCodes instead of being sent); billing
+ * always answers unpaid. Other GET routes return what Store holds for them (filtered by the query
+ * fields the items carry, paged by page/size); other POST bodies are added to Store.
+ * Run: mono WebServer.exe [port], then point WebConfig.BaseUrl at http://127.0.0.1:port/.
+ */
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace WebServer
+{
+    public class StandInServer : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+        private readonly RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(2048);
+
+        /// <summary>Latest version per app id, for UpdateInfo</summary>
+        public Dictionary<string, string> Versions = new Dictionary<string, string>();
+        /// <summary>What other routes hold: GET returns it, POST adds its body</summary>
+        public Dictionary<string, JToken> Store = new Dictionary<string, JToken>();
+        public List<JObject> Computers = new List<JObject>();
+        public List<string> Dailies = new List<string>();
+        public Dictionary<string, string> SmsCodes = new Dictionary<string, string>();
+        public Dictionary<string, JObject> Users = new Dictionary<string, JObject>();
+
+        public string Url { get; }
+
+        public StandInServer(int port = 0)
+        {
+            if (port == 0)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
+            Url = "http://127.0.0.1:" + port + "/";
+            listener.Prefixes.Add(Url);
+            listener.Start();
+            listener.BeginGetContext(OnContext, null);
+        }
+
+        private void OnContext(IAsyncResult result)
+        {
+            try
+            {
+                var context = listener.EndGetContext(result);
+                listener.BeginGetContext(OnContext, null);
+                Handle(context);
+            }
+            catch (Exception) { }
+        }
+
+        private void Handle(HttpListenerContext context)
+        {
+            var request = context.Request;
+            string route = request.Url.AbsolutePath.Trim('/');
+            string text = new StreamReader(request.InputStream).ReadToEnd();
+            var body = text.StartsWith("{") ? JObject.Parse(text) : new JObject();
+            var query = request.QueryString;
+            string token = (request.Headers["Authorization"] ?? "").Replace("Bearer ", "");
+            int status = 200;
+            object reply;
+            switch (route)
+            {
+                case "UpdateInfo":
+                    if (!Versions.TryGetValue(query["appId"] ?? "", out var latest))
+                    {
+                        status = 404;
+                        reply = "unknown app";
+                        break;
+                    }
+                    bool newer = new Version(latest) > new Version(query["curVersion"]);
+                    reply = new { Code = 0, Message = "", HaseNewVersion = newer, CanUpdate = newer, NewVersion = newer ? latest : "" };
+                    break;
+                case "cryptography@1/rsa-public-key":
+                    reply = new { Succeeded = true, StatusCode = 200, Data = rsa.ToXmlString(false) };
+                    break;
+                case "computer@1":
+                case "Daily@1":
+                    string key = Encoding.UTF8.GetString(rsa.Decrypt(Convert.FromBase64String((string)body["strEncryptKey"]), false));
+                    string iv = (string)body["strEncryptKV"];
+                    string data = Aes(false, (string)body["strEncryptData"], key, iv);
+                    if (route == "Daily@1")
+                    {
+                        Dailies.Add(JsonConvert.DeserializeObject<string>(data));
+                        data = JsonConvert.SerializeObject(Dailies.Count.ToString());
+                    }
+                    else
+                    {
+                        var computer = JObject.Parse(data);
+                        computer["Id"] = Computers.Count + 1;
+                        Computers.Add(computer);
+                        data = computer.ToString();
+                    }
+                    reply = new { Succeeded = true, StatusCode = 200, Data = Aes(true, data, key, iv) };
+                    break;
+                case "user@1/sms":
+                    SmsCodes[(string)body["phone"]] = new Random().Next(100000, 1000000).ToString();
+                    reply = Result(null);
+                    break;
+                case "user@1/phone-login":
+                    if (!SmsCodes.TryGetValue((string)body["phone"], out var code) || code != (string)body["code"])
+                    {
+                        reply = Result(null, 10002, "verification code error");
+                        break;
+                    }
+                    token = Guid.NewGuid().ToString("N");
+                    Users[token] = new JObject { ["UserId"] = Guid.NewGuid().ToString(), ["Phone"] = body["phone"], ["NickName"] = body["phone"], ["Token"] = token, ["LoginWay"] = "手机", ["UserLevel"] = 1 };
+                    reply = Result(Users[token]);
+                    break;
+                case "user@1/info":
+                    reply = Users.TryGetValue(token, out var user) ? Result(user) : Result(null, 10006, "not logged in");
+                    break;
+                case "order@1":
+                    reply = Result(new { OrderNo = Guid.NewGuid().ToString("N") });
+                    break;
+                case "pay@1":
+                case "pay@1/status":
+                    reply = Result(null, 1, "unpaid");
+                    break;
+                default:
+                    Store.TryGetValue(route, out var held);
+                    if (request.HttpMethod == "POST")
+                    {
+                        var list = held as JArray ?? new JArray();
+                        list.Add(body);
+                        Store[route] = list;
+                        reply = Result(null);
+                    }
+                    else if (held is JArray items)
+                    {
+                        var found = items.Where(i => query.AllKeys.All(k => !(i is JObject o) || o.GetValue(k, StringComparison.OrdinalIgnoreCase) is not JValue v || v.ToString() == query[k])).ToList();
+                        if (int.TryParse(query["page"], out int page) && int.TryParse(query["size"], out int size))
+                        {
+                            reply = Result(new { DataList = found.Skip((page - 1) * size).Take(size), PageTotal = (found.Count + size - 1) / size, Total = found.Count });
+                        }
+                        else
+                        {
+                            reply = Result(found);
+                        }
+                    }
+                    else
+                    {
+                        reply = Result(held);
+                    }
+                    break;
+            }
+            byte[] bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(reply));
+            context.Response.StatusCode = status;
+            context.Response.ContentType = "application/json";
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
+        }
+
+        private static object Result(object data, int code = 0, string message = "")
+        {
+            return new { Code = code, Success = code == 0, Message = message, Data = data };
+        }
+
+        private static string Aes(bool encrypt, string text, string key, string iv)
+        {
+            using (var aes = System.Security.Cryptography.Aes.Create())
+            using (var transform = encrypt ? aes.CreateEncryptor(Convert.FromBase64String(key), Convert.FromBase64String(iv)) : aes.CreateDecryptor(Convert.FromBase64String(key), Convert.FromBase64String(iv)))
+            {
+                byte[] data = encrypt ? Encoding.UTF8.GetBytes(text) : Convert.FromBase64String(text);
+                byte[] result = transform.TransformFinalBlock(data, 0, data.Length);
+                return encrypt ? Convert.ToBase64String(result) : Encoding.UTF8.GetString(result);
+            }
+        }
+
+        public void Dispose()
+        {
+            listener.Close();
+        }
+
+        public static void Main(string[] args)
+        {
+            using (var server = new StandInServer(args.Length > 0 ? int.Parse(args[0]) : 0))
+            {
+                Console.WriteLine("Listening on " + server.Url + " (Enter ends)");
+                Console.ReadLine();
+            }
+        }
+    }
+}

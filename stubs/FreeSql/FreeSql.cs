@@ -97,11 +97,12 @@ namespace FreeSql
         internal static PropertyInfo Key(Type type) =>
             Columns(type).FirstOrDefault(p => p.GetCustomAttribute<ColumnAttribute>()?.IsPrimary == true);
 
-        internal static bool IsIdentity(PropertyInfo p) => p.GetCustomAttribute<ColumnAttribute>()?.IsIdentity == true;
+        // A text key marked identity (ComputerDataInfo.Id) is a plain primary key the row supplies.
+        internal static bool IsIdentity(PropertyInfo p) => p.GetCustomAttribute<ColumnAttribute>()?.IsIdentity == true && p.PropertyType != typeof(string);
 
         internal void Sync(SqliteConnection connection, Type type)
         {
-            if (!autoSync || type.GetCustomAttribute<TableAttribute>()?.DisableSyncStructure == true || !synced.Add(type))
+            if (!autoSync || type == typeof(object) || type.GetCustomAttribute<TableAttribute>()?.DisableSyncStructure == true || !synced.Add(type))
                 return;
             var columns = Columns(type).Select(p =>
             {
@@ -110,7 +111,7 @@ namespace FreeSql
                 var sqlType = t == typeof(string) || t == typeof(DateTime) || t == typeof(Guid) ? "TEXT"
                     : t == typeof(double) || t == typeof(float) || t == typeof(decimal) ? "REAL" : "INTEGER";
                 return $"\"{p.Name}\" {sqlType}"
-                    + (column?.IsIdentity == true ? " PRIMARY KEY AUTOINCREMENT" : column?.IsPrimary == true ? " PRIMARY KEY" : "")
+                    + (IsIdentity(p) ? " PRIMARY KEY AUTOINCREMENT" : column?.IsPrimary == true ? " PRIMARY KEY" : "")
                     + (column?.IsNullable == false ? " NOT NULL" : "");
             });
             Execute(connection, $"CREATE TABLE IF NOT EXISTS \"{type.Name}\" ({string.Join(", ", columns)})", null);

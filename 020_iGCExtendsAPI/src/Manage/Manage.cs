@@ -1,5 +1,9 @@
 using iGCExtendsAPI.Dto;
-using iGCExtendsAPI.SQLite;
+using torveNex.DB;
+using torveNex.DB.Model;
+using torveNex.DB.SQLite;
+using torveNex.Utils;
+using torveNex.Web.nordeTiaServer;
 using iGCExtendsAPI.Socket;
 using iGCExtendsModels;
 using iGCExtendsModels.VPet;
@@ -938,7 +942,7 @@ namespace iGCExtendsAPI.Manage
                 //获取对应个数的电脑数据
                 int length = 1800;
                 //查询数据库中的电脑数据
-                DataTable DataTable = FreeSqlContext.SelectWhereSqlToDataTable<object>("SELECT * FROM ComputerDataInfo LIMIT " + length);
+                DataTable DataTable = FreeSqlContext.SelectWhereSqlToDataTable<object>("SELECT * FROM ComputerDataInfo LIMIT " + length, null);
                 Trace.WriteLine("电脑数据个数为：" + DataTable.Rows.Count);
 
                 if (DataTable != null)

@@ -1,0 +1,95 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace iGCExtendsAPI.Socket
+{
+    /// <summary>
+    /// Connects to the pet process and keeps reconnecting, once a second, until stopped.
+    /// </summary>
+    public class SocketClient : SocketBase
+    {
+        private System.Net.Sockets.Socket _socket;
+        private readonly IPEndPoint endPoint;
+        private bool running;
+
+        public SocketClient(string ip, int port)
+        {
+            endPoint = new IPEndPoint(IPAddress.Parse(ip), port);
+        }
+
+        public bool IsConnected => _socket != null && _socket.Connected;
+
+        public void Start()
+        {
+            running = true;
+            _ = ConnectLoopAsync();
+        }
+
+        private async Task ConnectLoopAsync()
+        {
+            while (running)
+            {
+                var socket = new System.Net.Sockets.Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                try
+                {
+                    await socket.ConnectAsync(endPoint);
+                }
+                catch (SocketException)
+                {
+                    socket.Dispose();
+                    await Task.Delay(1000);
+                    continue;
+                }
+                _socket = socket;
+                OnConnectioned(this);
+                await ReceiveDataAsync(socket);
+            }
+        }
+
+        private async Task ReceiveDataAsync(System.Net.Sockets.Socket socket)
+        {
+            try
+            {
+                var buffer = new byte[1024];
+                while (socket.Connected)
+                {
+                    int bytesReceived = await socket.ReceiveAsync(new ArraySegment<byte>(buffer), SocketFlags.None);
+                    if (bytesReceived == 0) break;
+
+                    string request = Encoding.UTF8.GetString(buffer, 0, bytesReceived);
+                    // Same pet framing as SocketServer: heartbeats dropped, length/type prefixes removed.
+                    if (!request.Contains("\u001c\0\0\0\u0002\0\0心跳包，可忽略"))
+                    {
+                        request = request.Replace("a" + '\0' + '\0' + '\0' + '\u0001' + '\0' + '\0', "").Replace("Q" + '\0' + '\0' + '\0' + '\u0001' + '\0' + '\0', "");
+                        OnMessageReceived(this, request);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine($"Client error: {ex.Message}");
+            }
+            finally
+            {
+                _socket = null;
+                OnConnectionClose(this);
+                socket.Dispose();
+            }
+        }
+
+        public void Send(object message)
+        {
+            string jsonResult = Newtonsoft.Json.JsonConvert.SerializeObject(message);
+            _socket?.Send(Encoding.UTF8.GetBytes(jsonResult), SocketFlags.None);
+        }
+
+        public void Stop()
+        {
+            running = false;
+            _socket?.Close();
+        }
+    }
+}

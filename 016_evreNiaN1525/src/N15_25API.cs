@@ -745,7 +745,7 @@ namespace evreNia.N15_25
                     _isDGPU = GetGPUMode() == EnumGPUMode.dGPU;
 
                     var matchKey = NotebookMappings.MatchKey(HardwareStaticInfo.PCName);
-                    var isPollingModel = !string.IsNullOrEmpty(NotebookMappings.PRIRALORPollingSysMode.FirstOrDefault(key => key.Equals(matchKey)));
+                    var isPollingModel = !string.IsNullOrEmpty(NotebookMappings.BYDPollingSysMode.FirstOrDefault(key => key.Equals(matchKey)));
 
                     _isPollingSysMode = isPollingModel && Const.CommonConfig.Value.Get(c => c.IsPollingSysMode, (c, v) => c.IsPollingSysMode = v, true);
                     _pollingSysModeInterval = Const.CommonConfig.Value.Get(c => c.PollingSysModeInterval, (c, v) => c.PollingSysModeInterval = v, 500);
@@ -848,8 +848,8 @@ namespace evreNia.N15_25
                 // Charge mode and limits come from the persisted configuration, not the firmware.
                 // Defaults are FastCharge with 70/80.
                 var mode = _configPersister.Get(c => c.BatteryChargeMode, (c, v) => c.BatteryChargeMode = v, EnumBatteryChargeMode.FastCharge).Value;
-                initCharge = _configPersister.Get(c => c.InitCharge, (c, v) => c.InitCharge = v, 70).Value;
-                stopCharge = _configPersister.Get(c => c.StopCharge, (c, v) => c.StopCharge = v, 80).Value;
+                initCharge = _configPersister.Get<uint?>(c => c.InitCharge, (c, v) => c.InitCharge = v, 70).Value;
+                stopCharge = _configPersister.Get<uint?>(c => c.StopCharge, (c, v) => c.StopCharge = v, 80).Value;
                 return mode;
             }
             catch (Exception ex)
@@ -1131,8 +1131,8 @@ namespace evreNia.N15_25
                 }
 
                 var matchKey = NotebookMappings.MatchKey(HardwareStaticInfo.PCName);
-                // Models listed in PRIRALORHideiGPU do not offer the iGPU mode.
-                var notSupports = NotebookMappings.PRIRALORHideiGPU.FirstOrDefault(key => key.Equals(matchKey));
+                // Models listed in BYDHideiGPU do not offer the iGPU mode.
+                var notSupports = NotebookMappings.BYDHideiGPU.FirstOrDefault(key => key.Equals(matchKey));
                 return !string.IsNullOrEmpty(notSupports) ? EnumGPUMode.Hybrid | EnumGPUMode.dGPU : EnumGPUMode.Hybrid | EnumGPUMode.dGPU | EnumGPUMode.iGPU;
             }
             catch (Exception ex)
@@ -1192,7 +1192,7 @@ namespace evreNia.N15_25
                 {
                     color = _ledConfigPersister.Get(c => c.LogoLEDColor, (c, v) => c.LogoLEDColor = v, GetN15_25AmbientColorInfos().First());
                     enumAura = _ledConfigPersister.Get(c => c.LogoAuraMode, (c, v) => c.LogoAuraMode = v, enumAura).Value;
-                    bri = _ledConfigPersister.Get(c => c.LogoBrightness, (c, v) => c.LogoBrightness = v, 100).Value;
+                    bri = _ledConfigPersister.Get<uint?>(c => c.LogoBrightness, (c, v) => c.LogoBrightness = v, 100).Value;
                 }
             }
             catch (Exception ex)
@@ -1250,8 +1250,8 @@ namespace evreNia.N15_25
             }
 
             var matchKey = NotebookMappings.MatchKey(HardwareStaticInfo.PCName);
-            var notSupports = NotebookMappings.PRIRALORHideAmbientLED.FirstOrDefault(key => key.Equals(matchKey));
-            // Models listed in PRIRALORHideAmbientLED report the keyboard light only.
+            var notSupports = NotebookMappings.BYDHideAmbientLED.FirstOrDefault(key => key.Equals(matchKey));
+            // Models listed in BYDHideAmbientLED report the keyboard light only.
             supportedDevice = !string.IsNullOrEmpty(notSupports) ? EnumLEDModule.Keyboard : EnumLEDModule.Keyboard | EnumLEDModule.Ambient;
             supportedMode = EnumAura.Breath | EnumAura.Static | EnumAura.ColorRingBreath | EnumAura.RainbowBreath;
         }

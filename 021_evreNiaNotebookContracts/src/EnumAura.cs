@@ -121,6 +121,14 @@ namespace evreNia.Notebook.Contracts
         UCMSMode = 1 << 19,
         NeonMode = 1 << 20,
         ZoomMode = 1 << 21,
-        BlinkMint = 1 << 22
+        BlinkMint = 1 << 22,
+        White = Always,
+        ColorRingBreath = 1 << 23,
+        RainbowBreath = 1 << 24,
+        MultiColor = ColorRingBreath,
+        Smart = RainbowBreath,
+        RGBKeyboardOff = Off,
+        AURA_Single = Always,
+        AURA_Off = Off
     }
 }

@@ -30,6 +30,15 @@ namespace evreNia.Notebook.Contracts
         Mymode_ThreeYear = Normal,
         Mymode_Max = ChargeToMax,
         Mymode_Self = Custom,
-        CustomCharge = Custom
+        CustomCharge = Custom,
+        FastCharge = ChargeToMax,
+        BalanceCharge = Normal,
+        UserDefined = Custom,
+        none = UnSupported,
+        合理充电 = ChargeToMax,
+        优先续航 = Normal,
+        Undefined = UnSupported,
+        Balance = Normal,
+        Full = ChargeToMax
     }
 }

@@ -45,6 +45,15 @@ namespace evreNia.Notebook.Contracts
         System = 16,
         Lighting = 32,
         Camera = 64,
-        AirPlane = 128
+        AirPlane = 128,
+        SysMode = System,
+        KeyboardLight = Lighting,
+        FanMode = 256,
+        MediaControl = 512,
+        All = NumLk | ScrLk | CapsLk | TouchPad,
+        SupportCommonHotkeyOSD = 1024,
+        SupportCpuOCHotkeyAction = 2048,
+        SupportFanModeHotkeyAction = FanMode,
+        SupportTouchpadHotkeyAction = TouchPad
     }
 }

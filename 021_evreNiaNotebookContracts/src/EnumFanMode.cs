@@ -31,6 +31,8 @@ namespace evreNia.Notebook.Contracts
         CustomAdvanced = Custom,
         CustomSpeed = Custom,
         BIOSControl = Normal,
-        None = UnSupported
+        None = UnSupported,
+        Standard = Normal,
+        FullSpeed = Max
     }
 }

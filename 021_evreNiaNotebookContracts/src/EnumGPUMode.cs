@@ -41,6 +41,13 @@ namespace evreNia.Notebook.Contracts
         MS_Hybrid = Optimus,
         Auto = Optimus,
         Dynamic = DDS,
-        CPU = 16
+        CPU = 16,
+        Hybrid = Optimus,
+        Standard = DGPU,
+        Advanced = Optimus,
+        Eco = IGPU,
+        Optino = Optimus,
+        Auto_Switching = Optimus,
+        Amd = IGPU
     }
 }

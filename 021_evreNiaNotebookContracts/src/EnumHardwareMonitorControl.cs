@@ -32,7 +32,15 @@ namespace evreNia.Notebook.Contracts
         SupportReadCpuTemperature = CpuTemp,
         SupportReadGpuTemperature = GpuTemp,
         SupportReadCpuFan = CpuFanSpeed,
-        SupportReadGpuFan = GpuFanSpeed
+        SupportReadGpuFan = GpuFanSpeed,
+        All = CpuTemp | GpuTemp | CpuFanSpeed | GpuFanSpeed,
+        CPUTemperatureMoniter = CpuTemp,
+        CPUFanMoniter = CpuFanSpeed,
+        CPU = CpuTemp,
+        GPU = GpuTemp,
+        CPU_Fan = CpuFanSpeed,
+        GPU_Fan = GpuFanSpeed,
+        CpuTemperature = CpuTemp
     }
 
     /// <summary>

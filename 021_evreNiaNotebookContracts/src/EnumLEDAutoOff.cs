@@ -34,6 +34,12 @@ namespace evreNia.Notebook.Contracts
         NoChange = Off,
         AllOff = On,
         Custom = On,
-        Unknown = UnSupported
+        Unknown = UnSupported,
+        Enable = On,
+        Desktop = Off,
+        none = UnSupported,
+        BatteryOnly = OnlyDC,
+        Disable_AlwaysOff = On,
+        Enabled_AlwaysOn = Off
     }
 }

@@ -53,6 +53,8 @@ namespace evreNia.Notebook.Contracts
         KEYBOARD = Keyboard,
         LEDLight1 = 128,
         LEDLight2 = 256,
-        LEDLight3 = 512
+        LEDLight3 = 512,
+        Ambient = Logo,
+        None = UnSupported
     }
 }

@@ -160,6 +160,26 @@ namespace evreNia.Notebook.Contracts
         Sys = 39,
         InstantPerformanceSwitch = 40,
         IncreaseFanPower = 41,
-        DecreaseFanPower = 42
+        DecreaseFanPower = 42,
+        FanNormal = FanAuto,
+        FanFullSpeed = FanMax,
+        KeyboardLightUp = BacklightHigh,
+        KeyboardLightDown = BacklightLow,
+        KeyboardLightMax = BacklightOn,
+        KeyboardLightMin = BacklightOff,
+        M1 = 43,
+        FnStar = 44,
+        F16Key = 45,
+        F17Key = 46,
+        KeyboardBrightnessUp = BacklightHigh,
+        KeyboardBrightnessDown = BacklightLow,
+        RGBBrightnessUp = BacklightOn,
+        RGBBrightnessDown = BacklightOff,
+        FanMode_Off = 47,
+        FanMode_SmartQuiet = 48,
+        KeyBacklightOff = BacklightOff,
+        KeyBacklightMiddle = 49,
+        KeyBacklightHigh = BacklightHigh,
+        MediaPlay = MediaPlayPause
     }
 }

@@ -16,6 +16,8 @@ namespace evreNia.Notebook.Contracts
         Resume = WakeUp,
         AcAttach = 4,
         AcRemove = 5,
-        ResumeAutomatic = WakeUp
+        ResumeAutomatic = WakeUp,
+        ResumeSuspend = WakeUp,
+        SuspendResume = Sleep
     }
 }

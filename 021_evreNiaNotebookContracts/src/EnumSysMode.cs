@@ -72,7 +72,19 @@ namespace evreNia.Notebook.Contracts
         HighPerformance = Performance,
         Sport = Performance,
         Static = 1 << 11,
-        Custom = 1 << 12
+        Custom = 1 << 12,
+        BatteryGame = Quiet,
+        BalanceGame = Balance,
+        PerformanceGame = Turbo,
+        none = UnSupported,
+        Balanced = Balance,
+        Extreme = Performance,
+        PowerMiser = Balance,
+        GameMode = Custom,
+        Onekey = Quiet,
+        UserDivert = 1 << 13,
+        GamingAccessorie = UserDivert,
+        Unknown = UnSupported
     }
 
 }

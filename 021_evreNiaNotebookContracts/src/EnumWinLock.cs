@@ -25,6 +25,8 @@ namespace evreNia.Notebook.Contracts
         Unsupported = UnSupported,
         WinLockOn = On,
         WinLockOff = Off,
-        None = UnSupported
+        None = UnSupported,
+        Lock = On,
+        Unlock = Off
     }
 }

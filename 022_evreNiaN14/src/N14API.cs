@@ -1,6 +1,6 @@
 using Central.Wmi;
 using evreNia.Notebook.Common;
-using evreNia.Notebook.Common.Const;
+using static evreNia.Notebook.Common.Const;
 using evreNia.Notebook.Contracts;
 using System;
 using System.Collections.Generic;
@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace evreNia.N14
 {
-    public class N14API : IN14API
+    public class N14API : INotebookAPI, IBatteryChargeControl, ICustomFanControlBySoftware, ICustomHotkey, IGPUControl, IHardwareMonitorControl, ISysModeControl, IWhiteLEDControl
     {
         private Wmi sdk;
         private KeyboardHook keyboardHook;
@@ -128,7 +128,7 @@ namespace evreNia.N14
                             // Resume re-applies the saved keyboard brightness (default 100 if none
                             // is stored) and re-sends the stored system mode, since hardware state
                             // may not survive sleep.
-                            var b = _ledConfigPersister.Get(c => c.KeyboardBrightness, (c, v) => c.KeyboardBrightness = v, 100)!.Value;
+                            var b = _ledConfigPersister.Get<uint?>(c => c.KeyboardBrightness, (c, v) => c.KeyboardBrightness = v, 100)!.Value;
                             this.SetKeyBri(b);
                             var curFanMode = GetFanMode();
                             // After resume, Custom is restored only if it was active before sleep
@@ -516,7 +516,7 @@ namespace evreNia.N14
                 var bri = GetKeyBri();
                 // The reported brightness always comes from the saved config (default 100), not
                 // the hardware reading.
-                var bri2 = _ledConfigPersister.Get(c => c.KeyboardBrightness, (c, v) => c.KeyboardBrightness = v, 100)!.Value;
+                var bri2 = _ledConfigPersister.Get<uint?>(c => c.KeyboardBrightness, (c, v) => c.KeyboardBrightness = v, 100)!.Value;
                 if (bri != bri2)
                     bri = bri2;
                 return new NotebookState
@@ -635,8 +635,8 @@ namespace evreNia.N14
             {
                 var batMode = _configPersister.Get(c => c.BatteryChargeMode, (c, v) => c.BatteryChargeMode = v, EnumBatteryChargeMode.合理充电);
                 var mode = batMode!.Value;
-                initCharge = _configPersister.Get(c => c.InitCharge, (c, v) => c.InitCharge = v, 70)!.Value;
-                stopCharge = _configPersister.Get(c => c.StopCharge, (c, v) => c.StopCharge = v, 80)!.Value;
+                initCharge = _configPersister.Get<uint?>(c => c.InitCharge, (c, v) => c.InitCharge = v, 70)!.Value;
+                stopCharge = _configPersister.Get<uint?>(c => c.StopCharge, (c, v) => c.StopCharge = v, 80)!.Value;
                 return mode;
             }
             catch (Exception)

@@ -7,7 +7,7 @@ namespace evreNia.N14
     /// Static two-way maps between SDK codes and the hardware enums. Each direction falls back to a
     /// default rather than throwing, so an unknown input never fails here.
     /// </summary>
-    public class N14Enum
+    public static class N14Enum
     {
         #region 硬件系统切换枚举转换
 
@@ -16,7 +16,7 @@ namespace evreNia.N14
         /// </summary>
         /// <param name="mode">SDK接口下发模式</param>
         /// <returns>硬件相应模式</returns>
-        public static EnumSysMode ConvertSysMode(UInt32 mode)
+        public static EnumSysMode ConvertSysMode(this UInt32 mode)
         {
             switch (mode)
             {
@@ -42,7 +42,7 @@ namespace evreNia.N14
         /// </summary>
         /// <param name="mode">硬件下发模式</param>
         /// <returns>SDK定义返回值</returns>
-        public static UInt32 ConvertSysMode(EnumSysMode mode)
+        public static UInt32 ConvertSysMode(this EnumSysMode mode)
         {
             switch (mode)
             {
@@ -68,7 +68,7 @@ namespace evreNia.N14
         /// </summary>
         /// <param name="mode">硬件下发模式</param>
         /// <returns>硬件定义的显卡模式</returns>
-        public static Int32 ConvertGPUMode(EnumGPUMode mode)
+        public static Int32 ConvertGPUMode(this EnumGPUMode mode)
         {
             switch (mode)
             {
@@ -91,7 +91,7 @@ namespace evreNia.N14
         /// </summary>
         /// <param name="mode">SDK中的硬件显卡模式</param>
         /// <returns>硬件下发模式</returns>
-        public static EnumGPUMode ConvertGPUMode(UInt32 mode)
+        public static EnumGPUMode ConvertGPUMode(this UInt32 mode)
         {
             switch (mode)
             {

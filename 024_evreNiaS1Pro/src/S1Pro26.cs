@@ -32,7 +32,7 @@ namespace evreNia.S1Pro
             return null;
         }
 
-        private void InvokeMethod(string className, string methodName, object[] args)
+        protected virtual void InvokeMethod(string className, string methodName, object[] args)
         {
             var obj = GetActiveWmiObject(className);
             // With no active instance the call is silently skipped, so setters give no sign that
@@ -55,7 +55,7 @@ namespace evreNia.S1Pro
         /// Returns -1 when the object is missing, the call fails or no usable output value exists,
         /// so -1 cannot be told apart from a real reading.
         /// </summary>
-        private int InvokeMethodRet(string className, string methodName, object arg)
+        protected virtual int InvokeMethodRet(string className, string methodName, object arg)
         {
             var obj = GetActiveWmiObject(className);
             if (obj == null) return -1;

@@ -46,6 +46,14 @@ namespace evreNia.S1Pro
         }
 
         /// <summary>
+        /// Runs on the given ACPI WMI access instead of the machine's.
+        /// </summary>
+        public S1ProAPI(S1Pro26 sdk)
+        {
+            this.sdk = sdk;
+        }
+
+        /// <summary>
         /// The finalizer calls Dispose, so Dispose may run twice; every step in it is null-checked
         /// or wrapped in try.
         /// </summary>
@@ -57,7 +65,7 @@ namespace evreNia.S1Pro
         #region device config
         private uint GetInitCharge()
         {
-            return _configPersister.Get(
+            return _configPersister.Get<uint?>(
                 c => c.InitCharge,
                 (c, v) => c.InitCharge = v,
                 95
@@ -66,7 +74,7 @@ namespace evreNia.S1Pro
 
         private uint GetStopCharge()
         {
-            return _configPersister.Get(
+            return _configPersister.Get<uint?>(
                 c => c.StopCharge,
                 (c, v) => c.StopCharge = v,
                 100
@@ -132,9 +140,9 @@ namespace evreNia.S1Pro
             {
                 switch (e.Event)
                 {
-                    case PowerState.Suspending:
+                    case EnumPowerEvent.Suspend:
                         break;
-                    case PowerState.Resumed:
+                    case EnumPowerEvent.Resume:
                         break;
                 }
             }
@@ -154,11 +162,11 @@ namespace evreNia.S1Pro
                     if (Loaded) return;
                     // The SKU flags are set from HardwareStaticInfo.PCName, so that must be
                     // assigned before Load.
-                    if (NotebookMappings.Quavara26UltraBooks.Contains(this.HardwareStaticInfo.PCName))
+                    if (NotebookMappings.Emdoor26UltraBooks.Contains(this.HardwareStaticInfo.PCName))
                     {
                         Is26SKU = true;
                     }
-                    if (NotebookMappings.Quavara26TwoSysMode.Contains(this.HardwareStaticInfo.PCName))
+                    if (NotebookMappings.Emdoor26TwoSysMode.Contains(this.HardwareStaticInfo.PCName))
                     {
                         IsTwoSysMode = true;
                     }
@@ -317,11 +325,11 @@ namespace evreNia.S1Pro
             {
                 // TwoSysMode models report the E14 mode sets, the others E15. The set chosen also
                 // depends on the power source at the time of the call.
-                if (PowerMonitor.IsACStatus()) return EnumSysMode.E14AC;
-                return EnumSysMode.E14DC;
+                if (PowerMonitor.IsACStatus()) return EnumSysMode.Performance | EnumSysMode.UserDivert;
+                return EnumSysMode.Balance | EnumSysMode.UserDivert;
             }
-            if (PowerMonitor.IsACStatus()) return EnumSysMode.E15AC;
-            return EnumSysMode.E15DC;
+            if (PowerMonitor.IsACStatus()) return EnumSysMode.Performance | EnumSysMode.Custom | EnumSysMode.Quiet;
+            return EnumSysMode.Balance | EnumSysMode.Custom | EnumSysMode.Quiet;
         }
         #endregion
         #endregion
@@ -596,7 +604,7 @@ namespace evreNia.S1Pro
         {
             try
             {
-                uint? current = _ledConfigPersister.Get(
+                uint? current = _ledConfigPersister.Get<uint?>(
                     c => c.KeyboardBrightness,
                     (c, v) => c.KeyboardBrightness = v,
                     2

@@ -1,3 +1,4 @@
+using evreNia.Notebook.Contracts;
 using System.Collections.Generic;
 using static evreNia.Garnelia.GarneliaEnum;
 

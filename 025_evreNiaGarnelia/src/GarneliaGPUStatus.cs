@@ -1,0 +1,6 @@
+namespace evreNia.Garnelia
+{
+    public class GarneliaGPUStatus
+    {
+    }
+}

@@ -163,6 +163,10 @@ namespace evreNia.NVAPI.CSharp
         Old = 0, 
         NewNv2018 = 1,  // nvapi 的方式
         NewColorful2018 = 2,  // 自有的方式
+        Unique = Old,  // 单一风扇档位
+        Multiple = NewNv2018,  // 按散热器分别设置
+        evreNia_FAN_TYPE_COOLER = Unique,
+        evreNia_FAN_TYPE_MULTIFAN = Multiple,
     };
 
     [StructLayout(LayoutKind.Sequential)]

@@ -31,5 +31,11 @@ namespace torveNex.ConfigManager
             { evreNia_LEDCalc_LightingEffect.Flash, new ColorRGB{R=255,G=0,B=0, } },
         };
         public int ConnectedDevices { get; set; } = 19;
+        public bool IsOpenLight { get; set; } = true;
+        public bool IsOpenPerformanceMode { get; set; }
+        public int LightingModel { get; set; } = 1; //1：普通灯效；2：空间灯效
+        public int LEDCount { get; set; } = 100;
+        public double MinTemp { get; set; } = 55;
+        public double MaxTemp { get; set; } = 75;
     }
 }

@@ -25,5 +25,11 @@ namespace torveNex.ConfigManager
 
         [Obsolete("此配置已经不被使用")]
         public bool IsLoadNetwork { get; set; } = false;
+
+        public uint WriteSpeed { get; set; } = 40; //灯控帧率 20 30 40 50 60
+
+        public bool IsLoadLCD4 { get; set; } = true;
+
+        public bool IsOpenGame { get; set; }
     }
 }

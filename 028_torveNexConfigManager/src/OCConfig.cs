@@ -23,6 +23,7 @@ namespace torveNex.ConfigManager
         public int LockGpuFre { get; set; }
         public int LockMemFre { get; set; }
         public int VolPercentage { get; set; }
+        public bool IsAutoFan { get; set; }
 
         //风扇信息
         public List<FanMode> FansMode { get; set; } = new List<FanMode>(); //采用系统，还是自定义

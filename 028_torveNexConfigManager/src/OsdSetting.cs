@@ -29,5 +29,13 @@ namespace torveNex.ConfigManager
         public double BackgroundOpacity { get; set; } = 0.5;
         public double ScreenLeft { get; set; } = 2;
         public double ScreenTop { get; set; } = 2;
+        public double WindowScale { get; set; }
+        public int ScaleSelectedIndex { get; set; }
+        public int OSDModelIndex { get; set; }
+        public bool IsOpenEffects { get; set; }
+        public double OsdModelBackgroundOpacity { get; set; }
+        public int SkinSelectedIndex { get; set; }
+        public int PureModeSelectedIndex { get; set; }
+        public bool IsOpenGameTitle { get; set; }
     }
 }

@@ -16,6 +16,7 @@ namespace torveNex.ConfigManager
         /// 分区模式
         /// </summary>
         Space,
+        SpaceLight = Space,
     }
 
     public enum BaseStateTemp

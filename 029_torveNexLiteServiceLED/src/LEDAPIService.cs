@@ -15,10 +15,12 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Topshelf;
+using torveNex.Service;
+using torveNex.Service.LED;
 
 namespace torveNex.Lite.Service.LED
 {
-    public class LEDAPIService : ILEDAPIService
+    public partial class LEDAPIService : ILEDAPIService
     {
         // 用于控制线程安全的递归锁对象
         private object lockobject = new object();
@@ -85,9 +87,9 @@ namespace torveNex.Lite.Service.LED
             this.configManagerFactory = configManagerFactory;
             this.normalConfigManager = normalConfigManager;
             this.logger = loggerFactory.Create(this.GetType());
-            this.nordeTiaGCard = new evreNia.Contracts.LED.nordeTiaGCard();
-            this.nordeTiaDRAM = new evreNia.Contracts.LED.nordeTiaDRAM();
-            this.nordeTiaMBoard = new evreNia.Contracts.LED.nordeTiaMBoard();
+            this.nordeTiaGCard = (evreNia.Contracts.LED.nordeTiaGCard)evreNia.Contracts.LED.nordeTiaLEDDevices.LEDFactory.CreateLEDDevice(nordeTiaLEDDeviceType.GCard);
+            this.nordeTiaDRAM = (evreNia.Contracts.LED.nordeTiaDRAM)evreNia.Contracts.LED.nordeTiaLEDDevices.LEDFactory.CreateLEDDevice(nordeTiaLEDDeviceType.DRAM);
+            this.nordeTiaMBoard = (evreNia.Contracts.LED.nordeTiaMBoard)evreNia.Contracts.LED.nordeTiaLEDDevices.LEDFactory.CreateLEDDevice(nordeTiaLEDDeviceType.MBoard);
         }
 
         bool IsLoadDRAM = true;
@@ -241,6 +243,8 @@ namespace torveNex.Lite.Service.LED
 
                     logger.Info("主板设备初始化");
                     this.nordeTiaMBoard.Init();
+
+                    InitAppDevices();
 
                     logger.Info("LED设备初始化完成");
 
@@ -655,6 +659,10 @@ namespace torveNex.Lite.Service.LED
             }
             return evreNia_Result.Fail;
         }
+        public evreNia_Result SetLightingEffect(string id, evreNia_LEDCalc_LightingParam lightingParam) => torveNex.Service.LED.LEDApi.evreNia_LEDCalc_SetLightingEffect(new StringBuilder(id), lightingParam);
+        public evreNia_Result SetAtmosSyncLightingEffect(evreNia_LEDCalc_AtmosSyncLightingParam lightingParam) => torveNex.Service.LED.LEDApi.evreNia_LEDCalc_SetAtmosSyncLightingEffect(lightingParam);
+        public bool CanRazerConnect() => torveNex.Service.LED.LEDApi.evreNia_LEDCalc_CanRazerConnect();
+
         public evreNia_LEDLayout GetLEDLayout(string id)
         {
             evreNia_LEDLayout iLec = default;
@@ -723,7 +731,7 @@ namespace torveNex.Lite.Service.LED
                 evreNia.Contracts.LED.nordeTiaGCard_API.nordeTiaGCard_Set_FPS(_time);
                 evreNia.Contracts.LED.nordeTiaMBoard_API.nordeTiaMBoard_Set_FPS(_time);
                 evreNia.Contracts.LED.nordeTiaEasyCalc_API.nordeTiaEasyCalc_Set_FPS(_time);
-                nordeTiaSpaceCalcAPI.nordeTiaSpaceCalc_Set_FPS(_time);
+                nordeTiaSpaceCalcAPI.nordeTiaSpaceCalc_Set_FPS((uint)_time);
 
             }
             catch (Exception ex)
@@ -928,7 +936,7 @@ namespace torveNex.Lite.Service.LED
                                 Brightness = globalLightingConfigManager.Config.Bri / 255f,
                                 Speed = globalLightingConfigManager.Config.Speed,
                                 Direction = globalLightingConfigManager.Config.Dir,
-                                LEDType = globalLightingConfigManager.Config.SelectEffect,
+                                LEDType = ToLEDType(globalLightingConfigManager.Config.SelectEffect),
                                 LEDCount = globalLightingConfigManager.Config.LEDCount,
                                 FPS = LEDFPS,  // 灯控性能模式 20 30 40 50 60
                                 Sensitivity = 10
@@ -936,7 +944,7 @@ namespace torveNex.Lite.Service.LED
 
                             if (globalLightingConfigManager.Config.EffectColors != null && globalLightingConfigManager.Config.EffectColors.ContainsKey(globalLightingConfigManager.Config.SelectEffect))
                             {
-                                LEDParameter.Color = globalLightingConfigManager.Config.EffectColors[globalLightingConfigManager.Config.SelectEffect];
+                                LEDParameter.Color = ToRGB(globalLightingConfigManager.Config.EffectColors[globalLightingConfigManager.Config.SelectEffect]);
 
                             }
 
@@ -1009,7 +1017,7 @@ namespace torveNex.Lite.Service.LED
                             {
                                 Brightness = LEDConfigManager.Config.Bri / 255f,
                                 Direction = LEDConfigManager.Config.Dir,
-                                LEDType = LEDConfigManager.Config.SelectEffect,
+                                LEDType = ToLEDType(LEDConfigManager.Config.SelectEffect),
                                 Speed = LEDConfigManager.Config.Speed,
                                 LEDCount = 100,
                                 FPS = LEDFPS,  // 灯控性能模式 20 30 40 50 60
@@ -1018,7 +1026,7 @@ namespace torveNex.Lite.Service.LED
 
                             if (LEDConfigManager.Config.EffectColors != null && LEDConfigManager.Config.EffectColors.ContainsKey(LEDConfigManager.Config.SelectEffect))
                             {
-                                LEDParameter.Color = LEDConfigManager.Config.EffectColors[LEDConfigManager.Config.SelectEffect];
+                                LEDParameter.Color = ToRGB(LEDConfigManager.Config.EffectColors[LEDConfigManager.Config.SelectEffect]);
 
                             }
                             logger.Info("设置配置到" + DeviceInfo.ID + "普通灯效里面去");
@@ -1053,6 +1061,10 @@ namespace torveNex.Lite.Service.LED
                 logger.Error(ex.ToString());
             }
         }
+
+        // 配置文件里的灯效与颜色换成计算器的：灯效按同名成员对应
+        private static nordeTiaEasyCalc_LEDType ToLEDType(evreNia_LEDCalc_LightingEffect effect) => (nordeTiaEasyCalc_LEDType)Enum.Parse(typeof(nordeTiaEasyCalc_LEDType), effect.ToString());
+        private static RGB ToRGB(ColorRGB color) => new RGB { R = color.R, G = color.G, B = color.B };
 
         /// <summary>
         /// 获取空间灯控坐标的最小矩形

@@ -4,7 +4,6 @@
  */
 using ColorMine.ColorSpaces;
 using evreNia.Contracts.LED;
-using torveNex.Common.Extensions;
 using torveNex.Contracts.LED;
 using System.Windows.Media;
 

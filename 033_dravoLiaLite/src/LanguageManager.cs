@@ -7,7 +7,6 @@
 using System;
 using System.Windows;
 using Stylet;
-using torveNex.Common.Extensions;
 using dravoLia.Lite.Utils;
 
 namespace dravoLia.Lite

@@ -13,5 +13,6 @@ namespace dravoLia.Lite.Service
         void SetCpuInfo(CPULoadInfo x);
         void SetDramInfo(DRAMLoadInfo x);
         Dictionary<string, ILCD> GetLCDMessageInfos();
+        List<string> GetLCD4Ids();
     }
 }

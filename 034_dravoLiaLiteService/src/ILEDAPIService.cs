@@ -9,5 +9,7 @@ namespace dravoLia.Lite.Service
     {
         void SetCPULoadInfoObservable(CPULoadInfo p);
         void SetGPULoadInfoObservable(IEnumerable<GPULoadInfo> p);
+        void StopLEDService();
+        void SetWriteFPS(int _time);
     }
 }

@@ -48,11 +48,38 @@ namespace dravoLia.Lite.Service
         /// <summary>
         /// Calls the driver's Init again rather than returning the chipName cached by Load.
         /// </summary>
-        public string GetChipName()
+        public string GetChipName(string name = "")
         {
             if (mbFanControl == null)
                 return string.Empty;
-            return mbFanControl.Init();
+            return mbFanControl.Init(name, null);
+        }
+
+        public bool GetLoadable()
+        {
+            return !string.IsNullOrEmpty(chipName);
+        }
+
+        public List<MBoardDataModel> GetFanRPM()
+        {
+            if (mbFanControl == null)
+                return new List<MBoardDataModel>();
+            return mbFanControl.GetFanRPM();
+        }
+
+        /// <summary>
+        /// Overheat protection: mode 1 and 2 set the fans other than CPU to 10% and 46%, mode 3
+        /// sets every fan to full speed.
+        /// </summary>
+        public void CoreSetFan(int mode = 1)
+        {
+            if (!GetLoadable() || mode < 1 || mode > 3)
+                return;
+            foreach (var item in GetFan())
+            {
+                if (mode == 3 || !item.Name.Contains("CPU"))
+                    SetFanSpeed(item.Name, mode == 1 ? 0x19u : mode == 2 ? 0x75u : 0xFFu);
+            }
         }
 
         public List<MBoardDataModel> GetFan()

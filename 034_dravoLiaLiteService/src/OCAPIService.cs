@@ -8,6 +8,7 @@
  */
 using Castle.Core.Logging;
 using evreNia.NVAPI.CSharp;
+using torveNex;
 using torveNex.ConfigManager;
 using torveNex.Contracts.OC;
 using System;

@@ -6,7 +6,9 @@ namespace torveNex.Contracts.OC
     {
         Auto,
         Manual,
-        UserDefine
+        UserDefine,
+        AUTO = Auto,
+        CustomMode = UserDefine
     }
     public interface IOCAPIService
     {

@@ -20,6 +20,7 @@ namespace torveNex.ConfigManager.Configs
 
         public int Bri { get; set; } = 100;
         public int OpType { get; set; } = -1;
+        public bool IsVulcanAnimation { get; set; } = true;
         /// <summary>
         /// No initializer, so this stays null until assigned.
         /// </summary>

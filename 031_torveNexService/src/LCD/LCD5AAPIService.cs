@@ -3,6 +3,7 @@ using evreNia.Contracts.LCD;
 using evreNia.LCD.CSharp;
 using torveNex.Contracts.LCD;
 using NLog;
+using ILogger = Castle.Core.Logging.ILogger;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;

@@ -75,8 +75,18 @@ namespace torveNex.Service.Util
                 {
                     sender = new UdpClient();
                     // Joins the multicast group with a TTL of 1, so packets stay on the local
-                    // subnet.
-                    sender.JoinMulticastGroup(IPAddress.Parse("224.0.0.101"), 1);
+                    // subnet. TORVENEX_MULTICAST_IF, if set, names the local address whose
+                    // interface alone sends and joins (127.0.0.1 keeps it on this machine).
+                    var multicastIf = Environment.GetEnvironmentVariable("TORVENEX_MULTICAST_IF");
+                    if (multicastIf != null)
+                    {
+                        sender.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, IPAddress.Parse(multicastIf).GetAddressBytes());
+                        sender.JoinMulticastGroup(IPAddress.Parse("224.0.0.101"), IPAddress.Parse(multicastIf));
+                    }
+                    else
+                    {
+                        sender.JoinMulticastGroup(IPAddress.Parse("224.0.0.101"), 1);
+                    }
 
                     while (!_isStopping)
                     {

@@ -2,7 +2,6 @@
  * Bindable description of a device: a name, a Stylet Screen to show for it, and a DeviceType. Each
  * setter raises a change notification only when the new value differs from the stored one.
  */
-using torveNex.Web.Cloud;
 using dravoLia.Lite.Common;
 using Stylet;
 using System;

@@ -9,7 +9,6 @@
 using System.IO;
 using System.Windows.Media.Imaging;
 using evreNia.Contracts.LCD;
-using dravoLia.Lite.Service.Extension;
 using dravoLia.Lite.Utils;
 using Stylet;
 

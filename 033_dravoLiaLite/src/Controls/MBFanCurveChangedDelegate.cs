@@ -1,4 +1,4 @@
 namespace dravoLia.Lite.Controls
 {
-		public delegate void MBFanCurveChangedDelegate(object sender, MBFanCurveEventArgs eventArgs);
+		public delegate void MBFanCurveChangedDelegate(object sender, FanCurveEventArgs eventArgs);
 }

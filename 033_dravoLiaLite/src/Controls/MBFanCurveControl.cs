@@ -575,7 +575,7 @@ namespace dravoLia.Lite.Controls {
         /// </summary>
         private void NodesChanged() {
             if (MBFanCurveChangedEvent != null) {
-                MBFanCurveChangedEvent(this, new MBFanCurveEventArgs { Nodes = m_lRealNodes });
+                MBFanCurveChangedEvent(this, new FanCurveEventArgs { Nodes = m_lRealNodes });
             }
         }
 

@@ -1,3 +1,4 @@
+using torveNex.Web.WebChat;
 using dravoLia.Lite.BindingModels;
 using evreNia.Contracts.LED;
 

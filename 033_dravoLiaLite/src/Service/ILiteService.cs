@@ -4,7 +4,6 @@ using evreNia.Contracts;
 using evreNia.LCD.CSharp;
 using NLog.LayoutRenderers;
 using System.Collections.Generic;
-using evreNia.NVAPI.CSharp.Runtime;
 
 namespace dravoLia.Lite.Service
 {

@@ -1,3 +1,4 @@
+using torveNex;
 using Castle.Core.Logging;
 using evreNia.NVAPI.CSharp;
 using torveNex.ConfigManager;

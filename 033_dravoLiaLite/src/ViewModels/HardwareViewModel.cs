@@ -12,14 +12,14 @@ using torveNex.Contracts.LED;
 using dravoLia.Lite.BindingModels;
 using dravoLia.Lite.Service;
 using dravoLia.Lite.Service.LCD;
-using dravoLia.Lite.ViewModels.Hardware.Common;
 using dravoLia.Lite.ViewModels.Hardware.Earphone;
 using dravoLia.Lite.ViewModels.Hardware.GraphicsCard;
 using dravoLia.Lite.ViewModels.Hardware.LCD;
 using dravoLia.Lite.ViewModels.Hardware.LED;
 using Stylet;
 using EarphoneConfig = torveNex.ConfigManager.EarphoneConfig;
-using Language = torveNex.Language.Language;
+using Language = dravoLia.Lite.Language;
+using DeviceType = dravoLia.Lite.BindingModels.DeviceType;
 
 namespace dravoLia.Lite.ViewModels
 {

@@ -1,6 +1,6 @@
 using System.Windows.Media.Imaging;
 using Stylet;
-using Language = dravoLia.Lite.Resources.Languages.Language;
+using Language = dravoLia.Lite.Language;
 using dravoLia.Lite.EventMessages;
 using Castle.Core.Logging;
 using System;
@@ -11,9 +11,6 @@ using torveNex.Web.nordeTiaServer;
 using torveNex.Contracts.Hardware;
 using System.Windows;
 using dravoLia.Lite.Service;
-using torveNex.Contracts.Hardware.Model.Sensor;
-using torveNex.Contracts.Hardware.Model;
-using torveNex.Contracts.Hardware.MonitorGrid;
 using dravoLia.Lite.Utils;
 using torveNex.Contracts.LED;
 using Hotkey.WPF;

@@ -4,9 +4,7 @@ using System.Linq;
 using Castle.Core.Logging;
 using evreNia.Contracts.LCD;
 using evreNia.LCD.CSharp;
-using torveNex.Common;
 using torveNex.Contracts.LCD;
-using torveNex.Extensions;
 
 namespace dravoLia.Lite.Service.LCD
 {

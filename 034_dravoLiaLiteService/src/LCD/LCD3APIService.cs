@@ -5,9 +5,7 @@ using System.Threading.Tasks;
 using Castle.Core.Logging;
 using evreNia.Contracts.LCD;
 using evreNia.LCD.CSharp;
-using torveNex.Common;
 using torveNex.Contracts.LCD;
-using torveNex.Extensions;
 
 namespace dravoLia.Lite.Service.LCD
 {
@@ -113,7 +111,7 @@ namespace dravoLia.Lite.Service.LCD
             ConstConfig.LCDUploading = true;
             Task.Run(async () =>
             {
-                await LCD3.UploadImage(lcdFileName, uploadFileName);
+                LCD3.UploadImage(lcdFileName, uploadFileName);
                 ConstConfig.LCDUploading = false;
             });
 

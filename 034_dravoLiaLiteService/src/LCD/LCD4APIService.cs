@@ -4,9 +4,7 @@ using System.Threading.Tasks;
 using Castle.Core.Logging;
 using evreNia.Contracts.LCD;
 using evreNia.LCD.CSharp;
-using torveNex.Common;
 using torveNex.Contracts.LCD;
-using torveNex.Extensions;
 
 namespace dravoLia.Lite.Service.LCD
 {
@@ -96,6 +94,25 @@ namespace dravoLia.Lite.Service.LCD
         {
   
             LCD4.SetBootAnimation(IsVulcan);
+        }
+        public void SetBootAnimation(int opType)
+        {
+            LCD4.SetBootAnimation(opType);
+        }
+        public void DeleteMovWhiteList(List<string> list)
+        {
+            for (var i = 0; i < list.Count; i++)
+            {
+                list[i] = list[i].ToLower();
+            }
+            foreach (var image in LCD4.GetImages())
+            {
+                if (!list.Contains(image.FileName))
+                {
+                    DeleteMov(image.FileName);
+                    System.Threading.Thread.Sleep(50);
+                }
+            }
         }
         public List<LCD4AFileInfo> GetImages()
         {

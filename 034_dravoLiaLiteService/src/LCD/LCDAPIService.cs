@@ -3,6 +3,7 @@ using evreNia.Contracts;
 using evreNia.Contracts.LCD;
 using evreNia.LCD.CSharp;
 using evreNia.NVAPI.CSharp;
+using torveNex;
 using torveNex.ConfigManager;
 using torveNex.ConfigManager.Configs;
 using torveNex.Contracts.Hardware;

@@ -2,8 +2,10 @@ using Castle.Core.Logging;
 using evreNia.Contracts;
 using evreNia.Contracts.LCD;
 using evreNia.Contracts.LED;
+using evreNia.Contracts.LED.nordeTiaLEDDevices;
 using evreNia.MBoard.WinRing0;
 using evreNia.NVAPI.CSharp;
+using torveNex;
 using torveNex.ConfigManager;
 using torveNex.ConfigManager.Configs;
 using torveNex.Contracts.Hardware;
@@ -53,9 +55,9 @@ namespace dravoLia.Lite.Service.LED
             this.normalConfigManager = normalConfigManager;
             logger = loggerFactory.Create(GetType());
 
-            nordeTiaGCard = new evreNia.Contracts.LED.nordeTiaGCard();
-            nordeTiaDRAM = new evreNia.Contracts.LED.nordeTiaDRAM();
-            nordeTiaMBoard = new evreNia.Contracts.LED.nordeTiaMBoard();
+            nordeTiaGCard = (evreNia.Contracts.LED.nordeTiaGCard)LEDFactory.CreateLEDDevice(nordeTiaLEDDeviceType.GCard);
+            nordeTiaDRAM = (evreNia.Contracts.LED.nordeTiaDRAM)LEDFactory.CreateLEDDevice(nordeTiaLEDDeviceType.DRAM);
+            nordeTiaMBoard = (evreNia.Contracts.LED.nordeTiaMBoard)LEDFactory.CreateLEDDevice(nordeTiaLEDDeviceType.MBoard);
 
 
 
@@ -415,6 +417,10 @@ namespace dravoLia.Lite.Service.LED
             }
         }
 
+        public evreNia_Result SetLightingEffect(string id, evreNia_LEDCalc_LightingParam lightingParam) => LEDApi.evreNia_LEDCalc_SetLightingEffect(new StringBuilder(id), lightingParam);
+        public evreNia_Result SetAtmosSyncLightingEffect(evreNia_LEDCalc_AtmosSyncLightingParam lightingParam) => LEDApi.evreNia_LEDCalc_SetAtmosSyncLightingEffect(lightingParam);
+        public bool CanRazerConnect() => LEDApi.evreNia_LEDCalc_CanRazerConnect();
+
         public evreNia_Result SetLedBarColor(string id, uint pinIndex, ColorRGB color)
         {
             logger.Info($"设置设备LED灯条颜色,ID:{id}、" +
@@ -526,7 +532,7 @@ namespace dravoLia.Lite.Service.LED
                 nordeTiaGCard_API.nordeTiaGCard_Set_FPS(_time);
                 nordeTiaMBoard_API.nordeTiaMBoard_Set_FPS(_time);
                 nordeTiaEasyCalc_API.nordeTiaEasyCalc_Set_FPS(_time);
-                nordeTiaSpaceCalcAPI.nordeTiaSpaceCalc_Set_FPS(_time);
+                nordeTiaSpaceCalcAPI.nordeTiaSpaceCalc_Set_FPS((uint)_time);
 
 
             }

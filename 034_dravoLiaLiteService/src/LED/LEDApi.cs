@@ -21,6 +21,12 @@ namespace dravoLia.Lite.Service.LED
         [DllImport(DllPath, EntryPoint = "evreNia_LEDCalc_GetDeviceInfos")]
         public static extern evreNia_Result evreNia_LEDCalc_GetDeviceInfos([In][Out] evreNia_LEDCalc_LightingDeviceInfo[] deviceInfos, ref uint count);
 
+        [DllImport(DllPath, EntryPoint = "evreNia_LEDCalc_SetLightingEffect")]
+        public static extern evreNia_Result evreNia_LEDCalc_SetLightingEffect(StringBuilder id, evreNia_LEDCalc_LightingParam lightingParam);
+
+        [DllImport(DllPath, EntryPoint = "evreNia_LEDCalc_SetAtmosSyncLightingEffect")]
+        public static extern evreNia_Result evreNia_LEDCalc_SetAtmosSyncLightingEffect(evreNia_LEDCalc_AtmosSyncLightingParam lightingParam);
+
         [DllImport(DllPath, EntryPoint = "evreNia_LEDCalc_SetLedBarColor")]
         public static extern evreNia_Result evreNia_LEDCalc_SetLedBarColor(StringBuilder id, UInt32 pinIndex, ColorRGB color);
 

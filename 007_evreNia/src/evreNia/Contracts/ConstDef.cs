@@ -42,7 +42,14 @@ namespace evreNia.Contracts
         /// <summary>
         /// 127 sets bits 1 to 64 but not USB (0x80).
         /// </summary>
-        ALL = 127
+        ALL = 127,
+        GCard = GraphicsCard,
+        MBoard = MotherBoard,
+        All = ALL,
+        // 灯效计算器初始化时的灯种类（固定色、数字、分区）
+        evreNia_DeviceType_Led_Fixed = 0x100,
+        evreNia_DeviceType_Led_Digital = 0x200,
+        evreNia_DeviceType_Led_Area = 0x400
     }
 
     /// <summary>
@@ -78,6 +85,13 @@ namespace evreNia.Contracts
         SystemError = 8,
 
 
-        DeviceNotSupport = 9
+        DeviceNotSupport = 9,
+
+        //失败
+        Fail = 10,
+
+        // 034 版拼写
+        OK = Success,
+        NG = Fail
     }
 }

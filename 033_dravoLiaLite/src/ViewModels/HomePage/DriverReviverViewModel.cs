@@ -492,7 +492,7 @@ namespace dravoLia.Lite.ViewModels.HomePage
             var driverName = SelectDriverInfoModel.DriverName;
             Task.Run(() =>
             {
-                var status = torveNex.Web.nordeTiaServer.HttpHelper.HttpDownload(url,
+                var status = torveNex.Web.nordeTiaServer.HttpHelper.DownloadFile(url,
                                              uri,
                                              driverName,
                                              callBack);

@@ -9,7 +9,6 @@
 using System.Collections.Generic;
 using torveNex.ConfigManager;
 using torveNex.Contracts.Hardware;
-using dravoLia.Lite.Models.Common;
 using dravoLia.Lite.Service;
 using dravoLia.Lite.Service.Monitor;
 using Stylet;

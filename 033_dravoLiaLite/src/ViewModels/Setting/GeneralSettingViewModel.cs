@@ -1,7 +1,6 @@
 using dravoLia.Lite.EventMessages;
 using dravoLia.Lite.Service;
 using dravoLia.Lite.Utils;
-using dravoLia.Lite.Utils.API;
 using dravoLia.Lite.ViewModels.MessageBox;
 using dravoLia.Lite.ViewModels.Setting.UpdateFW;
 using torveNex.ConfigManager;
@@ -474,7 +473,7 @@ public class GeneralSettingViewModel : Screen
             Thread.Sleep(500);
         });
 
-        if (windowManager.ShowMessageBoxEx(Language.Update_MS0014, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
+        if (windowManager.ShowMessageBoxEx(Language.Update_MS0014, "", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
         {
             System.Diagnostics.Process.Start("shutdown.exe", "/s /t 5");
         }
@@ -787,7 +786,7 @@ public partial class UpdateViewModel : Screen
             }
 
             GetDownloadProgressCallBack progressCallBack = new GetDownloadProgressCallBack(DownloadRate);
-            if (!HttpHelper.HttpDownload(url, FilePath, "", progressCallBack))
+            if (!HttpHelper.DownloadFile(url, FilePath, "", progressCallBack))
             {
                 Error = true;
                 return;

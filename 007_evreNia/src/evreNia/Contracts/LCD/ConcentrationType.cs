@@ -13,6 +13,14 @@ namespace evreNia.Contracts.LCD
 
         Vulcan = 3,
 
-        Kudan = 4
+        Kudan = 4,
+
+        // 033 版拼写
+        Intel = Inter,
+        Vulcn = Vulcan,
+        VulcanAnimationCPU1 = AMD,
+        VulcanAnimationCPU2 = Inter,
+        VulcanAnimationGPU3 = Vulcan,
+        VulcanAnimationGPU4 = Kudan
     }
 }

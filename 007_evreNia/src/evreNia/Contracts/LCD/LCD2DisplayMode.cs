@@ -29,6 +29,21 @@ namespace evreNia.Contracts.LCD
 
         Temperature = Temp,
 
-        Movie = UserImage
+        Movie = UserImage,
+
+        // 033 版拼写（同显示文字的模式）
+        WIRELESS = CoreFre,
+        TEMPERATURE = FanSpeed,
+        BIG_CLOCK = GPULoad,
+        CALENDAR = MemUsage,
+        FULL_SCREEN = SystemInfo,
+        IMAGE = Temp,
+        GPUTemperature = Temp,
+        GPUUsage = GPULoad,
+        GraphicsMemory = MemUsage,
+        Image = UserImage,
+        CPUTemperature = 256,
+        CPUUsage = 512,
+        RAM = 1024
     }
 }

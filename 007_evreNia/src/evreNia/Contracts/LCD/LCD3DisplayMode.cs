@@ -45,6 +45,21 @@ namespace evreNia.Contracts.LCD
 
         FileDataDisplay = Movie,
 
-        Background = 15
+        Background = 15,
+
+        // 033 版拼写（同显示文字的模式）
+        BAR = CpuFrequency,
+        INDICATOR = CpuTemperature,
+        FAN_SVE_THRESHOLD = CpuUsage,
+        TEMPERATURE = GpuFanSpeed,
+        WIRELESS = GpuFrequency,
+        PULSE = GpuTemperature,
+        RGB_PULSE = GpuUsage,
+        BIG_CLOCK = VRAMFrequency,
+        CALENDAR = VRAMUsage,
+        BLOW_OUT = RAMFrequency,
+        SNOWFALL = RAMTemperature,
+        AIR_RIPPLE = RAMUsage,
+        RGB_FULL_SCREEN = Time
     }
 }

@@ -13,6 +13,15 @@ namespace evreNia.Contracts.LCD
 
         Temperature = 3,
 
-        FanSpeed = 4
+        FanSpeed = 4,
+
+        // 033 版拼写
+        TEMPERATURE = Frequency,
+        THREE_SPEED = Usage,
+        FOUR_SPEED = Temperature,
+        FULL_SCREEN = FanSpeed,
+        CPUTemperature = Temperature,
+        Load = Usage,
+        Power = 5
     }
 }

@@ -27,6 +27,21 @@ namespace evreNia.Contracts.LCD
 
         WuShanWuXing = 10,
 
-        MOV = 11
+        MOV = 11,
+
+        // 033 版拼写（同标题的模式）
+        UserDefined = Custom,
+        NULLPIC = Custom,
+        SINGLEPIC = CPU,
+        VulcanAnimationGPU = GPU,
+        VulacnOP = Vulcan,
+        STATICPIC = Vulcan,
+        KudanOP = Kudan,
+        ANIMEPIC = Kudan,
+        CPUGPUContorl = SingleScreen,
+        DoubleCPU = DoubleScreen,
+        VideoPIC = Time,
+        Picture = CustomImg,
+        CPUGPUGraph = CustomImg
     }
 }

@@ -27,6 +27,11 @@ namespace evreNia.Contracts.LCD
 
         VM = LCDMboard1,
 
-        MBoard1 = LCDMboard1
+        MBoard1 = LCDMboard1,
+
+        // 033 版拼写
+        ONE = LCD1,
+        TWO = LCD2,
+        THREE = LCD3
     }
 }

@@ -19,5 +19,10 @@ namespace evreNia.Contracts.LED
         /// 蓝色
         /// </summary>
         public byte B;
+
+        // 小写拼写
+        public byte r { get => R; set => R = value; }
+        public byte g { get => G; set => G = value; }
+        public byte b { get => B; set => B = value; }
     }
 }

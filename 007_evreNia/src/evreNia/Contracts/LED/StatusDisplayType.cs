@@ -11,6 +11,10 @@ namespace evreNia.Contracts.LED
 
         Medium = 2,
 
-        Max = 3
+        Max = 3,
+
+        Green = Min,
+        Yellow = Medium,
+        Red = Max
     }
 }

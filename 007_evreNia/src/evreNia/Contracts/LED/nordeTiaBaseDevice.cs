@@ -13,7 +13,7 @@ namespace evreNia.Contracts.LED
     /// and Device_Buffer is the marshalled copy sent to the driver; setters update both at the same
     /// index so they stay in step.
     /// </summary>
-    public abstract class nordeTiaBaseDevice : ILEDBase
+    public abstract partial class nordeTiaBaseDevice : ILEDBase
     {
         protected nordeTiaLEDDeviceType nordeTiaLEDDeviceType { get; set; }
         protected nordeTiaLEDDevice_Buffer[] Device_Buffer;

@@ -6,7 +6,7 @@ namespace evreNia.Contracts.LED
     /// <summary>
     /// Memory module family backed by nordeTiaDRAM.dll.
     /// </summary>
-    public class nordeTiaDRAM : nordeTiaBaseDevice
+    public partial class nordeTiaDRAM : nordeTiaBaseDevice
     {
         internal nordeTiaDRAM()
         {
@@ -67,7 +67,7 @@ namespace evreNia.Contracts.LED
         {
             // Calls the Get_FPS import with the frame rate as its argument; Set_FPS is declared
             // but not used here.
-            nordeTiaDRAM_API.nordeTiaDRAM_Get_FPS(FPS);
+            nordeTiaDRAM_API.nordeTiaDRAM_Set_FPS(FPS);
         }
 
         private class nordeTiaDRAM_API

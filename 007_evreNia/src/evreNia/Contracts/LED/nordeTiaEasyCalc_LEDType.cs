@@ -42,5 +42,16 @@ namespace evreNia.Contracts.LED
         GCardAD,
         CPU,
         GPU,
+        // 029 版灯效名
+        Use_NONE = None,
+        Use_STATUS_DISPLAY_MONITORING = StatusDisplay,
+        Use_TEMPERATURE_TIER4 = GPU + 1,
+        // 旧版灯效名（evreNia_LEDCalc_LightingEffect）
+        Fixed = Static,
+        Breathing = Breath,
+        Flash = Flicker,
+        // 034 版灯效名
+        NONE = None,
+        STATUS_DISPLAY = StatusDisplay,
     }
 }

@@ -6,7 +6,7 @@ namespace evreNia.Contracts.LED
     /// <summary>
     /// Graphics card family backed by nordeTiaGCard.dll, with extra card-specific calls.
     /// </summary>
-    public class nordeTiaGCard : nordeTiaBaseDevice
+    public partial class nordeTiaGCard : nordeTiaBaseDevice
     {
         internal nordeTiaGCard()
         {
@@ -56,7 +56,7 @@ namespace evreNia.Contracts.LED
 
         protected override void Device_SetFPS(int FPS)
         {
-            nordeTiaGCard_API.nordeTiaGCard_Get_FPS(FPS);
+            nordeTiaGCard_API.nordeTiaGCard_Set_FPS(FPS);
         }
 
         //============

@@ -9,6 +9,7 @@ namespace evreNia.Contracts.LED
         DeviceCalc,
         EasyCalc,
         SpaceCalc,
-        Win11Mode
+        Win11Mode,
+        Space = SpaceCalc
     }
 }

@@ -6,6 +6,10 @@ namespace evreNia.Contracts.LED
     public enum nordeTiaLEDPerformanceMode
     {
         Normal,
-        PerformanceMode
+        PerformanceMode,
+        Open = PerformanceMode,
+        Close = Normal,
+        Auto = PerformanceMode,
+        Default = Normal
     }
 }

@@ -15,7 +15,7 @@ namespace evreNia.Contracts.LED
     /// <summary>
     /// 部件盘
     /// </summary>
-    public class nordeTiaMBoard : nordeTiaBaseDevice
+    public partial class nordeTiaMBoard : nordeTiaBaseDevice
     {
         /// <summary>
         /// Internal, so code outside this assembly cannot create a board object and must get one
@@ -71,7 +71,7 @@ namespace evreNia.Contracts.LED
         }
         protected override void Device_SetFPS(int FPS)
         {
-            nordeTiaMBoard_API.nordeTiaMBoard_Get_FPS(FPS);
+            nordeTiaMBoard_API.nordeTiaMBoard_Set_FPS(FPS);
         }
 
 

@@ -9,5 +9,8 @@ namespace evreNia.Contracts.UpdateDevice
         NeedUpdate,
         UserControl,
         DeviceVersionError,//描述设备固件版本异常
+        // 033 版拼写
+        Normal = NeedUpdate,
+        Forced = 4,
     }
 }

@@ -16,6 +16,8 @@ namespace torveNex.Contracts.LED
 
         GCard_2020_Vulcan = 4128,
         GCard_2020_AD = 4129,
+        GALAXY4 = GCard_2020_AD,
+        Lighting_ADDRESS = GCard_2020_AD,
 
 
         MBoard_1 = 8192,

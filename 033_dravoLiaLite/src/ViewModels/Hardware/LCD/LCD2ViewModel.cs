@@ -20,6 +20,7 @@ using System.Linq;
 using System.Collections.Generic;
 using dravoLia.Lite.BindingModels;
 using System.ComponentModel;
+using CheckedBindingModel = dravoLia.Lite.ViewModels.Hardware.LCD.LCD4ViewModel.CheckedBindingModel;
 
 namespace dravoLia.Lite.ViewModels.Hardware.LCD
 {

@@ -10,7 +10,6 @@
 using evreNia.Contracts.LCD;
 using torveNex.Contracts.LCD;
 using dravoLia.Lite.BindingModels;
-using dravoLia.Lite.Service.Plan.LCD;
 using dravoLia.Lite.Utils;
 using System;
 using System.Collections.Generic;
@@ -1076,7 +1075,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
             SaveConfig();
             ExceptionTool.ServiceFuncExcute(windowManager, logger, () =>
             {
-                LCD4APIService.SetBootAnimation(IsVulcanAnimation);
+                LCD4APIService.SetBootAnimation(IsVulcanAnimation ? 0 : 1);
             });
         }
 
@@ -1214,6 +1213,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
         /// </summary>
         public class CheckedBindingModel : PropertyChangedBase
         {
+            public CheckedBindingModel() { }
             public CheckedBindingModel(bool isChecked, LCDCheckType lCDCheckType, LCDCheckDataType lCDCheckDataType)
             {
                 IsChecked = isChecked;

@@ -24,6 +24,7 @@ namespace dravoLia.Lite.ViewModels.Setting.Login
     using Castle.Core.Logging;
     using Stylet;
     using torveNex.ConfigManager.Security;
+    using torveNex.Web.WebChat;
 
     public class LoginViewModel : Screen, IHandle<LoginOutEventMessage>, IHandle<WebChatBingPhoneEventMessage>
     {

@@ -11,6 +11,7 @@ namespace dravoLia.Lite.ViewModels.Setting.Login
     using Castle.Core.Logging;
     using torveNex.ConfigManager;
     using torveNex.ConfigManager.Security;
+    using torveNex.Utils;
     using torveNex.Web.nordeTiaServer;
     using torveNex.Web.nordeTiaServer.Dtos;
     using dravoLia.Lite.BindingModels;

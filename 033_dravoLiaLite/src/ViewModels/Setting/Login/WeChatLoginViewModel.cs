@@ -10,6 +10,7 @@
 using Castle.Core.Logging;
 using torveNex.ConfigManager;
 using torveNex.Web.nordeTiaServer;
+using torveNex.Web.WebChat;
 using dravoLia.Lite.BindingModels;
 using dravoLia.Lite.EventMessages;
 using dravoLia.Lite.Utils;

@@ -4,6 +4,7 @@
  * relabels the button on the UI thread until the count passes zero, when the timer is parked again
  * and the button re-enabled.
  */
+using Properties = dravoLia.Lite;
 using System;
 using System.Threading;
 using System.Windows;

@@ -91,7 +91,7 @@ namespace evreNia.Contracts.LED.nordeTiaLEDDevices
         }
         protected override void Device_SetFPS(int FPS)
         {
-            nordeTiaControlBoxAPI.nordeTiaControlBox_Get_FPS(FPS);
+            nordeTiaControlBoxAPI.nordeTiaControlBox_Set_FPS(FPS);
         }
         /// <summary>
         /// 设置黄盒子相关模式

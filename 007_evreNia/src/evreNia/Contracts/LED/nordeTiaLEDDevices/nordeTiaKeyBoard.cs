@@ -118,7 +118,7 @@ namespace evreNia.Contracts.LED.nordeTiaLEDDevices
         }
         protected override void Device_SetFPS(int FPS)
         {
-            nordeTiaKeyBoardAPI.nordeTiaKeyBoard_Get_FPS(FPS);
+            nordeTiaKeyBoardAPI.nordeTiaKeyBoard_Set_FPS(FPS);
         }
         /// <summary>
         /// Returns the DLL's integer for index as is, with no range check on this side.

@@ -1,0 +1,111 @@
+/*
+ * The LED calls the full app (027) makes of the service beyond the lite set: the control box,
+ * keyboard and USB LED families, the RGB order test, per-channel colour calibration and the board's
+ * Windows 11 lighting mode.
+ */
+using evreNia.Contracts;
+using evreNia.Contracts.LED;
+using evreNia.Contracts.LED.nordeTiaLEDDevices;
+using torveNex.Contracts.LED;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace torveNex.Lite.Service.LED
+{
+    public partial class LEDAPIService
+    {
+        private nordeTiaBaseDevice nordeTiaControlBox = (nordeTiaBaseDevice)LEDFactory.CreateLEDDevice(nordeTiaLEDDeviceType.ControlBox);
+        private nordeTiaBaseDevice nordeTiaKeyBoard = (nordeTiaBaseDevice)LEDFactory.CreateLEDDevice(nordeTiaLEDDeviceType.KeyBoard);
+        private nordeTiaBaseDevice nordeTiaUSBLED = (nordeTiaBaseDevice)LEDFactory.CreateLEDDevice(nordeTiaLEDDeviceType.USBLED);
+
+        private void InitAppDevices()
+        {
+            logger.Info("控制盒、键盘、USB灯带设备初始化");
+            nordeTiaControlBox.Init();
+            nordeTiaKeyBoard.Init();
+            nordeTiaUSBLED.Init();
+        }
+
+        public nordeTiaLEDDevice[] GetiGameControlBoxSpaceCalc() => nordeTiaControlBox.GetDeviceList();
+        public nordeTiaLEDDevice[] GetiGameKeyBoardSpaceCalc() => nordeTiaKeyBoard.GetDeviceList();
+        public nordeTiaLEDDevice[] GetiGameUSBLEDSpaceCalc() => nordeTiaUSBLED.GetDeviceList();
+
+        private nordeTiaBaseDevice[] Families => new nordeTiaBaseDevice[] { nordeTiaGCard, nordeTiaMBoard, nordeTiaDRAM, nordeTiaControlBox, nordeTiaKeyBoard, nordeTiaUSBLED };
+
+        private static readonly evreNia_DeviceType[] FamilyTypes = { evreNia_DeviceType.GraphicsCard, evreNia_DeviceType.MotherBoard, evreNia_DeviceType.DRAM, evreNia_DeviceType.ControlBox, evreNia_DeviceType.Keyboard, evreNia_DeviceType.USB };
+
+        /// <summary>
+        /// 获取指定类型设备各通道的颜色校准值
+        /// </summary>
+        public List<DeviceChannelInfo> GetLEDDeviceChannel(evreNia_DeviceType deviceType)
+        {
+            var family = Families[System.Array.IndexOf(FamilyTypes, deviceType)];
+            return family.GetDeviceList()?.Select(d => new DeviceChannelInfo
+            {
+                Id = d.DeviceID,
+                DeviceName = d.Name,
+                ChannelInfos = d.Channel.Select(c => new RGBChannelInfo { Index = c.ChannelIndex, R = c.Calibration.R, G = c.Calibration.G, B = c.Calibration.B }).ToList()
+            }).ToList();
+        }
+
+        /// <summary>
+        /// 设置设备通道的颜色校准值并重新应用灯效
+        /// </summary>
+        public void SetLEDDeviceChannel(string id, int channelIndex, float r, float g, float b)
+        {
+            logger.Info($"设置设备{id}通道{channelIndex}颜色校准：R{r} G{g} B{b}");
+            foreach (var family in Families)
+            {
+                var devices = family.GetDeviceList() ?? new nordeTiaLEDDevice[0];
+                for (int i = 0; i < devices.Length; i++)
+                {
+                    if (devices[i].DeviceID == id)
+                    {
+                        family.SetChannelCalibration(i, channelIndex, r, g, b);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// 灯序测试：只点亮设备的指定通道，显示测试颜色
+        /// </summary>
+        public void SetOrderTest(string deviceId, int channelIndex, nordeTiaEasyCalc_LEDParameter lightingParam)
+        {
+            logger.Info($"灯序测试,ID:{deviceId} 通道:{channelIndex}");
+            lightingParam.FPS = LEDFPS;
+            foreach (var family in new[] { nordeTiaMBoard, nordeTiaControlBox, nordeTiaUSBLED })
+            {
+                foreach (var device in (family.GetDeviceList() ?? new nordeTiaLEDDevice[0]).Where(d => d.DeviceID == deviceId))
+                {
+                    for (int c = 0; c < device.Channel.Length; c++)
+                    {
+                        family.SetChannelEnable(device, c, c == channelIndex);
+                    }
+                    family.Set_DeviceCalc(device, lightingParam);
+                }
+            }
+        }
+
+        public bool GetMBoardWin11Support() => nordeTiaMBoard.GetDeviceList()?.Any(d => d.Win11Support) == true;
+
+        public bool GetMBoardWin11Mode() => nordeTiaMBoard.GetDeviceList()?.Any(d => d.LEDCalcMode == nordeTiaLEDCalcMode.Win11Mode) == true;
+
+        /// <summary>
+        /// 开启时交给系统（Win11）控制主板灯光，关闭时恢复保存的灯效
+        /// </summary>
+        public void SetMBoardWin11Mode(bool win11Mode)
+        {
+            logger.Info("设置主板Win11灯光模式：" + win11Mode);
+            if (!win11Mode)
+            {
+                InitConfig();
+                return;
+            }
+            foreach (var device in nordeTiaMBoard.GetDeviceList().Where(d => d.Win11Support))
+            {
+                nordeTiaMBoard.Set_Win11Mode(device);
+            }
+        }
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
+{
+    public delegate long MessageCallbackProc(IntPtr hWnd, uint uMsg, IntPtr wParam, IntPtr lParam);
+
+    /// <summary>
+    /// 升级库发给消息窗口的消息
+    /// </summary>
+    public enum MSG
+    {
+        MSG_ISPALLDONE = FWUpdateLCD3API.WM_USER_ENABLE_BUTTON,
+        MSG_INFORMATION = FWUpdateLCD3API.WM_USER_SEND_MESSAGE,
+        MSG_PROGRESSSTATUS = FWUpdateLCD3API.WM_USER_SEND_MESSAGE_PERCENT,
+        MSG_VERIFYERROR = FWUpdateLCD3API.WM_USER_SEND_MESSAGE_PERCENT + 1
+    }
+
+    /// <summary>
+    /// 注册 / 注销消息窗口的窗口类，窗口过程为给定的回调
+    /// </summary>
+    public class CClassRegister
+    {
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        private struct WNDCLASSEX
+        {
+            public int cbSize, style;
+            public MessageCallbackProc lpfnWndProc;
+            public int cbClsExtra, cbWndExtra;
+            public IntPtr hInstance, hIcon, hCursor, hbrBackground;
+            public string lpszMenuName, lpszClassName;
+            public IntPtr hIconSm;
+        }
+
+        [DllImport("user32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
+        private static extern ushort RegisterClassEx(ref WNDCLASSEX wc);
+
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        private static extern bool UnregisterClass(string className, IntPtr instance);
+
+        private readonly string className;
+        private readonly MessageCallbackProc proc;
+
+        public CClassRegister(string className, MessageCallbackProc proc)
+        {
+            this.className = className;
+            this.proc = proc;
+        }
+
+        public bool Register()
+        {
+            var wc = new WNDCLASSEX { cbSize = Marshal.SizeOf(typeof(WNDCLASSEX)), lpfnWndProc = proc, lpszClassName = className };
+            return RegisterClassEx(ref wc) != 0;
+        }
+
+        public void Unregister() => UnregisterClass(className, IntPtr.Zero);
+    }
+}

@@ -1,0 +1,12 @@
+/*
+ * Download progress (0 to 100) of the update package.
+ */
+namespace dravoLia.Lite.ViewModels.Setting;
+
+public partial class UpdateViewModel
+{
+    private void DownloadRate(double progress, string name)
+    {
+        Rate = progress;
+    }
+}

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reactive.Subjects;
+using System.Runtime.InteropServices;
+using System.Threading;
+using Castle.DynamicProxy;
+using EasyPipes;
+using evreNia.Contracts;
+using evreNia.Contracts.LCD;
+using evreNia.Contracts.MBFan;
+using evreNia.LCD.CSharp;
+using torveNex.Contracts.Hardware;
+using torveNex.Contracts.LCD;
+using torveNex.Contracts.LED;
+using torveNex.Contracts.MBFan;
+using torveNex.Contracts.OC;
+using torveNex.Hardware.ComputerInfo.MBFanProfiles.Models;
+using torveNex.Service;
+using torveNex.Service.MBFan;
+using Xunit;
+using Point = evreNia.Contracts.MBFan.Point;
+using OCPoint = torveNex.Contracts.OC.Point;
+
+namespace Tests.Part031
+{
+    /// <summary>
+    /// The service as it starts, on the device stand-ins: a Colorful board with a Nuvoton chip, two
+    /// RGB families (one board, two memory modules), one graphics card with a first-generation LCD.
+    /// </summary>
+    public class Service : IDisposable
+    {
+        readonly TorveNexService service = new TorveNexService();
+
+        public Service()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "svc031");
+            Directory.CreateDirectory(dir);
+            string P(string entry, string desc) => $"<Property><Entry>{entry}</Entry><Description>{desc}</Description></Property>";
+            string Node(string name, string body) => $"<SubNode><NodeName>{name}</NodeName>{body}</SubNode>";
+            File.WriteAllText(Path.Combine(dir, "report.xml"), "<HWINFO><COMPUTER><SubNodes><CPU>" + Node("CPU", "") + "</CPU><MOBO>" + Node("SMBIOS DMI",
+                Node("System Enclosure", P("Case Type", "Desktop")) + Node("Mainboard", P("Mainboard Manufacturer", "Colorful Technology") + P("Mainboard Name", "CVN B550M GAMING FROZEN V15") + P("Mainboard Version", "V15")))
+                + "</MOBO><MEMORY/><VIDEO><SubNode/></VIDEO><DRIVES><SubNode/></DRIVES><MONITOR/></SubNodes></COMPUTER></HWINFO>");
+            File.WriteAllText(Path.Combine(dir, "sensors.json"), "[{\"Name\":\"board\"}]");
+            foreach (var (name, value) in new[] { ("HWINFO_STANDIN_DIR", dir), ("MONO_REGISTRY_PATH", dir), ("LCD_STANDIN_VERSION", "1"),
+                ("NORDETIA_DEVICES", "MBoard=1x6x10,DRAM=2x1x8"), ("TORVENEX_MULTICAST_IF", "127.0.0.1") })
+                Environment.SetEnvironmentVariable(name, value);
+            File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + @"CCData\Configs\MBFanConfing.json", "{\"ReConfig20231101\":true,\"UseAppFanControl\":true}");
+            // Mono has no WMI: no serial port is a USB panel.
+            LCDCoreBase.PortDeviceIds = port => new string[0];
+            service.Start();
+        }
+
+        public void Dispose() => service.Stop();
+
+        public static T Api<T>(string pipe) where T : class => new Client(pipe).GetServiceProxy<T>();
+    }
+
+    public class ServiceTests : IClassFixture<Service>
+    {
+        [DllImport("libevreNia.LEDCalc.so")]
+        static extern int evreNia_Stub_LEDCalc(string id, out int effect, out int bri);
+        [DllImport("libevreNia.LCD.so")]
+        static extern void evreNia_Stub_LCD(out int enabled, out int mode);
+        [DllImport("libevreNia.NVAPI.so")]
+        static extern int evreNia_Stub_Card(int temp, int type, int count, int cooler);
+
+        [Fact]
+        public void Led_api_lists_the_devices_and_applies_an_effect()
+        {
+            var led = Service.Api<ILEDAPIService>("torveNex.LEDService");
+            Assert.Equal(new[] { "MBoard-0", "DRAM-0", "DRAM-1" }, led.GetDeviceInfos().Select(d => d.ID));
+            var param = new evreNia_LEDCalc_LightingParam { LightingEffect = evreNia.Contracts.LED.nordeTiaEasyCalc_LEDType.Rainbow, Bri = 80, Colors = new ColorRGB[512] };
+            Assert.Equal(evreNia_Result.Success, led.SetLightingEffect("DRAM-1", param));
+            Assert.Equal(1, evreNia_Stub_LEDCalc("DRAM-1", out int effect, out int bri));
+            Assert.Equal(((int)param.LightingEffect, 80), (effect, bri));
+        }
+
+        [Fact]
+        public void Lcd_api_reports_the_panel_and_its_pipe_drives_it()
+        {
+            Assert.Equal(LCD_IC_VERSION.LCD1, Service.Api<ILCDAPIService>("torveNex.LCDService").GetLCDInfos()["1"].LCD_IC_VERSION);
+            var panel = Service.Api<ILCD1APIService>("torveNex.LCDService.1");
+            panel.Enable(false);
+            panel.SetCurrentDisplayMode((LCD1DisplayMode)2);
+            evreNia_Stub_LCD(out int enabled, out int mode);
+            Assert.Equal((0, 2), (enabled, mode));
+        }
+
+        [Fact]
+        public void Board_fan_takes_a_curve_then_a_fixed_speed()
+        {
+            var fan = Service.Api<IMBFanAPIService>("torveNex.MBFanService");
+            Assert.True(fan.GetLoadable());
+            string name = fan.GetFan().First().Name;
+            var curve = new List<Point> { new Point(30, 20), new Point(50, 40), new Point(70, 70), new Point(85, 100) };
+            fan.SetSMARTFan(name, curve);
+            Assert.Equal(curve, fan.GetSMARTFanPointList(name));
+            fan.SetFanSpeed(name, 128);
+            Assert.Equal(new Point(47, 50), fan.GetSMARTFanPointCurrent(name));
+        }
+
+        static bool GpuFanReaches(int temp, uint level)
+        {
+            return SpinWait.SpinUntil(() => evreNia_Stub_Card(temp, 0, 1, 0) == level, 3000);
+        }
+
+        [Fact]
+        public void Gpu_fan_follows_the_curve_set_through_its_pipe()
+        {
+            var oc = Service.Api<IOCAPIService>("torveNex.OCAPIService.1");
+            oc.SetFan1Curve(new List<OCPoint> { new OCPoint(30, 20), new OCPoint(50, 50), new OCPoint(80, 90) });
+            oc.SetFanMode(FanMode.AUTO, FanMode.Manual);
+            Assert.True(GpuFanReaches(40, 35));
+        }
+
+        [Fact]
+        public void Gpu_fan_curve_ends_at_full_speed_for_any_hotter_reading()
+        {
+            var oc = Service.Api<IOCAPIService>("torveNex.OCAPIService.1");
+            oc.SetFan1Curve(new List<OCPoint> { new OCPoint(30, 20), new OCPoint(80, 90) });
+            oc.SetFan1Mode(FanMode.AUTO);
+            Assert.True(GpuFanReaches(130, 100));
+        }
+
+        [Fact]
+        public void Software_smart_fan_turns_the_board_temperature_into_a_speed()
+        {
+            var readings = new Subject<HardwareInfo>();
+            var monitor = new ProxyGenerator().CreateInterfaceProxyWithoutTarget<IHardwareMonitor>(new Observable(readings));
+            var pwm = new List<uint>();
+            using (var smart = new SoftwareSMARTService(monitor, (name, value) => { lock (pwm) pwm.Add(value); }, null))
+            {
+                smart.Configure(new[] { new SoftwareSmartFanPolicy { FanName = "AUXFANIN4", MBoardExtendTempName = "VR" } });
+                smart.SetCurve("auxfanin4", new List<Point> { new Point(60, 70), new Point(40, 30) });
+                readings.OnNext(new HardwareInfo { MBLoadInfo = new MBoardInfo { ExtendTemp = { new TempData { Name = "vr", Temp = 50 } } } });
+                Assert.True(SpinWait.SpinUntil(() => { lock (pwm) return pwm.Count > 0; }, 3000));
+                Assert.Equal(128u, pwm[0]);
+            }
+        }
+
+        class Observable : IInterceptor
+        {
+            readonly object value;
+            public Observable(object value) { this.value = value; }
+            public void Intercept(IInvocation invocation) => invocation.ReturnValue = invocation.Method.Name == "get_HardwareInfoObservable" ? value : null;
+        }
+    }
+}

@@ -6,6 +6,7 @@ using torveNex.Contracts.LCD;
 using System;
 using System.Collections.Generic;
 using Topshelf;
+using dravoLia.Lite.Service.LCD;
 
 namespace torveNex.Service.LCD
 {

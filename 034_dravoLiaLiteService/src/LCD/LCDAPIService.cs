@@ -20,11 +20,11 @@ namespace dravoLia.Lite.Service.LCD
 {
 	public class LCDAPIService : ILCDAPIService
 	{
-		ILogger logger;
+		protected ILogger logger;
 		bool IsLoaded = false;
 		IConfigManagerFactory configManagerFactory;
 		object lockobject = new object();
-		Dictionary<string, ILCD> LCDDevices = new Dictionary<string, ILCD>();
+		protected Dictionary<string, ILCD> LCDDevices = new Dictionary<string, ILCD>();
 		List<string> LCD4Ids = new List<string>();
 		IConfigManager<RegConfig> regConfigManager;
 		public LCDAPIService(ILoggerFactory loggerFactory,IConfigManagerFactory configManagerFactory, IConfigManager<RegConfig> regConfigManager)
@@ -278,6 +278,7 @@ namespace dravoLia.Lite.Service.LCD
 					{
 						logger.Info("不加载LCD4设备");
 					}
+					LoadOtherDevices(cards);
 					IsLoaded = true;
 					InitConfig();
 					Thread.Sleep(50);
@@ -295,6 +296,12 @@ namespace dravoLia.Lite.Service.LCD
 				logger.Info("LCD初始化异常");
 				logger.Error(ex.ToString());
 			}
+		}
+		/// <summary>
+		/// The service also finds panels the Lite app does not load.
+		/// </summary>
+		protected virtual void LoadOtherDevices(List<NvCard> cards)
+		{
 		}
 		void InitConfig()
 		{

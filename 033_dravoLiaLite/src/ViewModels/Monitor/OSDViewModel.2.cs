@@ -1,6 +1,6 @@
 /*
- * First load of the overlay: the saved settings go through LoadConifg, the same path as a settings
- * message, and the saved position and mouse capture are copied as they are.
+ * First load of the overlay: the saved settings, position and mouse capture included, go through
+ * LoadConifg, the same path as a settings message.
  */
 using dravoLia.Lite.BindingModels;
 using dravoLia.Lite.EventMessages;
@@ -12,9 +12,6 @@ namespace dravoLia.Lite.ViewModels.Monitor
 		private void InitConfig()
 		{
 			var config = this.configManager.Config;
-			this.OsdSetting.IsCaptureMouse = config.IsCaptureMouse;
-			this.OsdSetting.ScreenLeft = config.ScreenLeft;
-			this.OsdSetting.ScreenTop = config.ScreenTop;
 			this.LoadConifg(new OsdSettingEventMessage
 			{
 				OsdSetting = new OsdSettingBindingModels
@@ -34,7 +31,10 @@ namespace dravoLia.Lite.ViewModels.Monitor
 					OsdModelBackgroundOpacity = config.OsdModelBackgroundOpacity,
 					SkinSelectedIndex = config.SkinSelectedIndex,
 					PureModeSelectedIndex = config.PureModeSelectedIndex,
-					IsOpenGameTitle = config.IsOpenGameTitle
+					IsOpenGameTitle = config.IsOpenGameTitle,
+					IsCaptureMouse = config.IsCaptureMouse,
+					ScreenLeft = config.ScreenLeft,
+					ScreenTop = config.ScreenTop
 				}
 			});
 		}

@@ -17,7 +17,10 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
     }
 
     /// <summary>
-    /// 注册 / 注销消息窗口的窗口类，窗口过程为给定的回调
+    /// 注册 / 注销消息窗口的窗口类，窗口过程为给定的回调。
+    /// The caller creates its window with the process handle, not a module handle, so the class is
+    /// registered for this module as an application-global class, which CreateWindowEx finds
+    /// whatever instance handle it is given.
     /// </summary>
     public class CClassRegister
     {
@@ -40,6 +43,8 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
 
         private readonly string className;
         private readonly MessageCallbackProc proc;
+        private readonly IntPtr instance = Marshal.GetHINSTANCE(typeof(CClassRegister).Module);
+        private const int CS_GLOBALCLASS = 0x4000;
 
         public CClassRegister(string className, MessageCallbackProc proc)
         {
@@ -49,10 +54,10 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
 
         public bool Register()
         {
-            var wc = new WNDCLASSEX { cbSize = Marshal.SizeOf(typeof(WNDCLASSEX)), lpfnWndProc = proc, lpszClassName = className };
+            var wc = new WNDCLASSEX { cbSize = Marshal.SizeOf(typeof(WNDCLASSEX)), style = CS_GLOBALCLASS, lpfnWndProc = proc, hInstance = instance, lpszClassName = className };
             return RegisterClassEx(ref wc) != 0;
         }
 
-        public void Unregister() => UnregisterClass(className, IntPtr.Zero);
+        public void Unregister() => UnregisterClass(className, instance);
     }
 }

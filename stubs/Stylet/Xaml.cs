@@ -1,5 +1,6 @@
 // Stand-in for Stylet's XAML side (Stylet.Xaml): the view locator, s:View.Model (hosts a child view model's view),
-// s:View.ActionTarget and {s:Action Method} (calls a view-model method from a command or an event).
+// s:View.ActionTarget, {s:Action Method} (calls a view-model method from a command or an event, DependencyPropertyChanged ones included)
+// and IconToBitmapSourceConverter (a System.Drawing.Icon as an image source).
 using System;
 using System.ComponentModel;
 using System.Linq;
@@ -9,6 +10,8 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Interop;
+using System.Windows.Media.Imaging;
 using System.Windows.Markup;
 
 [assembly: XmlnsDefinition("https://github.com/canton7/Stylet", "Stylet.Xaml")]
@@ -135,10 +138,15 @@ namespace Stylet.Xaml
 
         public void Execute(object parameter) => Invoke(n => n == 0 ? new object[0] : new[] { parameter });
 
+        // A DependencyPropertyChangedEventHandler (IsVisibleChanged and the like) takes a struct, not EventArgs.
         public Delegate HandlerFor(Type handlerType) =>
-            Delegate.CreateDelegate(handlerType, this, typeof(ActionCall).GetMethod(nameof(OnEvent), BindingFlags.NonPublic | BindingFlags.Instance));
+            Delegate.CreateDelegate(handlerType, this, typeof(ActionCall).GetMethod(handlerType == typeof(DependencyPropertyChangedEventHandler)
+                ? nameof(OnDependencyPropertyChanged) : nameof(OnEvent), BindingFlags.NonPublic | BindingFlags.Instance));
 
         private void OnEvent(object sender, EventArgs e) => Invoke(n => n == 0 ? new object[0] : n == 1 ? new object[] { e } : new[] { sender, e });
+
+        private void OnDependencyPropertyChanged(object sender, DependencyPropertyChangedEventArgs e) =>
+            Invoke(n => n == 0 ? new object[0] : n == 1 ? new object[] { e } : new[] { sender, e });
 
         private void Invoke(Func<int, object[]> arguments)
         {
@@ -148,5 +156,15 @@ namespace Stylet.Xaml
             try { info.Invoke(target, arguments(info.GetParameters().Length)); }
             catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
         }
+    }
+
+    public class IconToBitmapSourceConverter : System.Windows.Data.IValueConverter
+    {
+        public static readonly IconToBitmapSourceConverter Instance = new IconToBitmapSourceConverter();
+
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) =>
+            value is System.Drawing.Icon icon ? Imaging.CreateBitmapSourceFromHIcon(icon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions()) : null;
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) => throw new NotSupportedException();
     }
 }

@@ -55,6 +55,9 @@ namespace dravoLia.Lite.ViewModels.Monitor
             if (!IsInit)
             {
                 ConfigInit();
+                // The flags are plain properties that raise nothing, so the view is told once
+                // that they now hold the saved values.
+                Refresh();
                 _iTaskbarAPIService.ItemChanged(GetItems(), IsEnable);
                 _iTaskbarAPIService.SetLang(_languageManager.CurrentLanguage);
                 _iTaskbarAPIService.SetLangText(GetItemsText());

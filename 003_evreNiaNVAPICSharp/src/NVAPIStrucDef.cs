@@ -35,6 +35,13 @@ namespace evreNia.NVAPI.CSharp
         evreNia_Det5 = CMT_Advanced, CARD_ADVANCED = CMT_Advanced,
         evreNia_Det6 = CMT_Ultra, CARD_ULTRA = CMT_Ultra,
         evreNia_Det0 = 7, CARD_MINI = evreNia_Det0,
+        cardMainType_Vulcan = CMT_Vulcan,
+        cardMainType_Neptunus = CMT_Neptune,
+        cardMainType_Kudan = CMT_Kudan,
+        cardMainType_Scorpio = CMT_Customization,
+        cardMainType_Twilight = CMT_Advanced,
+        cardMainType_Quebec2 = CMT_Ultra,
+        RTX30_28 = CMT_Ultra
     };
 
     //板卡类型

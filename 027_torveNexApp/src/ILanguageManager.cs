@@ -5,7 +5,6 @@ using System.Windows;
 using Castle.Core;
 using torveNex.App.BindingModels;
 using torveNex.App.ViewModels;
-using torveNex.ConfigManager.Options;
 using Stylet;
 
 namespace torveNex.App

@@ -5,7 +5,10 @@ using torveNex.Contracts.Hardware;
 using torveNex.Contracts.LCD;
 using torveNex.Contracts.LED;
 using torveNex.ConfigManager;
+using torveNex.ConfigManager.Configs;
+using torveNex.Contracts.MBFan;
 using torveNex.Hardware;
+using torveNex.Hardware.ExtendHwMonitor;
 using NLog;
 using StyletIoC;
 
@@ -37,6 +40,16 @@ namespace torveNex.App
                 configManagerFactory.CreateRegConfigManager<RegConfig>(SpecialPath.GetRegConfigPath<RegConfig>()));
             builder.Bind<IConfigManager<OsdSetting>>().ToInstance(
                 configManagerFactory.CreateConfigManager<OsdSetting>(SpecialPath.GetConfigPath<OsdSetting>()));
+            builder.Bind<IConfigManager<ProtocoConfig>>().ToInstance(
+                configManagerFactory.CreateConfigManager<ProtocoConfig>(SpecialPath.GetConfigPath<ProtocoConfig>()));
+            builder.Bind<IConfigManager<LoginConfig>>().ToInstance(
+                configManagerFactory.CreateConfigManager<LoginConfig>(SpecialPath.GetConfigPath<LoginConfig>()));
+            builder.Bind<IConfigManager<GameLogConfig>>().ToInstance(
+                configManagerFactory.CreateConfigManager<GameLogConfig>(SpecialPath.GetConfigPath<GameLogConfig>()));
+            builder.Bind<IConfigManager<TaskbarMonitorConfig>>().ToInstance(
+                configManagerFactory.CreateConfigManager<TaskbarMonitorConfig>(SpecialPath.GetConfigPath<TaskbarMonitorConfig>()));
+            builder.Bind<IConfigManager<OtherConfig>>().ToInstance(
+                configManagerFactory.CreateConfigManager<OtherConfig>(SpecialPath.GetConfigPath<OtherConfig>()));
             return builder;
         }
 
@@ -44,6 +57,7 @@ namespace torveNex.App
         {
             builder.Bind<IServiceApi<ILEDAPIService>>().ToInstance(new ServiceApi<ILEDAPIService>("torveNex.LEDService"));
             builder.Bind<IServiceApi<ILCDAPIService>>().ToInstance(new ServiceApi<ILCDAPIService>("torveNex.LCDService"));
+            builder.Bind<IServiceApi<IMBFanAPIService>>().ToInstance(new ServiceApi<IMBFanAPIService>("torveNex.MBFanService"));
             return builder;
         }
 
@@ -59,6 +73,7 @@ namespace torveNex.App
                 FanControllerEnabled = false,
             });
             builder.Bind<IHardwareMonitor>().ToInstance(hardwareMonitor).DisposeWithContainer(true);
+            builder.Bind<ISmartMonitorController>().ToInstance(new NotebookPowerSavingController(hardwareMonitor));
             return builder;
         }
     }

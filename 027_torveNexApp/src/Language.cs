@@ -140,5 +140,9 @@ namespace torveNex.App
         public static string UpdateFW_MS0020 { get; private set; } = "新增无需连接USB就可以上传图片的功能。";
         public static string UpdateFW_MS0021 { get; private set; } = "失败";
         public static string UpdateFW_MS0022 { get; private set; } = "正在初始化LCD更新组件...";
+        public static string SystemInfoView_BS0043 { get; private set; } = "正常";
+        public static string SystemInfoView_BS0044 { get; private set; } = "偏高";
+        public static string SystemInfoView_BS0045 { get; private set; } = "严重";
+        public static string LCD3_BS0023 { get; private set; } = "Without a USB connection the picture may be at most 1 MB.";
     }
 }

@@ -37,5 +37,13 @@ namespace torveNex.ConfigManager
         public int LEDCount { get; set; } = 100;
         public double MinTemp { get; set; } = 55;
         public double MaxTemp { get; set; } = 75;
+
+        /// <summary>
+        /// Bits of ConnectedDevices, as evreNia_DeviceType numbers them; BLOCK is the graphics card.
+        /// </summary>
+        public enum DEVICE_TYPE
+        {
+            BLOCK = 1,
+        }
     }
 }

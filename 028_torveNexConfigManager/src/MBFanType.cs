@@ -9,5 +9,8 @@ namespace torveNex.ConfigManager
         AIO,
         VR,
         Default,
+        // 笔记本的 CPU、GPU 风扇
+        NbCpu,
+        NbGpu
     }
 }

@@ -8,6 +8,7 @@ using System;
 using System.Windows;
 using Stylet;
 using dravoLia.Lite.Utils;
+using torveNex.Utils;
 
 namespace dravoLia.Lite
 {

@@ -10,6 +10,9 @@ namespace torveNex.Contracts.Hardware
         GpuAti,
         TBalancer,
         Heatmaster,
-        HDD
+        HDD,
+        Cpu = CPU,
+        Ram = RAM,
+        HddSsd = HDD
     }
 }

@@ -8,7 +8,10 @@ namespace torveNex.Contracts.OC
         Manual,
         UserDefine,
         AUTO = Auto,
-        CustomMode = UserDefine
+        CustomMode = UserDefine,
+        DEFAULT = Auto,
+        MANUAL = Manual,
+        CURVE = UserDefine
     }
     public interface IOCAPIService
     {

@@ -22,10 +22,6 @@ namespace torveNex.App.Controls
         Custom
     }
 
-    /// <summary>
-    /// Raised when a motherboard fan curve changes, carrying the curve details.
-    /// </summary>
-    public delegate void MBFanCurveChangedDelegate(object sender, MBFanCurveEventArgs eventArgs);
 
     public delegate void NoteBookCurveChangedDelegate(object sender, NoteBookFanCurveEventArgs eventArgs);
 

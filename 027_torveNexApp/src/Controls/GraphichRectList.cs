@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Media;
-using static evreNia.Notebook.Contracts.DLLConst;
 
 namespace torveNex.App.Controls
 {

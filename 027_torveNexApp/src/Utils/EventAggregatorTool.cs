@@ -1,4 +1,3 @@
-using torveNex.Share.Message;
 using Stylet;
 using System;
 using System.Windows;

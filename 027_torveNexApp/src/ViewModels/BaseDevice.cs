@@ -1,6 +1,5 @@
 using torveNex.App.BindingModels;
 using torveNex.ConfigManager;
-using torveNex.ConfigManager.Options;
 using torveNex.Contracts;
 using torveNex.Hardware;
 using torveNex.Share;

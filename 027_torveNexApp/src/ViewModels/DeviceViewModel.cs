@@ -20,12 +20,14 @@ using torveNex.Contracts.LCD;
 using torveNex.Contracts.LED;
 using MvvmDialogs;
 using Newtonsoft.Json;
+using DeviceType = torveNex.App.BindingModels.DeviceType;
 using Stylet;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
+using UltraSelectViewModel = torveNex.App.ViewModels.HardwareControl1.Device.GCard.UltraSelectViewModel;
 
 namespace torveNex.App.ViewModels
 {

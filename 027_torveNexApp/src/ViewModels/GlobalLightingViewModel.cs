@@ -8,6 +8,7 @@ using System.Linq;
 using System.Threading;
 using torveNex.ConfigManager;
 using torveNex.Hardware;
+using torveNex.App.Hardware;
 using Castle.Core.Logging;
 using torveNex.Contracts;
 using System.Windows;

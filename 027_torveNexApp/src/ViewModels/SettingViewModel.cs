@@ -1,12 +1,9 @@
 using evreNia.Contracts;
-using torveNex.App.EventParameters;
-using torveNex.App.Events;
 using torveNex.App.Utils;
 using torveNex.App.ViewModels.UpdateFW;
 using torveNex.App.Views;
 using torveNex.Contracts.LCD;
 using torveNex.ConfigManager;
-using torveNex.Share.Enums;
 using Stylet;
 using System;
 using System.Collections.Generic;

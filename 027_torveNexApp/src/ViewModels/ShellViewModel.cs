@@ -10,7 +10,6 @@ using torveNex.Web.nordeTiaServer;
 using Stylet;
 using System.Threading.Tasks;
 using System.Diagnostics;
-using torveNex.Contracts.Nvidia;
 using torveNex.ConfigManager;
 using torveNex.App.Hardware;
 

@@ -1,6 +1,7 @@
 using torveNex.App.BindingModels;
 using torveNex.Contracts.Hardware;
 using torveNex.Hardware;
+using torveNex.App.Hardware;
 using Microsoft.Win32;
 using Panuon.UI.Silver;
 using Stylet;

@@ -1,5 +1,3 @@
-using torveNex.App.Services;
-using torveNex.Share.Log;
 using System.Windows;
 
 namespace torveNex.App.Views

@@ -49,7 +49,16 @@ namespace evreNia.Contracts
         // 灯效计算器初始化时的灯种类（固定色、数字、分区）
         evreNia_DeviceType_Led_Fixed = 0x100,
         evreNia_DeviceType_Led_Digital = 0x200,
-        evreNia_DeviceType_Led_Area = 0x400
+        evreNia_DeviceType_Led_Area = 0x400,
+        // 027 版拼写：A 代设备页以 MBOARD 指内存条、MAINBOARD 指主板
+        MAINBOARD = MotherBoard,
+        MBOARD = DRAM,
+        GPU = GraphicsCard,
+        Memory = DRAM,
+        evreNia_DeviceType_GPU = GraphicsCard,
+        evreNia_DeviceType_MotherBoard = MotherBoard,
+        evreNia_DeviceType_Memory = DRAM,
+        evreNia_DeviceType_Sata = SSD
     }
 
     /// <summary>
@@ -92,6 +101,10 @@ namespace evreNia.Contracts
 
         // 034 版拼写
         OK = Success,
-        NG = Fail
+        NG = Fail,
+        // 027 版拼写
+        No_Error = Success,
+        Unknown_Error = UnknowError,
+        evreNia_Result_OK = Success
     }
 }

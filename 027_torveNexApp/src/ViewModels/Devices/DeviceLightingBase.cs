@@ -95,7 +95,7 @@ namespace torveNex.App.ViewModels.Devices
                         Color = EffectColors[Effect].Color.ToColorRGB();
                     }
 
-                    LightParam.LightingEffect = Effect;
+                    LightParam.LightingEffect = (evreNia.Contracts.LED.nordeTiaEasyCalc_LEDType)System.Enum.Parse(typeof(evreNia.Contracts.LED.nordeTiaEasyCalc_LEDType), Effect.ToString());
                     //参数固定会1个颜色
                     LightParam.ColorCount = 1;
                     // Only the first of the 512 slots is filled, matching ColorCount = 1. The

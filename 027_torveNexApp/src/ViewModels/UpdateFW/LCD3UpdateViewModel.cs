@@ -2,7 +2,6 @@ using Castle.Core.Logging;
 using evreNia.UpdateDevice.CSharp;
 using torveNex.App.BindingModels;
 using torveNex.App.FWUpdate;
-using torveNex.Contracts.ConfigManager;
 using torveNex.Contracts.LCD;
 using torveNex.Utils;
 using Stylet;

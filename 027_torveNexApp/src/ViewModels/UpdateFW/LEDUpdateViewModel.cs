@@ -2,7 +2,6 @@ using Castle.Core.Logging;
 using evreNia.Contracts.UpdateDevice;
 using evreNia.UpdateDevice.CSharp;
 using torveNex.App.BindingModels;
-using torveNex.Contracts.ConfigManager;
 using torveNex.Utils;
 using MvvmDialogs;
 using Panuon.UI.Silver;

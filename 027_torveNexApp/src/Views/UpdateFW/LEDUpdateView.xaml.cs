@@ -1,4 +1,3 @@
-using torveNex.App.Services;
 using System.Windows;
 
 namespace torveNex.App.Views.UpdateFW

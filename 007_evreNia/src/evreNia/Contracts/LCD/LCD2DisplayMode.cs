@@ -44,6 +44,21 @@ namespace evreNia.Contracts.LCD
         Image = UserImage,
         CPUTemperature = 256,
         CPUUsage = 512,
-        RAM = 1024
+        RAM = 1024,
+        // 027 版拼写
+        CpuTemperature = CPUTemperature,
+        GpuTemperature = Temp,
+        GpuFrequency = CoreFre,
+        CpuFrequency = 2048,
+        Time = 4096,
+        CustomContent = 8192,
+        Model_Image = 16384,
+        Model_Status = 32768,
+        Model_Lighting = 65536,
+        Model_Moving = 131072,
+        Model_Animation = 262144,
+        Model_Free = 524288,
+        Model_Video = 1048576,
+        Model_Window = 2097152
     }
 }

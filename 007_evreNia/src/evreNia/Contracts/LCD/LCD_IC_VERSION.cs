@@ -32,6 +32,10 @@ namespace evreNia.Contracts.LCD
         // 033 版拼写
         ONE = LCD1,
         TWO = LCD2,
-        THREE = LCD3
+        THREE = LCD3,
+        // 027 设备页按控制芯片的拼写
+        NVAPI_LCD_MCU_RAA490204 = LCD1,
+        NVAPI_LCD_MCU_RAA490270 = LCD2,
+        NVAPI_LCD_MCU_RAA490604_NG = LCD3
     }
 }

@@ -12,5 +12,8 @@ namespace evreNia.Contracts.UpdateDevice
         // 033 版拼写
         Normal = NeedUpdate,
         Forced = 4,
+        // 027 版拼写：差分包与整包升级
+        evreNia_FWUpdateMode_Diff = 5,
+        evreNia_FWUpdateMode_BIN = 6
     }
 }

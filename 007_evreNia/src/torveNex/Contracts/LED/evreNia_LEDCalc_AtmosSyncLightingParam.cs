@@ -21,7 +21,21 @@ namespace torveNex.Contracts.LED
 		StatusDisplay,
 		Fixed = Static,
 		Breathing = Breath,
-		Flash = Flicker
+		Flash = Flicker,
+		// 027 设备页（A 代）的效果
+		RainInWindow = 14,
+		Meteor = 15,
+		HorseRace = 16,
+		TurnOn_TurnOff = 17,
+		Wave = 18,
+		Spectrum = 19,
+		Reactive = 20,
+		Custom = 21,
+		LEDCALC_EFFECT_POWER = 22,
+		LEDCALC_EFFECT_AMPLITUDE = ColorCycle,
+		LEDCALC_EFFECT_START_END = Static,
+		LEDCALC_EFFECT_GLARY = StatusDisplay,
+		LEDCALC_EFFECT_SOUND_VISUALIZED = Music
 	}
 
 	public struct evreNia_LEDCalc_AtmosSyncLightingParam

@@ -3,7 +3,6 @@
  * the window manager, loggers, configuration, LED service and device info on to the base.
  */
 using Castle.Core.Logging;
-using torveNex.App.Helpers;
 using torveNex.ConfigManager;
 using torveNex.Contracts.LED;
 using Stylet;

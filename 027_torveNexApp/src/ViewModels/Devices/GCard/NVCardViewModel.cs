@@ -24,6 +24,9 @@ namespace torveNex.App.ViewModels.Devices.GCard
     using Stylet;
     using Screen = Stylet.Screen;
     using evreNia.Contracts.LCD;
+    using OverclockingViewModel = torveNex.App.ViewModels.HardwareControl.GCard.OverclockingViewModel;
+    using LCD2ViewModel = torveNex.App.ViewModels.HardwareControl1.Device.LCD.LCD2ViewModel;
+    using LCD3ViewModel = torveNex.App.ViewModels.HardwareControl1.Device.LCD.LCD3ViewModel;
 
     public class NVCardViewModel : BaseDevice, IHandle<DeviceConnectedEventArg>
     {

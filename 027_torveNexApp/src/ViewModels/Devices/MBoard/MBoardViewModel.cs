@@ -9,6 +9,7 @@ using torveNex.App.BindingModels;
 using torveNex.App.Utils;
 using torveNex.ConfigManager;
 using torveNex.Contracts.LED;
+using DeviceType = torveNex.App.BindingModels.DeviceType;
 using Stylet;
 using System;
 

@@ -1,7 +1,6 @@
 using EasyPipes;
 using evreNia.NVAPI.CSharp;
 using torveNex.App.BindingModels;
-using torveNex.Base;
 using torveNex.Contracts.OC;
 using torveNex.ConfigManager;
 using Stylet;

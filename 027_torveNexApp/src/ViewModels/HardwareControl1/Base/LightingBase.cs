@@ -3,7 +3,6 @@ using torveNex.App.Controls;
 using torveNex.Contracts.LED;
 using torveNex.DB;
 using torveNex.Hardware;
-using torveNex.Hardware.Models;
 using Stylet;
 using System;
 using System.Collections.Generic;

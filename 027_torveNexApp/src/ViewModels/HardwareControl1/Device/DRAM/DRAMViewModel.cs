@@ -1,21 +1,12 @@
 using torveNex.App.BindingModels;
 using torveNex.App.EventMessages;
 using torveNex.App.Utils;
-using torveNex.App.ViewModels.FullScreenPops;
 using torveNex.App.ViewModels.HardwareControl1.Base;
 using torveNex.App.ViewModels.HardwareControl1.Device.GCard;
-using torveNex.App.ViewModels.HardwareControl1.Device.Keyboard;
-using torveNex.App.ViewModels.HardwareControl1.Device.Monitor;
-using torveNex.App.ViewModels.HardwareControl1.Device.Motherboard;
-using torveNex.App.ViewModels.HardwareControl1.Multiple;
-using torveNex.App.ViewModels.HardwareSettingControl;
-using torveNex.App.ViewModels.PopUps;
-using torveNex.App.Views.CustomUserController.LightingEffect;
 using torveNex.Contracts.Hardware;
 using torveNex.Contracts.LED;
 using torveNex.Web.nordeTiaServer;
 using torveNex.Web.nordeTiaServer.Dtos;
-using torveNex.Web.nordeTiaServer.Request.V1;
 using Stylet;
 using System;
 using System.Collections.Generic;
@@ -23,7 +14,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using torveNex.App.ViewModels.ctrl;
 
 namespace torveNex.App.ViewModels.HardwareControl1.Device.DRAM
 {

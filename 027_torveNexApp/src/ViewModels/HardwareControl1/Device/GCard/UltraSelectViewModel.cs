@@ -1,5 +1,3 @@
-using torveNex.App.ViewModels.AppSettingControl;
-using torveNex.App.ViewModels.PopUps;
 using Stylet;
 
 namespace torveNex.App.ViewModels.HardwareControl1.Device.GCard

@@ -4,7 +4,6 @@ using torveNex.App.BindingModels;
 using torveNex.App.Controls;
 using torveNex.App.EventMessages;
 using torveNex.App.Utils;
-using torveNex.App.Windows;
 using torveNex.ConfigManager;
 using torveNex.Contracts.LCD;
 using torveNex.Utils;

@@ -1,12 +1,9 @@
-using evreNia.Contracts.MBoard;
 using torveNex.App.BindingModels;
 using torveNex.App.EventMessages;
-using torveNex.App.Properties;
 using torveNex.App.Utils;
 using torveNex.App.ViewModels.Devices;
 using torveNex.App.ViewModels.HardwareControl1.Base;
 using torveNex.ConfigManager;
-using torveNex.ConfigManager.Configs.LED;
 using torveNex.Contracts.LED;
 using Castle.Core.Logging;
 using Stylet;

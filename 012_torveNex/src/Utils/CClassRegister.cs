@@ -1,20 +1,9 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
+namespace torveNex.Utils
 {
     public delegate long MessageCallbackProc(IntPtr hWnd, uint uMsg, IntPtr wParam, IntPtr lParam);
-
-    /// <summary>
-    /// 升级库发给消息窗口的消息
-    /// </summary>
-    public enum MSG
-    {
-        MSG_ISPALLDONE = FWUpdateLCD3API.WM_USER_ENABLE_BUTTON,
-        MSG_INFORMATION = FWUpdateLCD3API.WM_USER_SEND_MESSAGE,
-        MSG_PROGRESSSTATUS = FWUpdateLCD3API.WM_USER_SEND_MESSAGE_PERCENT,
-        MSG_VERIFYERROR = FWUpdateLCD3API.WM_USER_SEND_MESSAGE_PERCENT + 1
-    }
 
     /// <summary>
     /// 注册 / 注销消息窗口的窗口类，窗口过程为给定的回调

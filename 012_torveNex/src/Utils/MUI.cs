@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Text;
 
-namespace dravoLia.Lite.Utils
+namespace torveNex.Utils
 {
     public static class MUI
     {

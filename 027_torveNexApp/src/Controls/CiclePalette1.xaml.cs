@@ -245,5 +245,25 @@ namespace torveNex.App.Controls
         {
             _SVChanged(new Point(canvasSV.Width, canvasSV.Height / 2));
         }
+
+        /// <summary>
+        /// The saturation marker orbits the rim of the inner circle, whose fill runs from white
+        /// (left) to the pure hue (right): the point's angle about the centre turns the marker,
+        /// and the saturation is the fill's share of hue under it.
+        /// </summary>
+        private void _SVChanged(Point p)
+        {
+            var angle = Math.Atan2(-(p.Y - canvasSV.Height / 2), p.X - canvasSV.Width / 2);
+            RotateTransformSV.Angle = -angle * 180 / Math.PI;
+            S = (1 + Math.Cos(angle)) / 2;
+
+            var hsv = new Hsv { H = Hue, S = S, V = V };
+            Color = hsv.ToRgb().ToSystemColor();
+            rectangleSV.Background = new SolidColorBrush(Color);
+            tbk_r.Text = Color.R.ToString();
+            tbk_g.Text = Color.G.ToString();
+            tbk_b.Text = Color.B.ToString();
+            ColorChangedEvent?.Invoke(this, new ColorEventArgs() { Color = Color });
+        }
     }
 }

@@ -11,5 +11,9 @@ namespace evreNia.Notebook.Contracts
         None,
         Rimbook,
         Ultrabook,
+        // 027's UI strategies' spellings
+        DefaultUI = None,
+        RimbookUI = Rimbook,
+        UltrabookUI = Ultrabook,
     }
 }

@@ -28,5 +28,17 @@ namespace torveNex.App
             public const string _UpdateInfoUrl_ = "update.vendor.example/api/Client/UpdateInfo?appId=YOUR_APP_ID&curVersion=1.0.3.2";
             public const string _UpdateInfoExUrl_ = "update.vendor.example/api/Client/UpdateInfoEx?appId=YOUR_APP_ID&curVersion=1.0.3.2";
         }
+
+        // Hardware screens (other versions' device pages)
+        /// <summary>
+        /// The machine's model name as the BIOS gives it (SystemProductName), which the notebook
+        /// model tables are keyed by.
+        /// </summary>
+        public static string NotebookProductName => Utils.Utils.GetSystemProductName();
+
+        /// <summary>
+        /// True on a notebook model the notebook tables know.
+        /// </summary>
+        public static bool IsNoteBook => Utils.Utils.IsNotebook();
     }
 }

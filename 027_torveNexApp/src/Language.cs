@@ -144,5 +144,12 @@ namespace torveNex.App
         public static string SystemInfoView_BS0044 { get; private set; } = "偏高";
         public static string SystemInfoView_BS0045 { get; private set; } = "严重";
         public static string LCD3_BS0023 { get; private set; } = "Without a USB connection the picture may be at most 1 MB.";
+
+        // Hardware screens (other versions' device pages)
+        public static string SystemInfoView_BS0053 { get; private set; } = "镭云键盘";
+        public static string SystemInfoView_BS0054 { get; private set; } = "机械键盘 KB8 PRO";
+        public static string SystemInfoView_BS0069 { get; private set; } = "青玉 X98 键盘";
+        public static string SystemInfoView_BS0070 { get; private set; } = "XC87 Pro 键盘";
+        public static string SystemInfoView_BS0071 { get; private set; } = "MAG60 键盘";
     }
 }

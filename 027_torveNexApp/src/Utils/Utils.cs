@@ -115,6 +115,19 @@ namespace torveNex.App.Utils
             return GetSystemInfo("BaseBoardManufacturer");
         }
 
+        public static string GetSystemProductName()
+        {
+            return GetSystemInfo("SystemProductName");
+        }
+
+        /// <summary>
+        /// A notebook is a machine whose model the notebook model tables (021) map to a notebook SDK.
+        /// </summary>
+        public static bool IsNotebook()
+        {
+            return evreNia.Notebook.Contracts.Mappings.NotebookMappings.GetNotebookSDKType(GetSystemProductName()) != evreNia.Notebook.Contracts.EnumNotebookSDK.None;
+        }
+
         /// <summary>
         /// 自启动程序添加到任务计划程序
         /// </summary>

@@ -16,6 +16,9 @@ namespace evreNia.NVAPI.CSharp
         CARD_BATTLEAX = CBT_BattleAXE,
         Colorful_DLC = 4,
         CARD_COLORFIRE = Colorful_DLC,
+        // 027 HardwareControl1 版：其他品牌的板卡
+        ROG = 5,
+        WIND_FORCE = 6,
     };
 
     //板卡系列
@@ -41,7 +44,14 @@ namespace evreNia.NVAPI.CSharp
         cardMainType_Scorpio = CMT_Customization,
         cardMainType_Twilight = CMT_Advanced,
         cardMainType_Quebec2 = CMT_Ultra,
-        RTX30_28 = CMT_Ultra
+        RTX30_28 = CMT_Ultra,
+        // 027 HardwareControl1 版：VCARD 按名称中的 Ultra 处理，SWORDMAN 带 AD 风扇灯效
+        VCARD = CMT_Ultra,
+        SWORDMAN = CMT_Advanced,
+        GENERAL_GAME = 8,
+        MMO,
+        SHOOTING_GAME,
+        BATTLE_GAME,
     };
 
     //板卡类型
@@ -78,6 +88,7 @@ namespace evreNia.NVAPI.CSharp
         evreNia_DetU_Wuthering_Waves = 27, CARDS_ULTRA_WUTHERINGWAVES_INDEX = evreNia_DetU_Wuthering_Waves,
         evreNia_DetM = 28, CARDS_MINI_INDEX = evreNia_DetM,
         evreNia_DetM_W = 29, CARDS_MINI_W_INDEX = evreNia_DetM_W,
+        NVIDIA_5090 = 30,
     };
 
     public enum evreNia_CardFreClockingType
@@ -174,6 +185,8 @@ namespace evreNia.NVAPI.CSharp
         Multiple = NewNv2018,  // 按散热器分别设置
         evreNia_FAN_TYPE_COOLER = Unique,
         evreNia_FAN_TYPE_MULTIFAN = Multiple,
+        Single = Unique,
+        Multi = Multiple,
     };
 
     [StructLayout(LayoutKind.Sequential)]

@@ -220,7 +220,7 @@ namespace evreNia.NVAPI.CSharp
         /// Same query as DefaultClock and OverClock, but the success flag is returned to the
         /// caller.
         /// </summary>
-        public bool GetNvClock(ref evreNia_GpuAndMemoryClock clocks, bool isDefaultClock)
+        public bool GetNvClock(ref evreNia_GpuAndMemoryClock clocks, bool isDefaultClock = false)
         {
             return NVAPIInterface.GetNvClock(GPUHandle, ref clocks, isDefaultClock);
         }

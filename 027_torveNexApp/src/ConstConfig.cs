@@ -40,5 +40,11 @@ namespace torveNex.App
         /// True on a notebook model the notebook tables know.
         /// </summary>
         public static bool IsNoteBook => Utils.Utils.IsNotebook();
+
+        /// <summary>
+        /// The products' nicknames and colour corrections, matched to detected devices by the
+        /// device pages; empty until a list is handed in.
+        /// </summary>
+        public static System.Collections.Generic.List<torveNex.Web.nordeTiaServer.Dtos.ProductNickNameDto> ProductNickNameDtos { get; set; } = new System.Collections.Generic.List<torveNex.Web.nordeTiaServer.Dtos.ProductNickNameDto>();
     }
 }

@@ -29,6 +29,16 @@ namespace torveNex.App
             };
 
         }
+
+        /// <summary>
+        /// The lighting calculator's colour (evreNia.Contracts.LED.RGB), which the newer device
+        /// pages send.
+        /// </summary>
+        public static evreNia.Contracts.LED.RGB ToColorRGB1(this Color color)
+        {
+            return new evreNia.Contracts.LED.RGB() { R = color.R, B = color.B, G = color.G };
+        }
+
         public static Rgb ToColorMineRGB(this Color color)
         {
             return new Rgb

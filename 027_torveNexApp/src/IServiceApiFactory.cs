@@ -8,7 +8,7 @@ namespace torveNex.App
         IServiceApi<T> CreateService<T>(string serviceName) where T : class;
     }
 
-    public interface IServiceApi<T> where T : class
+    public interface IServiceApi<out T> where T : class
     {
         T Service { get; }
 

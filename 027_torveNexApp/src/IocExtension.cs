@@ -55,7 +55,7 @@ namespace torveNex.App
 
         public static IStyletIoCBuilder AddServiceApi(this IStyletIoCBuilder builder)
         {
-            builder.Bind<IServiceApi<ILEDAPIService>>().ToInstance(new ServiceApi<ILEDAPIService>("torveNex.LEDService"));
+            builder.Bind<IServiceApi<ILEDAPIService>>().ToInstance(new ServiceApi<ILEDAppAPIService>("torveNex.LEDService"));
             builder.Bind<IServiceApi<ILCDAPIService>>().ToInstance(new ServiceApi<ILCDAPIService>("torveNex.LCDService"));
             builder.Bind<IServiceApi<IMBFanAPIService>>().ToInstance(new ServiceApi<IMBFanAPIService>("torveNex.MBFanService"));
             return builder;

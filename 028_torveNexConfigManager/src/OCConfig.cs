@@ -37,5 +37,14 @@ namespace torveNex.ConfigManager
         /// 风扇速度(百分比)
         /// </summary>
         public List<int> FansLevel { get; set; } = new List<int>();
+
+        // 027 HardwareControl1 版：所有风扇统一设置、超频安全时间与超频状态
+        public bool IsCheckAllFans { get; set; }
+        public FanMode AllFansMode { get; set; }
+        public List<Point> AllFansCurve { get; set; } = new List<Point>();
+        public int AllFanPWM { get; set; }
+        public int OCSafeSecond { get; set; }
+        public int OCState { get; set; }
+        public bool OCFieldTipFlag { get; set; }
     }
 }

@@ -12,7 +12,7 @@ using System.Linq;
 
 namespace torveNex.Lite.Service.LED
 {
-    public partial class LEDAPIService
+    public partial class LEDAPIService : ILEDAppAPIService
     {
         private nordeTiaBaseDevice nordeTiaControlBox = (nordeTiaBaseDevice)LEDFactory.CreateLEDDevice(nordeTiaLEDDeviceType.ControlBox);
         private nordeTiaBaseDevice nordeTiaKeyBoard = (nordeTiaBaseDevice)LEDFactory.CreateLEDDevice(nordeTiaLEDDeviceType.KeyBoard);
@@ -26,6 +26,10 @@ namespace torveNex.Lite.Service.LED
             nordeTiaUSBLED.Init();
         }
 
+        // 027 的新版页面按通道读取显卡、主板、内存设备（旧版的同名调用返回 nordeTia*_Device）
+        nordeTiaLEDDevice[] ILEDAppAPIService.GetiGameGCardSpaceCalc() => nordeTiaGCard.GetDeviceList();
+        nordeTiaLEDDevice[] ILEDAppAPIService.GetiGameMBoardSpaceCalc() => nordeTiaMBoard.GetDeviceList();
+        nordeTiaLEDDevice[] ILEDAppAPIService.GetiGameDRAMSpaceCalc() => nordeTiaDRAM.GetDeviceList();
         public nordeTiaLEDDevice[] GetiGameControlBoxSpaceCalc() => nordeTiaControlBox.GetDeviceList();
         public nordeTiaLEDDevice[] GetiGameKeyBoardSpaceCalc() => nordeTiaKeyBoard.GetDeviceList();
         public nordeTiaLEDDevice[] GetiGameUSBLEDSpaceCalc() => nordeTiaUSBLED.GetDeviceList();
@@ -85,6 +89,69 @@ namespace torveNex.Lite.Service.LED
                     family.Set_DeviceCalc(device, lightingParam);
                 }
             }
+        }
+
+        /// <summary>
+        /// 键盘是否有可由灯效计算器驱动的灯（有灯光通道）
+        /// </summary>
+        public bool Get_KeyBoardLEDState(string id) => Find(nordeTiaKeyBoard, id)?.ChannelCount > 0;
+
+        /// <summary>
+        /// 键盘型号标志（nordeTiaKeyBoard_DeviceFlag），未找到为 0
+        /// </summary>
+        public int Get_KeyBoardFlag(string id) => Find(nordeTiaKeyBoard, id)?.DeviceFlag ?? 0;
+
+        /// <summary>
+        /// 键盘当前硬件模式（nordeTiaKeyBoard_get_current_mode_Command）
+        /// </summary>
+        public int Get_KeyBoardComMode(string id)
+        {
+            var device = Find(nordeTiaKeyBoard, id);
+            return device == null ? 0 : (int)((nordeTiaKeyBoard)nordeTiaKeyBoard).Get_ComMode(device.Value);
+        }
+
+        public void Set_KeyBoardVIA(string id)
+        {
+            logger.Info("设置键盘VIA模式：" + id);
+            var device = Find(nordeTiaKeyBoard, id);
+            if (device != null)
+            {
+                ((nordeTiaKeyBoard)nordeTiaKeyBoard).Set_VIA(device.Value);
+            }
+        }
+
+        /// <summary>
+        /// 控制盒是否处于外接同步
+        /// </summary>
+        public bool nordeTiaControlBox_IsOpenExternal(string id)
+        {
+            var device = Find(nordeTiaControlBox, id);
+            return device != null && ((nordeTiaControlBox)nordeTiaControlBox).nordeTiaControlBox_IsExternal(nordeTiaControlBox.GetDevice_Buffer()[device.Value.DeviceIndex]);
+        }
+
+        /// <summary>
+        /// 控制盒切换为外接同步
+        /// </summary>
+        public void nordeTiaControlBox_Set_CMD(string id)
+        {
+            logger.Info("控制盒外接同步：" + id);
+            var device = Find(nordeTiaControlBox, id);
+            if (device != null)
+            {
+                ((nordeTiaControlBox)nordeTiaControlBox).nordeTiaControlBox_Set_CMD(nordeTiaControlBox.GetDevice_Buffer()[device.Value.DeviceIndex]);
+            }
+        }
+
+        private static nordeTiaLEDDevice? Find(nordeTiaBaseDevice family, string id)
+        {
+            foreach (var device in family.GetDeviceList() ?? new nordeTiaLEDDevice[0])
+            {
+                if (device.DeviceID == id)
+                {
+                    return device;
+                }
+            }
+            return null;
         }
 
         public bool GetMBoardWin11Support() => nordeTiaMBoard.GetDeviceList()?.Any(d => d.Win11Support) == true;

@@ -17,6 +17,16 @@ namespace torveNex.Contracts.LED
         void SetWriteDataTime(evreNia.Contracts.evreNia_DeviceType deviceType, uint _time);
         bool CanRazerConnect();
 
+        // The lighting-calculator calls both LED services (031's and the lite app's) serve
+        evreNia_Result SetLightingEffect(string ID, evreNia.Contracts.LED.nordeTiaEasyCalc_LEDParameter lightingParam);
+        evreNia_Result SetAtmosSyncLightingEffect(evreNia.Contracts.LED.nordeTiaEasyCalc_LEDParameter lightingParam);
+        evreNia_Result SetSpaceCalc(List<evreNia.Contracts.LED.nordeTiaSpaceCalc_LEDDataParameter> LEDDataParameters, evreNia.Contracts.LED.nordeTiaSpaceCalc_LEDParameter SpaceCalcParam);
+        evreNia_Result StopSpaceCalc();
+        void InitLightingEffect();
+        evreNia_Result StartPerformanceMode();
+        evreNia_Result StopPerformanceMode();
+        evreNia_Result LEDBeta(evreNia_DeviceType DeviceType, string Id, int Index, int SelectedIndex);
+
 
 
 

@@ -11,7 +11,8 @@ namespace torveNex.Contracts.OC
         CustomMode = UserDefine,
         DEFAULT = Auto,
         MANUAL = Manual,
-        CURVE = UserDefine
+        CURVE = UserDefine,
+        Custom = UserDefine
     }
     public interface IOCAPIService
     {

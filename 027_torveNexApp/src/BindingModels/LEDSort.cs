@@ -15,6 +15,9 @@ namespace torveNex.App.BindingModels
         Horizontal,
         Vertical,
         Round,
-        Custom
+        Custom,
+        // the space light container's names: a preset lamp takes the row layout, a device its own points
+        LED_LIGHT = Horizontal,
+        DEV_LIGHT = Custom
     }
 }

@@ -115,6 +115,30 @@ namespace torveNex.App.Utils
             return GetSystemInfo("BaseBoardManufacturer");
         }
 
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern bool ShowWindow(IntPtr hWnd, int nCmdShow);
+
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern bool SetForegroundWindow(IntPtr hWnd);
+
+        /// <summary>
+        /// Brings the window of a running program (by process name) to the top; false when the
+        /// program is not running.
+        /// </summary>
+        public static bool TopStoryToRun(string processName)
+        {
+            foreach (var process in Process.GetProcessesByName(processName))
+            {
+                if (process.MainWindowHandle != IntPtr.Zero)
+                {
+                    ShowWindow(process.MainWindowHandle, 9);
+                    SetForegroundWindow(process.MainWindowHandle);
+                }
+                return true;
+            }
+            return false;
+        }
+
         public static string GetSystemProductName()
         {
             return GetSystemInfo("SystemProductName");

@@ -1,13 +1,11 @@
 using evreNia.Notebook.Contracts;
 using torveNex.App.BindingModels;
 using torveNex.App.Common;
-using torveNex.App.Common.Const;
 using torveNex.App.EventMessages;
 using torveNex.App.ViewModels.HardwareControl1.Base;
 using torveNex.App.ViewModels.HardwareControl1.Device.DeviceBase;
 using torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting;
 using torveNex.App.ViewModels.HardwareControl1.Device.LCD;
-using torveNex.Common;
 using torveNex.Web.nordeTiaServer;
 using System;
 using System.Collections.Generic;

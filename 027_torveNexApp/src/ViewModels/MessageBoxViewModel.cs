@@ -27,6 +27,11 @@ namespace torveNex.App.ViewModels
         public static FlowDirection DefaultFlowDirection { get; set; }
         public static TextAlignment DefaultTextAlignment { get; set; }
 
+        /// <summary>
+        /// The box's width when a caller gives one (ShowMessageBoxEx's forWindowSettings), else null.
+        /// </summary>
+        public double? WindowWidth { get; set; }
+
         static MessageBoxViewModel()
         {
             ButtonLabels = new Dictionary<MessageBoxResult, string>

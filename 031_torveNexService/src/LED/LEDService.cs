@@ -37,6 +37,7 @@ namespace torveNex.Service.LED
                 cpuInfo = hardwareMonitor.CPULoadInfoObservable?.Subscribe(LEDAPIService.SetCPULoadInfoObservable);
                 gpuInfo = hardwareMonitor.GPULoadInfosObservable?.Subscribe(LEDAPIService.SetGPULoadInfoObservable);
                 service.RegisterService<ILEDAPIService>(LEDAPIService);
+                service.RegisterService<ILEDAppAPIService>(LEDAPIService);
                 service.Start();
                 logger.Info("开始 LED 服务");
                 isRunning = true;
@@ -52,6 +53,7 @@ namespace torveNex.Service.LED
                 gpuInfo?.Dispose();
                 service.Stop();
                 service.DeregisterService<ILEDAPIService>();
+                service.DeregisterService<ILEDAppAPIService>();
                 LEDAPIService.StopLEDService();
                 LEDAPIService.Uninit();
                 isRunning = false;

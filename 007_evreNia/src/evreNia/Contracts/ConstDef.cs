@@ -58,7 +58,14 @@ namespace evreNia.Contracts
         evreNia_DeviceType_GPU = GraphicsCard,
         evreNia_DeviceType_MotherBoard = MotherBoard,
         evreNia_DeviceType_Memory = DRAM,
-        evreNia_DeviceType_Sata = SSD
+        evreNia_DeviceType_Sata = SSD,
+        // 027 HardwareControl1 版拼写
+        VIDEO_CARD = GraphicsCard,
+        MBoardLED = MotherBoard,
+        KeyboardLED = Keyboard,
+        USBLED = USB,
+        MemoryChip = DRAM,
+        WaterCooler = 0x800,
     }
 
     /// <summary>

@@ -16,6 +16,10 @@ namespace evreNia.Contracts.LED
         KeyBoard,
         USBLED,
 
-        nordeTiaLEDDeviceType_Count
+        nordeTiaLEDDeviceType_Count,
+        // 027 HardwareControl1 版拼写
+        nordeTiaLEDDeviceType_MotherBoard = MBoard,
+        nordeTiaLEDDeviceType_USBLED = USBLED,
+        nordeTiaLEDDeviceType_nordeTiaController = ControlBox,
     }
 }

@@ -25,5 +25,8 @@ namespace evreNia.Contracts.LED
         Pulse,
         Count,
         QiCai = Rainbow,
+        // 027 HardwareControl1 版空间灯效
+        Electric = Count + 1,
+        EnergyCycle,
     }
 }

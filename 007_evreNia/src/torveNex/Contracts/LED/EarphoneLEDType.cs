@@ -12,6 +12,13 @@ namespace torveNex.Contracts.LED
         Static,
         Flicker,
         MagicFlicker,
-        HorizontalRainbow
+        HorizontalRainbow,
+        // 027 HardwareControl1 版耳机灯效名
+        ColorLoop = ColorCycle,
+        Marquee,
+        StepRed,
+        StepGreen,
+        StepBlue,
+        StepYGradient,
     }
 }

@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
+using LightingConfig = torveNex.ConfigManager.Configs.DeviceLightingConfig;
 
 namespace torveNex.App.ViewModels.HardwareControl1.Base
 {

@@ -33,7 +33,6 @@ using torveNex.App;
 using torveNex.Web.nordeTiaServer;
 using torveNex.Utils;
 using Stylet;
-using evreNia.Notebook.Common.Contracts.DeviceModel;
 
 namespace torveNex.App.ViewModels.HardwareControl1.Device
 {

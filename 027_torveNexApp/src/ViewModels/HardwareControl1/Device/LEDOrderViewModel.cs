@@ -8,7 +8,6 @@ using torveNex.App.BindingModels;
 using evreNia.Contracts.LED;
 using torveNex.ConfigManager.Configs;
 using torveNex.App.EventMessages;
-using Language = torveNex.UI.Int.I18N.Language;
 
 using System.Collections.ObjectModel;
 using Castle.Core.Logging;
@@ -66,7 +65,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device
         private DeviceType _deviceType = DeviceType.MotherBoard;
 
         public LEDOrderViewModel(
-            IWindowManager windowManager, IEventAggregator eventAggregator, ILoggerFactory logFactory, IConfigManagerFactory configManagerFactory, torveNex.Contracts.IServiceApi<torveNex.Contracts.LED.ILEDAPIService> ledServiceApi,
+            IWindowManager windowManager, IEventAggregator eventAggregator, ILoggerFactory logFactory, IConfigManagerFactory configManagerFactory, IServiceApi<torveNex.Contracts.LED.ILEDAPIService> ledServiceApi,
             DeviceType deviceType, string id)
         {
             _windowManager = windowManager;

@@ -2,7 +2,6 @@ using Castle.Core.Logging;
 using Hardcodet.Wpf.TaskbarNotification;
 using torveNex.Utils;
 using torveNex.Web.nordeTiaServer;
-using torveNex.XLang;
 using Stylet;
 using System;
 using System.Collections.Generic;

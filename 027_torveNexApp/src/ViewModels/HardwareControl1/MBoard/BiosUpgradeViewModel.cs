@@ -3,7 +3,6 @@ using torveNex.Contracts.Hardware;
 using torveNex.Contracts.Hardware.StaticData;
 using torveNex.Web.nordeTiaServer;
 using torveNex.Web.nordeTiaServer.Dtos;
-using torveNex.XLang;
 using Stylet;
 using System;
 using System.Diagnostics.Eventing.Reader;

@@ -16,7 +16,6 @@ using Castle.Core.Logging;
 using torveNex.App.EventMessages;
 using System.IO;
 using System.Diagnostics;
-using torveNex.Contracts.Settings;
 
 namespace torveNex.App.ViewModels.HardwareControl1.MBoard
 {
@@ -187,7 +186,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.MBoard
         {
             List<DriverInfoModel> addDriverInfoModels = new List<DriverInfoModel>();
             string productName = "";
-            MBoardInfo mBoardInfo = Utils.Utils.GetMBoardInfo();
+            Utils.MBoardInfo mBoardInfo = Utils.Utils.GetMBoardInfo();
             productName = mBoardInfo.Product;
             if (!string.IsNullOrEmpty(mBoardInfo.BaseBoardVersion))
             {

@@ -9,5 +9,6 @@ namespace evreNia.Contracts.Audio.Enum
         Sentry_26 =1,
         DNA=2,
         DNAs=3,
+        HqcTech=4,
     }
 }

@@ -10,6 +10,9 @@ namespace evreNia.Contracts.Audio.Enum
     {
         Unknown = 0,
         USB = 1,
-        Bluetooth = 2
+        Bluetooth = 2,
+        // 027 的拼写：驱动连接即 USB，无线即蓝牙
+        驱动 = USB,
+        Wireless = Bluetooth
     }
 }

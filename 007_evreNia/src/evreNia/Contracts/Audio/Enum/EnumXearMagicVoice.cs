@@ -12,6 +12,11 @@ namespace evreNia.Contracts.Audio.Enum
         Dinosaur = 1,
         Duck = 2,
         Man = 4,
-        Femela = 8
+        Femela = 8,
+        // 027 的拼写：原声即不变声
+        OriginalVoice = UnSupported,
+        MaleMagnetic = Man,
+        FemaleSweet = Femela,
+        Treble = 16
     }
 }

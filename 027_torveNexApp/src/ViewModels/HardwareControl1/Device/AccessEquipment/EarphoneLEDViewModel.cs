@@ -1,5 +1,4 @@
 using torveNex.App.Controls;
-using torveNex.Cd.SpecialControl.LED;
 using torveNex.ConfigManager;
 using torveNex.ConfigManager.Configs;
 using torveNex.Contracts.LED;
@@ -198,7 +197,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.AccessEquipment
                     if (USBHIDDevice.VID == 13635 && USBHIDDevice.PID == 512)
                     {
                         LEDName = "Flicker";
-                        LEDNameTitle = torveNex.App.Properties.Language.Earphone_BS0011;
+                        LEDNameTitle = torveNex.App.Language.Earphone_BS0011;
                         foreach (var item in EffectColors)
                         {
                             if (item.Key == EarphoneLEDType.StepBlue || item.Key == EarphoneLEDType.ColorLoop || item.Key == EarphoneLEDType.StepYGradient)
@@ -214,7 +213,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.AccessEquipment
                     else if (USBHIDDevice.VID == 13635 && USBHIDDevice.PID == 513)
                     {
                         LEDName = "Rainbow";
-                        LEDNameTitle = torveNex.App.Properties.Language.Earphone_BS0025;
+                        LEDNameTitle = torveNex.App.Language.Earphone_BS0025;
                     }
                 }
                 IsInited = true;
@@ -232,12 +231,12 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.AccessEquipment
                 if (USBHIDDevice.VID == 13635 && USBHIDDevice.PID == 512)
                 {
                     LEDName = "Flicker";
-                    LEDNameTitle = torveNex.App.Properties.Language.Earphone_BS0011;
+                    LEDNameTitle = torveNex.App.Language.Earphone_BS0011;
                 }
                 else
                 {
                     LEDName = "Rainbow";
-                    LEDNameTitle = torveNex.App.Properties.Language.Earphone_BS0025;
+                    LEDNameTitle = torveNex.App.Language.Earphone_BS0025;
                 }
             }
         }

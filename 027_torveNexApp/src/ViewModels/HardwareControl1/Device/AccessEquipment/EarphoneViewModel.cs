@@ -35,7 +35,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.AccessEquipment
             // goes through EarphoneLEDViewModel.
             IsSupportLED = false;
             IsGlobalLighting = false;
-            this.DeviceType = DeviceType.Earphone;
+            this.DeviceType = BindingModels.DeviceType.Earphone;
             // A failure while building the child view models is swallowed, leaving them null, but
             // the thumbnail below is still set.
             try

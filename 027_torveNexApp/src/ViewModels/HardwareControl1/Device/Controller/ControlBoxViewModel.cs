@@ -1,7 +1,6 @@
 using Castle.Core.Logging;
 using torveNex.App.BindingModels;
 using torveNex.App.EventMessages;
-using torveNex.App.Properties;
 using torveNex.App.Utils;
 using torveNex.App.ViewModels.HardwareControl1.Base;
 using torveNex.ConfigManager;
@@ -53,7 +52,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.Controller
             Stylet.IEventAggregator eventAggregator,
             evreNia_LEDCalc_LightingDeviceInfo deviceInfo)
         {
-            DeviceType = DeviceType.ControlBox;
+            DeviceType = BindingModels.DeviceType.ControlBox;
             this.eventAggregator = eventAggregator;
             // Subscribing before the try block means the box still receives image messages even if
             // building the child view models throws.

@@ -5,11 +5,9 @@
  * and the lighting panel's device image.
  */
 using Castle.Core.Logging;
-using torveNex.App.BaseClasses;
 using torveNex.App.BindingModels;
 using torveNex.App.EventMessages;
 using torveNex.App.ViewModels.HardwareControl1.Base;
-using torveNex.App.ViewModels.HardwareControl1.Device.LED;
 using torveNex.ConfigManager;
 using torveNex.Contracts.LED;
 using torveNex.Utils;

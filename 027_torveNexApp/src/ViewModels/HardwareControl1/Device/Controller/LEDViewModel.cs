@@ -1,7 +1,6 @@
 using Castle.Core.Logging;
 using torveNex.App.BindingModels;
 using torveNex.App.EventMessages;
-using torveNex.App.Properties;
 using torveNex.App.Utils;
 using torveNex.App.ViewModels.HardwareControl1.Base;
 using torveNex.ConfigManager;

@@ -7,7 +7,6 @@ using torveNex.App.ViewModels.HardwareControl1.Base;
 using torveNex.App.ViewModels.HardwareControl1.Device.Controller;
 using torveNex.App.ViewModels.HardwareControl1.Device.DRAM;
 using torveNex.App.ViewModels.HardwareControl1.Device.GCard;
-using torveNex.App.ViewModels.HardwareControl1.Device.GeneralSetting.FluidPower;
 using torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLight;
 using torveNex.App.ViewModels.HardwareControl1.Device.MBoard;
 using Stylet;
@@ -16,6 +15,9 @@ using System.Windows.Media;
 
 namespace torveNex.App.ViewModels.HardwareControl1.Device.DeviceBase
 {
+    // the newer pages' lighting base, not the older torveNex.App.ViewModels.LightingBase
+    using LightingBase = torveNex.App.ViewModels.HardwareControl1.Base.LightingBase;
+
     /// <summary>
     /// Lighting page for whichever device was last passed to Load. Sliders and pickers bind here,
     /// and each change handler pushes its value into the current LightingBase or, on a graphics

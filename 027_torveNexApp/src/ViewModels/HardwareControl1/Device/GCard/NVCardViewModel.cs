@@ -1,5 +1,4 @@
 using Castle.Core.Logging;
-using evreNia.AMDX3DCC;
 using evreNia.Contracts;
 using evreNia.NVAPI.CSharp;
 using torveNex.App.BindingModels;
@@ -19,8 +18,8 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using evreNia.Contracts.LCD;
-using torveNex.Contracts.Mainboard;
 using torveNex.Web.nordeTiaServer;
+using NVIllumZoneViewModel = torveNex.App.ViewModels.Devices.GCard.NVIllumZoneViewModel;
 
 namespace torveNex.App.ViewModels.HardwareControl1.Device.GCard
 {
@@ -304,7 +303,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GCard
             evreNia_BoardInfoOEM boardInfo = new evreNia_BoardInfoOEM();
             // The board info is filled in here but not read in this code.
             NvCard.GetBoardInfoOEM(ref boardInfo);
-            this.DeviceType = DeviceType.GraphicsCard;
+            this.DeviceType = BindingModels.DeviceType.GraphicsCard;
             DisplayName = NvCard.CardInfo.displayName;
             SourceName = NvCard.CardInfo.displayName;
             

@@ -1,5 +1,4 @@
 using Castle.Core.Logging;
-using evreNia.AMDX3DCC;
 using evreNia.NVAPI.CSharp;
 using Stylet;
 using System;

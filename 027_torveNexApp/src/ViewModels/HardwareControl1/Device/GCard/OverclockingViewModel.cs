@@ -1115,6 +1115,32 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GCard
         /// This runs on a System.Timers thread pool thread, not the UI thread, and raises property
         /// changes from there.
         /// </summary>
+        /// <summary>
+        /// Once a second, a fan left to the card (automatic mode) shows the level the card runs
+        /// it at.
+        /// </summary>
+        private void GetFanTimer_Elapsed(object sender, ElapsedEventArgs e)
+        {
+            try
+            {
+                var fanInfo = NvCard.FanInfoEx1;
+                Execute.OnUIThread(() =>
+                {
+                    for (int i = 0; i < fanInfo.count && i < Fans.Count() && i < FansModes.Length; i++)
+                    {
+                        if (FansModes[i][FanMode.Auto].IsChecked)
+                        {
+                            Fans[i].Value = (int)fanInfo.fanInfo[i].currentLevel;
+                        }
+                    }
+                });
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex.ToString());
+            }
+        }
+
         private void OCSafeTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             OCSecondCount++;

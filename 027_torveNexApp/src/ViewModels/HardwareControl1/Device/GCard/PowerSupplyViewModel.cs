@@ -1,11 +1,6 @@
 using Castle.Core.Logging;
-using evreNia.MBoard.CSharp;
 using torveNex.App.Utils;
 using torveNex.ConfigManager;
-using torveNex.Contracts.Mainboard;
-using torveNex.Hardware.Contracts.Devices;
-using torveNex.Hardware.Implement.Devices;
-using torveNex.Hardware.Implement.Helpers;
 using Stylet;
 
 namespace torveNex.App.ViewModels.HardwareControl1.Device.GCard

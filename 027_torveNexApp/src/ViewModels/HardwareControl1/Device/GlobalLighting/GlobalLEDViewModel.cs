@@ -1,8 +1,6 @@
-using torveNex.App.Extensions;
 using torveNex.App.Utils;
 using torveNex.App.ViewModels.HardwareControl1.Base;
 using torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLight;
-using torveNex.Device;
 using Stylet;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -12,6 +10,9 @@ using torveNex.App.Controls;
 
 namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting
 {
+    // the newer pages' lighting base, not the older torveNex.App.ViewModels.LightingBase
+    using LightingBase = torveNex.App.ViewModels.HardwareControl1.Base.LightingBase;
+
     /// <summary>
     /// 全局光效
     /// </summary>

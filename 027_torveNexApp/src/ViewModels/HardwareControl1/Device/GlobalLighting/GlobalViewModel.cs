@@ -1,10 +1,8 @@
 using Castle.Core.Logging;
 using evreNia.Contracts;
-using evreNia.Contracts.Data;
 using evreNia.Contracts.LED;
 using torveNex.App.BindingModels;
 using torveNex.App.Common;
-using torveNex.App.Messages;
 using torveNex.App.ViewModels.HardwareControl1.Base;
 using torveNex.App.ViewModels.HardwareControl1.Device.Controller;
 using torveNex.App.ViewModels.HardwareControl1.Device.DeviceBase;

@@ -12,7 +12,6 @@ using System.Diagnostics;
 using System.Windows;
 using System.IO;
 using System.Linq;
-using torveNex.Contracts.Keyboard;
 using torveNex.Contracts.LED;
 using torveNex.App.Utils;
 using torveNex.ConfigManager;

@@ -1,13 +1,11 @@
 using Castle.Core.Logging;
 using torveNex.App.BindingModels;
 using torveNex.App.EventMessages;
-using torveNex.App.Extensions;
 using torveNex.App.Utils;
 using torveNex.App.ViewModels.HardwareControl1.Base;
 using torveNex.ConfigManager;
 using torveNex.Contracts.LED;
 using torveNex.DB;
-using torveNex.Device;
 using Stylet;
 using System;
 using System.IO;
@@ -75,7 +73,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.Keyboard
         /// </summary>
         public KeyboardViewModel(Stylet.IWindowManager windowManager, ILoggerFactory logFactory, IConfigManagerFactory configManagerFactory, IServiceApi<ILEDAPIService> ledServiceApi, Stylet.IEventAggregator eventAggregator, ILanguageManager languageManager, evreNia_LEDCalc_LightingDeviceInfo deviceInfo)
         {
-            DeviceType = DeviceType.Keyboard;
+            DeviceType = BindingModels.DeviceType.Keyboard;
             _eventAggregator = eventAggregator;
             eventAggregator.Subscribe(this);
             logger = logFactory.Create(GetType());

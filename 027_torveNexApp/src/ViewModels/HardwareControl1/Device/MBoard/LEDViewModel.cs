@@ -1,12 +1,8 @@
 using Castle.Core.Logging;
 using torveNex.App.ViewModels.HardwareControl1.Base;
-using torveNex.Common;
 using torveNex.ConfigManager;
 using torveNex.ConfigManager.Configs;
 using torveNex.Contracts.LED;
-using torveNex.Models.SystemModels;
-using torveNex.UserConfig;
-using torveNex.Utils.Helper.Language;
 using Stylet;
 using System;
 using System.Windows;

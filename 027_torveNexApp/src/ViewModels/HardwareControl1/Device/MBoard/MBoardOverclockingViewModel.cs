@@ -1,6 +1,5 @@
 using torveNex.App.BindingModels;
 using torveNex.App.ViewModelInterface;
-using torveNex.Utils.Helper;
 using Stylet;
 using System;
 using System.Collections.Generic;

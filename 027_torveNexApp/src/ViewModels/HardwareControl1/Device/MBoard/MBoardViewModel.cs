@@ -85,7 +85,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.MBoard
             // fields set later are still null.
             eventAggregator.Subscribe(this);
             this.logger = logFactory.Create(GetType());
-            this.DeviceType = DeviceType.MotherBoard;
+            this.DeviceType = BindingModels.DeviceType.MotherBoard;
             try
             {
                 // Everything below sits in one try: a failure at any step logs and leaves the
@@ -203,7 +203,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.MBoard
             string path = "/torveNex.Resource;component/Images/Devices/MBoards/Normal.png";
             if (this.LEDViewModel != null)
             {
-                this.Thumbnail = (object)path;
+                this.Thumbnail = path;
                 this.LEDViewModel.DeviceImage = path;
             }
         }
@@ -214,7 +214,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.MBoard
             // current thumbnail.
             if (string.IsNullOrEmpty(message.FileUri) || !File.Exists(message.FileUri))
                 return;
-            this.Thumbnail = (object)message.FileUri;
+            this.Thumbnail = message.FileUri;
             this.LEDViewModel.DeviceImage = message.FileUri;
         }
 

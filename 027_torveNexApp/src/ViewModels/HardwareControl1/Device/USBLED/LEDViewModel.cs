@@ -1,9 +1,7 @@
 using evreNia.Contracts;
 using evreNia.Contracts.LED;
-using torveNex.App.Properties;
 using torveNex.App.Utils;
 using torveNex.App.ViewModels.HardwareControl1.Base;
-using torveNex.App.ViewModels.HardwareControl1.Device.Accent;
 using torveNex.ConfigManager;
 using torveNex.Contracts.LED;
 using Castle.Core.Logging;

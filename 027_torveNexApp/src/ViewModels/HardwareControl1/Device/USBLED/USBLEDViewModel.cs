@@ -2,9 +2,7 @@ using evreNia.Contracts;
 using evreNia.Contracts.LED;
 using torveNex.App.BindingModels;
 using torveNex.App.EventMessages;
-using torveNex.App.Properties;
 using torveNex.App.Utils;
-using torveNex.App.ViewModels.Devices;
 using torveNex.App.ViewModels.HardwareControl1.Base;
 using torveNex.Contracts.LED;
 using torveNex.Web.nordeTiaServer;
@@ -15,7 +13,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows;
-using LanguageHandover = torveNex.App.EventMessages.LanguageHandover;
 
 namespace torveNex.App.ViewModels.HardwareControl1.Device.USBLED
 {
@@ -85,7 +82,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.USBLED
            IiGameServerClient iiGameServerClient,
            evreNia_LEDCalc_LightingDeviceInfo deviceInfo)
         {
-            DeviceType = DeviceType.USBLED;
+            DeviceType = BindingModels.DeviceType.USBLED;
             _eventAggregator = eventAggregator;
             // Subscribing before the try block means the image and language handlers are
             // registered even if building the sub-models throws.

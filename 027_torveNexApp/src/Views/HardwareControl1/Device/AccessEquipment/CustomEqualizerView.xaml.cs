@@ -3,7 +3,6 @@
  */
 using System.Windows;
 using System.Windows.Controls;
-using torveNex.App.ViewModelBase;
 
 namespace torveNex.App.Views.HardwareControl1.Device.AccessEquipment
 {

@@ -1,7 +1,6 @@
 /*
  * Code-behind for the device lighting view. Any mouse button press on the control enables LEDGrid.
  */
-using torveNex.App.ViewModelBase;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

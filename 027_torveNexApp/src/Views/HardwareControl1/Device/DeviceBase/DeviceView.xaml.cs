@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using torveNex.App.ViewModelBase;
 
 namespace torveNex.App.Views.HardwareControl1.Device.DeviceBase
 {

@@ -5,16 +5,11 @@
  */
 using System;
 using System.Windows.Input;
-using torveNex.App.ViewModelBase;
 using torveNex.App.ViewModelInterface;
-using torveNex.App.Resources.Language;
 using System.Windows;
 using System.Windows.Controls;
-using torveNex.App.Stylet.Tool;
 using System.Windows.Threading;
 using Action = System.Action;
-using torveNex.Utils.Helper;
-using torveNex.App.ViewModelLocator;
 
 namespace torveNex.App.Views.HardwareControl1.Device.GCard
 {

@@ -1,4 +1,3 @@
-using torveNex.App.MessageBox;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;

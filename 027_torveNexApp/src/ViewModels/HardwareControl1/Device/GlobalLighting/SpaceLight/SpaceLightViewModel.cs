@@ -12,11 +12,8 @@ using Castle.Core.Logging;
 using evreNia.Contracts.LED;
 using torveNex.App.BindingModels;
 using torveNex.App.Common;
-using torveNex.App.Common.Controls;
 using torveNex.App.Controls;
 using torveNex.App.EventMessages;
-using torveNex.App.Helpers;
-using torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.KeyboardEditing;
 using torveNex.ConfigManager;
 using torveNex.Contracts.LED;
 using Stylet;
@@ -24,11 +21,8 @@ using Color = System.Windows.Media.Color;
 using Execute = Stylet.Execute;
 using GlobalLightingConfig = torveNex.ConfigManager.GlobalLightingConfig;
 using nordeTiaSpaceCalc_LEDParameter = evreNia.Contracts.LED.nordeTiaSpaceCalc_LEDParameter;
-using LEDParameter = evreNia.Contracts.LED.LEDParameter;
-using Point = evreNia.Contracts.LED.Point;
 using RGB = evreNia.Contracts.LED.RGB;
 using ColorMine.ColorSpaces;
-using torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.LightEffectView;
 using torveNex.ConfigManager.Configs;
 
 namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLight

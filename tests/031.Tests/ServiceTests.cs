@@ -78,6 +78,16 @@ namespace Tests.Part031
         }
 
         [Fact]
+        public void App_led_calls_reach_the_board_channels_on_the_same_pipe()
+        {
+            // The app's LED handle is a proxy of the wider interface; its own calls go to the same service.
+            ILEDAPIService led = Service.Api<ILEDAppAPIService>("torveNex.LEDService");
+            var board = ((ILEDAppAPIService)led).GetLEDDeviceChannel(evreNia.Contracts.evreNia_DeviceType.MotherBoard).Single();
+            Assert.Equal(6, board.ChannelInfos.Count);
+            Assert.Equal(0, ((ILEDAppAPIService)led).Get_KeyBoardFlag(board.Id));
+        }
+
+        [Fact]
         public void Lcd_api_reports_the_panel_and_its_pipe_drives_it()
         {
             Assert.Equal(LCD_IC_VERSION.LCD1, Service.Api<ILCDAPIService>("torveNex.LCDService").GetLCDInfos()["1"].LCD_IC_VERSION);

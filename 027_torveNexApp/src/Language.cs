@@ -234,5 +234,18 @@ namespace torveNex.App
         public static string RGBCorrection_BS0010 { get; private set; } = "通道";
         public static string RGBCorrection_BS0011 { get; private set; } = "的校正值应在范围内";
         public static string SNCodeRecord_BS0007 { get; private set; } = "耳机";
+        public static string SpaceLight_BS0028 { get; private set; } = "空间色彩";
+        public static string SpaceLight_BS0029 { get; private set; } = "呼吸";
+        public static string SpaceLight_BS0030 { get; private set; } = "色彩循环";
+        public static string SpaceLight_BS0031 { get; private set; } = "彩虹";
+        public static string SpaceLight_BS0032 { get; private set; } = "音乐律动 1";
+        public static string SpaceLight_BS0033 { get; private set; } = "音乐律动 2";
+        public static string SpaceLight_BS0057 { get; private set; } = "音乐律动 3";
+        public static string SpaceLight_BS0058 { get; private set; } = "音乐律动 4";
+        public static string SpaceLight_BS0050 { get; private set; } = "海洋";
+        public static string SpaceLight_BS0059 { get; private set; } = "极光";
+        public static string SpaceLight_BS0060 { get; private set; } = "流星";
+        public static string SpaceLight_BS0061 { get; private set; } = "能量";
+        public static string SpaceLight_BS0062 { get; private set; } = "火焰";
     }
 }

@@ -243,6 +243,23 @@ namespace torveNex.App.Controls
             return this.Spacing * this.StartRow + Y;
         }
         /// <summary>
+        /// Snaps a moved cell onto the grid: its translated position becomes the nearest whole
+        /// column and row (a half rounds down, as the container rounds its frame), the offset is
+        /// cleared, and the new start reaches PropertyChanged listeners.
+        /// </summary>
+        public void PositionCalibration()
+        {
+            var col = Math.Ceiling((this.Spacing * this.StartCol + this.TranslationX) / this.Spacing - 0.5);
+            var row = Math.Ceiling((this.Spacing * this.StartRow + this.TranslationY) / this.Spacing - 0.5);
+            this.TranslationX = 0;
+            this.TranslationY = 0;
+            this.StartCol = col;
+            this.StartRow = row;
+            Canvas.SetLeft(Element, this.Spacing * this.StartCol);
+            Canvas.SetTop(Element, this.Spacing * this.StartRow);
+            Rect = new Rect(this.Spacing * this.StartCol, this.Spacing * this.StartRow, this.Spacing * this.Col, this.Spacing * this.Row);
+        }
+        /// <summary>
         /// Records an offset without moving the element.
         /// </summary>
         public void TranslationRect(double X, double Y)

@@ -29,5 +29,10 @@ namespace torveNex.App
         OSDViewModel CreateOSDViewModel();
 
         OSDSettingViewModel CreateOSDSettingViewModel();
+
+        // Hardware screens (other versions' device pages)
+        ViewModels.HardwareControl1.Device.AccessEquipment.Sentry_26ViewModel CreateSentry_26ViewModel();
+
+        ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLight.SpaceLightViewModel CreateSpaceLightViewModel();
     }
 }

@@ -52,6 +52,7 @@ namespace evreNia.NVAPI.CSharp
         MMO,
         SHOOTING_GAME,
         BATTLE_GAME,
+        NVAPI_CardMainType_Notebook,
     };
 
     //板卡类型

@@ -139,6 +139,25 @@ namespace torveNex.App.Utils
             return false;
         }
 
+        /// <summary>
+        /// Starts the immersive lighting monitor (the game-screen colour effect), unless it runs.
+        /// </summary>
+        public static void OpenMonitorProcess()
+        {
+            if (Process.GetProcessesByName("evreNia.LED.Immersive").Length == 0)
+            {
+                Process.Start(Directory.GetCurrentDirectory() + @"\evreNia\evreNia.LED.Immersive.exe");
+            }
+        }
+
+        public static void CloseMonitorProcess()
+        {
+            foreach (var process in Process.GetProcessesByName("evreNia.LED.Immersive"))
+            {
+                process.Kill();
+            }
+        }
+
         public static string GetSystemProductName()
         {
             return GetSystemInfo("SystemProductName");

@@ -18,6 +18,7 @@ using torveNex.Contracts.LCD;
 using evreNia.Contracts.LCD;
 using torveNex.App.ViewModels.HardwareControl1.Device;
 using torveNex.App.Views;
+using DeviceType = torveNex.App.BindingModels.DeviceType;
 
 namespace torveNex.App.ViewModels
 {
@@ -78,7 +79,7 @@ namespace torveNex.App.ViewModels
             GlobalViewModel.Load(_viewModelFactory, DeviceDetector);
 
             // DeviceContainer is built last because it takes the finished GlobalViewModel.
-            DeviceContainer = new DeviceViewModel(eventAggregator, _viewModelFactory, nordeTiaServerClient,GlobalViewModel, GlobalLightingViewModel, languageManager);
+            DeviceContainer = new HardwareControl1.Device.DeviceBase.DeviceViewModel(eventAggregator, _viewModelFactory, nordeTiaServerClient,GlobalViewModel, GlobalLightingViewModel, languageManager);
         }
 
         private Screen _Screen;
@@ -136,8 +137,8 @@ namespace torveNex.App.ViewModels
             }
         }
 
-        DeviceViewModel _DeviceContainer;
-        public DeviceViewModel DeviceContainer
+        HardwareControl1.Device.DeviceBase.DeviceViewModel _DeviceContainer;
+        public HardwareControl1.Device.DeviceBase.DeviceViewModel DeviceContainer
         {
             get { return _DeviceContainer; }
             set

@@ -66,6 +66,12 @@ namespace evreNia.Contracts
         USBLED = USB,
         MemoryChip = DRAM,
         WaterCooler = 0x800,
+        evreNia_DeviceType_GCard = GraphicsCard,
+        evreNia_DeviceType_MBoard = MotherBoard,
+        evreNia_DeviceType_DRAM = DRAM,
+        evreNia_DeviceType_Keyboard = Keyboard,
+        evreNia_DeviceType_Controller = ControlBox,
+        evreNia_DeviceType_USBLED = USB,
     }
 
     /// <summary>

@@ -36,6 +36,17 @@ namespace evreNia.Contracts.LCD
         // 027 设备页按控制芯片的拼写
         NVAPI_LCD_MCU_RAA490204 = LCD1,
         NVAPI_LCD_MCU_RAA490270 = LCD2,
-        NVAPI_LCD_MCU_RAA490604_NG = LCD3
+        NVAPI_LCD_MCU_RAA490604_NG = LCD3,
+        // 027 HardwareControl1: the panels by controller chip (card LCDs) and by model
+        GC9305 = LCD1,
+        GC9307 = LCD2,
+        GC9503 = LCD3,
+        LCD_IC_VERSION_8800 = LCD1,
+        LCD_IC_VERSION_8836 = LCD2,
+        LCD_IC_VERSION_8838 = LCD3,
+        LCD_IC_VERSION_8833 = LCD4,
+        LCD_IC_VERSION_X79 = LCD5A,
+        LCD_IC_VERSION_X98 = LCD5B,
+        LCD_IC_VERSION_Mbard1 = LCDMboard1
     }
 }

@@ -33,6 +33,7 @@ using torveNex.App;
 using torveNex.Web.nordeTiaServer;
 using torveNex.Utils;
 using Stylet;
+using DeviceType = torveNex.App.BindingModels.DeviceType;
 
 namespace torveNex.App.ViewModels.HardwareControl1.Device
 {

@@ -20,6 +20,9 @@ using System.Windows;
 
 namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting
 {
+    // the newer device page, not the older torveNex.App.ViewModels.DeviceViewModel
+    using DeviceViewModel = torveNex.App.ViewModels.HardwareControl1.Device.DeviceBase.DeviceViewModel;
+
     /// <summary>
     /// Screen that holds the global lighting controls: light on/off, performance mode, the list of
     /// lighting devices and the per-device LED panel. Light and performance settings persist

@@ -3,10 +3,13 @@
  * 127.0.0.1 answering with the same envelopes. UpdateInfo returns the update result;
  * cryptography@1, computer@1 and Daily@1 use RESTfulResult {Succeeded, Data} and the RSA/AES
  * envelope; every other route answers ResponseInfo {Code, Success, Message, Data}.
- * Sign-in is a plain stand-in (the SMS code is kept in SmsCodes instead of being sent); billing
- * always answers unpaid. Other GET routes return what Store holds for them (filtered by the query
- * fields the items carry, paged by page/size); other POST bodies are added to Store.
- * Run: mono WebServer.exe [port], then point WebConfig.BaseUrl at http://127.0.0.1:port/.
+ * Sign-in is a plain stand-in: SMS and e-mail codes are printed on the console instead of being
+ * sent, and e-mail passwords are kept as the client sends them; billing always answers unpaid.
+ * Other GET routes return what Store holds for them (filtered by the query fields the items carry,
+ * paged by page/size); other POST bodies are added to Store. A route it does not hold answers 404.
+ * Run: mono WebServer.exe [port], then point WebConfig.BaseUrl at http://127.0.0.1:port/. Run so,
+ * it loads versions.json (latest version per app id) and store.json (the other routes the client
+ * calls, with what they hold at start) from its folder.
  */
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -32,7 +35,10 @@ namespace WebServer
         public Dictionary<string, JToken> Store = new Dictionary<string, JToken>();
         public List<JObject> Computers = new List<JObject>();
         public List<string> Dailies = new List<string>();
-        public Dictionary<string, string> SmsCodes = new Dictionary<string, string>();
+        /// <summary>Codes sent, by phone number or e-mail address</summary>
+        public Dictionary<string, string> Codes = new Dictionary<string, string>();
+        /// <summary>Passwords, by e-mail address</summary>
+        public Dictionary<string, string> Passwords = new Dictionary<string, string>();
         public Dictionary<string, JObject> Users = new Dictionary<string, JObject>();
 
         public string Url { get; }
@@ -78,8 +84,7 @@ namespace WebServer
                 case "UpdateInfo":
                     if (!Versions.TryGetValue(query["appId"] ?? "", out var latest))
                     {
-                        status = 404;
-                        reply = "unknown app";
+                        reply = new { Code = 1, Message = "unknown app", HaseNewVersion = false, CanUpdate = false };
                         break;
                     }
                     bool newer = new Version(latest) > new Version(query["curVersion"]);
@@ -108,18 +113,40 @@ namespace WebServer
                     reply = new { Succeeded = true, StatusCode = 200, Data = Aes(true, data, key, iv) };
                     break;
                 case "user@1/sms":
-                    SmsCodes[(string)body["phone"]] = new Random().Next(100000, 1000000).ToString();
+                case "user@1/email-code":
+                    string to = Field(body, "phone") ?? Field(body, "email");
+                    Codes[to] = new Random().Next(100000, 1000000).ToString();
+                    Console.WriteLine("code " + Codes[to] + " sent to " + to);
                     reply = Result(null);
                     break;
                 case "user@1/phone-login":
-                    if (!SmsCodes.TryGetValue((string)body["phone"], out var code) || code != (string)body["code"])
+                    reply = !CodeSent(Field(body, "phone"), Field(body, "code")) ? Result(null, 10010, "verification code error")
+                        : SignIn(new JObject { ["Phone"] = Field(body, "phone"), ["NickName"] = Field(body, "phone"), ["LoginWay"] = "手机" });
+                    break;
+                case "user@1/email-login":
+                case "user@1/email-reset-password":
+                    // Sign-in (LoginType 1) checks the password; registering (LoginType 2) and
+                    // resetting check the code sent and keep the new password.
+                    string email = Field(body, "email"), password = Field(body, "password");
+                    bool known = Passwords.TryGetValue(email ?? "", out var kept);
+                    if (route.EndsWith("login") && Field(body, "loginType") == "1")
                     {
-                        reply = Result(null, 10002, "verification code error");
-                        break;
+                        reply = !known || kept != password ? Result(null, 10022, "wrong e-mail or password")
+                            : SignIn(new JObject { ["UserAccount"] = email, ["NickName"] = email, ["LoginWay"] = "邮箱" });
                     }
-                    token = Guid.NewGuid().ToString("N");
-                    Users[token] = new JObject { ["UserId"] = Guid.NewGuid().ToString(), ["Phone"] = body["phone"], ["NickName"] = body["phone"], ["Token"] = token, ["LoginWay"] = "手机", ["UserLevel"] = 1 };
-                    reply = Result(Users[token]);
+                    else if (!CodeSent(email, Field(body, "code")))
+                    {
+                        reply = Result(null, 10010, "verification code error");
+                    }
+                    else if (route.EndsWith("login") == known)
+                    {
+                        reply = known ? Result(null, 10021, "e-mail already registered") : Result(null, 10022, "e-mail not registered");
+                    }
+                    else
+                    {
+                        Passwords[email] = password;
+                        reply = route.EndsWith("login") ? SignIn(new JObject { ["UserAccount"] = email, ["NickName"] = email, ["LoginWay"] = "邮箱" }) : Result(null);
+                    }
                     break;
                 case "user@1/info":
                     reply = Users.TryGetValue(token, out var user) ? Result(user) : Result(null, 10006, "not logged in");
@@ -132,8 +159,12 @@ namespace WebServer
                     reply = Result(null, 1, "unpaid");
                     break;
                 default:
-                    Store.TryGetValue(route, out var held);
-                    if (request.HttpMethod == "POST")
+                    if (!Store.TryGetValue(route, out var held))
+                    {
+                        status = 404;
+                        reply = Result(null, 404, "unknown route " + route);
+                    }
+                    else if (request.HttpMethod == "POST")
                     {
                         var list = held as JArray ?? new JArray();
                         list.Add(body);
@@ -165,6 +196,26 @@ namespace WebServer
             context.Response.Close();
         }
 
+        private static string Field(JObject body, string name)
+        {
+            return (string)body.GetValue(name, StringComparison.OrdinalIgnoreCase);
+        }
+
+        private bool CodeSent(string to, string code)
+        {
+            return to != null && Codes.TryGetValue(to, out var sent) && sent == code;
+        }
+
+        private object SignIn(JObject user)
+        {
+            string token = Guid.NewGuid().ToString("N");
+            user["UserId"] = Guid.NewGuid().ToString();
+            user["Token"] = token;
+            user["UserLevel"] = 1;
+            Users[token] = user;
+            return Result(user);
+        }
+
         private static object Result(object data, int code = 0, string message = "")
         {
             return new { Code = code, Success = code == 0, Message = message, Data = data };
@@ -190,6 +241,9 @@ namespace WebServer
         {
             using (var server = new StandInServer(args.Length > 0 ? int.Parse(args[0]) : 0))
             {
+                string dir = AppDomain.CurrentDomain.BaseDirectory;
+                server.Versions = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(Path.Combine(dir, "versions.json")));
+                server.Store = JsonConvert.DeserializeObject<Dictionary<string, JToken>>(File.ReadAllText(Path.Combine(dir, "store.json")));
                 Console.WriteLine("Listening on " + server.Url + " (Enter ends)");
                 Console.ReadLine();
             }

@@ -11,6 +11,8 @@ using evreNia.Contracts;
 using evreNia.Contracts.LCD;
 using evreNia.Contracts.MBFan;
 using evreNia.LCD.CSharp;
+using Newtonsoft.Json.Linq;
+using torveNex.ConfigManager;
 using torveNex.Contracts.Hardware;
 using torveNex.Contracts.LCD;
 using torveNex.Contracts.LED;
@@ -37,13 +39,8 @@ namespace Tests.Part031
         {
             var dir = Path.Combine(Path.GetTempPath(), "svc031");
             Directory.CreateDirectory(dir);
-            string P(string entry, string desc) => $"<Property><Entry>{entry}</Entry><Description>{desc}</Description></Property>";
-            string Node(string name, string body) => $"<SubNode><NodeName>{name}</NodeName>{body}</SubNode>";
-            File.WriteAllText(Path.Combine(dir, "report.xml"), "<HWINFO><COMPUTER><SubNodes><CPU>" + Node("CPU", "") + "</CPU><MOBO>" + Node("SMBIOS DMI",
-                Node("System Enclosure", P("Case Type", "Desktop")) + Node("Mainboard", P("Mainboard Manufacturer", "Colorful Technology") + P("Mainboard Name", "CVN B550M GAMING FROZEN V15") + P("Mainboard Version", "V15")))
-                + "</MOBO><MEMORY/><VIDEO><SubNode/></VIDEO><DRIVES><SubNode/></DRIVES><MONITOR/></SubNodes></COMPUTER></HWINFO>");
-            File.WriteAllText(Path.Combine(dir, "sensors.json"), "[{\"Name\":\"board\"}]");
-            foreach (var (name, value) in new[] { ("HWINFO_STANDIN_DIR", dir), ("MONO_REGISTRY_PATH", dir), ("LCD_STANDIN_VERSION", "1"),
+            // The sample report and readings of stubs/evreNia.HWiNFO, copied beside the tests.
+            foreach (var (name, value) in new[] { ("HWINFO_STANDIN_DIR", AppDomain.CurrentDomain.BaseDirectory), ("MONO_REGISTRY_PATH", dir), ("LCD_STANDIN_VERSION", "1"),
                 ("NORDETIA_DEVICES", "MBoard=1x6x10,DRAM=2x1x8"), ("TORVENEX_MULTICAST_IF", "127.0.0.1") })
                 Environment.SetEnvironmentVariable(name, value);
             File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + @"CCData\Configs\MBFanConfing.json", "{\"ReConfig20231101\":true,\"UseAppFanControl\":true}");
@@ -89,16 +86,35 @@ namespace Tests.Part031
         }
 
         [Fact]
-        public void Board_fan_takes_a_curve_then_a_fixed_speed()
+        public void Board_fans_take_the_saved_mode_by_header_on_reload_while_the_app_controls_them()
         {
             var fan = Service.Api<IMBFanAPIService>("torveNex.MBFanService");
             Assert.True(fan.GetLoadable());
-            string name = fan.GetFan().First().Name;
-            var curve = new List<Point> { new Point(30, 20), new Point(50, 40), new Point(70, 70), new Point(85, 100) };
-            fan.SetSMARTFan(name, curve);
-            Assert.Equal(curve, fan.GetSMARTFanPointList(name));
-            fan.SetFanSpeed(name, 128);
-            Assert.Equal(new Point(47, 50), fan.GetSMARTFanPointCurrent(name));
+            string path = AppDomain.CurrentDomain.BaseDirectory + @"CCData\Configs\MBFanConfing.json";
+            string saved = File.ReadAllText(path);
+            void Save(int mode, bool appControl)
+            {
+                var config = JObject.Parse(saved);
+                config["AllFanMode"] = mode;
+                config["UseAppFanControl"] = appControl;
+                File.WriteAllText(path, config.ToString());
+                fan.ReloadConfig();
+            }
+            var presets = new MBFanConfing();
+            try
+            {
+                Save(0, true);
+                Assert.Equal(presets.PresetData[MBFanMode.Mute], fan.GetSMARTFanPointList(SuperIO_NCT6793D.CPUFan));
+                Assert.Equal(presets.PresetAIOData[MBFanMode.Mute], fan.GetSMARTFanPointList(SuperIO_NCT6793D.AUXFan0));
+                Save(2, false);
+                fan.SetSMARTFan(SuperIO_NCT6793D.CPUFan, presets.PresetData[MBFanMode.FullLoad]);
+                Assert.Equal(presets.PresetData[MBFanMode.Mute], fan.GetSMARTFanPointList(SuperIO_NCT6793D.CPUFan));
+            }
+            finally
+            {
+                File.WriteAllText(path, saved);
+                fan.ReloadConfig();
+            }
         }
 
         static bool GpuFanReaches(int temp, uint level)

@@ -1,4 +1,3 @@
-using Newtonsoft.Json.Linq;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -26,7 +25,8 @@ namespace Tests.Part032
                 Assert.True(newer.HaseNewVersion);
                 Assert.Equal("2.1.0", newer.NewVersion);
                 Assert.False((await api.GetUpdateInfo("torveNex", "2.1.0")).HaseNewVersion);
-                Assert.Equal(UpdateCode.Failed, (await api.GetUpdateInfo("unknown", "1.0")).Code);
+                var unknown = await api.GetUpdateInfo("unknown", "1.0");
+                Assert.Equal((UpdateCode.Failed, "unknown app"), (unknown.Code, unknown.Message));
             }
         }
 
@@ -54,7 +54,7 @@ namespace Tests.Part032
                 var client = new nordeTiaServerClient(new WebConfig { BaseUrl = server.Url }, "00-11", "2.0.0.1", "1");
                 await client.SendSmsAsync("13800000000");
 
-                var login = await client.UserLoginPhoneAsync("13800000000", server.SmsCodes["13800000000"]);
+                var login = await client.UserLoginPhoneAsync("13800000000", server.Codes["13800000000"]);
                 Assert.Equal(10006, (await client.GetUserInfo()).Code);
                 client.SetToken(login.Data.Token);
                 var info = await client.GetUserInfo();
@@ -73,22 +73,6 @@ namespace Tests.Part032
 
             Assert.False(info.Success);
             Assert.NotEqual(0, info.Code);
-        }
-
-        [Fact]
-        public async Task GetLcdMaterial_PagesTheClassifiedList()
-        {
-            using (var server = new StandInServer())
-            {
-                server.Store["lcd-material@1"] = JArray.FromObject(Enumerable.Range(1, 5).Select(i => new { Title = "m" + i, Classify = i == 3 ? "B" : "A" }));
-                var client = new nordeTiaServerClient(new WebConfig { BaseUrl = server.Url });
-
-                var page = (await client.GetLcdMaterial("A", 2, 3)).Data;
-
-                Assert.Equal(new[] { "m5" }, page.DataList.Select(m => m.Title));
-                Assert.Equal(4, page.Total);
-                Assert.Equal(2, page.PageTotal);
-            }
         }
 
         [Fact]

@@ -8,7 +8,7 @@ namespace torveNex
     public static class Log
     {
         /// <summary>
-        /// The logger is named after the executing assembly, so the app and the service can be told
+        /// The logger is named after the entry assembly, so the app and the service can be told
         /// apart by name in a shared layout.
         /// </summary>
         public static readonly Logger Logger = LogManager.GetLogger(Assembly.GetEntryAssembly().GetName().Name);

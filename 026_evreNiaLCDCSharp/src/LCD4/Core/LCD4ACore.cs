@@ -1204,8 +1204,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
                 {
                     // IsUploading is set inside the try so the finally always clears it, even
                     // after an early return or an exception. While it is set, the display and
-                    // query methods return without sending anything, so it is set after the
-                    // space query.
+                    // query methods return without sending anything.
                     LCD4ACoreType.LCD4ASDSpace sdspace;
 
                     var gsdspaceResult = LCD4A_GetSDSpace(out sdspace);

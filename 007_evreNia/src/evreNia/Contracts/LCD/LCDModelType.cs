@@ -31,7 +31,8 @@ namespace evreNia.Contracts.LCD
 
         // 033 版拼写（同标题的模式）
         UserDefined = Custom,
-        NULLPIC = Custom,
+        // the empty slot, which 027's LCD4 page marks None
+        NULLPIC = None,
         SINGLEPIC = CPU,
         VulcanAnimationGPU = GPU,
         VulacnOP = Vulcan,

@@ -65,8 +65,6 @@ namespace evreNia.Contracts.LED
 
         protected override void Device_SetFPS(int FPS)
         {
-            // Calls the Get_FPS import with the frame rate as its argument; Set_FPS is declared
-            // but not used here.
             nordeTiaDRAM_API.nordeTiaDRAM_Set_FPS(FPS);
         }
 

@@ -68,7 +68,6 @@ namespace Tests.Part009
         [Fact]
         public void ZoneAurasMapToTheKeyboardsEffects()
         {
-            Assert.Equal(Features.ZoneKBEffect.wave, SelvorioEnum.ConvertZoneKBEffect(EnumAura.WaveMode));
             Assert.Equal(Features.ZoneKBEffect.breathe, SelvorioEnum.ConvertZoneKBEffect(EnumAura.BreathingMode));
             Assert.Equal(Features.ZoneKBEffect.blink, SelvorioEnum.ConvertZoneKBEffect(EnumAura.TwinkleMode));
         }

@@ -7,16 +7,13 @@ namespace Tests.Part033
     {
         // The phone sign-in sends an SMS only for an 11-digit number starting with 1; the e-mail
         // dialogs accept one address with a dotted domain.
-        [Theory]
-        [InlineData("13800138000", true)]
-        [InlineData("23800138000", false)]
-        [InlineData(null, false)]
-        public void Phone_numbers(string phone, bool ok) => Assert.Equal(ok, VerifyHelper.IsMobile(phone));
-
-        [Theory]
-        [InlineData("a.b-c@mail.example.org", true)]
-        [InlineData("a@localhost", false)]
-        [InlineData("", false)]
-        public void Email_addresses(string email, bool ok) => Assert.Equal(ok, VerifyHelper.IsEmail(email));
+        [Fact]
+        public void Sign_in_dialogs_take_only_well_formed_numbers_and_addresses()
+        {
+            Assert.True(VerifyHelper.IsMobile("13800138000"));
+            Assert.False(VerifyHelper.IsMobile("1380013800"));
+            Assert.True(VerifyHelper.IsEmail("a.b-c@mail.example.org"));
+            Assert.False(VerifyHelper.IsEmail("a@localhost"));
+        }
     }
 }

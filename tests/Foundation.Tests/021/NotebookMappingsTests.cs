@@ -17,12 +17,12 @@ namespace Tests.Part021
         }
 
         [Fact]
-        public void DeviceNameAndUiStringsComeFromTheEmbeddedResources()
+        public void PcNameGivesItsModelKeyAndOnlyPAndGSeriesNamesTheirBackground()
         {
-            Assert.True(NotebookMappings.GetNotebookDesktopInfoByPCName("Vendor S1 Pro", out var res, out var device));
-            Assert.Equal(NotebookMappings.S1_PRO, res);
-            Assert.False(string.IsNullOrEmpty(device));
-            Assert.NotEqual("FanControl", NotebookResources.FanControl);
+            Assert.True(NotebookMappings.GetNotebookDesktopInfoByPCName("P16 Pro IXA1", out var res, out _, out var background));
+            Assert.Equal((NotebookMappings.P16_Pro_IXA1, "YinXing"), (res, background));
+            Assert.True(NotebookMappings.GetNotebookDesktopInfoByPCName("Vendor S1 Pro", out res, out _, out background));
+            Assert.Equal((NotebookMappings.S1_PRO, ""), (res, background));
             Assert.Equal("NoSuchKey", NotebookResources.GetString("NoSuchKey"));
         }
     }

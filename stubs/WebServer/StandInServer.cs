@@ -7,9 +7,9 @@
  * sent, and e-mail passwords are kept as the client sends them; billing always answers unpaid.
  * Other GET routes return what Store holds for them (filtered by the query fields the items carry,
  * paged by page/size); other POST bodies are added to Store. A route it does not hold answers 404.
- * Run: mono WebServer.exe [port], then point WebConfig.BaseUrl at http://127.0.0.1:port/. Run so,
- * it loads versions.json (latest version per app id) and store.json (the other routes the client
- * calls, with what they hold at start) from its folder.
+ * It starts from versions.json (latest version per app id) and store.json (the other routes the
+ * clients in 032 and 020 call, with what they hold at start) in its folder.
+ * Run: mono WebServer.exe [port], then point WebConfig.BaseUrl at http://127.0.0.1:port/.
  */
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -30,9 +30,9 @@ namespace WebServer
         private readonly RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(2048);
 
         /// <summary>Latest version per app id, for UpdateInfo</summary>
-        public Dictionary<string, string> Versions = new Dictionary<string, string>();
+        public Dictionary<string, string> Versions;
         /// <summary>What other routes hold: GET returns it, POST adds its body</summary>
-        public Dictionary<string, JToken> Store = new Dictionary<string, JToken>();
+        public Dictionary<string, JToken> Store;
         public List<JObject> Computers = new List<JObject>();
         public List<string> Dailies = new List<string>();
         /// <summary>Codes sent, by phone number or e-mail address</summary>
@@ -52,6 +52,9 @@ namespace WebServer
                 port = ((IPEndPoint)probe.LocalEndpoint).Port;
                 probe.Stop();
             }
+            string dir = Path.GetDirectoryName(typeof(StandInServer).Assembly.Location);
+            Versions = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(Path.Combine(dir, "versions.json")));
+            Store = JsonConvert.DeserializeObject<Dictionary<string, JToken>>(File.ReadAllText(Path.Combine(dir, "store.json")));
             Url = "http://127.0.0.1:" + port + "/";
             listener.Prefixes.Add(Url);
             listener.Start();
@@ -241,9 +244,6 @@ namespace WebServer
         {
             using (var server = new StandInServer(args.Length > 0 ? int.Parse(args[0]) : 0))
             {
-                string dir = AppDomain.CurrentDomain.BaseDirectory;
-                server.Versions = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(Path.Combine(dir, "versions.json")));
-                server.Store = JsonConvert.DeserializeObject<Dictionary<string, JToken>>(File.ReadAllText(Path.Combine(dir, "store.json")));
                 Console.WriteLine("Listening on " + server.Url + " (Enter ends)");
                 Console.ReadLine();
             }

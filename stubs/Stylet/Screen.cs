@@ -30,7 +30,10 @@ namespace Stylet
 
         public string DisplayName { get => displayName; set => SetAndNotify(ref displayName, value); }
 
-        public UIElement View { get; private set; }
+        /// <summary>Kept as object so that a screen loads without WPF's assemblies (as under Mono).</summary>
+        private object view;
+
+        public UIElement View { get => (UIElement)view; private set => view = value; }
 
         public bool IsActive { get => isActive; private set => SetAndNotify(ref isActive, value); }
 

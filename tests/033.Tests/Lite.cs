@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using System.Threading;
+using Castle.Core.Logging;
+using Castle.DynamicProxy;
+using dravoLia.Lite;
+using torveNex.ConfigManager;
+
+namespace Tests.Part033
+{
+    /// <summary>What the tests of 033's pages share: configs in a folder of their own, a wait, and the view model factory.</summary>
+    static class Lite
+    {
+        public static readonly ILoggerFactory Log = new NullLogFactory();
+
+        static readonly string Dir = Path.Combine(Path.GetTempPath(), "033tests-" + Guid.NewGuid());
+
+        public static IConfigManager<T> Config<T>() where T : IConfig, new() => new ConfigManagerFactory(Log).CreateConfigManager<T>(Path.Combine(Dir, typeof(T).Name + ".json"));
+
+        public static bool Until(Func<bool> done)
+        {
+            for (int i = 0; i < 50; i++, Thread.Sleep(100))
+                if (done()) return true;
+            return false;
+        }
+
+        /// <summary>A factory that answers the given creator's view models by their type and null for the others.</summary>
+        public static IViewModelFactory Factory(Func<Type, object> create) => new ProxyGenerator().CreateInterfaceProxyWithoutTarget<IViewModelFactory>(new Creator { Create = create });
+
+        class Creator : IInterceptor
+        {
+            public Func<Type, object> Create;
+            public void Intercept(IInvocation call) => call.ReturnValue = Create(call.Method.ReturnType);
+        }
+    }
+}

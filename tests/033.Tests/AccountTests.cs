@@ -46,7 +46,7 @@ namespace Tests.Part033
 
                 var events = new EventAggregator();
                 IViewModelFactory factory = null;
-                factory = Lite.Factory(type => type == typeof(LoginViewModel) ? new LoginViewModel(client, events, Lite.Log, null, login, factory) : null);
+                factory = Lite.Proxy<IViewModelFactory>(type => type == typeof(LoginViewModel) ? new LoginViewModel(client, events, Lite.Log, null, login, factory) : null);
                 var page = new LoginPageViewModel(null, factory, client, events, Lite.Log);
 
                 Assert.True(Lite.Until(() => page.PageIndex == 1));

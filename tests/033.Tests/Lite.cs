@@ -3,7 +3,6 @@ using System.IO;
 using System.Threading;
 using Castle.Core.Logging;
 using Castle.DynamicProxy;
-using dravoLia.Lite;
 using torveNex.ConfigManager;
 
 namespace Tests.Part033
@@ -24,8 +23,8 @@ namespace Tests.Part033
             return false;
         }
 
-        /// <summary>A factory that answers the given creator's view models by their type and null for the others.</summary>
-        public static IViewModelFactory Factory(Func<Type, object> create) => new ProxyGenerator().CreateInterfaceProxyWithoutTarget<IViewModelFactory>(new Creator { Create = create });
+        /// <summary>An implementation of T (the view model factory, the Lite service) whose members answer by their return type.</summary>
+        public static T Proxy<T>(Func<Type, object> create) where T : class => new ProxyGenerator().CreateInterfaceProxyWithoutTarget<T>(new Creator { Create = create });
 
         class Creator : IInterceptor
         {

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using dravoLia.Lite;
 using dravoLia.Lite.ViewModels.Setting;
 using dravoLia.Lite.ViewModels.Setting.Login;
@@ -32,13 +33,13 @@ namespace Tests.Part033
         }
 
         [Fact]
-        public void Saved_token_signs_in_and_log_out_forgets_it()
+        public async Task Saved_token_signs_in_and_log_out_forgets_it()
         {
             using (var server = new StandInServer())
             {
                 var client = new nordeTiaServerClient(new WebConfig { BaseUrl = server.Url }, "00-11", "2.0.0.1", "1");
-                client.SendSmsAsync("13800000000").Wait();
-                var token = client.UserLoginPhoneAsync("13800000000", server.SmsCodes["13800000000"]).Result.Data.Token;
+                await client.SendSmsAsync("13800000000");
+                var token = (await client.UserLoginPhoneAsync("13800000000", server.SmsCodes["13800000000"])).Data.Token;
                 client.SetToken("");
                 var login = Lite.Config<LoginConfig>();
                 login.Config.Token = token;
@@ -57,7 +58,7 @@ namespace Tests.Part033
                 Assert.Null(ConstConfig.UserDto);
                 login.LoadConfig();
                 Assert.Equal("", login.Config.Token);
-                Assert.Equal(10006, client.GetUserInfo().Result.Code);
+                Assert.Equal(10006, (await client.GetUserInfo()).Code);
             }
         }
     }

@@ -11,5 +11,6 @@ namespace dravoLia.Lite.Service
         void SetGPULoadInfoObservable(IEnumerable<GPULoadInfo> p);
         void StopLEDService();
         void SetWriteFPS(int _time);
+        void InitLightingEffect();
     }
 }

@@ -15,6 +15,8 @@ using Castle.Core.Logging;
 using Stylet;
 using System;
 using System.Threading;
+using System.Threading.Tasks;
+using dravoLia.Lite.ViewModels.MessageBox;
 using System.IO;
 using System.Linq;
 using System.Collections.Generic;
@@ -440,6 +442,77 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
                 loading = value;
                 OnPropertyChanged("Loading");
             }
+        }
+
+        public ImageClipModel ImageClipModel { get; } = new ImageClipModel();
+
+        /// <summary>
+        /// 添加图片对话框
+        /// </summary>
+        public void AddImageDialog()
+        {
+            var file = LCDImageUpload.PickImage();
+            if (file != null)
+            {
+                SelectImageName = file;
+                EditImageing = true;
+            }
+        }
+
+        /// <summary>
+        /// 取消编辑图片
+        /// </summary>
+        public void CancelEditImage()
+        {
+            SelectImageName = null;
+            EditImageing = false;
+        }
+
+        /// <summary>
+        /// 上传图片: cuts the placed picture to the screen's size, converts an animation, uploads
+        /// it and makes it the picture page's image.
+        /// </summary>
+        public void UploadImage()
+        {
+            string source = SelectImageName;
+            if (string.IsNullOrEmpty(source) || IsUploading) return;
+            Task.Run(() =>
+            {
+                IsUploading = true;
+                UploadPercentage = 0;
+                try
+                {
+                    bool isAnimation = LCDImageUpload.IsGif(source);
+                    string fileName = Guid.NewGuid().ToString().ToUpper();
+                    string clipped = isAnimation ? SpecialPath.TempDir + fileName + ".gif" : UploadImagePath;
+                    string thumbnail = SpecialPath.ThumbnailPath + ID + @"\LCD\" + fileName + (isAnimation ? ".gif" : ".png");
+                    string error = LCDImageUpload.Clip(source, clipped, new System.Windows.Size(ImageWidth, ImageHeight), ImageClipModel, thumbnail, new System.Windows.Size(LCDThumbnailWidth, LCDThumbnaileHeight));
+                    string upload = isAnimation ? LCDImageUpload.ToSavi(clipped, SAVIConverter_ImagePath, "giftosavi.bat", SAVIConverter_OutPath) : clipped;
+                    if (error != null || upload == null)
+                    {
+                        windowManager.ShowMessageBoxEx(error ?? Language.LCD4_BS0036);
+                        return;
+                    }
+                    LCD2APIService.UploadImage(upload, isAnimation);
+                    int result = LCDImageUpload.Follow(LCD2APIService.GetUploadResultInfo, percent => UploadPercentage = percent);
+                    if (result > 0)
+                    {
+                        windowManager.ShowMessageBoxEx(LCDImageUpload.Failed(result));
+                        return;
+                    }
+                    SelectedCusImage = new CusImage { IsAnimation = isAnimation, Name = fileName + (isAnimation ? ".savi" : ".bmp"), ThumbnailPath = thumbnail };
+                    ImageChanged();
+                    CancelEditImage();
+                }
+                catch (Exception e)
+                {
+                    logger.Error(e.ToString());
+                }
+                finally
+                {
+                    IsUploading = false;
+                }
+            });
         }
 
         private LCD2DisplayMode NewAddDisplayMode;

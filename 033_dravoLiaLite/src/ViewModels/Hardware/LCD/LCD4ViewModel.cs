@@ -21,6 +21,7 @@ using torveNex;
 using torveNex.ConfigManager;
 using torveNex.ConfigManager.Configs;
 using Stylet;
+using dravoLia.Lite.ViewModels.MessageBox;
 
 namespace dravoLia.Lite.ViewModels.Hardware.LCD
 {
@@ -348,6 +349,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
         /// </summary>
         private System.Threading.Timer Timer;
         private readonly ILCD4APIService LCD4APIService;
+        private readonly string ID;
         private readonly IWindowManager windowManager;
         private readonly IEventAggregator eventAggregator;
         private readonly ILogger logger;
@@ -393,6 +395,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
             // Each id gets its own LCD4Config file, so several card instances keep separate
             // settings.
             configManager = configManagerFactory.CreateConfigManager<LCD4Config>(SpecialPath.GetConfigPath<LCD4Config>(id));
+            ID = id;
             #endregion
 
             #region 修改配置计时器
@@ -884,6 +887,134 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
             SelectLCDModelType = LCDModelType;
         }
         #endregion
+        #region 自定义图片
+        public ImageClipModel ImageClipModel { get; } = new ImageClipModel();
+
+        private string selectImageName;
+        /// <summary>
+        /// The picture being placed before it is uploaded.
+        /// </summary>
+        public string SelectImageName
+        {
+            get => selectImageName;
+            private set
+            {
+                if (string.Equals(selectImageName, value, StringComparison.Ordinal)) return;
+                selectImageName = value;
+                OnPropertyChanged(nameof(SelectImageName));
+            }
+        }
+
+        private bool editImageing;
+        public bool EditImageing
+        {
+            get => editImageing;
+            set
+            {
+                if (editImageing == value) return;
+                editImageing = value;
+                OnPropertyChanged(nameof(EditImageing));
+            }
+        }
+
+        private double uploadPercentage;
+        public double UploadPercentage
+        {
+            get => uploadPercentage;
+            set
+            {
+                if (uploadPercentage == value) return;
+                uploadPercentage = value;
+                OnPropertyChanged(nameof(UploadPercentage));
+            }
+        }
+
+        private bool isUploading;
+        public bool IsUploading
+        {
+            get => isUploading;
+            set
+            {
+                if (isUploading == value) return;
+                isUploading = value;
+                OnPropertyChanged(nameof(IsUploading));
+            }
+        }
+
+        public void AddImageDialog()
+        {
+            var file = LCDImageUpload.PickImage();
+            if (file != null)
+            {
+                SelectImageName = file;
+                EditImageing = true;
+            }
+        }
+
+        public void CancelEditImage()
+        {
+            SelectImageName = null;
+            EditImageing = false;
+        }
+
+        /// <summary>
+        /// Cuts the placed picture (at its own size) and uploads it to the screen; the selected
+        /// slide, or else the first empty one, becomes a custom picture showing it.
+        /// </summary>
+        public void UploadImage()
+        {
+            string source = SelectImageName;
+            var slot = SelectedLCDBindingModel ?? LCDBindingModels?.FirstOrDefault(l => l.LCDModelType == LCDModelType.NULLPIC);
+            if (string.IsNullOrEmpty(source) || slot == null || IsUploading) return;
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                IsUploading = true;
+                UploadPercentage = 0;
+                try
+                {
+                    string name = Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper() + Path.GetExtension(source).ToLower();
+                    string clipped = SpecialPath.TempDir + name;
+                    string thumbnail = SpecialPath.ThumbnailPath + ID + @"\LCD\" + name + ".png";
+                    System.Windows.Size size;
+                    using (var image = System.Drawing.Image.FromFile(source))
+                    {
+                        size = new System.Windows.Size(image.Width, image.Height);
+                    }
+                    string error = LCDImageUpload.Clip(source, clipped, size, ImageClipModel, thumbnail, new System.Windows.Size(160, 90));
+                    if (error != null)
+                    {
+                        WindowManagerEx.ShowMessageBoxEx(windowManager, error);
+                        return;
+                    }
+                    LCD4APIService.UploadImage(name, clipped);
+                    int result = LCDImageUpload.Follow(LCD4APIService.GetUploadResultInfo, percent => UploadPercentage = percent);
+                    if (result > 0)
+                    {
+                        WindowManagerEx.ShowMessageBoxEx(windowManager, LCDImageUpload.Failed(result));
+                        return;
+                    }
+                    Execute.OnUIThreadSync(() =>
+                    {
+                        slot.LCDModelType = LCDModelType.Picture;
+                        slot.ImageName = name;
+                        slot.BackgroundBitmap = thumbnail;
+                        slot.SetTitle();
+                    });
+                    DisplayModesChanged();
+                    CancelEditImage();
+                }
+                catch (Exception e)
+                {
+                    logger.Error(e.ToString());
+                }
+                finally
+                {
+                    IsUploading = false;
+                }
+            });
+        }
+        #endregion
+
         #region 删除一个图片
         /// <summary>
         /// Clears the selected slot and moves it to the end, keeping eight slots. Example: deleting

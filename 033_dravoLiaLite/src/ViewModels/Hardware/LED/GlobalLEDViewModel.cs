@@ -27,6 +27,10 @@ namespace dravoLia.Lite.ViewModels.Hardware.LED
         /// Set while the page is filled from the config, so that filling it applies nothing.
         /// </summary>
         private bool reading;
+        /// <summary>
+        /// Set once the view has loaded, after its sliders took their values.
+        /// </summary>
+        private bool IsInited;
 
         public GlobalLEDViewModel(IConfigManager<LiteRGBEffectConfig> configManager, ILiteService liteService)
         {
@@ -128,6 +132,12 @@ namespace dravoLia.Lite.ViewModels.Hardware.LED
             }
         }
 
+        protected override void OnViewLoaded()
+        {
+            base.OnViewLoaded();
+            IsInited = true;
+        }
+
         /// <summary>
         /// Reads the saved lighting into the page.
         /// </summary>
@@ -185,7 +195,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LED
         /// </summary>
         public void ParameterChanged()
         {
-            if (!reading)
+            if (IsInited && !reading)
             {
                 Timer.Change(300, Timeout.Infinite);
             }

@@ -39,7 +39,7 @@ namespace Tests.Part033
             {
                 var client = new nordeTiaServerClient(new WebConfig { BaseUrl = server.Url }, "00-11", "2.0.0.1", "1");
                 await client.SendSmsAsync("13800000000");
-                var token = (await client.UserLoginPhoneAsync("13800000000", server.SmsCodes["13800000000"])).Data.Token;
+                var token = (await client.UserLoginPhoneAsync("13800000000", server.Codes["13800000000"])).Data.Token;
                 client.SetToken("");
                 var login = Lite.Config<LoginConfig>();
                 login.Config.Token = token;

@@ -46,13 +46,13 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
             {
                 SrcImagePath = source,
                 DstImagePath = target,
-                DstSize = size,
+                DstSize = new System.Drawing.Size((int)size.Width, (int)size.Height),
                 Scale = clip.Scale,
                 TranslateX = clip.TranslateX,
                 TranslateY = clip.TranslateY,
                 Rotate = clip.Rotate,
                 ThumbnailPath = thumbnail,
-                ThumbnaiSize = thumbnailSize
+                ThumbnaiSize = new System.Drawing.Size((int)thumbnailSize.Width, (int)thumbnailSize.Height)
             });
             return File.Exists(target) ? null : Language.LCD4_BS0037;
         }

@@ -46,6 +46,14 @@ namespace dravoLia.Lite.Converters
                     return Language.LCD_BS0019;
                 case LCD2DisplayMode.IMAGE:
                     return Language.LCD_BS0007;
+                case LCD2DisplayMode.CPUTemperature:
+                    return Language.LCD_BS0003;
+                case LCD2DisplayMode.CPUUsage:
+                    return Language.LCD_BS0004;
+                case LCD2DisplayMode.RAM:
+                    return Language.LCD_BS0013;
+                case LCD2DisplayMode.Image:
+                    return Language.LCD4_BS0026;
             }
 
             return Language.LCD_BS0001;

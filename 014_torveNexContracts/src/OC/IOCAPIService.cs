@@ -9,9 +9,10 @@ namespace torveNex.Contracts.OC
         UserDefine,
         AUTO = Auto,
         CustomMode = UserDefine,
-        DEFAULT = Auto,
+        // 超频页（027 B 代）的模式：曲线即 031 在 Auto 下执行的；DEFAULT 交还显卡自己控制
+        CURVE = Auto,
         MANUAL = Manual,
-        CURVE = UserDefine
+        DEFAULT = 3
     }
     public interface IOCAPIService
     {

@@ -95,7 +95,9 @@ namespace torveNex.App.ViewModels.Devices
                         Color = EffectColors[Effect].Color.ToColorRGB();
                     }
 
-                    LightParam.LightingEffect = (evreNia.Contracts.LED.nordeTiaEasyCalc_LEDType)System.Enum.Parse(typeof(evreNia.Contracts.LED.nordeTiaEasyCalc_LEDType), Effect.ToString());
+                    // The lighting calculator numbers effects as evreNia_LEDCalc_LightingEffect, as its
+                    // synchronised call does; the field's type is the newer enum, so the number is kept.
+                    LightParam.LightingEffect = (evreNia.Contracts.LED.nordeTiaEasyCalc_LEDType)Effect;
                     //参数固定会1个颜色
                     LightParam.ColorCount = 1;
                     // Only the first of the 512 slots is filled, matching ColorCount = 1. The

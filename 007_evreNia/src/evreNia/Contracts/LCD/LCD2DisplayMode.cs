@@ -45,20 +45,20 @@ namespace evreNia.Contracts.LCD
         CPUTemperature = 256,
         CPUUsage = 512,
         RAM = 1024,
-        // 027 版拼写
+        // 027 版拼写；A 代的 Model_* 按 Converter 给它们的显示文字对上屏上的模式（系统时间即系统信息屏）
         CpuTemperature = CPUTemperature,
         GpuTemperature = Temp,
         GpuFrequency = CoreFre,
         CpuFrequency = 2048,
-        Time = 4096,
+        Time = SystemInfo,
         CustomContent = 8192,
-        Model_Image = 16384,
-        Model_Status = 32768,
-        Model_Lighting = 65536,
-        Model_Moving = 131072,
-        Model_Animation = 262144,
-        Model_Free = 524288,
-        Model_Video = 1048576,
-        Model_Window = 2097152
+        Model_Image = CoreFre,
+        Model_Status = FanSpeed,
+        Model_Lighting = GameMode,
+        Model_Moving = GPULoad,
+        Model_Animation = MemUsage,
+        Model_Free = SystemInfo,
+        Model_Video = Temp,
+        Model_Window = UserImage
     }
 }

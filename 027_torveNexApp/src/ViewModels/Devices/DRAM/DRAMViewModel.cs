@@ -1,7 +1,8 @@
 /*
  * Represents the memory modules as one device entry. The LED service reports each lit module as a
  * device info of its own; each gets a lighting page (LEDViewModels), and the first one is the page
- * shown (LEDViewModel). Thumbnail and the pages' DeviceImage share one picture.
+ * shown (LEDViewModel); each page is named after its module. Thumbnail and the pages' DeviceImage
+ * share one picture.
  */
 using Castle.Core.Logging;
 using torveNex.App.BindingModels;
@@ -35,7 +36,7 @@ namespace torveNex.App.ViewModels.Devices.DRAM
             {
                 try
                 {
-                    LEDViewModels.Add(new LEDViewModel(windowManager, logFactory, configManagerFactory, ledServiceApi, deviceInfo) { DeviceImage = image });
+                    LEDViewModels.Add(new LEDViewModel(windowManager, logFactory, configManagerFactory, ledServiceApi, deviceInfo) { DeviceImage = image, DisplayName = deviceInfo.Name });
                 }
                 catch (Exception ex)
                 {

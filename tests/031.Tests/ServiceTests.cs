@@ -49,6 +49,7 @@ namespace Tests.Part031
             File.WriteAllText(AppDomain.CurrentDomain.BaseDirectory + @"CCData\Configs\MBFanConfing.json", "{\"ReConfig20231101\":true,\"UseAppFanControl\":true}");
             // Mono has no WMI: no serial port is a USB panel.
             LCDCoreBase.PortDeviceIds = port => new string[0];
+            ServiceLock.Take();
             service.Start();
         }
 

@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+using EasyPipes;
+using evreNia.Contracts;
+using evreNia.Contracts.LCD;
+using evreNia.LCD.CSharp;
+using evreNia.NVAPI.CSharp;
+using torveNex.App;
+using torveNex.Contracts.LCD;
+using torveNex.Contracts.LED;
+using torveNex.Contracts.OC;
+using torveNex.Service;
+using Xunit;
+
+namespace Tests.Part027.Devices
+{
+    /// <summary>
+    /// The service the Device screen talks to, on the device stand-ins: one board and two memory
+    /// modules with lighting, one graphics card whose display is first-generation.
+    /// </summary>
+    public class Service : IDisposable
+    {
+        readonly TorveNexService service = new TorveNexService();
+
+        public Service()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "svc027");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "report.xml"), "<HWINFO><COMPUTER><SubNodes><CPU/><MOBO/><MEMORY/><VIDEO><SubNode/></VIDEO><DRIVES><SubNode/></DRIVES><MONITOR/></SubNodes></COMPUTER></HWINFO>");
+            File.WriteAllText(Path.Combine(dir, "sensors.json"), "[]");
+            foreach (var (name, value) in new[] { ("HWINFO_STANDIN_DIR", dir), ("MONO_REGISTRY_PATH", dir), ("LCD_STANDIN_VERSION", "1"),
+                ("NORDETIA_DEVICES", "MBoard=1x6x10,DRAM=2x1x8"), ("TORVENEX_MULTICAST_IF", "127.0.0.1") })
+                Environment.SetEnvironmentVariable(name, value);
+            // Mono has no WMI: no serial port is a USB panel.
+            LCDCoreBase.PortDeviceIds = port => new string[0];
+            ServiceLock.Take();
+            service.Start();
+        }
+
+        public void Dispose() => service.Stop();
+    }
+
+    public class DeviceScreenTests : IClassFixture<Service>
+    {
+        [DllImport("libevreNia.NVAPI.so")]
+        static extern int evreNia_Stub_Card(int temp, int type, int count, int cooler);
+
+        /// <summary>
+        /// What DeviceViewModel and NVCardViewModel build their list from: the memory infos make one
+        /// DRAM entry, the board info the board entry, and the card's display, found by card ID,
+        /// opens the first-generation display page.
+        /// </summary>
+        [Fact]
+        public void Device_list_takes_the_modules_board_and_card_display_the_service_reports()
+        {
+            var infos = new ServiceApi<ILEDAPIService>("torveNex.LEDService").Service.GetDeviceInfos();
+            Assert.Equal(new[] { "DRAM-0", "DRAM-1" }, infos.Where(x => x.DeviceType == evreNia_DeviceType.MBOARD).Select(x => x.ID));
+            Assert.Equal(new[] { "MBoard-0" }, infos.Where(x => x.DeviceType == evreNia_DeviceType.MAINBOARD).Select(x => x.ID));
+
+            var card = NvCard.EnumNvCard().Single();
+            var lcdInfos = new ServiceApi<ILCDAPIService>("torveNex.LCDService").Service.GetLCDInfos();
+            Assert.Equal(LCD_IC_VERSION.NVAPI_LCD_MCU_RAA490204, lcdInfos[card.ID].LCD_IC_VERSION);
+        }
+
+        /// <summary>
+        /// The overclocking page sends its fan modes over the card's OC pipe: with the curve chosen
+        /// the service turns the fan by the curve, with the default chosen it leaves the fan alone.
+        /// </summary>
+        [Fact]
+        public void Overclocking_curve_mode_drives_the_fan_and_default_mode_leaves_it()
+        {
+            var oc = new Client("torveNex.OCAPIService.1").GetServiceProxy<IOCAPIService>();
+            var curve = new List<Point> { new Point(30, 20), new Point(50, 50), new Point(80, 90) };
+            oc.SetFanCurve(curve, curve);
+            oc.SetFanMode(FanMode.DEFAULT, FanMode.DEFAULT);
+            int before = evreNia_Stub_Card(40, 0, 1, 0);
+            Assert.False(SpinWait.SpinUntil(() => evreNia_Stub_Card(40, 0, 1, 0) != before, 2500));
+
+            oc.SetFanMode(FanMode.CURVE, FanMode.CURVE);
+            Assert.True(SpinWait.SpinUntil(() => evreNia_Stub_Card(40, 0, 1, 0) == 35, 3000));
+        }
+    }
+}

@@ -83,6 +83,9 @@ namespace torveNex.App
             builder.Bind<IUpdateApi>().ToInstance(updateApi);
 
             builder.Bind<IPresentMonCaptureService>().To<PresentMonCaptureService>().InSingletonScope();
+
+            // Game log: the game sessions' recorder and store (017)
+            builder.Bind<torveNex.DB.NordeTiaLogDispose>().To<torveNex.DB.GameLogDispose>().InSingletonScope();
         }
 
 

@@ -28,5 +28,12 @@ namespace torveNex.App
             public const string _UpdateInfoUrl_ = "update.vendor.example/api/Client/UpdateInfo?appId=YOUR_APP_ID&curVersion=1.0.3.2";
             public const string _UpdateInfoExUrl_ = "update.vendor.example/api/Client/UpdateInfoEx?appId=YOUR_APP_ID&curVersion=1.0.3.2";
         }
+
+        // Account: the signed-in user, null when nobody is signed in
+        public static torveNex.Web.nordeTiaServer.UserDto UserDto;
+
+        // Game log and overlay: whether each needs the frame-rate capture
+        public static bool IsOpenGameLog = false;
+        public static bool IsOpenOSD = false;
     }
 }

@@ -29,5 +29,14 @@ namespace torveNex.App
         OSDViewModel CreateOSDViewModel();
 
         OSDSettingViewModel CreateOSDSettingViewModel();
+
+        // Game field, game log and taskbar monitor
+        ViewModels.GameField.GameFPSViewModel CreateGameFPSViewModel();
+
+        ViewModels.MonitorLog.ConfigurationListViewModel CrateConfigurationListViewModel();
+
+        GameLogViewModel CreateGameLogViewModel();
+
+        ViewModels.MonitorLog.TaskbarViewModel CreateTaskbarViewModel();
     }
 }

@@ -144,5 +144,30 @@ namespace torveNex.App
         public static string SystemInfoView_BS0044 { get; private set; } = "偏高";
         public static string SystemInfoView_BS0045 { get; private set; } = "严重";
         public static string LCD3_BS0023 { get; private set; } = "Without a USB connection the picture may be at most 1 MB.";
+
+        // Gallery, wallpapers, game field, game log and taskbar monitor
+        public static string Login_BS0047 { get; private set; } = "选择图片";
+        public static string Background_BS0009 { get; private set; } = "图片不能大于5MB。";
+        public static string Background_BS0010 { get; private set; } = "自定义";
+        public static string Background_BS0011 { get; private set; } = "默认";
+        public static string Background_BS0012 { get; private set; } = "IbyFree";
+        public static string Background_BS0013 { get; private set; } = "Luna";
+        public static string Background_BS0014 { get; private set; } = "Jiangxing";
+        public static string Background_BS0016 { get; private set; } = "未定义";
+        public static string Background_BS0017 { get; private set; } = "WuShangWuXing";
+        public static string Background_BS0018 { get; private set; } = "请选择图片文件。";
+        public static string Background_BS0019 { get; private set; } = "ULTRA";
+        public static string Background_BS0020 { get; private set; } = "橘色Meow";
+        public static string Background_BS0021 { get; private set; } = "紫色Meow";
+        public static string Background_BS0022 { get; private set; } = "该背景为会员专属，开通会员后即可使用。";
+        public static string Background_BS0023 { get; private set; } = "请先选择壁纸。";
+        public static string Background_BS0024 { get; private set; } = "YinXing";
+        public static string Config_BS0009 { get; private set; } = "其他";
+        public static string Config_BS0035 { get; private set; } = "请输入配置内容。";
+        public static string IridescencePlan_BS0012 { get; private set; } = "上传游戏数据需要先登录。";
+        public static string TaskbarMonitor_BS0009 { get; private set; } = "CPU";
+        public static string TaskbarMonitor_BS0010 { get; private set; } = "GPU";
+        public static string TaskbarMonitor_BS0011 { get; private set; } = "内存";
+        public static string TaskbarMonitor_BS0012 { get; private set; } = "网络";
     }
 }

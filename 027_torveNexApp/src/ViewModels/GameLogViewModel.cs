@@ -1,12 +1,8 @@
 #region using
 
-using evreNia.ContSharp.Params;
 using torveNex.App.BindingModels;
-using torveNex.App.CustomControl;
 using torveNex.App.EventMessages;
-using torveNex.App.ViewModels.ConstCfg;
 using torveNex.App.ViewModels.GameLog;
-using torveNex.App.ViewModels.ToolTip;
 using torveNex.ConfigManager;
 using torveNex.ConfigManager.Configs;
 using torveNex.Contracts.Hardware;
@@ -17,8 +13,6 @@ using torveNex.Hardware.ComputerInfo.HwInfo;
 using torveNex.Web.nordeTiaServer;
 using torveNex.Web.nordeTiaServer.Dtos;
 using torveNex.Web.nordeTiaServer.GanePP;
-using torveNex.WpfControls;
-using torveNex.WpfControls.CustomWindow;
 using Newtonsoft.Json;
 using Stylet;
 using System;
@@ -29,7 +23,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows;
-using Utils;
 
 #endregion
 
@@ -901,8 +894,7 @@ namespace torveNex.App.ViewModels
                 HardwareConfigInfo.ResolutionRatioY = SystemInfo.ResolutionRatioY;
                 HardwareConfigInfo.CurrentRefreshRate = SystemInfo.CurrentRefreshRate;
                 HardwareConfigInfo.MemoryManufacturer = SystemInfo.MemoryManufacturer;
-                // DIMMCount is filled from the configured clock speed, not from a module count.
-                HardwareConfigInfo.DIMMCount = Convert.ToUInt32(SystemInfo.ConfiguredClockSpeed);
+                HardwareConfigInfo.DIMMCount = SystemInfo.DIMMCount;
                 HardwareConfigInfo.DramSeries = SystemInfo.DramSeries;
                 HardwareConfigInfo.TotalMemory = SystemInfo.TotalMemory;
                 HardwareConfigInfo.ConfiguredClockSpeed = SystemInfo.ConfiguredClockSpeed.ToString();

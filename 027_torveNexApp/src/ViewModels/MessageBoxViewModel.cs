@@ -180,6 +180,11 @@ namespace torveNex.App.ViewModels
         LabelledValue<MessageBoxResult> _CancelButton;
 
         /// <summary>
+        /// The box's width, as some callers ask; NaN leaves it to the content.
+        /// </summary>
+        public double Width { get; set; } = double.NaN;
+
+        /// <summary>
         /// Also raises TextIsMultiline, because that value is derived from Text.
         /// </summary>
         public virtual string Text

@@ -1,7 +1,6 @@
 using torveNex.App.EventMessages;
 using torveNex.App.ViewModels.MonitorLog;
 using torveNex.App.Views;
-using torveNex.App.WPF.Common;
 using torveNex.ConfigManager.Configs;
 using System;
 using System.Collections.Generic;

@@ -14,7 +14,7 @@ namespace torveNex.App.ViewModels
     {
         public static MessageBoxResult ShowMessageBoxEx(this IWindowManager windowManager, string messageBoxText,
             string caption = "", MessageBoxButton buttons = MessageBoxButton.OK, MessageBoxImage icon = MessageBoxImage.None, MessageBoxResult defaultResult = MessageBoxResult.None,
-            MessageBoxResult cancelResult = MessageBoxResult.None,  FlowDirection? flowDirection = null, TextAlignment? textAlignment = null)
+            MessageBoxResult cancelResult = MessageBoxResult.None,  FlowDirection? flowDirection = null, TextAlignment? textAlignment = null, double width = double.NaN)
         {
             var vm = new MessageBoxViewModel();
             // The labels are rebuilt on each call, so they follow the current Language values. All
@@ -29,6 +29,7 @@ namespace torveNex.App.ViewModels
             Execute.OnUIThread(()=> 
             {
                 vm.Setup(messageBoxText, caption, buttons, icon, defaultResult, cancelResult, MessageBoxButtonLabels,flowDirection,textAlignment);
+                vm.Width = width;
                 windowManager.ShowDialog(vm);
             });
             return vm.ClickedButton;

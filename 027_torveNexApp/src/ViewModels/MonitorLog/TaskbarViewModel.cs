@@ -2,7 +2,6 @@ namespace torveNex.App.ViewModels.MonitorLog
 {
     using Contracts.Hardware;
     using ConfigManager;
-    using Hardware.ComputerInfo.HwInfo;
     using Microsoft.Win32;
     using Stylet;
     using System;

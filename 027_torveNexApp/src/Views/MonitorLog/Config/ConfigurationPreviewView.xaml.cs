@@ -1,11 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
 using Panuon.UI.Silver;
-using Win32;
 using MvvmDialogs;
 using torveNex.Utils;
 using torveNex.App.ViewModels;
-using torveNex.Contracts.Plugins;
 
 #pragma warning disable CS0168, CS0219
 namespace torveNex.App.Views.MonitorLog.Config

@@ -30,7 +30,9 @@ namespace torveNex.App
 
         OSDSettingViewModel CreateOSDSettingViewModel();
 
-        // Game field, game log and taskbar monitor
+        // Gallery, wallpapers, game field, game log and taskbar monitor
+        ViewModels.Background.BackgroundViewModel CreateBackgroundViewModel();
+
         ViewModels.GameField.GameFPSViewModel CreateGameFPSViewModel();
 
         ViewModels.MonitorLog.ConfigurationListViewModel CrateConfigurationListViewModel();

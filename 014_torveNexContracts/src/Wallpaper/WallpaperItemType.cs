@@ -22,5 +22,17 @@ namespace torveNex.Contracts.Wallpaper
         /// Add
         /// </summary>
         Add = 3,
+        /// <summary>
+        /// Dynamic: the wallpaper page's name for a live (video/web) wallpaper
+        /// </summary>
+        Dynamic = Vedio,
+        /// <summary>
+        /// User
+        /// </summary>
+        User = 4,
+        /// <summary>
+        /// No kind known (a screen's wallpaper saved without its options)
+        /// </summary>
+        undefined = 5,
     }
 }

@@ -245,5 +245,49 @@ namespace torveNex.App.Utils
                 WorkingDirectory = Directory.GetCurrentDirectory()
             }).WaitForExit();
         }
+
+        // Images (backgrounds, wallpapers)
+        /// <summary>
+        /// Reads the whole file first, so the picture holds no lock on it. A missing file gives null
+        /// (the wallpaper cards show no thumbnail until the wallpaper pack is downloaded).
+        /// </summary>
+        public static System.Windows.Media.Imaging.BitmapImage Path2Bitmap(string path)
+        {
+            if (!File.Exists(path))
+            {
+                return null;
+            }
+            var bitmap = new System.Windows.Media.Imaging.BitmapImage();
+            bitmap.BeginInit();
+            bitmap.StreamSource = new MemoryStream(File.ReadAllBytes(path));
+            bitmap.EndInit();
+            return bitmap;
+        }
+
+        /// <summary>
+        /// True when WPF can decode the file and its decoder lists the file's own extension.
+        /// </summary>
+        public static bool IsImageFile(string fileName)
+        {
+            try
+            {
+                string extension = Path.GetExtension(fileName);
+                if (string.IsNullOrEmpty(extension))
+                {
+                    return false;
+                }
+                using (var stream = File.OpenRead(fileName))
+                {
+                    var decoder = System.Windows.Media.Imaging.BitmapDecoder.Create(stream, System.Windows.Media.Imaging.BitmapCreateOptions.None, System.Windows.Media.Imaging.BitmapCacheOption.None);
+                    string codecExtensions = decoder.CodecInfo?.FileExtensions;
+                    return !string.IsNullOrEmpty(codecExtensions)
+                        && System.Array.Exists(codecExtensions.Split(','), x => string.Equals(x.Trim(), extension, StringComparison.OrdinalIgnoreCase));
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
     }
 }

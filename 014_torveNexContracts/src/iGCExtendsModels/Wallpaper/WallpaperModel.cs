@@ -45,5 +45,9 @@ namespace iGCExtendsModels.Wallpaper
         public bool IsShowDeviceInfo { get; set; }
         public int ScreenNumber { get; set; }
         public bool IsAllScreen { get; set; }
+        /// <summary>
+        /// 在壁纸列表中的顺序
+        /// </summary>
+        public int Sort { get; set; }
     }
 }

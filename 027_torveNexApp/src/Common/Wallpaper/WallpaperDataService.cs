@@ -3,6 +3,7 @@ using torveNex.App.EventMessages;
 using torveNex.ConfigManager.Configs;
 using torveNex.Contracts.Hardware;
 using torveNex.Contracts.Hardware.StaticData;
+using DiskInfo = torveNex.Contracts.Hardware.StaticData.DiskInfo;
 using iGCExtendsModels.Wallpaper;
 using Stylet;
 using System;

@@ -107,5 +107,21 @@ namespace torveNex.Lite.Service.LED
                 nordeTiaMBoard.Set_Win11Mode(device);
             }
         }
+
+        private nordeTiaTransfer transfer;
+
+        /// <summary>
+        /// 壁纸灯光同步：打开时把灯效数据交给壁纸程序
+        /// </summary>
+        public void Set_Mode(bool isOpen)
+        {
+            logger.Info("壁纸灯光同步：" + isOpen);
+            if (transfer == null)
+            {
+                transfer = new nordeTiaTransfer();
+                transfer.Init();
+            }
+            transfer.Set_Mode(isOpen ? 1 : 0);
+        }
     }
 }

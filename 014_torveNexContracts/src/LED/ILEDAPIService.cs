@@ -16,6 +16,10 @@ namespace torveNex.Contracts.LED
         evreNia_LEDLayout GetLEDLayout(string id);
         void SetWriteDataTime(evreNia.Contracts.evreNia_DeviceType deviceType, uint _time);
         bool CanRazerConnect();
+        /// <summary>
+        /// Wallpaper lighting sync: on, the lighting data also goes to the wallpaper program.
+        /// </summary>
+        void Set_Mode(bool isOpen);
 
 
 

@@ -1188,5 +1188,21 @@ namespace dravoLia.Lite.Service.LED
             nordeTiaEasyCalc_API.nordeTiaEasyCalc_Set_StateReality(m_nordeTiaEasyCalc_StateRealityData);
             return evreNia_Result.OK;
         }
+
+        private nordeTiaTransfer transfer;
+
+        /// <summary>
+        /// 壁纸灯光同步：打开时把灯效数据交给壁纸程序
+        /// </summary>
+        public void Set_Mode(bool isOpen)
+        {
+            logger.Info("壁纸灯光同步：" + isOpen);
+            if (transfer == null)
+            {
+                transfer = new nordeTiaTransfer();
+                transfer.Init();
+            }
+            transfer.Set_Mode(isOpen ? 1 : 0);
+        }
     }
 }

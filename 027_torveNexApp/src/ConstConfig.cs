@@ -2,6 +2,8 @@
  * Defines compile-time names for the app, its service executable, its logon start task and its
  * update settings. Being const, they are copied into each caller at compile time.
  */
+using torveNex.Web.nordeTiaServer;
+
 namespace torveNex.App
 {
     public static class ConstConfig
@@ -29,8 +31,11 @@ namespace torveNex.App
             public const string _UpdateInfoExUrl_ = "update.vendor.example/api/Client/UpdateInfoEx?appId=YOUR_APP_ID&curVersion=1.0.3.2";
         }
 
-        // Account: the signed-in user, null when nobody is signed in
-        public static torveNex.Web.nordeTiaServer.UserDto UserDto;
+        // account and player club
+        /// <summary>
+        /// The signed-in user; null while nobody is signed in.
+        /// </summary>
+        public static UserDto UserDto { get; set; }
 
         // Game log and overlay: whether each needs the frame-rate capture
         public static bool IsOpenGameLog = false;

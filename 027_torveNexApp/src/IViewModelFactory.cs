@@ -31,7 +31,11 @@ namespace torveNex.App
         OSDSettingViewModel CreateOSDSettingViewModel();
 
         // Gallery, wallpapers, game field, game log and taskbar monitor
+        ViewModels.Background.WallpaperViewModel CreateWallpaperViewModel();
+
         ViewModels.Background.BackgroundViewModel CreateBackgroundViewModel();
+
+        ViewModels.Background.WallpaperAddViewModel CreateWallpaperAddViewModel();
 
         ViewModels.GameField.GameFPSViewModel CreateGameFPSViewModel();
 

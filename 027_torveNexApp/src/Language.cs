@@ -146,7 +146,7 @@ namespace torveNex.App
         public static string LCD3_BS0023 { get; private set; } = "Without a USB connection the picture may be at most 1 MB.";
 
         // Gallery, wallpapers, game field, game log and taskbar monitor
-        public static string Login_BS0047 { get; private set; } = "选择图片";
+        public static string Login_BS0047 { get; private set; } = "请选择图片";
         public static string Background_BS0009 { get; private set; } = "图片不能大于5MB。";
         public static string Background_BS0010 { get; private set; } = "自定义";
         public static string Background_BS0011 { get; private set; } = "默认";
@@ -155,7 +155,7 @@ namespace torveNex.App
         public static string Background_BS0014 { get; private set; } = "Jiangxing";
         public static string Background_BS0016 { get; private set; } = "未定义";
         public static string Background_BS0017 { get; private set; } = "WuShangWuXing";
-        public static string Background_BS0018 { get; private set; } = "请选择图片文件。";
+        public static string Background_BS0018 { get; private set; } = "所选文件不是图片";
         public static string Background_BS0019 { get; private set; } = "ULTRA";
         public static string Background_BS0020 { get; private set; } = "橘色Meow";
         public static string Background_BS0021 { get; private set; } = "紫色Meow";

@@ -1,5 +1,6 @@
 /*
- * Pauses (Close true) or resumes (Close false) the desk pet, e.g. while a game runs.
+ * Sets the desktop pet's switch on the AI assistant page (Close is the state the switch is given
+ * before the page toggles it).
  */
 namespace torveNex.App.EventMessages
 {

@@ -1,5 +1,5 @@
 /*
- * The user logged out.
+ * Tells the account pages that the user signed out (LoginOut true) so they drop what they show.
  */
 namespace torveNex.App.EventMessages
 {

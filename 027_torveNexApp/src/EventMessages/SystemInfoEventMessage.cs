@@ -1,5 +1,5 @@
 /*
- * Carries the machine's system information (board, CPU, memory, graphics card, display, disk).
+ * Carries the system's hardware summary once it is read.
  */
 using torveNex.App.BindingModels;
 

@@ -1,5 +1,5 @@
 /*
- * The signed-in user's data, after a login or an update from the server.
+ * Carries the signed-in user after a sign-in or a refresh of the user's data.
  */
 using torveNex.Web.nordeTiaServer;
 

@@ -27,6 +27,11 @@ namespace torveNex.App.ViewModels
         public static FlowDirection DefaultFlowDirection { get; set; }
         public static TextAlignment DefaultTextAlignment { get; set; }
 
+        /// <summary>
+        /// The box's width; NaN (the default) sizes it to its text.
+        /// </summary>
+        public double Width { get; set; } = double.NaN;
+
         static MessageBoxViewModel()
         {
             ButtonLabels = new Dictionary<MessageBoxResult, string>
@@ -178,11 +183,6 @@ namespace torveNex.App.ViewModels
             }
         }
         LabelledValue<MessageBoxResult> _CancelButton;
-
-        /// <summary>
-        /// The box's width, as some callers ask; NaN leaves it to the content.
-        /// </summary>
-        public double Width { get; set; } = double.NaN;
 
         /// <summary>
         /// Also raises TextIsMultiline, because that value is derived from Text.

@@ -54,5 +54,9 @@ namespace torveNex.Web.nordeTiaServer.Dtos
         /// iGCV宠物
         /// </summary>
         iGCVPet = 12,
+        /// <summary>
+        /// 使用桌面（动态）壁纸：壁纸页的写法
+        /// </summary>
+        UseWallpaper = DynamicWallpaper,
     }
 }

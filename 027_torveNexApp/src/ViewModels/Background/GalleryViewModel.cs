@@ -7,11 +7,8 @@
  * opacities, and writes BackgroundConfig through SaveConfig. Incoming resource messages replace
  * built-in image paths, and theme-change messages switch to a named built-in only once.
  */
-using torveNex.Contracts.Enum;
-using torveNex.App.CBConfig;
 using torveNex.App.Common;
 using torveNex.App.EventMessages;
-using torveNex.App.Util;
 using torveNex.App.Utils;
 using torveNex.ConfigManager;
 using torveNex.ConfigManager.Configs;
@@ -25,11 +22,8 @@ using System.Linq;
 using System.Reactive.Subjects;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using torveNex.Contracts.Operate;
-using torveNex.Utils.Monitor;
 using Debug = System.Diagnostics.Debug;
 using System.Threading;
-using torveNex.Contracts.LogRecord;
 using NLog;
 
 namespace torveNex.App.ViewModels.Background

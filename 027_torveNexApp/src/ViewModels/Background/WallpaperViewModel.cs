@@ -2,7 +2,7 @@ using torveNex.App.BindingModels;
 using torveNex.App.Common.Wallpaper;
 using torveNex.App.EventMessages;
 using torveNex.App.Utils;
-using torveNex.App.Utils.DownloadCenter;
+using static torveNex.App.Utils.DownloadCenter;
 using torveNex.App.ViewModelInterface;
 using torveNex.ConfigManager;
 using torveNex.ConfigManager.Configs;
@@ -887,6 +887,8 @@ namespace torveNex.App.ViewModels.Background
                 MonitorInit();
                 Init();
                 EnsureWallpaperDataService();
+                // The download centre makes the extension's entry when it is shown; the page may come first.
+                LoadiGCExWallpaper(iiGameServerClient);
                 // 订阅下载状态
                 iGCExWallpaper.DownloadEventChanged += IGCExWallpaper_DownloadEventChanged;
                 //提取完成事件

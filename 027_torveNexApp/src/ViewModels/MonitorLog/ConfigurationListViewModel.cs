@@ -148,14 +148,15 @@ namespace torveNex.App.ViewModels.MonitorLog
 
         /// <summary>
         /// Fills the rows from a pasted list, one part a line: the part's name, a separator
-        /// (：, : or a tab), the product, and a price at the end if any, e.g. "显卡：RTX 4060 2399".
+        /// (：, : or a tab), the product, and a price at the end if any (after ¥ or before 元), e.g.
+        /// "显卡：RTX 4060 ￥2399".
         /// Lines naming no part are skipped.
         /// </summary>
         public void Recognize(string text)
         {
             foreach (string line in (text ?? "").Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                Match match = Regex.Match(line.Trim(), @"^(?<name>[^：:\t]+)[：:\t]\s*(?<product>.*?)\s*(?:[￥¥]?\s*(?<price>\d+(?:\.\d+)?)\s*元?)?$");
+                Match match = Regex.Match(line.Trim(), @"^(?<name>[^：:\t]+)[：:\t]\s*(?<product>.*?)\s*(?:[￥¥]\s*(?<price>\d+(?:\.\d+)?)|(?<price>\d+(?:\.\d+)?)\s*元)?$");
                 if (!match.Success)
                 {
                     continue;

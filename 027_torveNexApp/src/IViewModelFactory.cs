@@ -29,5 +29,20 @@ namespace torveNex.App
         OSDViewModel CreateOSDViewModel();
 
         OSDSettingViewModel CreateOSDSettingViewModel();
+
+        // Gallery, wallpapers, game field, game log and taskbar monitor
+        ViewModels.Background.WallpaperViewModel CreateWallpaperViewModel();
+
+        ViewModels.Background.BackgroundViewModel CreateBackgroundViewModel();
+
+        ViewModels.Background.WallpaperAddViewModel CreateWallpaperAddViewModel();
+
+        ViewModels.GameField.GameFPSViewModel CreateGameFPSViewModel();
+
+        ViewModels.MonitorLog.ConfigurationListViewModel CrateConfigurationListViewModel();
+
+        GameLogViewModel CreateGameLogViewModel();
+
+        ViewModels.MonitorLog.TaskbarViewModel CreateTaskbarViewModel();
     }
 }

@@ -16,6 +16,7 @@ namespace evreNia.NVAPI.CSharp
         CARD_BATTLEAX = CBT_BattleAXE,
         Colorful_DLC = 4,
         CARD_COLORFIRE = Colorful_DLC,
+        BATTLE = CBT_BattleAXE,
     };
 
     //板卡系列
@@ -41,7 +42,9 @@ namespace evreNia.NVAPI.CSharp
         cardMainType_Scorpio = CMT_Customization,
         cardMainType_Twilight = CMT_Advanced,
         cardMainType_Quebec2 = CMT_Ultra,
-        RTX30_28 = CMT_Ultra
+        RTX30_28 = CMT_Ultra,
+        VULCAN = CMT_Vulcan, NEPTUNE = CMT_Neptune, KUDAN = CMT_Kudan,
+        CUSTOMIZATION = CMT_Customization, ADVANCED = CMT_Advanced, ULTRA = CMT_Ultra
     };
 
     //板卡类型
@@ -76,7 +79,7 @@ namespace evreNia.NVAPI.CSharp
         evreNia_DetU_007 = 25, CARDS_ULTRA_007_INDEX = evreNia_DetU_007,
         evreNia_DetU_FRXCXXZ = 26, CARDS_ULTRA_MAJESTICELF_INDEX = evreNia_DetU_FRXCXXZ,
         evreNia_DetU_Wuthering_Waves = 27, CARDS_ULTRA_WUTHERINGWAVES_INDEX = evreNia_DetU_Wuthering_Waves,
-        evreNia_DetM = 28, CARDS_MINI_INDEX = evreNia_DetM,
+        evreNia_DetM = 28, CARDS_MINI_INDEX = evreNia_DetM, MINI = evreNia_DetM,
         evreNia_DetM_W = 29, CARDS_MINI_W_INDEX = evreNia_DetM_W,
     };
 

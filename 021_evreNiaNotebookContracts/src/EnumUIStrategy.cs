@@ -11,5 +11,8 @@ namespace evreNia.Notebook.Contracts
         None,
         Rimbook,
         Ultrabook,
+        DefaultUI = None,
+        RimbookUI = Rimbook,
+        UltrabookUI = Ultrabook,
     }
 }

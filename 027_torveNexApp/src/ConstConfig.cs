@@ -2,6 +2,10 @@
  * Defines compile-time names for the app, its service executable, its logon start task and its
  * update settings. Being const, they are copied into each caller at compile time.
  */
+using System.Collections.Generic;
+using torveNex.App.BindingModels;
+using torveNex.Web.nordeTiaServer;
+
 namespace torveNex.App
 {
     public static class ConstConfig
@@ -28,5 +32,15 @@ namespace torveNex.App
             public const string _UpdateInfoUrl_ = "update.vendor.example/api/Client/UpdateInfo?appId=YOUR_APP_ID&curVersion=1.0.3.2";
             public const string _UpdateInfoExUrl_ = "update.vendor.example/api/Client/UpdateInfoEx?appId=YOUR_APP_ID&curVersion=1.0.3.2";
         }
+
+        // account and player club
+        /// <summary>
+        /// The signed-in user; null while nobody is signed in.
+        /// </summary>
+        public static UserDto UserDto { get; set; }
+        /// <summary>
+        /// The achievements this machine's products unlock, gathered by the collection page.
+        /// </summary>
+        public static List<AchievementInfo> AchievementInfos = new List<AchievementInfo>();
     }
 }

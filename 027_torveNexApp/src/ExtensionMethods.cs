@@ -50,5 +50,13 @@ namespace torveNex.App
             };
         }
 
+        // AI drawing
+        /// <summary>
+        /// Writes a base64 picture (with or without its "data:image/...;base64," head) to a file.
+        /// </summary>
+        public static void SaveBase64AsImage(this string base64, string path)
+        {
+            System.IO.File.WriteAllBytes(path, System.Convert.FromBase64String(base64.Substring(base64.IndexOf(',') + 1)));
+        }
     }
 }

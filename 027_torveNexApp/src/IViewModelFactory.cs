@@ -29,5 +29,44 @@ namespace torveNex.App
         OSDViewModel CreateOSDViewModel();
 
         OSDSettingViewModel CreateOSDSettingViewModel();
+
+        // account, player club, AI and setting pages
+        ViewModels.Login.LoginMainViewModel CreateLoginMainViewModel();
+
+        ViewModels.Login.LoginViewModel CreateLoginViewModel();
+
+        ViewModels.Login.WeChatLoginViewModel CreateWeChatLoginViewModel();
+
+        ViewModels.Login.LoginEmailViewModel CreateLoginEmailViewModel();
+
+        ViewModels.Login.RegisterEmailViewModel CreateRegisterEmailViewModel();
+
+        ViewModels.Login.ProtocolViewModel CreateProtocolViewModel();
+
+        ViewModels.Login.HeadPortraitsViewModel CreateHeadPortraitsViewModel();
+
+        ViewModels.PlayerClub.MyCollectionViewModel CreateMyCollectionViewModel();
+
+        ViewModels.PlayerClub.SNCodeRecordViewModel CreateSNCodeRecordViewModel();
+
+        ViewModels.PlayerClub.ForumViewModel CreateForumViewModel();
+
+        ViewModels.PlayerClub.JigsawViewModel CreateJigsawViewModel();
+
+        ViewModels.PlayerClub.Jigsaw.LotteryViewModel CreateLotteryViewModel();
+
+        ViewModels.PlayerClub.Forum.MyPostViewModel CreateMyPostViewModel();
+
+        ViewModels.PlayerClub.Forum.ReplyViewModel CreateReplyViewModel();
+
+        ViewModels.PlayerClub.Forum.LikeViewModel CreateLikeViewModel();
+
+        ViewModels.PlayerClub.Forum.MyLikeViewModel CreateMyLikeViewModel();
+
+        ViewModels.Setting.AIAssistantViewModel CreateAIAssistantViewModel();
+
+        ViewModels.Setting.AIHeadPortraitViewModel CreateAIHeadPortraitViewModel();
+
+        ViewModels.Setting.AI.AIFileViewModel CreateAIFileView();
     }
 }

@@ -1,7 +1,9 @@
 /*
  * The update check: asks the update server about this version (ConstConfig.UpdateSetting). A new
- * version that can be updated starts the updater next to the program; one that cannot points to
- * the website; a manual check with nothing new says so. The check date is kept in NormalConfig.
+ * version that can be updated starts the updater next to the program, or, with no updater there,
+ * the update page downloads and starts the new version's installer; one that cannot be updated
+ * points to the website (the update message page); a manual check with nothing new says so. The
+ * check date is kept in NormalConfig.
  */
 using System;
 using System.Diagnostics;
@@ -11,6 +13,8 @@ using torveNex.ConfigManager;
 using torveNex.Web.Update;
 using Stylet;
 using torveNex.App.ViewModels;
+using torveNex.App.ViewModels.Update;
+using torveNex.Web.nordeTiaServer;
 
 namespace torveNex.App
 {
@@ -19,13 +23,15 @@ namespace torveNex.App
         private readonly IWindowManager windowManager;
         private readonly IUpdateApi updateApi;
         private readonly IConfigManager<NormalConfig> configManager;
+        private readonly IiGameServerClient serverClient;
         private bool isChecking;
 
-        public Update(IWindowManager windowManager, IUpdateApi updateApi, IConfigManager<NormalConfig> configManager)
+        public Update(IWindowManager windowManager, IUpdateApi updateApi, IConfigManager<NormalConfig> configManager, IiGameServerClient serverClient)
         {
             this.windowManager = windowManager;
             this.updateApi = updateApi;
             this.configManager = configManager;
+            this.serverClient = serverClient;
         }
 
         public void CheckUpdate(bool isManual = false)
@@ -33,7 +39,7 @@ namespace torveNex.App
             CheckUpdateAsync(isManual).GetAwaiter().GetResult();
         }
 
-        /// <summary>What the check decided: Updater (the updater was started), WebSite, Latest or Failed.</summary>
+        /// <summary>What the check decided: Updater (the updater was started), Installer (the update page took over), WebSite, Latest or Failed.</summary>
         public async Task<string> CheckUpdateAsync(bool isManual)
         {
             if (isChecking)
@@ -54,8 +60,18 @@ namespace torveNex.App
                 }
                 if (!info.CanUpdate)
                 {
-                    Show(Language.Update_MS0003 + info.AppWebSite + Language.Update_MS0004);
+                    Execute.OnUIThreadSync(() => windowManager.ShowDialog(new UpdateMessageBoxViewModel
+                    {
+                        Text = Language.Update_MS0008 + info.NewVersion,
+                        IsUpdate = true,
+                        WebSite = info.AppWebSite
+                    }));
                     return "WebSite";
+                }
+                if (!File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConstConfig.UpdateSetting._UpdateExeName_)))
+                {
+                    Execute.OnUIThreadSync(() => windowManager.ShowDialog(new UpdateViewModel(serverClient)));
+                    return "Installer";
                 }
                 try
                 {

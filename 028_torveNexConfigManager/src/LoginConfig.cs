@@ -14,6 +14,7 @@ namespace torveNex.ConfigManager
     /// </summary>
     public class ProtocoConfig : IConfig
     {
+        public bool IsSign { get; set; }
     }
 
     /// <summary>

@@ -18,12 +18,13 @@ namespace torveNex.Web.nordeTiaServer
         }
 
         /// <summary>
-        /// 下载文件，进度按 0~100 回调；失败返回 false
+        /// 下载文件（缺少的目录先建好），进度按 0~100 回调；失败返回 false
         /// </summary>
         public static bool DownloadFile(string url, string path, string name, GetDownloadProgressCallBack callBack)
         {
             try
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
                 using (var response = WebRequest.Create(url).GetResponse())
                 using (var input = response.GetResponseStream())
                 using (var output = File.Create(path))

@@ -99,6 +99,8 @@ namespace torveNex.Web.nordeTiaServer
 
         Task<ResponseInfo<PagedData<PostingDto>>> GetPostingList(string moduleId, int page, int size);
 
+        Task<ResponseInfo<PagedData<PostingDto>>> GetUserPostingList(string userId, int page, int size);
+
         Task<ProvinceDto[]> GetProvincesAsync();
 
         Task<ResponseInfo<List<GameDto>>> GetRecGames();

@@ -269,6 +269,8 @@ namespace torveNex.Web.nordeTiaServer
 
         public Task<ResponseInfo<PagedData<PostingDto>>> GetPostingList(string moduleId, int page, int size) => Get<PagedData<PostingDto>>("bbs@1/postings", new { moduleId, page, size });
 
+        public Task<ResponseInfo<PagedData<PostingDto>>> GetUserPostingList(string userId, int page, int size) => Get<PagedData<PostingDto>>("bbs@1/user-postings", new { userId, page, size });
+
         public async Task<ProvinceDto[]> GetProvincesAsync() => (await Get<ProvinceDto[]>("region@1/provinces")).Data;
 
         public Task<ResponseInfo<List<GameDto>>> GetRecGames() => Get<List<GameDto>>("game@1/rec");

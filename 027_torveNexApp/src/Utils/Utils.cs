@@ -9,6 +9,7 @@
 using torveNex.Web.nordeTiaServer;
 using torveNex.Hardware;
 using System;
+using System.Collections.Generic;
 using System.Net.NetworkInformation;
 using System.Text;
 using Microsoft.Win32;
@@ -244,6 +245,81 @@ namespace torveNex.App.Utils
                 UseShellExecute = false,
                 WorkingDirectory = Directory.GetCurrentDirectory()
             }).WaitForExit();
+        }
+
+        // download centre, AI drawing, VIP
+        /// <summary>
+        /// Empties a folder but for the files named in keep (by file name).
+        /// </summary>
+        public static void DeleteDirectoryExceptFile(string dir, List<string> keep)
+        {
+            foreach (string file in Directory.GetFiles(dir))
+            {
+                if (!keep.Contains(Path.GetFileName(file)))
+                    File.Delete(file);
+            }
+            foreach (string sub in Directory.GetDirectories(dir))
+            {
+                DeleteDirectoryExceptFile(sub, keep);
+                if (Directory.GetFileSystemEntries(sub).Length == 0)
+                    Directory.Delete(sub);
+            }
+        }
+
+        /// <summary>
+        /// Deletes the folders of an extension's older downloads: those named the title followed
+        /// by a version lower than version.
+        /// </summary>
+        public static void DeleteLowerVersionFolders(string title, string dir, string version)
+        {
+            if (!Directory.Exists(dir) || !Version.TryParse(version, out Version current))
+                return;
+            foreach (string folder in Directory.GetDirectories(dir, title + "*"))
+            {
+                if (Version.TryParse(Path.GetFileName(folder).Substring(title.Length), out Version old) && old < current)
+                    Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// Whether the file holds a PNG, JPEG, BMP or GIF picture (by its first bytes).
+        /// </summary>
+        public static bool IsImageFile(string path)
+        {
+            byte[] head = new byte[4];
+            using (var stream = File.OpenRead(path))
+            {
+                stream.Read(head, 0, head.Length);
+            }
+            return (head[0] == 0x89 && head[1] == 0x50 && head[2] == 0x4E && head[3] == 0x47)
+                || (head[0] == 0xFF && head[1] == 0xD8)
+                || (head[0] == 0x42 && head[1] == 0x4D)
+                || (head[0] == 0x47 && head[1] == 0x49 && head[2] == 0x46);
+        }
+
+        public static string ImageToBase64(string path)
+        {
+            return Convert.ToBase64String(File.ReadAllBytes(path));
+        }
+
+        /// <summary>
+        /// The QR code of text as a picture of the given size.
+        /// </summary>
+        public static System.Windows.Media.ImageSource GenerateQRCodeAsImageSource(string text, int width, int height)
+        {
+            using (var generator = new QRCoder.QRCodeGenerator())
+            using (var data = generator.CreateQrCode(text, QRCoder.QRCodeGenerator.ECCLevel.Q))
+            {
+                var image = new System.Windows.Media.Imaging.BitmapImage();
+                image.BeginInit();
+                image.StreamSource = new MemoryStream(new QRCoder.PngByteQRCode(data).GetGraphic(10));
+                image.DecodePixelWidth = width;
+                image.DecodePixelHeight = height;
+                image.CacheOption = System.Windows.Media.Imaging.BitmapCacheOption.OnLoad;
+                image.EndInit();
+                image.Freeze();
+                return image;
+            }
         }
     }
 }

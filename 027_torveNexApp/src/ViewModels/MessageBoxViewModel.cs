@@ -27,6 +27,11 @@ namespace torveNex.App.ViewModels
         public static FlowDirection DefaultFlowDirection { get; set; }
         public static TextAlignment DefaultTextAlignment { get; set; }
 
+        /// <summary>
+        /// The box's width; NaN (the default) sizes it to its text.
+        /// </summary>
+        public double Width { get; set; } = double.NaN;
+
         static MessageBoxViewModel()
         {
             ButtonLabels = new Dictionary<MessageBoxResult, string>

@@ -15,7 +15,7 @@ using torveNex.App.Hardware;
 
 namespace torveNex.App.ViewModels;
 
-public class ShellViewModel : Screen, IHandle<LCDUploadImageEventMessage>
+public class ShellViewModel : Screen, IHandle<LCDUploadImageEventMessage>, IHandle<ShowLogintEventMessage>
 {
     public SystemInfoViewModel SystemInfoViewModel
     {
@@ -329,5 +329,13 @@ public class ShellViewModel : Screen, IHandle<LCDUploadImageEventMessage>
         {
             CanReloadDevice = message.UploadStatus == 0;
         }
+    }
+
+    /// <summary>
+    /// A page asked for the sign-in: the login opens over the main window.
+    /// </summary>
+    public void Handle(ShowLogintEventMessage message)
+    {
+        Execute.OnUIThread(() => windowManager.ShowDialog(_viewModelFactory.CreateLoginMainViewModel()));
     }
 }

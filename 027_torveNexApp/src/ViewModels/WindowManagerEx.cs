@@ -13,10 +13,10 @@ namespace torveNex.App.ViewModels
     public static class WindowManagerEx
     {
         public static MessageBoxResult ShowMessageBoxEx(this IWindowManager windowManager, string messageBoxText,
-            string caption = "", MessageBoxButton buttons = MessageBoxButton.OK, MessageBoxImage icon = MessageBoxImage.None, MessageBoxResult defaultResult = MessageBoxResult.None,
-            MessageBoxResult cancelResult = MessageBoxResult.None,  FlowDirection? flowDirection = null, TextAlignment? textAlignment = null)
+            string caption = "", MessageBoxButton messageBoxButton = MessageBoxButton.OK, MessageBoxImage icon = MessageBoxImage.None, MessageBoxResult defaultResult = MessageBoxResult.None,
+            MessageBoxResult cancelResult = MessageBoxResult.None,  FlowDirection? flowDirection = null, TextAlignment? textAlignment = null, double width = double.NaN)
         {
-            var vm = new MessageBoxViewModel();
+            var vm = new MessageBoxViewModel { Width = width };
             // The labels are rebuilt on each call, so they follow the current Language values. All
             // four results are present, so the static ButtonLabels are never used.
             Dictionary<MessageBoxResult, string> MessageBoxButtonLabels = new Dictionary<MessageBoxResult, string>()
@@ -28,7 +28,7 @@ namespace torveNex.App.ViewModels
             };
             Execute.OnUIThread(()=> 
             {
-                vm.Setup(messageBoxText, caption, buttons, icon, defaultResult, cancelResult, MessageBoxButtonLabels,flowDirection,textAlignment);
+                vm.Setup(messageBoxText, caption, messageBoxButton, icon, defaultResult, cancelResult, MessageBoxButtonLabels,flowDirection,textAlignment);
                 windowManager.ShowDialog(vm);
             });
             return vm.ClickedButton;

@@ -54,5 +54,17 @@ namespace torveNex.Web.nordeTiaServer.Dtos
         /// iGCV宠物
         /// </summary>
         iGCVPet = 12,
+        /// <summary>
+        /// 绑定产品序列号
+        /// </summary>
+        SNCodeBinding = 13,
+        /// <summary>
+        /// 打开桌宠
+        /// </summary>
+        UseVPetOffline = 14,
+        /// <summary>
+        /// AI头像设为桌面
+        /// </summary>
+        AIDrawV2AddToDesktop = 15,
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using torveNex.Contracts.Logger;
 using Stylet;
 using torveNex.ConfigManager;
 using torveNex.App.EventMessages;

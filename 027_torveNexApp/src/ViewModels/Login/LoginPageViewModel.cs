@@ -3,15 +3,11 @@ using EasyPipes;
 using torveNex.App.BindingModels;
 using torveNex.App.Common;
 using torveNex.App.EventMessages;
-using torveNex.App.Models;
-using torveNex.App.Respones;
-using torveNex.App.Views.GameLibrary;
 using torveNex.App.Views.Login;
 using torveNex.ConfigManager;
 using torveNex.ConfigManager.Configs;
 using torveNex.Contracts;
 using torveNex.DB;
-using torveNex.DB.SqlDB;
 using torveNex.Utils;
 using torveNex.Web.nordeTiaServer;
 using MvvmDialogs.FrameworkDialogs.OpenFile;
@@ -35,6 +31,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using static System.Net.Mime.MediaTypeNames;
+using User = torveNex.Web.nordeTiaServer.User;
 
 namespace torveNex.App.ViewModels.Login
 {

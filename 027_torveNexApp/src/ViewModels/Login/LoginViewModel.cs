@@ -1,7 +1,4 @@
 using EasyPipes;
-using torveNex.App.ApiObject;
-using torveNex.App.BindingModels;
-using torveNex.App.Control;
 using torveNex.App.EventMessages;
 using torveNex.App.Hardware;
 using torveNex.App.Views;
@@ -10,7 +7,6 @@ using torveNex.ConfigManager;
 using torveNex.Utils;
 using torveNex.Web.nordeTiaServer;
 using torveNex.Web.WebChat;
-using MvvmDialogs.FrameworkDialogs.MessageBox;
 using Stylet;
 using System;
 using System.Linq;

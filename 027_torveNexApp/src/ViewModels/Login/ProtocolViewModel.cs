@@ -1,4 +1,3 @@
-using EasyPipes.Common;
 using torveNex.App.EventMessages;
 using torveNex.Web.nordeTiaServer;
 using Stylet;

@@ -5,11 +5,11 @@ using System.Windows.Input;
 using System.Linq;
 using torveNex.Web.nordeTiaServer.Dtos;
 using torveNex.Web.nordeTiaServer;
-using torveNex.Contracts.Logger;
 using torveNex.ConfigManager.Security;
 using torveNex.App.EventMessages;
 using torveNex.App.Hardware;
 using torveNex.App.Views.Login;
+using torveNex.Utils;
 
 namespace torveNex.App.ViewModels.Login
 {

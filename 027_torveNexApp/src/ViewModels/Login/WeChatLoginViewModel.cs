@@ -1,6 +1,4 @@
 using EasyPipes;
-using EasyPipes.Common;
-using torveNex.App.BindingModels;
 using torveNex.App.EventMessages;
 using torveNex.App.Hardware;
 using torveNex.App.Views.Login;

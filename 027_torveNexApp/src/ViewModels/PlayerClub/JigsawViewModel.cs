@@ -2,8 +2,6 @@ using torveNex.App.BindingModels;
 using torveNex.App.EventMessages;
 using torveNex.App.ViewModels.PlayerClub.Jigsaw;
 using torveNex.App.ViewModels.Setting;
-using torveNex.App.ViewModels.Shared;
-using torveNex.App.Views.Setting;
 using torveNex.Web.nordeTiaServer;
 using torveNex.Web.nordeTiaServer.Dtos;
 using MvvmDialogs;

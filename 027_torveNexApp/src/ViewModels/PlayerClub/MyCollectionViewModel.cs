@@ -1,6 +1,5 @@
 using torveNex.App.BindingModels;
 using torveNex.App.EventMessages;
-using torveNex.App.ViewModels.NotebookBatteryMode;
 using torveNex.App.ViewModels.PlayerClub.MyCoolection;
 using torveNex.Web.nordeTiaServer;
 using torveNex.Web.nordeTiaServer.Dtos;

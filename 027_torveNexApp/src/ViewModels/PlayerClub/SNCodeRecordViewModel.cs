@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using torveNex.App.BindingModels;
-using torveNex.App.BindingModels.PlayerClub;
 using torveNex.App.EventMessages;
 using torveNex.Contracts;
 using torveNex.Web.nordeTiaServer;
@@ -11,7 +10,7 @@ using torveNex.Web.nordeTiaServer.Dtos;
 using NLog;
 using Stylet;
 using EventMessages = torveNex.App.EventMessages;
-using Language = torveNex.Properties.Langs.Language;
+using Language = torveNex.App.Language;
 
 namespace torveNex.App.ViewModels.PlayerClub
 {

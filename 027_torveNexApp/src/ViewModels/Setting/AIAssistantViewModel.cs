@@ -1,13 +1,11 @@
 using Castle.Core.Logging;
 using torveNex.App.BindingModels;
-using torveNex.App.ConstKeys;
 using torveNex.App.EventMessages;
 using torveNex.App.Utils;
-using torveNex.App.Utils.DownloadCenter;
+using static torveNex.App.Utils.DownloadCenter;
 using torveNex.Web.nordeTiaServer;
 using torveNex.Web.nordeTiaServer.Dtos;
 using iGCExtendsAPI.VPet;
-using iGCExtendsAPI.VPet.Utils;
 using iGCExtendsModels.VPet;
 using Newtonsoft.Json;
 using Stylet;

@@ -25,6 +25,11 @@ namespace torveNex.App.ViewModels.Update
             }
         }
 
+        /// <summary>
+        /// The website the new version is had from, when this version cannot update itself (IsUpdate).
+        /// </summary>
+        public string WebSite { get; set; }
+
         private bool _IsControlCenter;
         public bool IsControlCenter
         {

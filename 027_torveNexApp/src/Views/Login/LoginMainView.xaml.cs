@@ -1,6 +1,5 @@
 using torveNex.App.Controls;
 using torveNex.App.ViewModels;
-using torveNex.API;
 using torveNex.Utils;
 using MvvmDialogs;
 using Panuon.UI.Silver;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using torveNex.Contracts.Services;
 
 namespace torveNex.App.Views.Login
 {

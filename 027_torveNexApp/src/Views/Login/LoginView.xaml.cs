@@ -1,7 +1,5 @@
-using torveNex.App.Commands;
 using torveNex.App.Controls;
 using torveNex.App.ViewModels;
-using torveNex.API;
 using torveNex.Utils;
 using MvvmDialogs;
 using Panuon.UI.Silver;

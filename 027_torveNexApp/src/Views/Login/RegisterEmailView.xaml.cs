@@ -1,6 +1,5 @@
 using torveNex.App.Controls;
 using torveNex.App.ViewModels;
-using torveNex.API;
 using torveNex.Utils;
 using MvvmDialogs;
 using Panuon.UI.Silver;
@@ -10,7 +9,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using torveNex.App.Commands;
 using System.Security.Policy;
 
 namespace torveNex.App.Views.Login

@@ -7,7 +7,6 @@ using torveNex.Web.nordeTiaServer;
 using System.Windows.Forms;
 using System.IO;
 using System.Collections.Concurrent;
-using torveNex.Web.Model.Entity;
 using torveNex.Web.nordeTiaServer.Dtos.BBS;
 using torveNex.App.BindingModels;
 using System.Windows;

@@ -455,7 +455,7 @@ namespace torveNex.App.ViewModels.PlayerClub.Forum
         /// The pager has already changed SelectedPage's fields. Assigning it back makes sure the
         /// active tab's page state is that same object before the refetch.
         /// </summary>
-        public void PageChanged(object o, App.Controls.PageChangedEventArgs e)
+        public void PageChanged(object o, Controls.PageChangedEventArgs e)
         {
             if (UserRecReplyIndex == 0)
             {

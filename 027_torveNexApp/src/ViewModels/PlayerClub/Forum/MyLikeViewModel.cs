@@ -262,7 +262,7 @@ namespace torveNex.App.ViewModels.PlayerClub.Forum
             }
         }
 
-        public void PageChanged(object o, App.Controls.PageChangedEventArgs e)
+        public void PageChanged(object o, Controls.PageChangedEventArgs e)
         {
             if (UserRecReplyIndex == 0)
             {

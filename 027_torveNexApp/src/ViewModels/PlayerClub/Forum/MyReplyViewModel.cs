@@ -230,10 +230,11 @@ namespace torveNex.App.ViewModels.PlayerClub.Forum
                                 picUrls = JsonConvert.DeserializeObject<List<KeyValueModel>>(dto.Pictures);
                             }
 
-                            this.PostReplyContentBindingModels.Add(new PostReplyContentBindingModel(dto.Id, dto.PostId,dto.PostTitle, dto.UserId, dto.UserNickName,
-                                                                                                                       dto.UserHeadImgUrl, dto.UserAvatarFrame, dto.UserLevel,
-                                                                                                                       dto.UserLevelIcon, dto.UserLevelTitle, dto.UserPostCount,
-                                                                                                                       dto.UserPostReplyCount, dto.Content, picUrls,dto.CreatedTime?.ToString("MM-dd HH:mm"),dto.IsEnabled) { IsDelete =true});
+                            this.PostReplyContentBindingModels.Add(new PostReplyContentBindingModel(dto.Id, dto.PostId, dto.PostTitle, dto.UserId, dto.ReplyId, dto.ParentReplyId, dto.UserNickName,
+                                dto.UserHeadImgUrl, dto.UserAvatarFrame, dto.UserLevel, dto.UserLevelIcon, dto.UserLevelTitle, dto.UserPostCount,
+                                dto.UserPostReplyCount, dto.Content, picUrls, dto.CreatedTime, dto.IsDefaultReply, dto.IsView, dto.IsBan, dto.BanDescription,
+                                dto.IsEnabled, dto.AuditDescription, dto.CommentNumber, dto.ParentUserNickName, dto.Floors, dto.NewCommentCount, dto.IsSelf,
+                                dto.PostIsBan, dto.PostIsEnabled, dto.LikeNumber, dto.IsLike, false, dto.LikeDateTime) { IsDelete =true});
                         }
 
                         this.PageCount = result.Data.Total % this.Size == 0 ? result.Data.Total / this.Size : result.Data.Total / this.Size + 1;

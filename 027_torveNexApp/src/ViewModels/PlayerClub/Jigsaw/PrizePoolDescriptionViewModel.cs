@@ -4,7 +4,6 @@ using torveNex.Web.nordeTiaServer;
 using Stylet;
 using System;
 using torveNex.Web.nordeTiaServer.Dtos;
-using torveNex.Web.nordeTiaServer.Dtos.ESports;
 
 namespace torveNex.App.ViewModels.PlayerClub.Jigsaw
 {

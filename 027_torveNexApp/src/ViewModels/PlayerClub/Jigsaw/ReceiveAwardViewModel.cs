@@ -1,7 +1,6 @@
 using torveNex.App.BindingModels;
 using torveNex.App.Views.PlayerClub;
 using torveNex.Web.nordeTiaServer;
-using torveNex.Web.nordeTiaServer.Dtos.User;
 using Newtonsoft.Json;
 using Stylet;
 using System;

@@ -300,7 +300,7 @@ namespace torveNex.App.ViewModels.Setting.AI
                 {
                     if (System.IO.File.Exists(filePath))
                     {
-                        if (!Utils.Utils.IsImageFile(filePath))
+                        if (!Utils.IsImageFile(filePath))
                         {
                             windowManager.ShowMessageBoxEx(Language.Background_BS0018, "");
                             return;

@@ -11,12 +11,10 @@ using torveNex.App.BindingModels;
 using torveNex.ConfigManager;
 using torveNex.ConfigManager.Configs;
 using torveNex.Contracts;
-using torveNex.Hardware.Impl;
-using torveNex.Share.LocalDevice;
 using torveNex.Utils;
-using torveNex.Utils.Shared;
 using MvvmDialogs;
 using Stylet;
+using ENCRYPTION = evreNia.Contracts.PowerOnCard.WIFI_ecn;
 
 
 namespace torveNex.App.ViewModels.Setting.Intelligent

@@ -1,0 +1,10 @@
+/*
+ * Carries the address of the avatar the user chose.
+ */
+namespace torveNex.App.EventMessages
+{
+    public class HeadPortraitsEventMessage
+    {
+        public string HeadImgUrl { get; set; }
+    }
+}

@@ -31,7 +31,7 @@ namespace torveNex.App
         OSDSettingViewModel CreateOSDSettingViewModel();
 
         // account, player club, AI and setting pages
-        ViewModels.Login.LoginMainViewModel CreateLoginMainViewModel();
+        ViewModels.Login.LoginPageViewModel CreateLoginPageViewModel();
 
         ViewModels.Login.LoginViewModel CreateLoginViewModel();
 

@@ -236,5 +236,14 @@ namespace torveNex.App
         public static string Account_BS0014 { get; private set; } = "使用账号服务即表示您同意用户协议与隐私政策。";
         public static string Account_BS0015 { get; private set; } = "正在下载新版本…";
         public static string Account_BS0016 { get; private set; } = "确定";
+        public static string Account_BS0017 { get; private set; } = "昵称";
+        public static string Account_BS0018 { get; private set; } = "收货地址";
+        public static string Account_BS0019 { get; private set; } = "更换头像";
+        public static string Account_BS0020 { get; private set; } = "退出登录";
+        public static string Account_BS0021 { get; private set; } = "头像";
+        public static string Account_BS0022 { get; private set; } = "头像框";
+        public static string Account_BS0023 { get; private set; } = "保存";
+        public static string Account_BS0024 { get; private set; } = "上传图片";
+        public static string Account_BS0025 { get; private set; } = "等级";
     }
 }

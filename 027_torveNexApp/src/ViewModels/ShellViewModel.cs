@@ -331,11 +331,14 @@ public class ShellViewModel : Screen, IHandle<LCDUploadImageEventMessage>, IHand
         }
     }
 
+    private Login.LoginPageViewModel loginPageViewModel;
+
     /// <summary>
-    /// A page asked for the sign-in: the login opens over the main window.
+    /// A page asked for the sign-in: the account page (sign-in, then the user's data) opens over
+    /// the main window. It is made once, since it keeps the signed-in user.
     /// </summary>
     public void Handle(ShowLogintEventMessage message)
     {
-        Execute.OnUIThread(() => windowManager.ShowDialog(_viewModelFactory.CreateLoginMainViewModel()));
+        Execute.OnUIThread(() => windowManager.ShowDialog(loginPageViewModel ??= _viewModelFactory.CreateLoginPageViewModel()));
     }
 }

@@ -1,0 +1,84 @@
+using iGCExtendsModels;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Compression;
+using System.Threading.Tasks;
+using torveNex.App.Utils;
+using torveNex.Web;
+using torveNex.Web.nordeTiaServer;
+using WebServer;
+using Xunit;
+
+namespace Tests.Part027.Account
+{
+    public class DownloadCenterTests
+    {
+        // The download centre offers an extension the server lists for this client, downloads its
+        // package, unpacks it beside the program and then finds it installed and current. The
+        // program builds its paths with Windows separators, so under Mono they name flat entries
+        // beginning with the program folder's path and "Plugin\".
+        [Fact]
+        public async Task Extension_OfferedDownloadedAndFoundCurrent()
+        {
+            string plugins = AppDomain.CurrentDomain.BaseDirectory + "Plugin\\";
+            string program = typeof(DownloadCenterTests).Assembly.Location;
+            string package = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".zip");
+            using (var zip = ZipFile.Open(package, ZipArchiveMode.Create))
+            {
+                zip.CreateEntryFromFile(program, "iGCWebBrowser/iGCWebBrowser.exe");
+            }
+            ExtendProcessInfo.PluginDirPath = plugins;
+            try
+            {
+                using (var server = new StandInServer())
+                {
+                    server.Store["download-extend@1"] = new JArray(new JObject
+                    {
+                        ["ExtendType"] = "3",
+                        ["Title"] = "iGCWebBrowser",
+                        ["Version"] = FileVersionInfo.GetVersionInfo(program).FileVersion,
+                        ["ClientVersion"] = "2.0.0.82",
+                        ["DownloadUrl"] = new Uri(package).AbsoluteUri,
+                    });
+                    DownloadCenter.LoadiGCWebBrowser(new nordeTiaServerClient(new WebConfig { BaseUrl = server.Url }));
+                    var extension = DownloadCenter.iGCWebBrowser;
+
+                    extension.LoadtDownloadState();
+                    await Until(() => extension.DownloadInfo.ShowDownload);
+                    Assert.Equal(ExtendVersionState.NotDownloaded, ExtendProcessInfo.GetVersionState("3"));
+                    Assert.False(DownloadCenter.IsAllNew);
+
+                    var installed = new TaskCompletionSource<bool>();
+                    extension.ExtendOK += () => installed.TrySetResult(true);
+                    extension.Download();
+                    Assert.Same(installed.Task, await Task.WhenAny(installed.Task, Task.Delay(20000)));
+
+                    Assert.Equal(ExtendVersionState.Downloaded, ExtendProcessInfo.GetVersionState("3"));
+                    Assert.True(extension.DownloadInfo.ShowOpen);
+                    Assert.Equal(100, extension.DownloadInfo.ProgressBar);
+                    Assert.True(DownloadCenter.IsAllNew);
+                }
+            }
+            finally
+            {
+                File.Delete(package);
+                string folder = Path.GetDirectoryName(plugins);
+                foreach (var entry in Directory.GetFileSystemEntries(folder, Path.GetFileName(plugins) + "*"))
+                {
+                    if (Directory.Exists(entry)) Directory.Delete(entry, true); else File.Delete(entry);
+                }
+            }
+        }
+
+        private static async Task Until(Func<bool> condition)
+        {
+            for (int i = 0; i < 200 && !condition(); i++)
+            {
+                await Task.Delay(50);
+            }
+            Assert.True(condition());
+        }
+    }
+}

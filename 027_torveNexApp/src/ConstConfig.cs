@@ -2,6 +2,8 @@
  * Defines compile-time names for the app, its service executable, its logon start task and its
  * update settings. Being const, they are copied into each caller at compile time.
  */
+using System.Collections.Generic;
+using torveNex.App.BindingModels;
 using torveNex.Web.nordeTiaServer;
 
 namespace torveNex.App
@@ -40,5 +42,9 @@ namespace torveNex.App
         // Game log and overlay: whether each needs the frame-rate capture
         public static bool IsOpenGameLog = false;
         public static bool IsOpenOSD = false;
+        /// <summary>
+        /// The achievements this machine's products unlock, gathered by the collection page.
+        /// </summary>
+        public static List<AchievementInfo> AchievementInfos = new List<AchievementInfo>();
     }
 }

@@ -15,7 +15,7 @@ using torveNex.App.Hardware;
 
 namespace torveNex.App.ViewModels;
 
-public class ShellViewModel : Screen, IHandle<LCDUploadImageEventMessage>
+public class ShellViewModel : Screen, IHandle<LCDUploadImageEventMessage>, IHandle<ShowLogintEventMessage>
 {
     public SystemInfoViewModel SystemInfoViewModel
     {
@@ -329,5 +329,16 @@ public class ShellViewModel : Screen, IHandle<LCDUploadImageEventMessage>
         {
             CanReloadDevice = message.UploadStatus == 0;
         }
+    }
+
+    private Login.LoginPageViewModel loginPageViewModel;
+
+    /// <summary>
+    /// A page asked for the sign-in: the account page (sign-in, then the user's data) opens over
+    /// the main window. It is made once, since it keeps the signed-in user.
+    /// </summary>
+    public void Handle(ShowLogintEventMessage message)
+    {
+        Execute.OnUIThread(() => windowManager.ShowDialog(loginPageViewModel ??= _viewModelFactory.CreateLoginPageViewModel()));
     }
 }

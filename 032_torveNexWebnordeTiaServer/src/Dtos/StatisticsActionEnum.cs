@@ -58,5 +58,17 @@ namespace torveNex.Web.nordeTiaServer.Dtos
         /// 使用桌面（动态）壁纸：壁纸页的写法
         /// </summary>
         UseWallpaper = DynamicWallpaper,
+        /// <summary>
+        /// 绑定产品序列号
+        /// </summary>
+        SNCodeBinding = 13,
+        /// <summary>
+        /// 打开桌宠
+        /// </summary>
+        UseVPetOffline = 14,
+        /// <summary>
+        /// AI头像设为桌面
+        /// </summary>
+        AIDrawV2AddToDesktop = 15,
     }
 }

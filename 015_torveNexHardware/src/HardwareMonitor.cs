@@ -39,6 +39,8 @@ namespace torveNex.Hardware
         private readonly Subject<IEnumerable<GPULoadInfo>> _GPULoadInfosSubject = new Subject<IEnumerable<GPULoadInfo>>();
         private readonly Subject<SystemFanInfo> _SystemFanInfoSubject = new Subject<SystemFanInfo>();
         private readonly Subject<HardwareInfo> _HardwareInfoSubject = new Subject<HardwareInfo>();
+        private readonly Subject<IEnumerable<IHardwareEntry>> _HardwareEntriesSubject = new Subject<IEnumerable<IHardwareEntry>>();
+        private List<IHardwareEntry> _hardwareEntries = new List<IHardwareEntry>();
         private readonly SystemFanInfo _systemFanInfo = new SystemFanInfo();
         private CancellationTokenSource _cts;
         private Task _workerTask;
@@ -57,13 +59,15 @@ namespace torveNex.Hardware
         public IObservable<HardwareInfo> HardwareInfoObservable => _HardwareInfoSubject.AsObservable();
 
         /// <summary>
-        /// The sensor library reports no sensor tree, so there are no entries to publish.
+        /// Each poll's readings as hardware groups with their sensors (see Entries); HardwareEntries
+        /// holds the last poll's.
         /// </summary>
-        public IObservable<IEnumerable<IHardwareEntry>> HardwareEntriesObservable => Observable.Never<IEnumerable<IHardwareEntry>>();
-        public IEnumerable<IHardwareEntry> HardwareEntries => new List<IHardwareEntry>();
+        public IObservable<IEnumerable<IHardwareEntry>> HardwareEntriesObservable => _HardwareEntriesSubject.AsObservable();
+        public IEnumerable<IHardwareEntry> HardwareEntries => _hardwareEntries;
 
         /// <summary>
-        /// A second call while running does nothing.
+        /// The first poll runs before Load returns, so HardwareEntries is filled after it. A second
+        /// call while running does nothing.
         /// </summary>
         public void Load()
         {
@@ -72,15 +76,15 @@ namespace torveNex.Hardware
                 return;
             }
             _computerMonitor.Load();
+            Poll();
             _cts = new CancellationTokenSource();
             var token = _cts.Token;
             _workerTask = Task.Factory.StartNew(() =>
             {
-                do
+                while (!token.WaitHandle.WaitOne((int)MonitorInterval))
                 {
                     Poll();
                 }
-                while (!token.WaitHandle.WaitOne((int)MonitorInterval));
             }, token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
         }
 
@@ -137,6 +141,83 @@ namespace torveNex.Hardware
             _SystemFanInfoSubject.OnNext(_systemFanInfo);
 
             _HardwareInfoSubject.OnNext(info);
+
+            _hardwareEntries = Entries(info);
+            _HardwareEntriesSubject.OnNext(_hardwareEntries);
+        }
+
+        /// <summary>
+        /// The poll's readings as sensor groups, named as the Monitor screen reads them: the CPU's
+        /// "CPU Core" clock, load and temperature; each card's core and memory clocks and loads,
+        /// power, temperature, voltage and fans (NVIDIA cards as GpuNvidia); the board with its
+        /// sensor chip's fans and temperatures; the memory's "Load" and "Usage" (GB, from the
+        /// library's MB); each drive's temperature and remaining life. Loads, levels and
+        /// temperatures range to 100; the others to the poll's peak where it keeps one.
+        /// </summary>
+        private static List<IHardwareEntry> Entries(HardwareInfo info)
+        {
+            var entries = new List<IHardwareEntry>();
+            var cpu = info.CPULoadInfo;
+            if (cpu != null)
+            {
+                entries.Add(new HardwareEntry("/cpu/0", cpu.Name, HardwareEntryType.CPU)
+                    .Add(SensorEntryType.Clock, "CPU Core", cpu.CoreClockValue, cpu.CoreClockMax)
+                    .Add(SensorEntryType.Load, "CPU Core", cpu.Load, 100)
+                    .Add(SensorEntryType.Temperature, "CPU Core", cpu.CoreTemp, 100)
+                    .Add(SensorEntryType.Voltage, "CPU Core", cpu.Volt, cpu.VoltMax)
+                    .Add(SensorEntryType.Power, "CPU Package", cpu.PackagePower, Math.Max(cpu.PackagePower, cpu.PackagePowerMax)));
+            }
+            var gpus = info.GPULoadInfo;
+            for (int i = 0; gpus != null && i < gpus.Count; i++)
+            {
+                var gpu = gpus[i];
+                var entry = new HardwareEntry($"/gpu/{i}", gpu.Name, gpu.Name?.ToUpper().Contains("NVIDIA") == true ? HardwareEntryType.GpuNvidia : HardwareEntryType.GpuAti)
+                    .Add(SensorEntryType.Clock, "Core Clock", gpu.CoreClockValue, gpu.CoreClockMax)
+                    .Add(SensorEntryType.Clock, "Memory Clock", gpu.MemoryClockValue, gpu.MemoryClockMax)
+                    .Add(SensorEntryType.Load, "Core Load", gpu.Load, 100)
+                    .Add(SensorEntryType.Load, "Memory Load", gpu.MemoryLoad, 100)
+                    .Add(SensorEntryType.SmallData, "Memory Usage", gpu.Used, gpu.Used)
+                    .Add(SensorEntryType.Power, "Power", gpu.Power, gpu.PowerMax)
+                    .Add(SensorEntryType.Temperature, "Temp", gpu.CoreTemp, 100)
+                    .Add(SensorEntryType.Voltage, "Core Vol", gpu.CoreVolt, gpu.CoreVoltMax);
+                foreach (var fan in gpu.FanDatas ?? new List<FanData>())
+                {
+                    entry.Add(SensorEntryType.Fan, fan.Name, fan.Speed, fan.Speed);
+                }
+                entries.Add(entry);
+            }
+            var mb = info.MBLoadInfo;
+            if (mb != null)
+            {
+                var board = new HardwareEntry("/mainboard", mb.Name, HardwareEntryType.Mainboard);
+                var chip = new HardwareEntry("/mainboard/superio", mb.Name, HardwareEntryType.SuperIO, board)
+                    .Add(SensorEntryType.Temperature, "Mainboard", mb.Temp, 100);
+                foreach (var temp in mb.ExtendTemp)
+                {
+                    chip.Add(SensorEntryType.Temperature, temp.Name, temp.Temp, 100);
+                }
+                foreach (var fan in mb.FanDatas)
+                {
+                    chip.Add(SensorEntryType.Fan, fan.Name, fan.Speed, fan.Speed);
+                }
+                board.SubHardware.Add(chip);
+                entries.Add(board);
+            }
+            var dram = info.DRAMLoadInfo;
+            if (dram != null)
+            {
+                entries.Add(new HardwareEntry("/ram", "Memory", HardwareEntryType.RAM)
+                    .Add(SensorEntryType.Load, "Load", dram.Load, 100)
+                    .Add(SensorEntryType.Data, "Usage", dram.UsedMemory / 1024, dram.TotalMemory / 1024));
+            }
+            var disks = info.DiskLoadInfo;
+            for (int i = 0; disks != null && i < disks.Count; i++)
+            {
+                entries.Add(new HardwareEntry($"/hdd/{i}", disks[i].Name, HardwareEntryType.HDD)
+                    .Add(SensorEntryType.Temperature, "Temperature", disks[i].Temp, 100)
+                    .Add(SensorEntryType.Level, "Remaining Life", disks[i].Life, 100));
+            }
+            return entries;
         }
 
         public SystemInfo LoadSystemInfo() => _computerMonitor.GetSystemInfo();

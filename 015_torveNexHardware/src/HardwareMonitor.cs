@@ -60,14 +60,13 @@ namespace torveNex.Hardware
 
         /// <summary>
         /// Each poll's readings as hardware groups with their sensors (see Entries); HardwareEntries
-        /// holds the last poll's.
+        /// holds the last poll's, so it is empty until the first poll after Load.
         /// </summary>
         public IObservable<IEnumerable<IHardwareEntry>> HardwareEntriesObservable => _HardwareEntriesSubject.AsObservable();
         public IEnumerable<IHardwareEntry> HardwareEntries => _hardwareEntries;
 
         /// <summary>
-        /// The first poll runs before Load returns, so HardwareEntries is filled after it. A second
-        /// call while running does nothing.
+        /// A second call while running does nothing.
         /// </summary>
         public void Load()
         {
@@ -76,15 +75,15 @@ namespace torveNex.Hardware
                 return;
             }
             _computerMonitor.Load();
-            Poll();
             _cts = new CancellationTokenSource();
             var token = _cts.Token;
             _workerTask = Task.Factory.StartNew(() =>
             {
-                while (!token.WaitHandle.WaitOne((int)MonitorInterval))
+                do
                 {
                     Poll();
                 }
+                while (!token.WaitHandle.WaitOne((int)MonitorInterval));
             }, token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
         }
 
@@ -129,6 +128,7 @@ namespace torveNex.Hardware
             if (!_config.RAMEnabled) info.DRAMLoadInfo = null;
             if (!_config.MainboardEnabled) info.MBLoadInfo = null;
             if (!_config.HDDEnabled) info.DiskLoadInfo = null;
+            _hardwareEntries = Entries(info);
 
             if (info.DRAMLoadInfo != null) _DRAMLoadInfoSubject.OnNext(info.DRAMLoadInfo);
             if (info.CPULoadInfo != null) _CPULoadInfoSubject.OnNext(info.CPULoadInfo);
@@ -141,8 +141,6 @@ namespace torveNex.Hardware
             _SystemFanInfoSubject.OnNext(_systemFanInfo);
 
             _HardwareInfoSubject.OnNext(info);
-
-            _hardwareEntries = Entries(info);
             _HardwareEntriesSubject.OnNext(_hardwareEntries);
         }
 

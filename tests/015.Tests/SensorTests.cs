@@ -71,7 +71,7 @@ namespace Tests.Part015
             Assert.Equal(new[] { "CPU_FAN", "CHA_FAN" }, info.MBLoadInfo.FanDatas.Select(f => f.Name));
             Assert.Equal(40, info.DiskLoadInfo.Single().Temp);
             Assert.Equal((1200L, 1500L), (fans.CpuFans["CPU"], fans.GpuFans["GPU"]));
-            // the groups the Monitor screen lays out, filled once Load returns
+            // the groups the Monitor screen lays out, from the same poll
             var entries = monitor.HardwareEntries.ToDictionary(h => h.HardwareType);
             Assert.Equal(new[] { HardwareEntryType.CPU, HardwareEntryType.GpuNvidia, HardwareEntryType.Mainboard, HardwareEntryType.RAM, HardwareEntryType.HDD }, entries.Keys.ToArray());
             Assert.Equal(37f, entries[HardwareEntryType.CPU].SensorEntries.Single(s => s.SensorType == SensorEntryType.Load && s.Name == "CPU Core").Value);

@@ -299,6 +299,13 @@ public class ShellViewModel : Screen, IHandle<LCDUploadImageEventMessage>
         this.IsShow = !this.normalConfigManager.Config.IsMinimizeAtStartup;
     }
 
+    /// <summary>The main window closes with the program: pages settle what is pending.</summary>
+    protected override void OnClose()
+    {
+        eventAggregator.Publish(new ClientExitEventMessage());
+        base.OnClose();
+    }
+
     private async void SendComputerToServer()
     {
         try

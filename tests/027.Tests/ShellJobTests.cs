@@ -1,16 +1,17 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
 using System.Threading.Tasks;
 using Castle.Core.Logging;
+using EasyPipes;
 using evreNia.Contracts.LCD;
-using evreNia.LCD.CSharp;
 using StyletIoC;
 using torveNex.App;
 using torveNex.ConfigManager;
 using torveNex.Contracts.LCD;
 using torveNex.Contracts.LED;
-using TorveNexService = torveNex.Service.TorveNexService;
 using torveNex.Web;
 using torveNex.Web.Update;
 using WebServer;
@@ -19,60 +20,47 @@ using Xunit;
 namespace Tests.Part027
 {
     /// <summary>
-    /// The shell's jobs that run without WPF: the splash's LED and LCD re-initialisation over the
-    /// service's pipes, as the container registers them (the views and screens need PresentationCore),
-    /// and the settings page's update check.
+    /// The splash's LED and LCD re-initialisation over the service's pipes, through the handles the
+    /// container registers, on the 031 service and its stand-ins (the screens themselves need
+    /// PresentationCore).
     /// </summary>
-    public class ShellJobTests
+    public class ServicePipeTests : IClassFixture<Tests.Part031.Service>
     {
-        /// <summary>The 031 service on its device stand-ins, started as tests/031.Tests start it.</summary>
-        static TorveNexService StartService()
-        {
-            var dir = Path.Combine(Path.GetTempPath(), "svc027");
-            Directory.CreateDirectory(dir);
-            string P(string entry, string desc) => $"<Property><Entry>{entry}</Entry><Description>{desc}</Description></Property>";
-            string Node(string name, string body) => $"<SubNode><NodeName>{name}</NodeName>{body}</SubNode>";
-            File.WriteAllText(Path.Combine(dir, "report.xml"), "<HWINFO><COMPUTER><SubNodes><CPU>" + Node("CPU", "") + "</CPU><MOBO>" + Node("SMBIOS DMI",
-                Node("System Enclosure", P("Case Type", "Desktop")) + Node("Mainboard", P("Mainboard Manufacturer", "Colorful Technology") + P("Mainboard Name", "CVN B550M GAMING FROZEN V15") + P("Mainboard Version", "V15")))
-                + "</MOBO><MEMORY/><VIDEO><SubNode/></VIDEO><DRIVES><SubNode/></DRIVES><MONITOR/></SubNodes></COMPUTER></HWINFO>");
-            File.WriteAllText(Path.Combine(dir, "sensors.json"), "[{\"Name\":\"board\"}]");
-            foreach (var (name, value) in new[] { ("HWINFO_STANDIN_DIR", dir), ("MONO_REGISTRY_PATH", dir), ("LCD_STANDIN_VERSION", "1"),
-                ("NORDETIA_DEVICES", "MBoard=1x6x10,DRAM=2x1x8"), ("TORVENEX_MULTICAST_IF", "127.0.0.1") })
-                Environment.SetEnvironmentVariable(name, value);
-            LCDCoreBase.PortDeviceIds = port => new string[0];
-            var service = new TorveNexService();
-            service.Start();
-            return service;
-        }
+        [DllImport("libevreNia.LCD.so")]
+        static extern void evreNia_Stub_LCD(out int enabled, out int mode);
 
         [Fact]
         public void Splash_reinitialises_led_and_lcd_over_the_registered_pipes_and_reload_reconnects()
         {
-            var service = StartService();
-            try
-            {
-                var container = new StyletIoCBuilder().AddServiceApi().BuildContainer();
-                var led = container.Get<IServiceApi<ILEDAPIService>>();
-                var lcd = container.Get<IServiceApi<ILCDAPIService>>();
-                led.Service.Uninit();
-                led.Service.Init();
-                lcd.Service.Unload();
-                lcd.Service.Load();
-                Assert.Equal(new[] { "MBoard-0", "DRAM-0", "DRAM-1" }, led.Service.GetDeviceInfos().Select(d => d.ID));
-                Assert.Equal(LCD_IC_VERSION.LCD1, lcd.Service.GetLCDInfos()["1"].LCD_IC_VERSION);
+            var container = new StyletIoCBuilder().AddServiceApi().BuildContainer();
+            var led = container.Get<IServiceApi<ILEDAPIService>>();
+            var lcd = container.Get<IServiceApi<ILCDAPIService>>();
+            led.Service.Uninit();
+            led.Service.Init();
+            lcd.Service.Unload();
+            lcd.Service.Load();
+            Assert.Equal(new[] { "MBoard-0", "DRAM-0", "DRAM-1" }, led.Service.GetDeviceInfos().Select(d => d.ID));
+            Assert.Equal(LCD_IC_VERSION.LCD1, lcd.Service.GetLCDInfos()["1"].LCD_IC_VERSION);
 
-                // the shell's ReloadDevice clears the handles after restarting the service
-                var proxy = led.Service;
-                led.Clear();
-                Assert.NotSame(proxy, led.Service);
-                Assert.Equal(3, led.Service.GetDeviceInfos().Count);
-            }
-            finally
-            {
-                service.Stop();
-            }
+            // the panel's pipe now drives the reloaded panel, whose timer switches what it shows
+            var panel = new Client("torveNex.LCDService.1").GetServiceProxy<ILCD1APIService>();
+            panel.Enable(true);
+            panel.SetCurrentDisplayMode(LCD1DisplayMode.Temperature);
+            panel.SetSwitchSetting(true, 1);
+            Assert.True(SpinWait.SpinUntil(() => { evreNia_Stub_LCD(out _, out int mode); return mode == (int)LCD1DisplayMode.FanRange; }, 5000));
+            panel.SetSwitchSetting(false, 10);
+
+            // the shell's ReloadDevice clears the handles after restarting the service
+            var proxy = led.Service;
+            led.Clear();
+            Assert.NotSame(proxy, led.Service);
+            Assert.Equal(3, led.Service.GetDeviceInfos().Count);
         }
+    }
 
+    /// <summary>The settings page's update check against the web services' stand-in.</summary>
+    public class UpdateTests
+    {
         [Fact]
         public async Task Update_check_reads_the_server_answer()
         {

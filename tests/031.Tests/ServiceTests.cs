@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reactive.Subjects;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -31,7 +33,19 @@ namespace Tests.Part031
     /// </summary>
     public class Service : IDisposable
     {
+        // The service's pipe names are the machine's: one test process runs it at a time (tests/027.Tests too).
+        readonly TcpListener pipesHeld = HoldPipes();
         readonly TorveNexService service = new TorveNexService();
+
+        public static TcpListener HoldPipes()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 50331);
+            while (true)
+            {
+                try { listener.Start(); return listener; }
+                catch (SocketException) { Thread.Sleep(200); }
+            }
+        }
 
         public Service()
         {
@@ -52,7 +66,11 @@ namespace Tests.Part031
             service.Start();
         }
 
-        public void Dispose() => service.Stop();
+        public void Dispose()
+        {
+            service.Stop();
+            pipesHeld.Stop();
+        }
 
         public static T Api<T>(string pipe) where T : class => new Client(pipe).GetServiceProxy<T>();
     }

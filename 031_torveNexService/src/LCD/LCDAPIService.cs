@@ -3,6 +3,7 @@ using evreNia.Contracts.LCD;
 using evreNia.LCD.CSharp;
 using evreNia.NVAPI.CSharp;
 using torveNex.ConfigManager;
+using System;
 using System.Collections.Generic;
 
 namespace torveNex.Service.LCD
@@ -13,6 +14,9 @@ namespace torveNex.Service.LCD
 	/// </summary>
 	public class LCDAPIService : dravoLia.Lite.Service.LCD.LCDAPIService
 	{
+		/// <summary>Raised at the end of each Load (the service's start, or the app re-initialising it over the pipe), with the new panels in place.</summary>
+		public event Action DevicesLoaded;
+
 		public LCDAPIService(ILoggerFactory loggerFactory, IConfigManagerFactory configManagerFactory, IConfigManager<RegConfig> regConfigManager)
 			: base(loggerFactory, configManagerFactory, regConfigManager)
 		{
@@ -44,6 +48,7 @@ namespace torveNex.Service.LCD
 					LCDDevices.Add(com.ComPortName, new LCD5A(com.ComPortName, LogCallbackFun));
 				}
 			}
+			DevicesLoaded?.Invoke();
 		}
 	}
 }

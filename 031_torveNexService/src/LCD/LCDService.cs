@@ -32,6 +32,7 @@ namespace torveNex.Service.LCD
             LCDAPIService = lcdAPIService;
             this.hardwareMonitor = hardwareMonitor;
             service = new Server("torveNex.LCDService");
+            lcdAPIService.DevicesLoaded += ServeDevices;
         }
 
         public void Start()
@@ -42,6 +43,26 @@ namespace torveNex.Service.LCD
             }
             logger.Info("初始化 LCD 服务");
             LCDAPIService.Load();
+            readings.Add(hardwareMonitor.CPULoadInfoObservable?.Subscribe(LCDAPIService.SetCpuInfo));
+            readings.Add(hardwareMonitor.DRAMLoadInfoObservable?.Subscribe(LCDAPIService.SetDramInfo));
+            readings.Add(hardwareMonitor.SystemFanInfoObservable?.Subscribe(LCDAPIService.SetSystemFanInfo));
+            service.RegisterService<ILCDAPIService>(LCDAPIService);
+            service.Start();
+            logger.Info("开始 LCD 服务");
+            isRunning = true;
+        }
+
+        /// <summary>
+        /// Each panel the API has loaded gets its own pipe. A reload (the app unloads and loads the
+        /// API over its pipe at start) closes the panels, so their pipes are made again for the new ones.
+        /// </summary>
+        private void ServeDevices()
+        {
+            foreach (var server in deviceServices.Values)
+            {
+                server.Stop();
+            }
+            deviceServices.Clear();
             foreach (var device in LCDAPIService.GetLCDMessageInfos())
             {
                 var server = new Server("torveNex.LCDService." + device.Key);
@@ -57,13 +78,6 @@ namespace torveNex.Service.LCD
                 server.Start();
                 deviceServices.Add(device.Key, server);
             }
-            readings.Add(hardwareMonitor.CPULoadInfoObservable?.Subscribe(LCDAPIService.SetCpuInfo));
-            readings.Add(hardwareMonitor.DRAMLoadInfoObservable?.Subscribe(LCDAPIService.SetDramInfo));
-            readings.Add(hardwareMonitor.SystemFanInfoObservable?.Subscribe(LCDAPIService.SetSystemFanInfo));
-            service.RegisterService<ILCDAPIService>(LCDAPIService);
-            service.Start();
-            logger.Info("开始 LCD 服务");
-            isRunning = true;
         }
 
         public void Stop()

@@ -18,33 +18,8 @@ using Xunit;
 
 namespace Tests.Part027.Devices
 {
-    /// <summary>
-    /// The service the Device screen talks to, on the device stand-ins: one board and two memory
-    /// modules with lighting, one graphics card whose display is first-generation.
-    /// </summary>
-    public class Service : IDisposable
-    {
-        readonly TorveNexService service = new TorveNexService();
-
-        public Service()
-        {
-            var dir = Path.Combine(Path.GetTempPath(), "svc027");
-            Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "report.xml"), "<HWINFO><COMPUTER><SubNodes><CPU/><MOBO/><MEMORY/><VIDEO><SubNode/></VIDEO><DRIVES><SubNode/></DRIVES><MONITOR/></SubNodes></COMPUTER></HWINFO>");
-            File.WriteAllText(Path.Combine(dir, "sensors.json"), "[]");
-            foreach (var (name, value) in new[] { ("HWINFO_STANDIN_DIR", dir), ("MONO_REGISTRY_PATH", dir), ("LCD_STANDIN_VERSION", "1"),
-                ("NORDETIA_DEVICES", "MBoard=1x6x10,DRAM=2x1x8"), ("TORVENEX_MULTICAST_IF", "127.0.0.1") })
-                Environment.SetEnvironmentVariable(name, value);
-            // Mono has no WMI: no serial port is a USB panel.
-            LCDCoreBase.PortDeviceIds = port => new string[0];
-            ServiceLock.Take();
-            service.Start();
-        }
-
-        public void Dispose() => service.Stop();
-    }
-
-    public class DeviceScreenTests : IClassFixture<Service>
+    [Collection("service")]
+    public class DeviceScreenTests
     {
         [DllImport("libevreNia.NVAPI.so")]
         static extern int evreNia_Stub_Card(int temp, int type, int count, int cooler);

@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Threading.Tasks;
+using Castle.Core.Logging;
+using EasyPipes;
+using evreNia.Contracts.LCD;
+using StyletIoC;
+using torveNex.App;
+using torveNex.ConfigManager;
+using torveNex.Contracts.LCD;
+using torveNex.Contracts.LED;
+using torveNex.Web;
+using torveNex.Web.Update;
+using WebServer;
+using Xunit;
+
+namespace Tests.Part027
+{
+    /// <summary>One service for the test classes that reach it: its pipe names are the machine's.</summary>
+    [CollectionDefinition("service")]
+    public class ServiceCollection : ICollectionFixture<Tests.Part031.Service> { }
+
+    /// <summary>
+    /// The splash's LED and LCD re-initialisation over the service's pipes, through the handles the
+    /// container registers, on the 031 service and its stand-ins (the screens themselves need
+    /// PresentationCore).
+    /// </summary>
+    [Collection("service")]
+    public class ServicePipeTests
+    {
+        [DllImport("libevreNia.LCD.so")]
+        static extern void evreNia_Stub_LCD(out int enabled, out int mode);
+
+        [Fact]
+        public void Splash_reinitialises_led_and_lcd_over_the_registered_pipes_and_reload_reconnects()
+        {
+            var container = new StyletIoCBuilder().AddServiceApi().BuildContainer();
+            var led = container.Get<IServiceApi<ILEDAPIService>>();
+            var lcd = container.Get<IServiceApi<ILCDAPIService>>();
+            led.Service.Uninit();
+            led.Service.Init();
+            lcd.Service.Unload();
+            lcd.Service.Load();
+            Assert.Equal(new[] { "MBoard-0", "DRAM-0", "DRAM-1" }, led.Service.GetDeviceInfos().Select(d => d.ID));
+            Assert.Equal(LCD_IC_VERSION.LCD1, lcd.Service.GetLCDInfos()["1"].LCD_IC_VERSION);
+
+            // the panel's pipe now drives the reloaded panel, whose timer switches what it shows
+            var panel = new Client("torveNex.LCDService.1").GetServiceProxy<ILCD1APIService>();
+            panel.Enable(true);
+            panel.SetCurrentDisplayMode(LCD1DisplayMode.Temperature);
+            panel.SetSwitchSetting(true, 1);
+            Assert.True(SpinWait.SpinUntil(() => { evreNia_Stub_LCD(out _, out int mode); return mode == (int)LCD1DisplayMode.FanRange; }, 5000));
+            panel.SetSwitchSetting(false, 10);
+
+            // the shell's ReloadDevice clears the handles after restarting the service
+            var proxy = led.Service;
+            led.Clear();
+            Assert.NotSame(proxy, led.Service);
+            Assert.Equal(3, led.Service.GetDeviceInfos().Count);
+        }
+    }
+
+    /// <summary>The settings page's update check against the web services' stand-in.</summary>
+    public class UpdateTests
+    {
+        [Fact]
+        public async Task Update_check_reads_the_server_answer()
+        {
+            using (var server = new StandInServer())
+            {
+                var path = Path.Combine(Path.GetTempPath(), "normal027.json");
+                File.Delete(path);
+                var config = new ConfigManagerFactory(new NullLogFactory()).CreateConfigManager<NormalConfig>(path);
+                var update = new Update(null, new UpdateApi(new WebConfig { BaseUrl = server.Url }), config, null);
+
+                Assert.Equal("Failed", await update.CheckUpdateAsync(false));
+                server.Versions[ConstConfig.UpdateSetting._APPID_] = ConstConfig.AppVersion;
+                Assert.Equal("Latest", await update.CheckUpdateAsync(false));
+                Assert.Equal(DateTime.Today.ToString("yyyy/MM/dd"), config.Config.LastCheckUpdateDate);
+            }
+        }
+    }
+}

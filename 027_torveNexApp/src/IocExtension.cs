@@ -73,7 +73,7 @@ namespace torveNex.App
                 FanControllerEnabled = false,
             });
             builder.Bind<IHardwareMonitor>().ToInstance(hardwareMonitor).DisposeWithContainer(true);
-            builder.Bind<ISmartMonitorController>().ToInstance(new NotebookPowerSavingController(hardwareMonitor));
+            builder.Bind<ISmartMonitorController>().ToInstance(new NullImplSmartMonitorController());
             return builder;
         }
     }

@@ -10,6 +10,7 @@ using evreNia.Contracts.LCD;
 using StyletIoC;
 using torveNex.App;
 using torveNex.ConfigManager;
+using torveNex.Contracts.Hardware;
 using torveNex.Contracts.LCD;
 using torveNex.Contracts.LED;
 using torveNex.Web;
@@ -81,6 +82,18 @@ namespace Tests.Part027
                 Assert.Equal("Latest", await update.CheckUpdateAsync(false));
                 Assert.Equal(DateTime.Today.ToString("yyyy/MM/dd"), config.Config.LastCheckUpdateDate);
             }
+        }
+    }
+
+    /// <summary>The start's hardware registrations: the monitor, and the power control the game log and taskbar pages take.</summary>
+    public class StartTests
+    {
+        [Fact]
+        public void Hardware_registrations_resolve()
+        {
+            var container = new StyletIoCBuilder().AddHardwareMonitor().BuildContainer();
+            Assert.NotNull(container.Get<ISmartMonitorController>());
+            Assert.NotNull(container.Get<IHardwareMonitor>());
         }
     }
 }

@@ -28,5 +28,10 @@ namespace torveNex.App
             public const string _UpdateInfoUrl_ = "update.vendor.example/api/Client/UpdateInfo?appId=YOUR_APP_ID&curVersion=1.0.3.2";
             public const string _UpdateInfoExUrl_ = "update.vendor.example/api/Client/UpdateInfoEx?appId=YOUR_APP_ID&curVersion=1.0.3.2";
         }
+
+        /// <summary>
+        /// The signed-in user; null while nobody is signed in.
+        /// </summary>
+        public static torveNex.Web.nordeTiaServer.UserDto UserDto { get; set; }
     }
 }

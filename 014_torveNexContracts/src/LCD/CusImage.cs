@@ -14,5 +14,12 @@ namespace torveNex.Contracts.LCD
         {
             get;set;
         }
+        /// <summary>
+        /// The app's loaded thumbnail (a WPF image source); left empty by the configs.
+        /// </summary>
+        public object ThumbnailPathImgSource
+        {
+            get;set;
+        }
     }
 }

@@ -1,5 +1,5 @@
 /*
- * Kinds of device the app handles; each known kind has its own bit from 0x1 to 0x20, so no two
+ * Kinds of device the app handles; each known kind has its own bit from 0x1 up, so no two
  * overlap, and Unknow is 0, matching no bit.
  */
 namespace torveNex.App.BindingModels
@@ -35,5 +35,15 @@ namespace torveNex.App.BindingModels
         DRAM = 0x10,
 
         SSD = 0x20,
+
+        // the other versions' device pages (LCD screens, headsets, control box, power supply, notebooks)
+        LCD = 0x40,
+        Earphone = 0x80,
+        ControlBox = 0x100,
+        PowerSupply = 0x200,
+        Notebook = 0x400,
+        NotebookWaterCooling = 0x800,
+        LCD5 = 0x1000,
+        LCDMboard1 = 0x2000,
     }
 }

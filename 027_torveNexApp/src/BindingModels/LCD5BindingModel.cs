@@ -99,7 +99,7 @@ namespace torveNex.App.BindingModels
                 // Customize mode goes to the NotFound image.
                 if (System.IO.File.Exists(BackgroundBitmap) && LCDModelType == LCD5ModeType.Customize)
                 {
-                    return App.Utils.Utils.Path2Bitmap(BackgroundBitmap);
+                    return Utils.Utils.Path2Bitmap(BackgroundBitmap);
                 }
                 if (LCDModelType == LCD5ModeType.Customize) return new BitmapImage(new Uri(@"\Resource\Images\HardwareControl\LCD4\NotFound .png", UriKind.Relative));
                 if (!string.IsNullOrEmpty(BackgroundBitmap) && LCDModelType != LCD5ModeType.Customize && BackgroundBitmap != @"\Resource\Images\HardwareControl\LCD4\Custom.png")

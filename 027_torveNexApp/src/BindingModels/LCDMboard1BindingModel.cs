@@ -77,7 +77,7 @@ namespace torveNex.App.BindingModels
             {
                 if (System.IO.File.Exists(BackgroundBitmap) && lcdModelType == LCDMboard1ContentType.NotFound)
                 {
-                    return App.Utils.Utils.Path2Bitmap(BackgroundBitmap);
+                    return Utils.Utils.Path2Bitmap(BackgroundBitmap);
                 }
                 else
                 {

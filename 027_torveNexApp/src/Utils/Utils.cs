@@ -245,5 +245,17 @@ namespace torveNex.App.Utils
                 WorkingDirectory = Directory.GetCurrentDirectory()
             }).WaitForExit();
         }
+
+        /// <summary>
+        /// Loads a picture file into memory, so the file stays free to be replaced or deleted.
+        /// </summary>
+        public static System.Windows.Media.Imaging.BitmapImage Path2Bitmap(string path)
+        {
+            var bitmap = new System.Windows.Media.Imaging.BitmapImage();
+            bitmap.BeginInit();
+            bitmap.StreamSource = new MemoryStream(File.ReadAllBytes(path));
+            bitmap.EndInit();
+            return bitmap;
+        }
     }
 }

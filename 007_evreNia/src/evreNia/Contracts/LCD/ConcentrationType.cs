@@ -21,6 +21,11 @@ namespace evreNia.Contracts.LCD
         VulcanAnimationCPU1 = AMD,
         VulcanAnimationCPU2 = Inter,
         VulcanAnimationGPU3 = Vulcan,
-        VulcanAnimationGPU4 = Kudan
+        VulcanAnimationGPU4 = Kudan,
+        // 027 HardwareControl1's LCD4 page: the GPU page's two themes
+        自动 = None,
+        Nvidia = Kudan,
+        SingleGPU = Vulcan,
+        DoubleGPU = Kudan
     }
 }

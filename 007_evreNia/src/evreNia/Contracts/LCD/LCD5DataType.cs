@@ -27,6 +27,20 @@ namespace evreNia.Contracts.LCD
 
         CpuRam = 10,
 
-        GpuFanSpeed1 = GpuFanSpeed
+        GpuFanSpeed1 = GpuFanSpeed,
+
+        // 027 HardwareControl1's LCD5 page
+        CPU_Temp = CpuTemp,
+        CPU_Load = CpuLoad,
+        CPU_Freq = CpuFreq,
+        GPU_Temp = GpuTemp,
+        GPU_Load = GpuLoad,
+        Fan2_RPM = GpuFanSpeed,
+        // readings the panel library has no source for
+        CPU_Power = 11,
+        GPU_Power = 12,
+        Fan1_RPM = 13,
+        Memory_freq = 14,
+        FPS = 15
     }
 }

@@ -22,6 +22,9 @@ namespace evreNia.Contracts.LCD
         FULL_SCREEN = FanSpeed,
         CPUTemperature = Temperature,
         Load = Usage,
-        Power = 5
+        Power = 5,
+        // 027 HardwareControl1's LCD4 page
+        无 = None,
+        Wattage = Power
     }
 }

@@ -31,6 +31,18 @@ namespace evreNia.Contracts.LCD
 
         IMG = Img,
 
-        Static = 8
+        Static = 8,
+
+        // 027 HardwareControl1's board LCD page
+        无 = None,
+        Op = OP,
+        游戏主题 = GameTime,
+        像素主题 = PixelTime,
+        游戏两分屏 = GameTwo,
+        像素两分屏 = PixelTwo,
+        我的图片 = Img,
+        预设画面1 = Static,
+        系统信息 = 9,
+        NotFound = Img
     }
 }

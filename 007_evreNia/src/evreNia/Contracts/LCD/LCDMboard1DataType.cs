@@ -120,6 +120,38 @@ namespace evreNia.Contracts.LCD
 
         SysFan3 = Mboard_Sys_Fan3,
 
-        SysFan4 = Mboard_Sys_Fan4
+        SysFan4 = Mboard_Sys_Fan4,
+
+        // 027 HardwareControl1's board LCD page: its list in the same order, labelled by the
+        // page's texts
+        无 = Null,
+        LINK12V = Gpu_Temp,
+        LINKAIN1 = Gpu_Vol,
+        LINKAIN2 = Gpu_Freq,
+        LINKAIN3 = Gpu_Load,
+        LINKAIN4 = Gpu_Vram_Load,
+        LINK5Vsb = Gpu_Vram_Temp,
+        LINK5V = Gpu_Power,
+        LINK3_3V = Gpu_Fan1,
+        GPU1 = Gpu_Fan2,
+        GPU2 = Gpu_Fan3,
+        GPU3 = Gpu_Fan4,
+        GPU4 = Cpu_Temp,
+        GPU5 = Cpu_Vol,
+        GPU6 = Cpu_Freq,
+        GPU7 = Cpu_Load,
+        GPU8 = Cpu_Power,
+        CPU1 = Dram_Temp,
+        CPU2 = Dram_Vol,
+        CPU3 = Dram_Freq,
+        CPU4 = Dram_Load,
+        CPU5 = Mboard_Cpu_Fan1,
+        CPU6 = Mboard_Cpu_Fan2,
+        CPU7 = Mboard_Pump_Fan1,
+        CPU8 = Mboard_Pump_Fan2,
+        SYS = Mboard_Sys_Fan1,
+        CPU_AIO = Mboard_Sys_Fan2,
+        SYS1 = Mboard_Sys_Fan3,
+        SYS2 = Mboard_Sys_Fan4
     }
 }

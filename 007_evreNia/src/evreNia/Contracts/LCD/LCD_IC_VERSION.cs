@@ -36,6 +36,14 @@ namespace evreNia.Contracts.LCD
         // 027 设备页按控制芯片的拼写
         NVAPI_LCD_MCU_RAA490204 = LCD1,
         NVAPI_LCD_MCU_RAA490270 = LCD2,
-        NVAPI_LCD_MCU_RAA490604_NG = LCD3
+        NVAPI_LCD_MCU_RAA490604_NG = LCD3,
+        // 027 HardwareControl1: the chip versions by number
+        Version1 = LCD1,
+        Version2 = LCD2,
+        Version3 = LCD3,
+        Version4 = LCD4,
+        Version5 = LCD5A,
+        Version6 = LCD5B,
+        Version7 = LCDMboard1
     }
 }

@@ -4,11 +4,9 @@ using evreNia.Contracts;
 using evreNia.Contracts.LCD;
 using torveNex.App.BindingModels;
 using torveNex.App.EventMessages;
-using torveNex.App.ViewModels.HardwareControl.Device.LCD;
 using torveNex.ConfigManager;
 using torveNex.ConfigManager.Configs;
 using torveNex.Contracts.LCD;
-using torveNex.Theme;
 using Newtonsoft.Json;
 using Stylet;
 using StyletIoC;
@@ -26,6 +24,7 @@ using System.Windows.Media.Imaging;
 using System.Collections;
 using System.Windows.Media.Animation;
 using System.Diagnostics.Eventing.Reader;
+using CusImage = torveNex.Contracts.LCD.CusImage;
 
 namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
 {

@@ -14,6 +14,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using CusImage = torveNex.Contracts.LCD.CusImage;
 
 namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
 {
@@ -543,9 +544,9 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
 
                     isAnimation = ImageHelper.IsGif(SelectImageName);
 
-                    // LCD4 devices store .pak files and other versions store .h264 files. The
+                    // The V5 (LCD5A) chip stores .pak files and other versions store .h264 files. The
                     // temporary crop is .gif for animations and .bmp otherwise.
-                    if (_lCD5AApiSerivce.GetVersion() == LCD_IC_VERSION.LCD4)
+                    if (_lCD5AApiSerivce.GetVersion() == LCD_IC_VERSION.V5)
                     {
                         if (isAnimation)
                         {
@@ -598,13 +599,13 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
 
                     string Makefile = "";
                     bool isClip = false;
-                    // Only LCD4 and LCD5 are converted; for any other version isClip stays false
+                    // Only the V5 and V6 chips are converted; for any other version isClip stays false
                     // and the upload stops here.
-                    if (_lCD5AApiSerivce.GetVersion() == LCD_IC_VERSION.LCD4)
+                    if (_lCD5AApiSerivce.GetVersion() == LCD_IC_VERSION.V5)
                     {
                          isClip = LCDImgPakHelper.ClipImage(SaveImgPath, out Makefile);
                     }
-                    else if (_lCD5AApiSerivce.GetVersion() == LCD_IC_VERSION.LCD5)
+                    else if (_lCD5AApiSerivce.GetVersion() == LCD_IC_VERSION.V6)
                     {
                          isClip = LCDImgPakHelper.ClipImage_H264_800x216(SaveImgPath, out Makefile);
                     }

@@ -4,9 +4,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
     using evreNia.Contracts.LCD;
     using torveNex.App.BindingModels;
     using torveNex.App.EventMessages;
-    using torveNex.App.Views.Device.LCD;
     using torveNex.Contracts.LCD;
-    using torveNex.Contracts.Window;
     using torveNex.ConfigManager;
     using torveNex.ConfigManager.Configs;
     using Castle.Core.Logging;
@@ -20,10 +18,9 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
     using System.Threading;
     using System.Windows;
     using System.Windows.Media.Imaging;
-    using torveNex.App.Views.HardwardControl.LCD;
     using System.Windows.Resources;
-    using torveNex.App.CustomControl;
     using torveNex.Utils;
+    using CusImage = torveNex.Contracts.LCD.CusImage;
 
     public class LCD5ViewModel : Screen, IHandle<SystemInfoEventMessage>, IHandle<LanguageChangedEventMessage>
     {

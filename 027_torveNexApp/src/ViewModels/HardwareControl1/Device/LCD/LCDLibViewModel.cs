@@ -700,5 +700,26 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             }
             return null;
         }
+        /// <summary>
+        /// The queued download's progress (0 to 100) for the file with this space-free name; at 100
+        /// the entry shows Open and leaves the download list.
+        /// </summary>
+        private void DownloadCallBack(double progress, string name)
+        {
+            var item = GetCurrent(name);
+            if (item != null)
+            {
+                item.Value = progress;
+            }
+            if (progress < 100)
+            {
+                return;
+            }
+            downloadInfos.RemoveAll(d => d.Name == name);
+            if (item != null)
+            {
+                item.State = ProgressType.Open;
+            }
+        }
     }
 }

@@ -24,6 +24,7 @@ using System.Drawing.Imaging;
 using System.Drawing;
 using torveNex.Utils;
 using Screen = Stylet.Screen;
+using CusImage = torveNex.Contracts.LCD.CusImage;
 
 namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD {
     public class LCDMboard1ViewModel : Screen, IHandle<SystemInfoEventMessage>, IHandle<LanguageChangedEventMessage>, IMovableQueue {
@@ -1346,7 +1347,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD {
                             ThumbnailPathImgSource = torveNex.App.Utils.Utils.Path2Bitmap(imgThumbnailName)
                         };
                         ImageList[ImageIndex] = item;
-                        ImageSource = item.ThumbnailPathImgSource;
+                        ImageSource = (ImageSource)item.ThumbnailPathImgSource;
 
                         ImageIndex = _oldIndex;
                     });
@@ -1383,7 +1384,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD {
 
                     EditImg = false;
 
-                    ImageSource = ImageList[ImageIndex].ThumbnailPathImgSource;
+                    ImageSource = (ImageSource)ImageList[ImageIndex].ThumbnailPathImgSource;
                     return;
                 }
             } else { //未选择
@@ -1744,7 +1745,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD {
             // This always selects slot 0, even when that slot has no image, in which case the
             // preview is null.
             ImageIndex = 0;
-            ImageSource = ImageList[0].ThumbnailPathImgSource;
+            ImageSource = (ImageSource)ImageList[0].ThumbnailPathImgSource;
         }
 
 

@@ -212,5 +212,16 @@ namespace torveNex.App
         public static string LCDMboard1_BS0038 { get; private set; } = "游戏主题";
         public static string LCDMboard1_BS0039 { get; private set; } = "我的图片";
         public static string LCDMboard1_BS0044 { get; private set; } = "两分屏的两项数据不能相同。";
+            public static string PowerSupply_BS0009 { get; private set; } = "清灰";
+        public static string PowerSupply_BS0010 { get; private set; } = "自动";
+        public static string PowerSupply_BS0011 { get; private set; } = "超频";
+        public static string PowerSupply_BS0012 { get; private set; } = "自定义";
+        public static string PowerSupply_BS0013 { get; private set; } = "静音";
+        public static string PowerSupply_BS0023 { get; private set; } = "80 PLUS 铜牌";
+        public static string PowerSupply_BS0024 { get; private set; } = "80 PLUS 银牌";
+        public static string PowerSupply_BS0025 { get; private set; } = "80 PLUS 金牌";
+        public static string PowerSupply_BS0026 { get; private set; } = "80 PLUS 白金";
+        public static string PowerSupply_BS0027 { get; private set; } = "80 PLUS 钛金";
+        public static string PowerSupply_BS0028 { get; private set; } = "默认";
     }
 }

@@ -6,7 +6,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using torveNex.HardWareManager.Hardware;
 using torveNex.App.Controls.Notebook.WaterCooling;
 
 namespace torveNex.App.Controls.PowerSupply

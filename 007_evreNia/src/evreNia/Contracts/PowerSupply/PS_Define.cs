@@ -21,6 +21,10 @@ namespace evreNia.Contracts.PowerSupply
         Sec,
         Amb,
         By_GraphicCard,
+
+        // 027 HardwareControl1's power supply page
+        Secondary = Sec,
+        Ambient = Amb,
     }
 
     /// <summary>
@@ -33,6 +37,14 @@ namespace evreNia.Contracts.PowerSupply
         Overclock,
         Custom,
         DustClean,
+
+        // 027 HardwareControl1's power supply page: its five modes, and the custom mode it sets
+        // before sending a curve
+        Disable = DustClean,
+        Cool = Overclock,
+        Speed = Custom,
+        Stop = Silent,
+        fan_mode_custom_pending = Custom,
     }
 
     /// <summary>

@@ -2,7 +2,6 @@ using evreNia.Contracts;
 using evreNia.Contracts.PowerSupply;
 using evreNia.Notebook.Contracts;
 using torveNex.App.BindingModels;
-using torveNex.App.Properties;
 using torveNex.App.Utils;
 using torveNex.ConfigManager;
 using torveNex.ConfigManager.Configs.PowerSupply;

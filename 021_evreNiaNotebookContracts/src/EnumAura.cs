@@ -129,6 +129,19 @@ namespace evreNia.Notebook.Contracts
         Smart = RainbowBreath,
         RGBKeyboardOff = Off,
         AURA_Single = Always,
-        AURA_Off = Off
+        AURA_Off = Off,
+        // 027's notebook wrapper: the assistant's lighting keywords
+        Breathe = Breath,
+        Strobe = Flash,
+        Cycle = GradualChange,
+        Monochrome = Always,
+        Rainbow = Loop,
+        Fireworks = 1 << 25,
+        AuraWave = 1 << 26,
+        Triad = 1 << 27,
+        FivePolySparse = 1 << 28,
+        FivePolyBlend = 1 << 29,
+        LightBarWave = 1 << 30,
+        Dynamic = 1 << 31
     }
 }

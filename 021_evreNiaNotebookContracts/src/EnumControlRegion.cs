@@ -14,6 +14,9 @@ namespace evreNia.Notebook.Contracts
         FanA = Fan,
         WaterCooling_26_FAN = Fan,
         WaterCooling_26_PUMP = Pump,
+        // 027's water cooler monitor page: the pump's loop and the radiator's fan
+        LiquidCold = Pump,
+        Radiator = Fan,
     }
 
     public enum EnumFanControlRegion

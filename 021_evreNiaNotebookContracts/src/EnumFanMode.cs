@@ -33,6 +33,7 @@ namespace evreNia.Notebook.Contracts
         BIOSControl = Normal,
         None = UnSupported,
         Standard = Normal,
-        FullSpeed = Max
+        FullSpeed = Max,
+        Undefined = UnSupported
     }
 }

@@ -48,6 +48,9 @@ namespace evreNia.Notebook.Contracts
         Eco = IGPU,
         Optino = Optimus,
         Auto_Switching = Optimus,
-        Amd = IGPU
+        Amd = IGPU,
+        // 027's notebook wrapper
+        Undefined = UnSupported,
+        UnSwitched = Optimus
     }
 }

@@ -18,5 +18,6 @@ namespace evreNia.Notebook.Contracts
         Unknown = None,
         Garnelia2024 = 7,
         ClevoenEC = 8,
+        Unsupported = None,
     }
 }

@@ -180,6 +180,10 @@ namespace evreNia.Notebook.Contracts
         KeyBacklightOff = BacklightOff,
         KeyBacklightMiddle = 49,
         KeyBacklightHigh = BacklightHigh,
-        MediaPlay = MediaPlayPause
+        MediaPlay = MediaPlayPause,
+        // 027's notebook wrapper: its own hotkeys (open the app, the colour plug-in, the lighting page)
+        BatteryMode = 50,
+        TouchOff = 51,
+        NotebookKBGWOff = 52
     }
 }

@@ -18,6 +18,7 @@ namespace evreNia.Notebook.Contracts
         AcRemove = 5,
         ResumeAutomatic = WakeUp,
         ResumeSuspend = WakeUp,
-        SuspendResume = Sleep
+        SuspendResume = Sleep,
+        PowerStatusChange = StatusChanged
     }
 }

@@ -84,7 +84,25 @@ namespace evreNia.Notebook.Contracts
         Onekey = Quiet,
         UserDivert = 1 << 13,
         GamingAccessorie = UserDivert,
-        Unknown = UnSupported
+        Unknown = UnSupported,
+        // 027's notebook pages: the system modes under the names the notebook wrapper uses
+        // (on an ultrabook, SilentMode is its power-saving mode), and the water cooler page's nine
+        // modes in the same order as the nine modes above
+        Unspecified = UnSupported,
+        SilentMode = PowerSave,
+        NormalMode = Balance,
+        PowerSaveMode = PowerSave,
+        SuperMode = Super,
+        CustomMode = Custom,
+        Mute = 安静模式,
+        AntiBlue = 省电模式,
+        Powerful = 超长续航,
+        Uniform = 平衡模式,
+        Comfort = 静音游戏,
+        Quite = 娱乐模式,
+        Heavy = 性能模式,
+        Burst = 狂暴性能,
+        Dominating = 超能模式
     }
 
 }

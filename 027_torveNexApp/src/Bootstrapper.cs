@@ -83,6 +83,16 @@ namespace torveNex.App
             builder.Bind<IUpdateApi>().ToInstance(updateApi);
 
             builder.Bind<IPresentMonCaptureService>().To<PresentMonCaptureService>().InSingletonScope();
+
+            // notebook pages (HardwareControl1): one power-event source, and the notebook manager
+            // and its wrapper, the manager started once when first asked for
+            builder.Bind<EventMessages.PowerEventMessage>().ToSelf().InSingletonScope();
+            builder.Bind<evreNia.Notebook.Common.NotebookManager>().ToFactory(c =>
+            {
+                evreNia.Notebook.Common.NotebookManager.Instance.Initialize();
+                return evreNia.Notebook.Common.NotebookManager.Instance;
+            }).InSingletonScope();
+            builder.Bind<Common.NotebookManagerWrapper>().ToSelf().InSingletonScope();
         }
 
 

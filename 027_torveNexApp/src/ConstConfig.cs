@@ -33,5 +33,10 @@ namespace torveNex.App
         /// The signed-in user; null while nobody is signed in.
         /// </summary>
         public static torveNex.Web.nordeTiaServer.UserDto UserDto { get; set; }
+
+        /// <summary>
+        /// The keyboard hook for the notebook's hotkeys, made and started once and shared.
+        /// </summary>
+        public static Hotkey.WPF.ScanerHook keyboardHook { get; set; }
     }
 }

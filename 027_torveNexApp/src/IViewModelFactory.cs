@@ -29,5 +29,10 @@ namespace torveNex.App
         OSDViewModel CreateOSDViewModel();
 
         OSDSettingViewModel CreateOSDSettingViewModel();
+
+        // notebook pages (HardwareControl1)
+        ViewModels.HardwareControl1.Device.NoteBook.NotebookViewModel CreateNotebookViewModel();
+
+        ViewModels.HardwareControl1.Device.NoteBook.NotebookWaterCoolingViewModel CreateNotebookWaterCoolingViewModel();
     }
 }

@@ -223,5 +223,9 @@ namespace torveNex.App
         public static string PowerSupply_BS0026 { get; private set; } = "80 PLUS 白金";
         public static string PowerSupply_BS0027 { get; private set; } = "80 PLUS 钛金";
         public static string PowerSupply_BS0028 { get; private set; } = "默认";
+            public static string NoteBook_Garnelia_BS0028 { get; private set; } = "切换显卡模式需要重启电脑，是否继续？";
+        public static string NoteBook_Garnelia_BS0052 { get; private set; } = "切换独显直连需要重启电脑，是否继续？";
+        public static string NotebookWaterCooling_BS0015 { get; private set; } = "水冷流量异常，已断开连接并将重新连接。";
+        public static string NotebookWaterCooling_BS0016 { get; private set; } = "水冷流量仍然异常，已断开连接，请检查水冷设备。";
     }
 }

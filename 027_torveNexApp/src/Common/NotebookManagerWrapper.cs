@@ -926,7 +926,7 @@ namespace torveNex.App.Common
             {
                 // A prompt appears only for a real change; the switch goes ahead only on Yes, and
                 // an unchanged mode returns false.
-                return WindowManagerEx.ShowMessageBoxEx(this._windowManager, Language.NoteBook_Garnelia_BS0028, "", MessageBoxButton.YesNo, MessageBoxImage.None, MessageBoxResult.None, MessageBoxResult.None, minWidth: 430) == MessageBoxResult.Yes;
+                return WindowManagerEx.ShowMessageBoxEx(this._windowManager, Language.NoteBook_Garnelia_BS0028, "", MessageBoxButton.YesNo, MessageBoxImage.None, MessageBoxResult.None, MessageBoxResult.None) == MessageBoxResult.Yes;
             }
             return false;
         }
@@ -935,7 +935,7 @@ namespace torveNex.App.Common
         {
             if (newMode != oldMode)
             {
-                return WindowManagerEx.ShowMessageBoxEx(this._windowManager, Language.NoteBook_Garnelia_BS0052, "", MessageBoxButton.YesNo, MessageBoxImage.None, MessageBoxResult.None, MessageBoxResult.None, minWidth: 430) == MessageBoxResult.Yes;
+                return WindowManagerEx.ShowMessageBoxEx(this._windowManager, Language.NoteBook_Garnelia_BS0052, "", MessageBoxButton.YesNo, MessageBoxImage.None, MessageBoxResult.None, MessageBoxResult.None) == MessageBoxResult.Yes;
             }
             return false;
         }
@@ -1030,7 +1030,7 @@ namespace torveNex.App.Common
 
                 var flags = new List<EnumSysMode>();
 
-                foreach (EnumSysMode flag in Enum.GetValues(typeof(EnumSysMode)).Cast<EnumSysMode>())
+                foreach (EnumSysMode flag in Enum.GetValues(typeof(EnumSysMode)).Cast<EnumSysMode>().Distinct())
                 {
                     long flagValue = Convert.ToInt64(flag);
 

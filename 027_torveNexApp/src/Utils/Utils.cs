@@ -257,5 +257,25 @@ namespace torveNex.App.Utils
             bitmap.EndInit();
             return bitmap;
         }
+
+        /// <summary>
+        /// Loads a picture from a URI (a pack URI for the app's own images).
+        /// </summary>
+        public static System.Windows.Media.ImageSource LoadImage(string uri, UriKind uriKind)
+        {
+            return new System.Windows.Media.Imaging.BitmapImage(new Uri(uri, uriKind));
+        }
+
+        /// <summary>
+        /// The install folder of a 64-bit program, from its uninstall entry; empty when not found.
+        /// </summary>
+        public static string FindAppInstallPath64(string appName)
+        {
+            using (var baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
+            using (var key = baseKey.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\" + appName))
+            {
+                return key?.GetValue("InstallLocation") as string ?? "";
+            }
+        }
     }
 }

@@ -3,9 +3,7 @@
  * handlers of its own.
  */
 using evreNia.Notebook.Common.ViewModel;
-using torveNex.App.Views.Common.MessageDialogs;
 using torveNex.App.Views.HardwareControl1.Device.NoteBook;
-using torveNex.HardWareManager.Hardware.Contracts;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,7 +1,4 @@
-using evreNia.Contracts.QuickControl;
-using torveNex.App.Models;
 using torveNex.App.ViewModels;
-using torveNex.ConfigManager.Model;
 using System.Windows;
 using System.Windows.Controls;
 

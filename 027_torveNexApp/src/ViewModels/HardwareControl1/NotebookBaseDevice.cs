@@ -1,3 +1,5 @@
+using torveNex.App.ViewModels.HardwareControl1.Base;
+
 namespace torveNex.App.ViewModels.HardwareControl1
 {
     public class NotebookBaseDevice: BaseDevice

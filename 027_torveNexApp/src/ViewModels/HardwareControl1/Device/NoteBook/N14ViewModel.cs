@@ -591,7 +591,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.NoteBook
             // The user must confirm first. On Yes, the value for the selected flag is written, and
             // shutdown.exe restarts the machine at once with -f -r -t 0 (force, restart, no
             // delay).
-            MessageBoxResult messageBoxResult = WindowManagerEx.ShowMessageBoxEx(_windowManager, Language.NoteBook_Garnelia_BS0028, "", MessageBoxButton.YesNo, MessageBoxImage.None, size: 430);
+            MessageBoxResult messageBoxResult = WindowManagerEx.ShowMessageBoxEx(_windowManager, Language.NoteBook_Garnelia_BS0028, "", MessageBoxButton.YesNo, MessageBoxImage.None);
             if (messageBoxResult == MessageBoxResult.Yes)
             {
                 if (GPUMode_Normal)            //GPU正常模式

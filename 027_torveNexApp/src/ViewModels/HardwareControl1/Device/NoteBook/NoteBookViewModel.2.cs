@@ -9,12 +9,10 @@
  */
 using Castle.Core.Logging;
 using evreNia.Garnelia;
-using evreNia.Garnelia.GarneliaEnum;
-using torveNex.App.BaseClasses;
+using evreNia.Notebook.Contracts;
+using static evreNia.Garnelia.GarneliaEnum;
 using torveNex.App.BindingModels;
 using torveNex.App.EventMessages;
-using torveNex.App.Properties;
-using torveNex.App.Services.SelectNotebookModel;
 using torveNex.App.ViewModels.HardwareControl1.Base;
 using torveNex.App.ViewModelInterface;
 using torveNex.ConfigManager;
@@ -552,7 +550,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.NoteBook
         {
             if (!_garneliaAPI.Loaded)
                 return;
-            if (_windowManager.ShowMessageBoxEx(Language.NoteBook_Garnelia_BS0028, "", MessageBoxButton.YesNo, width: 430) == MessageBoxResult.Yes)
+            if (_windowManager.ShowMessageBoxEx(Language.NoteBook_Garnelia_BS0028, "", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
             {
                 if (GPUMode_Normal)
                     _garneliaAPI.SetGPUSwitchStatus(GPUStatusType.MSMUX);

@@ -231,7 +231,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.NoteBook
 
                     _windowManager.ShowMessageBoxEx(Language.NotebookWaterCooling_BS0016, "",
                         MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.None, MessageBoxResult.None,
-                        null, null, 430d);
+                        null, null);
                     return;
                 }
 
@@ -240,7 +240,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.NoteBook
                 // 弹框警告
                 _windowManager.ShowMessageBoxEx(Language.NotebookWaterCooling_BS0015, "",
                     MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.None, MessageBoxResult.None,
-                    null, null, 430d);
+                    null, null);
                 // 重新连接
                 await WaterCoolingViewModel.ReconnectOnAbnormalFlowAsync();
                 // The counter goes up only after the reconnect succeeds; if an exception is thrown

@@ -93,6 +93,12 @@ namespace torveNex.App
                 return evreNia.Notebook.Common.NotebookManager.Instance;
             }).InSingletonScope();
             builder.Bind<Common.NotebookManagerWrapper>().ToSelf().InSingletonScope();
+            // tool pages (HardwareControl1): the X3D CCD coordinator and the configs they keep
+            builder.Bind<Common.AMDX3DCCD.IAMDX3DCCDCoordinator>().To<Common.AMDX3DCCD.AMDX3DCCDCoordinator>().InSingletonScope();
+            builder.Bind<IConfigManager<ConfigManager.Configs.AMDX3DCCDProcessConfig>>().ToFactory(c =>
+                c.Get<IConfigManagerFactory>().CreateConfigManager<ConfigManager.Configs.AMDX3DCCDProcessConfig>(SpecialPath.GetConfigPath<ConfigManager.Configs.AMDX3DCCDProcessConfig>())).InSingletonScope();
+            builder.Bind<IConfigManager<SystemConfig>>().ToFactory(c =>
+                c.Get<IConfigManagerFactory>().CreateConfigManager<SystemConfig>(SpecialPath.GetConfigPath<SystemConfig>())).InSingletonScope();
         }
 
 

@@ -38,5 +38,10 @@ namespace torveNex.App
         /// The keyboard hook for the notebook's hotkeys, made and started once and shared.
         /// </summary>
         public static Hotkey.WPF.ScanerHook keyboardHook { get; set; }
+
+        /// <summary>
+        /// Whether this is the notebook build of the app; this is the desktop build.
+        /// </summary>
+        public const bool IsNoteBook = false;
     }
 }

@@ -34,5 +34,7 @@ namespace torveNex.App
         ViewModels.HardwareControl1.Device.NoteBook.NotebookViewModel CreateNotebookViewModel();
 
         ViewModels.HardwareControl1.Device.NoteBook.NotebookWaterCoolingViewModel CreateNotebookWaterCoolingViewModel();
+
+        ViewModels.HardwareControl1.AIComputingPower.AIMessageBoxViewModel CreateAIMessageBoxViewModel();
     }
 }

@@ -227,5 +227,15 @@ namespace torveNex.App
         public static string NoteBook_Garnelia_BS0052 { get; private set; } = "切换独显直连需要重启电脑，是否继续？";
         public static string NotebookWaterCooling_BS0015 { get; private set; } = "水冷流量异常，已断开连接并将重新连接。";
         public static string NotebookWaterCooling_BS0016 { get; private set; } = "水冷流量仍然异常，已断开连接，请检查水冷设备。";
+            public static string AIComputing_BS0012 { get; private set; } = "未检测到支持CUDA的显卡，无法测试算力。";
+        public static string AIComputing_BS0013 { get; private set; } = "显卡初始化失败，无法测试算力。";
+        public static string AIComputing_BS0014 { get; private set; } = "算力测试失败，请稍后重试。";
+        public static string AIComputing_BS0015 { get; private set; } = "AI入门";
+        public static string AIComputing_BS0016 { get; private set; } = "AI进阶";
+        public static string AIComputing_BS0017 { get; private set; } = "AI高手";
+        public static string AIComputing_BS0018 { get; private set; } = "未测试";
+        public static string AmdX3dCCD_BS0020 { get; private set; } = "全部核心";
+        public static string AmdX3dCCD_BS0021 { get; private set; } = "已将白名单进程绑定到3D缓存CCD。";
+        public static string AmdX3dCCD_BS0022 { get; private set; } = "已解除白名单进程的CCD绑定。";
     }
 }

@@ -9,5 +9,7 @@ namespace evreNia.Contracts.Audio.Enum
         Sentry_26 =1,
         DNA=2,
         DNAs=3,
+        // 027 HardwareControl1's pages: no headset found
+        NoProduct = Unknow,
     }
 }

@@ -28,6 +28,8 @@ namespace torveNex.App
     {
         protected override void OnExit(ExitEventArgs e)
         {
+            // the parts that hold devices (the notebook wrapper) let go of them
+            Common.EventHandlerMessage.Events.IsAppClosed = true;
             try
             {
                 NvCard.UnloadNVAPI();

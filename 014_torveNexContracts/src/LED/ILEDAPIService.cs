@@ -17,6 +17,10 @@ namespace torveNex.Contracts.LED
         void SetWriteDataTime(evreNia.Contracts.evreNia_DeviceType deviceType, uint _time);
         bool CanRazerConnect();
 
+        // the app's global lighting (029's LEDAPIService holds them)
+        evreNia_Result SetAtmosSyncLightingEffect(evreNia.Contracts.LED.nordeTiaEasyCalc_LEDParameter lightingParam);
+        void InitLightingEffect();
+
 
 
 

@@ -53,5 +53,7 @@ namespace evreNia.Contracts.LED
         // 034 版灯效名
         NONE = None,
         STATUS_DISPLAY = StatusDisplay,
+        // 027 的 CoreController：无灯效（关灯）
+        LEDTypeInvalid = None,
     }
 }

@@ -1,0 +1,10 @@
+/*
+ * Turns the in-game overlay on or off.
+ */
+namespace torveNex.App.EventMessages
+{
+    public class OSDChangedMessage
+    {
+        public bool IsOpen { get; set; }
+    }
+}

@@ -46,5 +46,15 @@ namespace torveNex.App
         /// The achievements this machine's products unlock, gathered by the collection page.
         /// </summary>
         public static List<AchievementInfo> AchievementInfos = new List<AchievementInfo>();
+
+        /// <summary>
+        /// The keyboard hook for the notebook's hotkeys, made and started once and shared.
+        /// </summary>
+        public static Hotkey.WPF.ScanerHook keyboardHook { get; set; }
+
+        /// <summary>
+        /// Whether this is the notebook build of the app; this is the desktop build.
+        /// </summary>
+        public const bool IsNoteBook = false;
     }
 }

@@ -82,5 +82,11 @@ namespace torveNex.App
         ViewModels.Setting.AIHeadPortraitViewModel CreateAIHeadPortraitViewModel();
 
         ViewModels.Setting.AI.AIFileViewModel CreateAIFileView();
+        // notebook pages (HardwareControl1)
+        ViewModels.HardwareControl1.Device.NoteBook.NotebookViewModel CreateNotebookViewModel();
+
+        ViewModels.HardwareControl1.Device.NoteBook.NotebookWaterCoolingViewModel CreateNotebookWaterCoolingViewModel();
+
+        ViewModels.HardwareControl1.AIComputingPower.AIMessageBoxViewModel CreateAIMessageBoxViewModel();
     }
 }

@@ -21,6 +21,10 @@ namespace torveNex.Contracts.LED
         /// </summary>
         void Set_Mode(bool isOpen);
 
+        // the app's global lighting (029's LEDAPIService holds them)
+        evreNia_Result SetAtmosSyncLightingEffect(evreNia.Contracts.LED.nordeTiaEasyCalc_LEDParameter lightingParam);
+        void InitLightingEffect();
+
 
 
 

@@ -9,12 +9,10 @@
  */
 using Castle.Core.Logging;
 using evreNia.Garnelia;
-using evreNia.Garnelia.GarneliaEnum;
-using torveNex.App.BaseClasses;
+using evreNia.Notebook.Contracts;
+using static evreNia.Garnelia.GarneliaEnum;
 using torveNex.App.BindingModels;
 using torveNex.App.EventMessages;
-using torveNex.App.Properties;
-using torveNex.App.Services.SelectNotebookModel;
 using torveNex.App.ViewModels.HardwareControl1.Base;
 using torveNex.App.ViewModelInterface;
 using torveNex.ConfigManager;

@@ -16,6 +16,7 @@ namespace evreNia.NVAPI.CSharp
         CARD_BATTLEAX = CBT_BattleAXE,
         Colorful_DLC = 4,
         CARD_COLORFIRE = Colorful_DLC,
+        BATTLE = CBT_BattleAXE,
         // 027 HardwareControl1 版：其他品牌的板卡
         ROG = 5,
         WIND_FORCE = 6,
@@ -45,6 +46,8 @@ namespace evreNia.NVAPI.CSharp
         cardMainType_Twilight = CMT_Advanced,
         cardMainType_Quebec2 = CMT_Ultra,
         RTX30_28 = CMT_Ultra,
+        VULCAN = CMT_Vulcan, NEPTUNE = CMT_Neptune, KUDAN = CMT_Kudan,
+        CUSTOMIZATION = CMT_Customization, ADVANCED = CMT_Advanced, ULTRA = CMT_Ultra,
         // 027 HardwareControl1 版：VCARD 按名称中的 Ultra 处理，SWORDMAN 带 AD 风扇灯效
         VCARD = CMT_Ultra,
         SWORDMAN = CMT_Advanced,
@@ -87,7 +90,7 @@ namespace evreNia.NVAPI.CSharp
         evreNia_DetU_007 = 25, CARDS_ULTRA_007_INDEX = evreNia_DetU_007,
         evreNia_DetU_FRXCXXZ = 26, CARDS_ULTRA_MAJESTICELF_INDEX = evreNia_DetU_FRXCXXZ,
         evreNia_DetU_Wuthering_Waves = 27, CARDS_ULTRA_WUTHERINGWAVES_INDEX = evreNia_DetU_Wuthering_Waves,
-        evreNia_DetM = 28, CARDS_MINI_INDEX = evreNia_DetM,
+        evreNia_DetM = 28, CARDS_MINI_INDEX = evreNia_DetM, MINI = evreNia_DetM,
         evreNia_DetM_W = 29, CARDS_MINI_W_INDEX = evreNia_DetM_W,
         NVIDIA_5090 = 30,
     };

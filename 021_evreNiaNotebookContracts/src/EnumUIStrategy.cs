@@ -11,7 +11,6 @@ namespace evreNia.Notebook.Contracts
         None,
         Rimbook,
         Ultrabook,
-        // 027's UI strategies' spellings
         DefaultUI = None,
         RimbookUI = Rimbook,
         UltrabookUI = Ultrabook,

@@ -28,6 +28,8 @@ namespace torveNex.App
     {
         protected override void OnExit(ExitEventArgs e)
         {
+            // the parts that hold devices (the notebook wrapper) let go of them
+            Common.EventHandlerMessage.Events.IsAppClosed = true;
             try
             {
                 NvCard.UnloadNVAPI();
@@ -83,6 +85,24 @@ namespace torveNex.App
             builder.Bind<IUpdateApi>().ToInstance(updateApi);
 
             builder.Bind<IPresentMonCaptureService>().To<PresentMonCaptureService>().InSingletonScope();
+
+            // Game log: the game sessions' recorder and store (017)
+            builder.Bind<torveNex.DB.NordeTiaLogDispose>().To<torveNex.DB.GameLogDispose>().InSingletonScope();
+            // notebook pages (HardwareControl1): one power-event source, and the notebook manager
+            // and its wrapper, the manager started once when first asked for
+            builder.Bind<EventMessages.PowerEventMessage>().ToSelf().InSingletonScope();
+            builder.Bind<evreNia.Notebook.Common.NotebookManager>().ToFactory(c =>
+            {
+                evreNia.Notebook.Common.NotebookManager.Instance.Initialize();
+                return evreNia.Notebook.Common.NotebookManager.Instance;
+            }).InSingletonScope();
+            builder.Bind<Common.NotebookManagerWrapper>().ToSelf().InSingletonScope();
+            // tool pages (HardwareControl1): the X3D CCD coordinator and the configs they keep
+            builder.Bind<Common.AMDX3DCCD.IAMDX3DCCDCoordinator>().To<Common.AMDX3DCCD.AMDX3DCCDCoordinator>().InSingletonScope();
+            builder.Bind<IConfigManager<ConfigManager.Configs.AMDX3DCCDProcessConfig>>().ToFactory(c =>
+                c.Get<IConfigManagerFactory>().CreateConfigManager<ConfigManager.Configs.AMDX3DCCDProcessConfig>(SpecialPath.GetConfigPath<ConfigManager.Configs.AMDX3DCCDProcessConfig>())).InSingletonScope();
+            builder.Bind<IConfigManager<SystemConfig>>().ToFactory(c =>
+                c.Get<IConfigManagerFactory>().CreateConfigManager<SystemConfig>(SpecialPath.GetConfigPath<SystemConfig>())).InSingletonScope();
         }
 
 

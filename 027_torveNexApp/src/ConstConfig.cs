@@ -2,6 +2,10 @@
  * Defines compile-time names for the app, its service executable, its logon start task and its
  * update settings. Being const, they are copied into each caller at compile time.
  */
+using System.Collections.Generic;
+using torveNex.App.BindingModels;
+using torveNex.Web.nordeTiaServer;
+
 namespace torveNex.App
 {
     public static class ConstConfig
@@ -29,17 +33,36 @@ namespace torveNex.App
             public const string _UpdateInfoExUrl_ = "update.vendor.example/api/Client/UpdateInfoEx?appId=YOUR_APP_ID&curVersion=1.0.3.2";
         }
 
+        // account and player club
+        /// <summary>
+        /// The signed-in user; null while nobody is signed in.
+        /// </summary>
+        public static UserDto UserDto { get; set; }
+
+        // Game log and overlay: whether each needs the frame-rate capture
+        public static bool IsOpenGameLog = false;
+        public static bool IsOpenOSD = false;
+        /// <summary>
+        /// The achievements this machine's products unlock, gathered by the collection page.
+        /// </summary>
+        public static List<AchievementInfo> AchievementInfos = new List<AchievementInfo>();
+
+        /// <summary>
+        /// The keyboard hook for the notebook's hotkeys, made and started once and shared.
+        /// </summary>
+        public static Hotkey.WPF.ScanerHook keyboardHook { get; set; }
+
+        /// <summary>
+        /// Whether this is the notebook build of the app; this is the desktop build.
+        /// </summary>
+        public const bool IsNoteBook = false;
+
         // Hardware screens (other versions' device pages)
         /// <summary>
         /// The machine's model name as the BIOS gives it (SystemProductName), which the notebook
         /// model tables are keyed by.
         /// </summary>
         public static string NotebookProductName => Utils.Utils.GetSystemProductName();
-
-        /// <summary>
-        /// True on a notebook model the notebook tables know.
-        /// </summary>
-        public static bool IsNoteBook => Utils.Utils.IsNotebook();
 
         /// <summary>
         /// The products' nicknames and colour corrections, matched to detected devices by the

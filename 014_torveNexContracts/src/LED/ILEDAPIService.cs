@@ -16,13 +16,19 @@ namespace torveNex.Contracts.LED
         evreNia_LEDLayout GetLEDLayout(string id);
         void SetWriteDataTime(evreNia.Contracts.evreNia_DeviceType deviceType, uint _time);
         bool CanRazerConnect();
+        /// <summary>
+        /// Wallpaper lighting sync: on, the lighting data also goes to the wallpaper program.
+        /// </summary>
+        void Set_Mode(bool isOpen);
+
+        // the app's global lighting (029's LEDAPIService holds them)
+        evreNia_Result SetAtmosSyncLightingEffect(evreNia.Contracts.LED.nordeTiaEasyCalc_LEDParameter lightingParam);
+        void InitLightingEffect();
 
         // The lighting-calculator calls both LED services (031's and the lite app's) serve
         evreNia_Result SetLightingEffect(string ID, evreNia.Contracts.LED.nordeTiaEasyCalc_LEDParameter lightingParam);
-        evreNia_Result SetAtmosSyncLightingEffect(evreNia.Contracts.LED.nordeTiaEasyCalc_LEDParameter lightingParam);
         evreNia_Result SetSpaceCalc(List<evreNia.Contracts.LED.nordeTiaSpaceCalc_LEDDataParameter> LEDDataParameters, evreNia.Contracts.LED.nordeTiaSpaceCalc_LEDParameter SpaceCalcParam);
         evreNia_Result StopSpaceCalc();
-        void InitLightingEffect();
         evreNia_Result StartPerformanceMode();
         evreNia_Result StopPerformanceMode();
         evreNia_Result LEDBeta(evreNia_DeviceType DeviceType, string Id, int Index, int SelectedIndex);

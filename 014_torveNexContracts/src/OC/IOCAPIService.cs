@@ -9,9 +9,11 @@ namespace torveNex.Contracts.OC
         UserDefine,
         AUTO = Auto,
         CustomMode = UserDefine,
-        DEFAULT = Auto,
+        // 超频页（027 B 代）的模式：曲线即 031 在 Auto 下执行的；DEFAULT 交还显卡自己控制
+        CURVE = Auto,
         MANUAL = Manual,
-        CURVE = UserDefine,
+        DEFAULT = 3,
+        // 027 HardwareControl1 版：自定义曲线
         Custom = UserDefine
     }
     public interface IOCAPIService

@@ -1,5 +1,5 @@
 /*
- * Asks the board's fan page for a CPU fan profile: 1 quiet, 2 standard, 3 full, 4 manual.
+ * Asks the board's CPU fan page for a fan profile: 1 quiet, 2 standard, 3 full, 4 manual.
  */
 namespace torveNex.App.EventMessages
 {

@@ -1,5 +1,6 @@
 /*
- * Asks for a client resource (a device picture or a background) by name and kind; the answer comes back as the kind's Out message.
+ * Asks for a client resource (a device image, a background) by kind and name; the answer is a
+ * ClientResOutEventMessage with the local file.
  */
 using torveNex.App.Utils;
 
@@ -7,8 +8,8 @@ namespace torveNex.App.EventMessages
 {
     public class ClientResInEventMessage : iClientResEventMessage
     {
-        public string Name { get; set; }
-
         public ClientResourceEnum clientResourceEnum { get; set; }
+
+        public string Name { get; set; }
     }
 }

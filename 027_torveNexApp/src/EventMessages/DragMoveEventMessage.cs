@@ -1,5 +1,5 @@
 /*
- * Asks the window to follow a mouse drag (a page without a title bar of its own).
+ * A page asks the main window to follow the mouse (a drag started on the page's own title bar).
  */
 namespace torveNex.App.EventMessages
 {

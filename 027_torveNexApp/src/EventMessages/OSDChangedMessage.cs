@@ -1,5 +1,5 @@
 /*
- * Turns the on-screen display on or off.
+ * Turns the in-game overlay on or off.
  */
 namespace torveNex.App.EventMessages
 {

@@ -1,9 +1,9 @@
 /*
- * The system's power changes (suspend, resume, battery), handed to the pages that restore their
- * devices after a resume. One instance is shared through the container.
+ * The machine's power changes (suspend, resume, power source), handed on to the notebook pages.
+ * One instance is shared through the container; it listens to Windows' power notifications.
  */
-using Microsoft.Win32;
 using System;
+using Microsoft.Win32;
 
 namespace torveNex.App.EventMessages
 {
@@ -13,7 +13,7 @@ namespace torveNex.App.EventMessages
 
         public PowerEventMessage()
         {
-            SystemEvents.PowerModeChanged += (s, e) => PowerAction?.Invoke(e.Mode);
+            SystemEvents.PowerModeChanged += (sender, e) => PowerAction?.Invoke(e.Mode);
         }
     }
 }

@@ -1,6 +1,5 @@
 /*
- * The machine's hardware summary, published once it has been read, with the picture that goes
- * with it and the language the pages show.
+ * Carries the system's hardware summary once it is read.
  */
 using torveNex.App.BindingModels;
 
@@ -9,9 +8,5 @@ namespace torveNex.App.EventMessages
     public class SystemInfoEventMessage
     {
         public SystemInfo SystemInfo { get; set; }
-
-        public string FileUri { get; set; }
-
-        public string CurrentLanguage { get; set; }
     }
 }

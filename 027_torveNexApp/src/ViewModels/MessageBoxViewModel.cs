@@ -28,9 +28,9 @@ namespace torveNex.App.ViewModels
         public static TextAlignment DefaultTextAlignment { get; set; }
 
         /// <summary>
-        /// The box's width when a caller gives one (ShowMessageBoxEx's forWindowSettings), else null.
+        /// The box's width; NaN (the default) sizes it to its text.
         /// </summary>
-        public double? WindowWidth { get; set; }
+        public double Width { get; set; } = double.NaN;
 
         static MessageBoxViewModel()
         {

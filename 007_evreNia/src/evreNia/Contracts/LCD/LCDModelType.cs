@@ -31,7 +31,8 @@ namespace evreNia.Contracts.LCD
 
         // 033 版拼写（同标题的模式）
         UserDefined = Custom,
-        NULLPIC = Custom,
+        // the empty slot, which 027's LCD4 page marks None
+        NULLPIC = None,
         SINGLEPIC = CPU,
         VulcanAnimationGPU = GPU,
         VulacnOP = Vulcan,
@@ -42,6 +43,33 @@ namespace evreNia.Contracts.LCD
         DoubleCPU = DoubleScreen,
         VideoPIC = Time,
         Picture = CustomImg,
-        CPUGPUGraph = CustomImg
+        CPUGPUGraph = CustomImg,
+        // 027 HardwareControl1's LCD4 page and its model picker, in the same order
+        未开启 = None,
+        CPU参数 = CPU,
+        GPU参数 = GPU,
+        自定义序列1 = Vulcan,
+        自定义序列2 = Kudan,
+        自定义序列3 = SingleScreen,
+        自定义序列4 = DoubleScreen,
+        时间序列 = Time,
+        自定义 = CustomImg,
+        自定义序列5 = WuShanWuXing,
+        CpuDouble = CPU,
+        VIPLightning = GPU,
+        Netowork = Vulcan,
+        Ram = Kudan,
+        CpuSingle = SingleScreen,
+        GpuSingle = DoubleScreen,
+        CustomPicture = CustomImg,
+        西格玛LCD = CPU,
+        停翼 = GPU,
+        炎龙电竞LCD = Vulcan,
+        宝月电竞LCD = Kudan,
+        太微电竞LCD = SingleScreen,
+        天工电竞LCD = DoubleScreen,
+        朱雀电竞LCD = Time,
+        白帝电竞LCD = CustomImg,
+        青龙电竞LCD = WuShanWuXing
     }
 }

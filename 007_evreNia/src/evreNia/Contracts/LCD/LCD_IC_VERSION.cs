@@ -37,6 +37,14 @@ namespace evreNia.Contracts.LCD
         NVAPI_LCD_MCU_RAA490204 = LCD1,
         NVAPI_LCD_MCU_RAA490270 = LCD2,
         NVAPI_LCD_MCU_RAA490604_NG = LCD3,
+        // 027 HardwareControl1: the chip versions by number
+        Version1 = LCD1,
+        Version2 = LCD2,
+        Version3 = LCD3,
+        Version4 = LCD4,
+        Version5 = LCD5A,
+        Version6 = LCD5B,
+        Version7 = LCDMboard1,
         // 027 HardwareControl1: the panels by controller chip (card LCDs) and by model
         GC9305 = LCD1,
         GC9307 = LCD2,

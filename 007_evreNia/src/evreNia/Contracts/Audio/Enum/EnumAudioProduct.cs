@@ -10,5 +10,7 @@ namespace evreNia.Contracts.Audio.Enum
         DNA=2,
         DNAs=3,
         HqcTech=4,
+        // 027 HardwareControl1's pages: no headset found
+        NoProduct = Unknow,
     }
 }

@@ -118,7 +118,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.MBoard
             catch (Exception ex)
             {
                 // The message box is shown from whatever thread called this method.
-                WindowManagerEx.ShowMessageBoxEx(windowManager, Language.Normal_MS0005, "", MessageBoxButton.OK, messageBoxImage: MessageBoxImage.None);
+                WindowManagerEx.ShowMessageBoxEx(windowManager, Language.Normal_MS0005, "", MessageBoxButton.OK, icon: MessageBoxImage.None);
                 return;
             }
         }

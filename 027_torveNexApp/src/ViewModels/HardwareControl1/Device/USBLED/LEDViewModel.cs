@@ -83,12 +83,12 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.USBLED
                             logger.Error(timeEx.ToString());
                             // Timeouts get a separate message from other failures; both are logged
                             // first.
-                            WindowManagerEx.ShowMessageBoxEx(windowManager, Language.Normal_MS0004, "", forWindowSettings: 430d);
+                            WindowManagerEx.ShowMessageBoxEx(windowManager, Language.Normal_MS0004, "", width: 430d);
                         }
                         catch (Exception ex)
                         {
                             logger.Error(ex.ToString());
-                            WindowManagerEx.ShowMessageBoxEx(windowManager, Language.Normal_MS0005, "", forWindowSettings: 430d);
+                            WindowManagerEx.ShowMessageBoxEx(windowManager, Language.Normal_MS0005, "", width: 430d);
                         }
                     });
                 // Runs after the background work finishes, back on the captured context.

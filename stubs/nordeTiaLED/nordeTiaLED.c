@@ -78,6 +78,11 @@ int nordeTiaGCard_Star(void) { running = 1; return 1; }
 int nordeTiaGCard_Check_UpData(void) { return 0; }
 int nordeTiaGCard_FW_UpData(void) { return 0; }
 void nordeTiaMBoard_Set_Win11Mode(Device d) { set(1, d, NULL); }
+/* The keyboard's VIA firmware mode (hardware mode 1 once set, 0 before) and the control box's external sync. */
+static int via[8];
+int nordeTiaKeyBoard_Set_VIA(Device d) { via[at(4, &d) - states[4]] = 1; return 1; }
+int nordeTiaKeyBoard_Get_COM_Mode(Device d) { return via[at(4, &d) - states[4]]; }
+void nordeTiaControlBox_Set_CMD(Device d, int cmd) { at(3, &d)->Mode = cmd; }
 
 void nordeTiaEasyCalc_Init(void) { running = 1; }
 void nordeTiaEasyCalc_UnInit(void) { running = 0; }

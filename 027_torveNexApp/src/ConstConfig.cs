@@ -65,6 +65,11 @@ namespace torveNex.App
         public static string NotebookProductName => Utils.Utils.GetSystemProductName();
 
         /// <summary>
+        /// Whether the app's service runs (as the Windows service or started from its exe).
+        /// </summary>
+        public static bool ServiceState => System.Diagnostics.Process.GetProcessesByName(ServiceName).Length > 0;
+
+        /// <summary>
         /// The products' nicknames and colour corrections, matched to detected devices by the
         /// device pages; empty until a list is handed in.
         /// </summary>

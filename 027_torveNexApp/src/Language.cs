@@ -451,5 +451,9 @@ namespace torveNex.App
         public static string SpaceLight_BS0062 { get; private set; } = "火焰";
         public static string Earphone_BS0005 { get; private set; } = "设置";
         public static string Keyboard_BS0009 { get; private set; } = "按键设置";
+        public static string MBoardFan_BS0018 { get; private set; } = "风扇曲线已保存。";
+        public static string MBoardFan_BS0019 { get; private set; } = "已交还主板控制风扇。";
+        public static string MBoardFan_BS0024 { get; private set; } = "没有读取到主板风扇。";
+        public static string MBoardFan_BS0026 { get; private set; } = "风扇已由软件控制。";
     }
 }

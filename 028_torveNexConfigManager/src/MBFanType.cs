@@ -11,6 +11,8 @@ namespace torveNex.ConfigManager
         Default,
         // 笔记本的 CPU、GPU 风扇
         NbCpu,
-        NbGpu
+        NbGpu,
+        // 主板风扇页（027 B 代）：CPU 与机箱风扇
+        CPU = CPU_CHA
     }
 }

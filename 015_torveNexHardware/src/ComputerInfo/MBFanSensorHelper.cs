@@ -46,6 +46,14 @@ namespace torveNex.Hardware.ComputerInfo
             return ParseFanName(fanName);
         }
 
+        /// <summary>
+        /// The older fan page names the Super I/O chip as well; the board's profile already knows it.
+        /// </summary>
+        public string GetFanName(string mbName, string chipName, string fanName)
+        {
+            return GetFanName(mbName, fanName);
+        }
+
         public MbSioDetailInfo GetMbFanDetailInfo(string mbName)
         {
             var profile = GetProfile(mbName);

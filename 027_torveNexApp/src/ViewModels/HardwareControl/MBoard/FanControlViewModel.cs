@@ -11,6 +11,7 @@ using torveNex.App.EventMessages;
 using torveNex.App.Utils;
 using torveNex.ConfigManager;
 using torveNex.Contracts.MBFan;
+using MBFanMode = evreNia.Contracts.MBFan.MBFanMode;
 using torveNex.Hardware.ComputerInfo;
 using Microsoft.Win32;
 using Stylet;

@@ -9,7 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 
-namespace torveNex.App.Views.HardwareControl1.MBoard
+namespace torveNex.App.Views.HardwareControl.MBoard
 {
   /// <summary>
   /// FanControlView.xaml 的互動邏輯

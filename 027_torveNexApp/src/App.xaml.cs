@@ -1,5 +1,8 @@
 using System.Windows;
 
+// the lookless controls' default templates stand in Themes/Generic.xaml
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
+
 namespace torveNex.App
 {
     /// <summary>

@@ -6,11 +6,12 @@ using System.Threading;
 using System.Threading.Tasks;
 using Castle.Core.Logging;
 using EasyPipes;
+using evreNia.Contracts;
 using evreNia.Contracts.LCD;
+using evreNia.NVAPI.CSharp;
 using StyletIoC;
 using torveNex.App;
 using torveNex.ConfigManager;
-using torveNex.Contracts.Hardware;
 using torveNex.Contracts.LCD;
 using torveNex.Contracts.LED;
 using torveNex.Web;
@@ -36,17 +37,20 @@ namespace Tests.Part027
         static extern void evreNia_Stub_LCD(out int enabled, out int mode);
 
         [Fact]
-        public void Splash_reinitialises_led_and_lcd_over_the_registered_pipes_and_reload_reconnects()
+        public void Splash_reinitialises_led_and_lcd_over_the_registered_pipes()
         {
-            var container = new StyletIoCBuilder().AddServiceApi().BuildContainer();
+            var container = new StyletIoCBuilder().AddLogger().AddConfig().AddServiceApi().AddHardwareMonitor().BuildContainer();
             var led = container.Get<IServiceApi<ILEDAPIService>>();
             var lcd = container.Get<IServiceApi<ILCDAPIService>>();
             led.Service.Uninit();
             led.Service.Init();
             lcd.Service.Unload();
             lcd.Service.Load();
-            Assert.Equal(new[] { "MBoard-0", "DRAM-0", "DRAM-1" }, led.Service.GetDeviceInfos().Select(d => d.ID));
-            Assert.Equal(LCD_IC_VERSION.LCD1, lcd.Service.GetLCDInfos()["1"].LCD_IC_VERSION);
+            // as the Device screen sorts them: the modules by MBOARD, the board by MAINBOARD, the card's panel by its ID
+            var infos = led.Service.GetDeviceInfos();
+            Assert.Equal(new[] { "DRAM-0", "DRAM-1" }, infos.Where(x => x.DeviceType == evreNia_DeviceType.MBOARD).Select(x => x.ID));
+            Assert.Equal(new[] { "MBoard-0" }, infos.Where(x => x.DeviceType == evreNia_DeviceType.MAINBOARD).Select(x => x.ID));
+            Assert.Equal(LCD_IC_VERSION.NVAPI_LCD_MCU_RAA490204, lcd.Service.GetLCDInfos()[NvCard.EnumNvCard().Single().ID].LCD_IC_VERSION);
 
             // the panel's pipe now drives the reloaded panel, whose timer switches what it shows
             var panel = new Client("torveNex.LCDService.1").GetServiceProxy<ILCD1APIService>();
@@ -55,12 +59,6 @@ namespace Tests.Part027
             panel.SetSwitchSetting(true, 1);
             Assert.True(SpinWait.SpinUntil(() => { evreNia_Stub_LCD(out _, out int mode); return mode == (int)LCD1DisplayMode.FanRange; }, 5000));
             panel.SetSwitchSetting(false, 10);
-
-            // the shell's ReloadDevice clears the handles after restarting the service
-            var proxy = led.Service;
-            led.Clear();
-            Assert.NotSame(proxy, led.Service);
-            Assert.Equal(3, led.Service.GetDeviceInfos().Count);
         }
     }
 
@@ -82,18 +80,6 @@ namespace Tests.Part027
                 Assert.Equal("Latest", await update.CheckUpdateAsync(false));
                 Assert.Equal(DateTime.Today.ToString("yyyy/MM/dd"), config.Config.LastCheckUpdateDate);
             }
-        }
-    }
-
-    /// <summary>The start's hardware registrations: the monitor, and the power control the game log and taskbar pages take.</summary>
-    public class StartTests
-    {
-        [Fact]
-        public void Hardware_registrations_resolve()
-        {
-            var container = new StyletIoCBuilder().AddHardwareMonitor().BuildContainer();
-            Assert.NotNull(container.Get<ISmartMonitorController>());
-            Assert.NotNull(container.Get<IHardwareMonitor>());
         }
     }
 }

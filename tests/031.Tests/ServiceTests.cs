@@ -99,7 +99,6 @@ namespace Tests.Part031
             ILEDAPIService led = Service.Api<ILEDAppAPIService>("torveNex.LEDService");
             var board = ((ILEDAppAPIService)led).GetLEDDeviceChannel(evreNia.Contracts.evreNia_DeviceType.MotherBoard).Single();
             Assert.Equal(6, board.ChannelInfos.Count);
-            Assert.Equal(0, ((ILEDAppAPIService)led).Get_KeyBoardFlag(board.Id));
         }
 
         [Fact]

@@ -60,13 +60,13 @@ namespace torveNex.Hardware
 
         /// <summary>
         /// Each poll's readings as hardware groups with their sensors (see Entries); HardwareEntries
-        /// holds the last poll's, so it is empty until the first poll after Load.
+        /// holds the last poll's: the Monitor screen lays itself out from it once the splash's Load returns.
         /// </summary>
         public IObservable<IEnumerable<IHardwareEntry>> HardwareEntriesObservable => _HardwareEntriesSubject.AsObservable();
         public IEnumerable<IHardwareEntry> HardwareEntries => _hardwareEntries;
 
         /// <summary>
-        /// A second call while running does nothing.
+        /// The first poll runs before Load returns. A second call while running does nothing.
         /// </summary>
         public void Load()
         {
@@ -75,15 +75,15 @@ namespace torveNex.Hardware
                 return;
             }
             _computerMonitor.Load();
+            Poll();
             _cts = new CancellationTokenSource();
             var token = _cts.Token;
             _workerTask = Task.Factory.StartNew(() =>
             {
-                do
+                while (!token.WaitHandle.WaitOne((int)MonitorInterval))
                 {
                     Poll();
                 }
-                while (!token.WaitHandle.WaitOne((int)MonitorInterval));
             }, token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
         }
 

@@ -52,7 +52,8 @@ namespace Tests.Part015
             monitor.HardwareInfoObservable.Subscribe(p => { lock (polls) polls.Add(p); });
             monitor.SystemFanInfoObservable.Subscribe(p => last = p);
             monitor.Load();
-            Assert.True(SpinWait.SpinUntil(() => { lock (polls) return polls.Count > 0; }, 5000));
+            // the first poll has run when Load returns: the Monitor screen lays itself out from it
+            lock (polls) Assert.NotEmpty(polls);
             fans = last;
             return monitor;
         }

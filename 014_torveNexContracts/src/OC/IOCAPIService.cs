@@ -7,12 +7,13 @@ namespace torveNex.Contracts.OC
         Auto,
         Manual,
         UserDefine,
-        AUTO = Auto,
+        // 031 在 AUTO 下、034 在 CustomMode 下执行用户曲线：即 UserDefine；Auto 交还显卡自己控制
+        AUTO = UserDefine,
         CustomMode = UserDefine,
-        // 超频页（027 B 代）的模式：曲线即 031 在 Auto 下执行的；DEFAULT 交还显卡自己控制
-        CURVE = Auto,
+        // 超频页（027 B 代）的模式：CURVE 为用户曲线，DEFAULT 交还显卡
+        CURVE = UserDefine,
         MANUAL = Manual,
-        DEFAULT = 3,
+        DEFAULT = Auto,
         // 027 HardwareControl1 版：自定义曲线
         Custom = UserDefine
     }

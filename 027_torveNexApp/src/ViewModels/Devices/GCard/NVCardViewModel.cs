@@ -24,7 +24,7 @@ namespace torveNex.App.ViewModels.Devices.GCard
     using Stylet;
     using Screen = Stylet.Screen;
     using evreNia.Contracts.LCD;
-    using OverclockingViewModel = torveNex.App.ViewModels.HardwareControl.GCard.OverclockingViewModel;
+    using OverclockingViewModel = torveNex.App.ViewModels.HardwareControl1.Device.GCard.OverclockingViewModel;
     using LCD2ViewModel = torveNex.App.ViewModels.HardwareControl1.Device.LCD.LCD2ViewModel;
     using LCD3ViewModel = torveNex.App.ViewModels.HardwareControl1.Device.LCD.LCD3ViewModel;
 
@@ -99,7 +99,7 @@ namespace torveNex.App.ViewModels.Devices.GCard
             DeviceType = BindingModels.DeviceType.GraphicsCard;
             this.DisplayName = NvCard.CardInfo.displayName;
 
-            this.OverclockingViewModel = new OverclockingViewModel(windowManager, logFactory, configManagerFactory, nvCard);
+            this.OverclockingViewModel = new OverclockingViewModel(windowManager, eventAggregator, logFactory, configManagerFactory, nvCard);
 
             // The card ID keys both service lookups, and the pages use it for their per-card
             // config paths.

@@ -455,5 +455,13 @@ namespace torveNex.App
         public static string MBoardFan_BS0019 { get; private set; } = "已交还主板控制风扇。";
         public static string MBoardFan_BS0024 { get; private set; } = "没有读取到主板风扇。";
         public static string MBoardFan_BS0026 { get; private set; } = "风扇已由软件控制。";
+        // Desktop picture names (Common/DesktopMappings)
+        public static string SystemInfoView_BS0036 { get; private set; } = "品牌台式电脑";
+        public static string SystemInfoView_BS0040 { get; private set; } = "整机";
+        public static string SystemInfoView_BS0041 { get; private set; } = "台式电脑";
+        public static string SystemInfoView_BS0055 { get; private set; } = "Ultra 主机";
+        public static string SystemInfoView_BS0061 { get; private set; } = "橙色喵喵主机";
+        public static string SystemInfoView_BS0062 { get; private set; } = "紫色喵喵主机";
+        public static string SystemInfoView_BS0068 { get; private set; } = "Senna 主机";
     }
 }

@@ -1,5 +1,5 @@
 using torveNex.App.BindingModels;
-using torveNex.App.ViewModels;
+using torveNex.App.ViewModels.Background;
 using System.Linq;
 
 namespace torveNex.App.Common

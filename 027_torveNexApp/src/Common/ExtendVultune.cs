@@ -90,24 +90,24 @@ namespace torveNex.App.Common
                             // not initialized.
                             if (keywordInfo.PrimaryKey == 1)
                             {
-                                if (HardwareControl1.Device.MBoard.MBoardServices.Intel.GetInit())
+                                if (ViewModels.HardwareControl1.Device.MBoard.MBoardServices.Intel.GetInit())
                                 {
-                                    HardwareControl1.Device.MBoard.MBoardServices.Intel.SetTuningLow();
+                                    ViewModels.HardwareControl1.Device.MBoard.MBoardServices.Intel.SetTuningLow();
                                 }
 
                             }
                             else if (keywordInfo.PrimaryKey == 2)
                             {
-                                if (HardwareControl1.Device.MBoard.MBoardServices.Intel.GetInit())
+                                if (ViewModels.HardwareControl1.Device.MBoard.MBoardServices.Intel.GetInit())
                                 {
-                                    HardwareControl1.Device.MBoard.MBoardServices.Intel.SetTuningMid();
+                                    ViewModels.HardwareControl1.Device.MBoard.MBoardServices.Intel.SetTuningMid();
                                 }
                             }
                             else if (keywordInfo.PrimaryKey == 3)
                             {
-                                if (HardwareControl1.Device.MBoard.MBoardServices.Intel.GetInit())
+                                if (ViewModels.HardwareControl1.Device.MBoard.MBoardServices.Intel.GetInit())
                                 {
-                                    HardwareControl1.Device.MBoard.MBoardServices.Intel.SetTuningHigth();
+                                    ViewModels.HardwareControl1.Device.MBoard.MBoardServices.Intel.SetTuningHigth();
                                 }
                             }
                         }
@@ -136,9 +136,9 @@ namespace torveNex.App.Common
                                     SetiGameEasyCalc_LEDParameter(nordeTiaEasyCalc_LEDType.SYNC_ALL);
 
                                     //性能
-                                    if (HardwareControl1.Device.MBoard.MBoardServices.Intel.GetInit())
+                                    if (ViewModels.HardwareControl1.Device.MBoard.MBoardServices.Intel.GetInit())
                                     {
-                                        HardwareControl1.Device.MBoard.MBoardServices.Intel.SetTuningLow();
+                                        ViewModels.HardwareControl1.Device.MBoard.MBoardServices.Intel.SetTuningLow();
                                     }
                                 }
                                 else if (keywordInfo.PrimaryKey == 2)
@@ -148,9 +148,9 @@ namespace torveNex.App.Common
                                     SetiGameEasyCalc_LEDParameter(nordeTiaEasyCalc_LEDType.WithDT_OCTAGON_FAN);
 
                                     //性能
-                                    if (HardwareControl1.Device.MBoard.MBoardServices.Intel.GetInit())
+                                    if (ViewModels.HardwareControl1.Device.MBoard.MBoardServices.Intel.GetInit())
                                     {
-                                        HardwareControl1.Device.MBoard.MBoardServices.Intel.SetTuningMid();
+                                        ViewModels.HardwareControl1.Device.MBoard.MBoardServices.Intel.SetTuningMid();
                                     }
                                 }
                                 else if (keywordInfo.PrimaryKey == 3)
@@ -158,9 +158,9 @@ namespace torveNex.App.Common
                                     SetiGameEasyCalc_LEDParameter(nordeTiaEasyCalc_LEDType.WithDT_OCTAGON_FAN);
 
                                     //性能
-                                    if (HardwareControl1.Device.MBoard.MBoardServices.Intel.GetInit())
+                                    if (ViewModels.HardwareControl1.Device.MBoard.MBoardServices.Intel.GetInit())
                                     {
-                                        HardwareControl1.Device.MBoard.MBoardServices.Intel.SetTuningHigth();
+                                        ViewModels.HardwareControl1.Device.MBoard.MBoardServices.Intel.SetTuningHigth();
                                     }
                                 }
                             }

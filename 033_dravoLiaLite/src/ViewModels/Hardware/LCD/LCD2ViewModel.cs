@@ -486,7 +486,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
                     string fileName = Guid.NewGuid().ToString().ToUpper();
                     string clipped = isAnimation ? SpecialPath.TempDir + fileName + ".gif" : UploadImagePath;
                     string thumbnail = SpecialPath.ThumbnailPath + ID + @"\LCD\" + fileName + (isAnimation ? ".gif" : ".png");
-                    string error = LCDImageUpload.Clip(source, clipped, new System.Windows.Size(ImageWidth, ImageHeight), ImageClipModel, thumbnail, new System.Windows.Size(LCDThumbnailWidth, LCDThumbnaileHeight));
+                    string error = LCDImageUpload.Clip(source, clipped, new System.Drawing.Size((int)ImageWidth, (int)ImageHeight), ImageClipModel, thumbnail, new System.Drawing.Size(LCDThumbnailWidth, LCDThumbnaileHeight));
                     string upload = isAnimation ? LCDImageUpload.ToSavi(clipped, SAVIConverter_ImagePath, "giftosavi.bat", SAVIConverter_OutPath) : clipped;
                     if (error != null || upload == null)
                     {

@@ -10,7 +10,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Size = System.Windows.Size;
+using Size = System.Drawing.Size;
 using System.IO;
 using System.Linq;
 using System.Threading;

@@ -975,12 +975,12 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
                     string name = Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper() + Path.GetExtension(source).ToLower();
                     string clipped = SpecialPath.TempDir + name;
                     string thumbnail = SpecialPath.ThumbnailPath + ID + @"\LCD\" + name + ".png";
-                    System.Windows.Size size;
+                    System.Drawing.Size size;
                     using (var image = System.Drawing.Image.FromFile(source))
                     {
-                        size = new System.Windows.Size(image.Width, image.Height);
+                        size = image.Size;
                     }
-                    string error = LCDImageUpload.Clip(source, clipped, size, ImageClipModel, thumbnail, new System.Windows.Size(160, 90));
+                    string error = LCDImageUpload.Clip(source, clipped, size, ImageClipModel, thumbnail, new System.Drawing.Size(160, 90));
                     if (error != null)
                     {
                         WindowManagerEx.ShowMessageBoxEx(windowManager, error);

@@ -6,7 +6,7 @@
  */
 using System;
 using System.Diagnostics;
-using Size = System.Windows.Size;
+using Size = System.Drawing.Size;
 using System.IO;
 using System.Threading;
 using torveNex.Contracts.LCD;
@@ -46,13 +46,13 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
             {
                 SrcImagePath = source,
                 DstImagePath = target,
-                DstSize = new System.Drawing.Size((int)size.Width, (int)size.Height),
+                DstSize = size,
                 Scale = clip.Scale,
                 TranslateX = clip.TranslateX,
                 TranslateY = clip.TranslateY,
                 Rotate = clip.Rotate,
                 ThumbnailPath = thumbnail,
-                ThumbnaiSize = new System.Drawing.Size((int)thumbnailSize.Width, (int)thumbnailSize.Height)
+                ThumbnaiSize = thumbnailSize
             });
             return File.Exists(target) ? null : Language.LCD4_BS0037;
         }

@@ -114,7 +114,7 @@ namespace torveNex.Hardware
         /// <summary>
         /// A failed poll (null) publishes nothing. The CPU fan is the first board fan whose name
         /// contains "CPU"; the GPU fan is the first turning fan of the first GPU whose name contains
-        /// "GPU". A fan that is not found keeps its last speed.
+        /// "GPU". Each is keyed by its sensor name; a fan that is not found keeps its last speed.
         /// </summary>
         private void Poll()
         {
@@ -135,9 +135,9 @@ namespace torveNex.Hardware
             if (info.GPULoadInfo != null) _GPULoadInfosSubject.OnNext(info.GPULoadInfo);
 
             var cpuFan = info.MBLoadInfo?.FanDatas.FirstOrDefault(p => p.Name.ToUpper().Contains("CPU"));
-            if (cpuFan != null) _systemFanInfo.CpuFans["CPU"] = Convert.ToInt32(cpuFan.Speed);
+            if (cpuFan != null) _systemFanInfo.CpuFans[cpuFan.Name] = Convert.ToInt32(cpuFan.Speed);
             var gpuFan = info.GPULoadInfo?.FirstOrDefault()?.FanDatas.FirstOrDefault(p => p.Name.ToUpper().Contains("GPU") && p.Speed > 0);
-            if (gpuFan != null) _systemFanInfo.GpuFans["GPU"] = Convert.ToInt32(gpuFan.Speed);
+            if (gpuFan != null) _systemFanInfo.GpuFans[gpuFan.Name] = Convert.ToInt32(gpuFan.Speed);
             _SystemFanInfoSubject.OnNext(_systemFanInfo);
 
             _HardwareInfoSubject.OnNext(info);

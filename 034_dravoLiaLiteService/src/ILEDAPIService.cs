@@ -1,6 +1,5 @@
 using dravoLia.Lite.Service.LED;
 using evreNia.Contracts;
-using evreNia.Contracts.LED;
 using torveNex.Contracts.Hardware;
 using torveNex.Contracts.LED;
 using System.Collections.Generic;
@@ -13,8 +12,6 @@ namespace dravoLia.Lite.Service
         void SetGPULoadInfoObservable(IEnumerable<GPULoadInfo> p);
         void StopLEDService();
         void SetWriteFPS(int _time);
-        void InitLightingEffect();
-        evreNia_Result SetAtmosSyncLightingEffect(nordeTiaEasyCalc_LEDParameter lightingParam);
         evreNia_Result SetStatusDisplayEffects(bool IsCheckedCPU, double MinTemp, double MaxTemp);
     }
 }

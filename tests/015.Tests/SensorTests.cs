@@ -71,7 +71,8 @@ namespace Tests.Part015
             Assert.Equal((80.0, 2048u, 1500.0), (info.GPULoadInfo[0].Load, info.GPULoadInfo[0].Used, info.GPULoadInfo[0].FanDatas[0].Speed));
             Assert.Equal(new[] { "CPU_FAN", "CHA_FAN" }, info.MBLoadInfo.FanDatas.Select(f => f.Name));
             Assert.Equal(40, info.DiskLoadInfo.Single().Temp);
-            Assert.Equal((1200L, 1500L), (fans.CpuFans["CPU"], fans.GpuFans["GPU"]));
+            // keyed by the sensor names, as the System info screen lists them
+            Assert.Equal((1200L, 1500L), (fans.CpuFans["CPU_FAN"], fans.GpuFans["GPU Fan1"]));
             // the groups the Monitor screen lays out, from the same poll
             var entries = monitor.HardwareEntries.ToDictionary(h => h.HardwareType);
             Assert.Equal(new[] { HardwareEntryType.CPU, HardwareEntryType.GpuNvidia, HardwareEntryType.Mainboard, HardwareEntryType.RAM, HardwareEntryType.HDD }, entries.Keys.ToArray());

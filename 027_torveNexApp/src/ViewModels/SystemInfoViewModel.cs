@@ -262,8 +262,9 @@ namespace torveNex.App.ViewModels {
         public void DRAMLoadEventHandler(DRAMLoadInfo loadInfo) {
             if (loadInfo != null) {
                 Execute.OnUIThread(() => {
-                    this.UsedMemory = loadInfo.UsedMemory.ToString("F1");
-                    this.TotalMemory = loadInfo.TotalMemory.ToString("F1") + "GB";
+                    // the readings are in MB
+                    this.UsedMemory = (loadInfo.UsedMemory / 1024).ToString("F1");
+                    this.TotalMemory = (loadInfo.TotalMemory / 1024).ToString("F1") + "GB";
                     if (loadInfo.TotalMemory > 0.0001) {
                         DramLoad = (int)((double)loadInfo.UsedMemory / (double)loadInfo.TotalMemory * 100);
                     }

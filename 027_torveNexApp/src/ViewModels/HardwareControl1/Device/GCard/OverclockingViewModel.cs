@@ -1112,10 +1112,6 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GCard
             IsShowButtons = false;
         }
         /// <summary>
-        /// This runs on a System.Timers thread pool thread, not the UI thread, and raises property
-        /// changes from there.
-        /// </summary>
-        /// <summary>
         /// Once a second, a fan left to the card (automatic mode) shows the level the card runs
         /// it at.
         /// </summary>
@@ -1141,6 +1137,10 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GCard
             }
         }
 
+        /// <summary>
+        /// This runs on a System.Timers thread pool thread, not the UI thread, and raises property
+        /// changes from there.
+        /// </summary>
         private void OCSafeTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             OCSecondCount++;

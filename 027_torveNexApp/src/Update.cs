@@ -2,8 +2,8 @@
  * The update check: asks the update server about this version (ConstConfig.UpdateSetting). A new
  * version that can be updated starts the updater next to the program, or, with no updater there,
  * the update page downloads and starts the new version's installer; one that cannot be updated
- * points to the website (the update message page); a manual check with nothing new says so. The
- * check date is kept in NormalConfig.
+ * points to the website (the update message page); a manual check with nothing new, or whose
+ * answer is missing or an error, says so. The check date is kept in NormalConfig.
  */
 using System;
 using System.Diagnostics;
@@ -51,7 +51,11 @@ namespace torveNex.App
                 configManager.SaveConfig();
                 var info = await updateApi.GetUpdateInfo(ConstConfig.UpdateSetting._APPID_, ConstConfig.AppVersion).ConfigureAwait(false);
                 if (info == null || info.Code != UpdateCode.OK)
+                {
+                    if (isManual)
+                        Show(info == null ? Language.Update_MS0011 : Language.Update_MS0006 + (int)info.Code + " " + info.Message);
                     return "Failed";
+                }
                 if (!info.HaseNewVersion)
                 {
                     if (isManual)

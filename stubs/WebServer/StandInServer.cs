@@ -7,8 +7,10 @@
  * sent, and e-mail passwords are kept as the client sends them; billing always answers unpaid.
  * Other GET routes return what Store holds for them (filtered by the query fields the items carry,
  * paged by page/size); other POST bodies are added to Store. A route it does not hold answers 404.
- * It starts from versions.json (latest version per app id) and store.json (the other routes the
- * clients in 032 and 020 call, with what they hold at start) in its folder.
+ * It starts from versions.json (latest version per id the apps send: 027's UpdateInfo appId, 033's
+ * version@1 versionClass) and store.json (the other routes the clients in 032 and 020 call, with
+ * what they hold at start) in its folder. version@1/download gives the address of the installer
+ * stand-in kept beside it (Installer), which it serves itself.
  * Run: mono WebServer.exe [port], then point WebConfig.BaseUrl at http://127.0.0.1:port/.
  */
 using Newtonsoft.Json;
@@ -29,7 +31,11 @@ namespace WebServer
         private readonly HttpListener listener = new HttpListener();
         private readonly RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(2048);
 
-        /// <summary>Latest version per app id, for UpdateInfo</summary>
+        /// <summary>The file version@1/download points to, kept beside the server</summary>
+        public const string Installer = "torveNexSetup.txt";
+        private readonly string dir = Path.GetDirectoryName(typeof(StandInServer).Assembly.Location);
+
+        /// <summary>Latest version per app id (UpdateInfo) or version class (version@1)</summary>
         public Dictionary<string, string> Versions;
         /// <summary>What other routes hold: GET returns it, POST adds its body</summary>
         public Dictionary<string, JToken> Store;
@@ -52,7 +58,6 @@ namespace WebServer
                 port = ((IPEndPoint)probe.LocalEndpoint).Port;
                 probe.Stop();
             }
-            string dir = Path.GetDirectoryName(typeof(StandInServer).Assembly.Location);
             Versions = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(Path.Combine(dir, "versions.json")));
             Store = JsonConvert.DeserializeObject<Dictionary<string, JToken>>(File.ReadAllText(Path.Combine(dir, "store.json")));
             Url = "http://127.0.0.1:" + port + "/";
@@ -93,6 +98,15 @@ namespace WebServer
                     bool newer = new Version(latest) > new Version(query["curVersion"]);
                     reply = new { Code = 0, Message = "", HaseNewVersion = newer, CanUpdate = newer, NewVersion = newer ? latest : "" };
                     break;
+                case "version@1":
+                    reply = Versions.TryGetValue(query["versionClass"] ?? "", out var current) ? Result(new { Version = current }) : Result(null, 1, "unknown app");
+                    break;
+                case "version@1/download":
+                    reply = Result(new { DownloadUrl = Url + Installer });
+                    break;
+                case Installer:
+                    Send(context, 200, "application/octet-stream", File.ReadAllBytes(Path.Combine(dir, Installer)));
+                    return;
                 case "cryptography@1/rsa-public-key":
                     reply = new { Succeeded = true, StatusCode = 200, Data = rsa.ToXmlString(false) };
                     break;
@@ -192,9 +206,14 @@ namespace WebServer
                     }
                     break;
             }
-            byte[] bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(reply));
+            Send(context, status, "application/json", Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(reply)));
+        }
+
+        private static void Send(HttpListenerContext context, int status, string type, byte[] bytes)
+        {
             context.Response.StatusCode = status;
-            context.Response.ContentType = "application/json";
+            context.Response.ContentType = type;
+            context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();
         }

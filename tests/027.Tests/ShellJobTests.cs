@@ -62,23 +62,58 @@ namespace Tests.Part027
         }
     }
 
-    /// <summary>The settings page's update check against the web services' stand-in.</summary>
+    /// <summary>The settings page's update check and the update page against the web services' stand-in.</summary>
     public class UpdateTests
     {
+        // The stand-in's catalogue holds a newer version under the id the app sends, so the check
+        // starts the updater beside the program (here a program that does nothing).
         [Fact]
         public async Task Update_check_reads_the_server_answer()
         {
-            using (var server = new StandInServer())
+            string updater = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConstConfig.UpdateSetting._UpdateExeName_);
+            File.Copy("/bin/true", updater, true);
+            try
             {
-                var path = Path.Combine(Path.GetTempPath(), "normal027.json");
-                File.Delete(path);
-                var config = new ConfigManagerFactory(new NullLogFactory()).CreateConfigManager<NormalConfig>(path);
-                var update = new Update(null, new UpdateApi(new WebConfig { BaseUrl = server.Url }), config, null);
+                using (var server = new StandInServer())
+                {
+                    var path = Path.Combine(Path.GetTempPath(), "normal027.json");
+                    File.Delete(path);
+                    var config = new ConfigManagerFactory(new NullLogFactory()).CreateConfigManager<NormalConfig>(path);
+                    var update = new Update(null, new UpdateApi(new WebConfig { BaseUrl = server.Url }), config, null);
 
-                Assert.Equal("Failed", await update.CheckUpdateAsync(false));
-                server.Versions[ConstConfig.UpdateSetting._APPID_] = ConstConfig.AppVersion;
-                Assert.Equal("Latest", await update.CheckUpdateAsync(false));
-                Assert.Equal(DateTime.Today.ToString("yyyy/MM/dd"), config.Config.LastCheckUpdateDate);
+                    Assert.Equal("Updater", await update.CheckUpdateAsync(false));
+                    Assert.Equal(DateTime.Today.ToString("yyyy/MM/dd"), config.Config.LastCheckUpdateDate);
+                }
+            }
+            finally
+            {
+                File.Delete(updater);
+            }
+        }
+
+        // With no updater there, the update page asks for the installer's address, downloads it into
+        // Version and, with all of it in, starts it (Mono has no program to open the text with, so
+        // the start is not seen here). Its path has Windows separators: under Mono, flat entries.
+        [Fact]
+        public void Update_page_downloads_the_served_installer()
+        {
+            string folder = Directory.GetCurrentDirectory() + "\\Version", file = folder + "\\" + StandInServer.Installer;
+            string served = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, StandInServer.Installer));
+            File.Delete(file);
+            try
+            {
+                using (var server = new StandInServer())
+                {
+                    var page = new torveNex.App.ViewModels.UpdateViewModel(new torveNex.Web.nordeTiaServer.nordeTiaServerClient(new WebConfig { BaseUrl = server.Url }));
+                    // the file opens for reading once the download has closed it
+                    Assert.True(SpinWait.SpinUntil(() => { try { return File.ReadAllText(file) == served; } catch (IOException) { return false; } }, 10000));
+                    Assert.Equal(100, page.Rate);
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+                Directory.Delete(folder);
             }
         }
     }

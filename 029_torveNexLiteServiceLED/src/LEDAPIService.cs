@@ -1062,8 +1062,29 @@ namespace torveNex.Lite.Service.LED
             }
         }
 
-        // 配置文件里的灯效与颜色换成计算器的：灯效按同名成员对应
-        private static nordeTiaEasyCalc_LEDType ToLEDType(evreNia_LEDCalc_LightingEffect effect) => (nordeTiaEasyCalc_LEDType)Enum.Parse(typeof(nordeTiaEasyCalc_LEDType), effect.ToString());
+        // 配置文件里的灯效与颜色换成计算器的：灯效按值对应（同值有别名，ToString 给哪个名字都可能），设备页的灯效对到计算器里
+        // 同义的一项（Reactive 只在能连外部灯光同步时提供）；静态和计算器没有的（Meteor、TurnOn_TurnOff、Spectrum、电源）用静态
+        private static nordeTiaEasyCalc_LEDType ToLEDType(evreNia_LEDCalc_LightingEffect effect) => effect switch
+        {
+            evreNia_LEDCalc_LightingEffect.None => nordeTiaEasyCalc_LEDType.None,
+            evreNia_LEDCalc_LightingEffect.Sleep => nordeTiaEasyCalc_LEDType.Sleep,
+            evreNia_LEDCalc_LightingEffect.Breath => nordeTiaEasyCalc_LEDType.Breath,
+            evreNia_LEDCalc_LightingEffect.ColorCycle => nordeTiaEasyCalc_LEDType.ColorCycle,
+            evreNia_LEDCalc_LightingEffect.Rainbow => nordeTiaEasyCalc_LEDType.Rainbow,
+            evreNia_LEDCalc_LightingEffect.Tune => nordeTiaEasyCalc_LEDType.Tune,
+            evreNia_LEDCalc_LightingEffect.Flicker => nordeTiaEasyCalc_LEDType.Flicker,
+            evreNia_LEDCalc_LightingEffect.Lightning => nordeTiaEasyCalc_LEDType.Lightning,
+            evreNia_LEDCalc_LightingEffect.Music => nordeTiaEasyCalc_LEDType.Music,
+            evreNia_LEDCalc_LightingEffect.RazerConnect or evreNia_LEDCalc_LightingEffect.Reactive => nordeTiaEasyCalc_LEDType.RazerConnect,
+            evreNia_LEDCalc_LightingEffect.StarryNight => nordeTiaEasyCalc_LEDType.StarryNight,
+            evreNia_LEDCalc_LightingEffect.MusicA => nordeTiaEasyCalc_LEDType.MusicA,
+            evreNia_LEDCalc_LightingEffect.StatusDisplay => nordeTiaEasyCalc_LEDType.StatusDisplay,
+            evreNia_LEDCalc_LightingEffect.RainInWindow => nordeTiaEasyCalc_LEDType.Raining,
+            evreNia_LEDCalc_LightingEffect.HorseRace => nordeTiaEasyCalc_LEDType.nordeTiaEasyCalc_LED_MARQUEE,
+            evreNia_LEDCalc_LightingEffect.Wave => nordeTiaEasyCalc_LEDType.nordeTiaEasyCalc_LED_WAVE,
+            evreNia_LEDCalc_LightingEffect.Custom => nordeTiaEasyCalc_LEDType.RGB_Custom,
+            _ => nordeTiaEasyCalc_LEDType.Static,
+        };
         private static RGB ToRGB(ColorRGB color) => new RGB { R = color.R, G = color.G, B = color.B };
 
         /// <summary>

@@ -10,10 +10,13 @@ using System.Threading;
 using Castle.DynamicProxy;
 using EasyPipes;
 using evreNia.Contracts;
+using evreNia.Contracts.LED;
 using evreNia.Contracts.LCD;
 using evreNia.Contracts.MBFan;
 using evreNia.LCD.CSharp;
+using HarmonyLib;
 using Newtonsoft.Json.Linq;
+using torveNex;
 using torveNex.ConfigManager;
 using torveNex.Contracts.Hardware;
 using torveNex.Contracts.LCD;
@@ -90,6 +93,52 @@ namespace Tests.Part031
             Assert.Equal(evreNia_Result.Success, led.SetLightingEffect("DRAM-1", param));
             Assert.Equal(1, evreNia_Stub_LEDCalc("DRAM-1", out int effect, out int bri));
             Assert.Equal(((int)param.LightingEffect, 80), (effect, bri));
+        }
+
+        // Mono passes no argument over 8 KB by value to native code, and a device buffer is 15 KB: the
+        // board's and the modules' hand-offs to their libraries are taken here (the board's effect kept).
+        static nordeTiaEasyCalc_LEDParameter boardEffect;
+        static bool Handed() => false;
+        static bool BoardHanded(nordeTiaEasyCalc_LEDParameter LEDParameter) { boardEffect = LEDParameter; return false; }
+
+        [Fact]
+        public void Led_start_restores_the_saved_global_and_board_lighting_by_effect_value()
+        {
+            var harmony = new Harmony("Tests.Part031");
+            harmony.Patch(AccessTools.Method(typeof(nordeTiaMBoard), "Device_Set_EasyCalc_Effects"), new HarmonyMethod(typeof(ServiceTests), nameof(Handed)));
+            harmony.Patch(AccessTools.Method(typeof(nordeTiaDRAM), "Device_Set_EasyCalc_Effects"), new HarmonyMethod(typeof(ServiceTests), nameof(Handed)));
+            harmony.Patch(AccessTools.Method(typeof(nordeTiaMBoard), "Device_Set_DeviceCalc"), new HarmonyMethod(typeof(ServiceTests), nameof(BoardHanded)));
+            var configs = new ConfigManagerFactory(new Castle.Core.Logging.NullLogFactory());
+            var global = configs.CreateConfigManager<GlobalLightingConfig>(SpecialPath.GetConfigPath<GlobalLightingConfig>());
+            var board = configs.CreateConfigManager<LightingConfig>(SpecialPath.GetConfigPath<LightingConfig>("MBoard-0"));
+            var led = Service.Api<ILEDAPIService>("torveNex.LEDService");
+            try
+            {
+                // as the Global lighting page saves Static in red (the effect's value has several names)
+                global.Config.SelectEffect = evreNia_LEDCalc_LightingEffect.Static;
+                global.Config.EffectColors[evreNia_LEDCalc_LightingEffect.Static] = new ColorRGB { R = 255 };
+                global.Config.Bri = 51;
+                global.SaveConfig();
+                led.Uninit();
+                led.Init();
+                var engine = nordeTiaEasyCalcAPI.nordeTiaEasyCalc_Get_Effects();
+                Assert.Equal((nordeTiaEasyCalc_LEDType.Static, 255, 0, 0, 0.2f), (engine.LEDType, engine.Color.R, engine.Color.G, engine.Color.B, engine.Brightness));
+
+                // global lighting off: each device takes its own page's effect, the board's Wave the calculator's wave
+                global.Config.Enable = false;
+                global.SaveConfig();
+                board.Config.SelectEffect = evreNia_LEDCalc_LightingEffect.Wave;
+                board.SaveConfig();
+                led.Uninit();
+                led.Init();
+                Assert.Equal(nordeTiaEasyCalc_LEDType.nordeTiaEasyCalc_LED_WAVE, boardEffect.LEDType);
+            }
+            finally
+            {
+                File.Delete(SpecialPath.GetConfigPath<GlobalLightingConfig>());
+                File.Delete(SpecialPath.GetConfigPath<LightingConfig>("MBoard-0"));
+                harmony.UnpatchAll("Tests.Part031");
+            }
         }
 
         [Fact]

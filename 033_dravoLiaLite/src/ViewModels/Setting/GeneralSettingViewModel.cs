@@ -210,7 +210,7 @@ public class GeneralSettingViewModel : Screen
             regConfigManager.Config.Language = newLanguage;
             this.languageManager.CurrentLanguage = newLanguage;
             regConfigManager.SaveConfig();
-            this.eventAggregator.Publish(new LanguageChangedEventMessage());
+            this.eventAggregator.Publish(new LanguageChangedEventMessage { CurrentLanguage = newLanguage });
         }
 
 
@@ -791,6 +791,7 @@ public partial class UpdateViewModel : Screen
                 Error = true;
                 return;
             }
+            Launch();
         }
 
     }

@@ -1,9 +1,7 @@
 /*
- * Download progress (0 to 100) of the update package; once the whole package is in, Launch starts
- * the installer (on its own task, after the download has closed the file) and closes the page.
+ * Download progress (0 to 100) of the update package; DownloadPackage starts the installer once the
+ * download has returned.
  */
-using System.Threading.Tasks;
-
 namespace dravoLia.Lite.ViewModels.Setting;
 
 public partial class UpdateViewModel
@@ -11,9 +9,5 @@ public partial class UpdateViewModel
     private void DownloadRate(double progress, string name)
     {
         Rate = progress;
-        if (progress >= 100)
-        {
-            Task.Run(() => Launch());
-        }
     }
 }

@@ -7,6 +7,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Stylet;
 using torveNex.ConfigManager;
@@ -24,7 +25,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.Earphone
 
         private readonly USBHIDDevice USBHIDDevice;
         private readonly IConfigManager<EarphoneConfig> configManager;
-        private readonly Dictionary<EarphoneLEDType, Color> effectColors = Enum.GetValues(typeof(EarphoneLEDType)).Cast<EarphoneLEDType>().ToDictionary(x => x, x => Color.FromRgb(255, 0, 0));
+        private readonly Dictionary<EarphoneLEDType, Color> effectColors = Enum.GetValues(typeof(EarphoneLEDType)).Cast<EarphoneLEDType>().Distinct().ToDictionary(x => x, x => Color.FromRgb(255, 0, 0));
         private Timer Timer;
         private bool IsInited;
 
@@ -35,7 +36,11 @@ namespace dravoLia.Lite.ViewModels.Hardware.Earphone
             this.configManager = configManager;
         }
 
-        public EarphoneLEDType[] Effects { get; } = Enum.GetValues(typeof(EarphoneLEDType)).Cast<EarphoneLEDType>().ToArray();
+        /// <summary>
+        /// Each effect once, by its first-declared name (027's names for the same values follow), so the
+        /// list index is the effect's value.
+        /// </summary>
+        public string[] Effects { get; } = typeof(EarphoneLEDType).GetFields(BindingFlags.Public | BindingFlags.Static).GroupBy(f => f.GetValue(null)).Select(g => g.First().Name).ToArray();
 
         private int _selectEffectIndex = 2;
         /// <summary>

@@ -134,7 +134,8 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
 
         private int screenDir;
         /// <summary>
-        /// 0 landscape, else turned by 90 degrees
+        /// 0 landscape, else turned by 90 degrees (the combo box index; saved as the 0 or 90 sent to the
+        /// screen, which 034's start sends as it is)
         /// </summary>
         public int ScreenDir
         {
@@ -329,7 +330,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
             Bri = config.Bri;
             BackgroundOpacity = config.BackgroundOpacity;
             SwitchTime = config.SwitchTime;
-            ScreenDir = config.ScreenDir;
+            ScreenDir = config.ScreenDir == 0 ? 0 : 1;
             IsSingleDisplay = config.IsSingleDisplay;
             IsShowCusText = config.IsShowCusText;
             CusText = config.CusText;
@@ -368,7 +369,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
             config.Bri = Bri;
             config.BackgroundOpacity = BackgroundOpacity;
             config.SwitchTime = SwitchTime;
-            config.ScreenDir = ScreenDir;
+            config.ScreenDir = ScreenDir == 0 ? 0 : 90;
             config.IsSingleDisplay = IsSingleDisplay;
             config.IsShowCusText = IsShowCusText;
             config.CusText = CusText;

@@ -382,7 +382,7 @@ namespace dravoLia.Lite.Service.LCD
 									lcd3.Language = 0;
 								}
 								lcd3.SwitchTime = ccm3.Config.SwitchTime * 1000;
-								lcd3.Dir = ccm3.Config.ScreenDir;
+								lcd3.Dir = ccm3.Config.ScreenDir == 0 ? 0 : 90;
 								Thread.Sleep(50);
 								lcd3.SetCusTextInfo(ccm3.Config.FontSize, new Color
 								{

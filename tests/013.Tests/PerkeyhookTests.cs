@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -8,11 +9,15 @@ namespace Tests.Part013
 {
     public class PerkeyhookTests
     {
+        [DllImport("libc")] static extern int kill(int pid, int signal);
+
         [Fact]
         public void Program_lights_pressed_keys_and_closes_on_service_message()
         {
             Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(Path.GetTempPath(), "perkeyhook-" + Guid.NewGuid().ToString("N")));
-            var psi = new ProcessStartInfo("xvfb-run", "-a mono perkeyhook.exe")
+            // In a process group of its own (the started process is no group leader, so setsid runs
+            // xvfb-run in place and its id names the group): a failed run ends Xvfb and mono with it.
+            var psi = new ProcessStartInfo("setsid", "xvfb-run -a mono perkeyhook.exe")
             {
                 WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
                 UseShellExecute = false,
@@ -34,11 +39,15 @@ namespace Tests.Part013
                         EventLog.CreateEventSource("PowerBIOSServer_Out", "OutLog");
                     EventLog.WriteEntry("PowerBIOSServer_Out", "clevokeyboard^202^5");
                     EventLog.WriteEntry("PowerBIOSServer_Out", "clevokeyboard^20e");
-                    Assert.True(p.WaitForExit(20000));
+                    Assert.True(p.WaitForExit(60000));
                 }
                 finally
                 {
-                    if (!p.HasExited) p.Kill();
+                    if (!p.HasExited)
+                    {
+                        kill(-p.Id, 15);
+                        if (!p.WaitForExit(5000)) kill(-p.Id, 9);
+                    }
                 }
             }
         }

@@ -1,16 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
-using System.Threading;
 using System.Threading.Tasks;
 using Castle.Core.Logging;
-using EasyPipes;
-using evreNia.Contracts;
 using evreNia.Contracts.LCD;
 using evreNia.NVAPI.CSharp;
+using Stylet;
 using StyletIoC;
 using torveNex.App;
+using torveNex.App.ViewModels;
 using torveNex.ConfigManager;
 using torveNex.Contracts.LCD;
 using torveNex.Contracts.LED;
@@ -28,37 +26,28 @@ namespace Tests.Part027
     /// <summary>
     /// The splash's LED and LCD re-initialisation over the service's pipes, through the handles the
     /// container registers, on the 031 service and its stand-ins (the screens themselves need
-    /// PresentationCore).
+    /// PresentationCore), and the Device screen's list built on those handles.
     /// </summary>
     [Collection("service")]
     public class ServicePipeTests
     {
-        [DllImport("libevreNia.LCD.so")]
-        static extern void evreNia_Stub_LCD(out int enabled, out int mode);
-
         [Fact]
         public void Splash_reinitialises_led_and_lcd_over_the_registered_pipes()
         {
-            var container = new StyletIoCBuilder().AddLogger().AddConfig().AddServiceApi().AddHardwareMonitor().BuildContainer();
+            var container = new StyletIoCBuilder().AddLogger().AddConfig().AddServiceApi().BuildContainer();
             var led = container.Get<IServiceApi<ILEDAPIService>>();
             var lcd = container.Get<IServiceApi<ILCDAPIService>>();
             led.Service.Uninit();
             led.Service.Init();
             lcd.Service.Unload();
             lcd.Service.Load();
-            // as the Device screen sorts them: the modules by MBOARD, the board by MAINBOARD, the card's panel by its ID
-            var infos = led.Service.GetDeviceInfos();
-            Assert.Equal(new[] { "DRAM-0", "DRAM-1" }, infos.Where(x => x.DeviceType == evreNia_DeviceType.MBOARD).Select(x => x.ID));
-            Assert.Equal(new[] { "MBoard-0" }, infos.Where(x => x.DeviceType == evreNia_DeviceType.MAINBOARD).Select(x => x.ID));
             Assert.Equal(LCD_IC_VERSION.NVAPI_LCD_MCU_RAA490204, lcd.Service.GetLCDInfos()[NvCard.EnumNvCard().Single().ID].LCD_IC_VERSION);
 
-            // the panel's pipe now drives the reloaded panel, whose timer switches what it shows
-            var panel = new Client("torveNex.LCDService.1").GetServiceProxy<ILCD1APIService>();
-            panel.Enable(true);
-            panel.SetCurrentDisplayMode(LCD1DisplayMode.Temperature);
-            panel.SetSwitchSetting(true, 1);
-            Assert.True(SpinWait.SpinUntil(() => { evreNia_Stub_LCD(out _, out int mode); return mode == (int)LCD1DisplayMode.FanRange; }, 5000));
-            panel.SetSwitchSetting(false, 10);
+            // The screen sorts the memory modules into one entry and takes the first board; its
+            // card entry needs PresentationCore (the LCD pages), so Mono leaves it out.
+            var screen = new DeviceViewModel(null, new EventAggregator(), container.Get<ILoggerFactory>(), container.Get<IConfigManagerFactory>(),
+                container.Get<IConfigManager<GlobalLightingConfig>>(), led, lcd);
+            Assert.Equal(new[] { "DRAM", "MBoard 0" }, screen.DeviceBigViewModel.Devices.Select(d => d.DisplayName));
         }
     }
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.InteropServices;
 using Point = System.Windows.Point;
 using dravoLia.Lite.Service;
 using dravoLia.Lite.ViewModels.Hardware.Earphone;
@@ -16,12 +15,9 @@ namespace Tests.Part033
 {
     public class HardwareTests
     {
-        [DllImport("libevreNia.NVAPI.so")] static extern int evreNia_Stub_Card(int temp, evreNia_FanType type, int count, int cooler);
-
         [Fact]
-        public void Gpu_fan_curve_set_on_the_page_drives_the_fan()
+        public void Gpu_fan_curve_set_on_the_page_is_saved_for_the_card()
         {
-            evreNia_Stub_Card(40, evreNia_FanType.evreNia_FAN_TYPE_COOLER, 1, 0);
             var card = NvCard.EnumNvCard().Single();
             var configs = new ConfigManagerFactory(Lite.Log);
             var config = configs.CreateConfigManager<OCConfig>(SpecialPath.GetConfigPath<OCConfig>(card.ID));
@@ -37,12 +33,10 @@ namespace Tests.Part033
             page.FansModes[0][FanMode.UserDefine].IsChecked = true;
             page.FanChanged();
 
-            // 40 °C lies between (30,20) and (50,50): 35 %.
-            Assert.True(Lite.Until(() => evreNia_Stub_Card(40, evreNia_FanType.evreNia_FAN_TYPE_COOLER, 1, 0) == 35));
+            // what the service reads back when it starts (034's tests run the fan from it)
+            Assert.True(Lite.Until(() => { config.LoadConfig(); return config.Config.FansMode?.FirstOrDefault() == FanMode.UserDefine; }));
             service.Stop();
-            config.LoadConfig();
-            Assert.Equal(FanMode.UserDefine, config.Config.FansMode[0]);
-            Assert.Equal(50, config.Config.FansCurve[0][1].Y);
+            Assert.Equal(new[] { (30.0, 20.0), (50.0, 50.0), (80.0, 90.0) }, config.Config.FansCurve[0].Select(p => (p.X, p.Y)));
         }
 
         [Fact]

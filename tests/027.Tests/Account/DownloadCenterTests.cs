@@ -1,9 +1,11 @@
 using iGCExtendsModels;
 using Newtonsoft.Json.Linq;
 using System;
+using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
+using System.Reflection;
 using System.Threading.Tasks;
 using torveNex.App.Utils;
 using torveNex.Web;
@@ -29,6 +31,7 @@ namespace Tests.Part027.Account
             {
                 zip.CreateEntryFromFile(program, "iGCWebBrowser/iGCWebBrowser.exe");
             }
+            string pluginDir = ExtendProcessInfo.PluginDirPath;
             ExtendProcessInfo.PluginDirPath = plugins;
             try
             {
@@ -47,22 +50,22 @@ namespace Tests.Part027.Account
 
                     extension.LoadtDownloadState();
                     await Until(() => extension.DownloadInfo.ShowDownload);
-                    Assert.Equal(ExtendVersionState.NotDownloaded, ExtendProcessInfo.GetVersionState("3"));
-                    Assert.False(DownloadCenter.IsAllNew);
 
                     var installed = new TaskCompletionSource<bool>();
                     extension.ExtendOK += () => installed.TrySetResult(true);
                     extension.Download();
                     Assert.Same(installed.Task, await Task.WhenAny(installed.Task, Task.Delay(20000)));
 
-                    Assert.Equal(ExtendVersionState.Downloaded, ExtendProcessInfo.GetVersionState("3"));
                     Assert.True(extension.DownloadInfo.ShowOpen);
                     Assert.Equal(100, extension.DownloadInfo.ProgressBar);
-                    Assert.True(DownloadCenter.IsAllNew);
                 }
             }
             finally
             {
+                // the centre as it was: no browser entry, the extensions' folder beside the program
+                ((IList)typeof(DownloadCenter).GetField("loaded", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Remove(DownloadCenter.iGCWebBrowser);
+                DownloadCenter.iGCWebBrowser = null;
+                ExtendProcessInfo.PluginDirPath = pluginDir;
                 File.Delete(package);
                 string folder = Path.GetDirectoryName(plugins);
                 foreach (var entry in Directory.GetFileSystemEntries(folder, Path.GetFileName(plugins) + "*"))

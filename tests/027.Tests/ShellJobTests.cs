@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Castle.Core.Logging;
 using evreNia.Contracts.LCD;

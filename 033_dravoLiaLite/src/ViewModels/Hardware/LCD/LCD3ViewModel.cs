@@ -135,7 +135,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
         private int screenDir;
         /// <summary>
         /// 0 landscape, else turned by 90 degrees (the combo box index; saved as the 0 or 90 sent to the
-        /// screen, which 034's start sends as it is)
+        /// screen, as 034's start sends any turned one)
         /// </summary>
         public int ScreenDir
         {

@@ -24,7 +24,10 @@ namespace Test1
             get => enabled;
             set
             {
-                if (value && !enabled)
+                bool start = value && !enabled;
+                // set before the reader starts: lines already waiting would be read while it is still off
+                enabled = value;
+                if (start)
                 {
                     var loop = SynchronizationContext.Current ?? new SynchronizationContext();
                     new Thread(() =>
@@ -38,7 +41,6 @@ namespace Test1
                         }
                     }) { IsBackground = true }.Start();
                 }
-                enabled = value;
             }
         }
     }

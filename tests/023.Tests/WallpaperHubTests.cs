@@ -68,8 +68,12 @@ namespace Tests.Part023
             Assert.Equal("\"first\"", Next(older).PayloadJson);
             var newer = Renderer(2);
             Assert.Equal("same screen wallpaper replaced", Next(older).GetPayload<WallpaperWorkerStatus>().Detail);
-            SendWhenRegistered(2, "second");
-            Assert.Equal("\"second\"", Next(newer).PayloadJson);
+            // The older one's close can come before the hub files the newer one under the screen:
+            // data sent in between still goes to the older, so send until the newer has it.
+            var second = newer.ReceiveAsync(CancellationToken.None);
+            for (int i = 0; i < 50 && !second.IsCompleted; i++) { SendWhenRegistered(2, "second"); second.Wait(100); }
+            Assert.True(second.IsCompleted);
+            Assert.Equal("\"second\"", second.Result.PayloadJson);
 
             var e = Assert.Throws<AggregateException>(() => hub.SendDataAsync(3, WallpaperDataActions.GpuMonitorData, 0, CancellationToken.None).Wait());
             Assert.IsType<InvalidOperationException>(e.InnerException);

@@ -145,6 +145,17 @@ namespace evreNia.Notebook.Common
             }
             catch
             {
+                try
+                {
+                    // Keep a copy of the unreadable file so the next save does not lose its contents.
+                    if (File.Exists(_filePath))
+                    {
+                        File.Copy(_filePath, _filePath + ".bak", true);
+                    }
+                }
+                catch
+                {
+                }
                 lock (_lock)
                 {
                     _config = new T();

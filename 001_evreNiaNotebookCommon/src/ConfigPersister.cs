@@ -235,7 +235,7 @@ namespace evreNia.Notebook.Common
         /// <summary>
         /// 仅解析本程序自身程序集中的类型（及其数组、泛型集合和基础值类型）
         /// </summary>
-        private sealed class ConfigTypeBinder : DefaultSerializationBinder
+        internal sealed class ConfigTypeBinder : DefaultSerializationBinder
         {
             /// <summary>
             /// Takes the first dot-separated part of this assembly's name. Example: "A.B.C" gives

@@ -138,10 +138,12 @@ namespace evreNia.Notebook.Common
                     return;
                 }
 
+                // $type fields are read, limited by the binder to the types ConfigPersister allows.
                 var settings = new JsonSerializerSettings
                 {
-                    TypeNameHandling = TypeNameHandling.None,
-                    NullValueHandling = NullValueHandling.Ignore
+                    TypeNameHandling = TypeNameHandling.Auto,
+                    NullValueHandling = NullValueHandling.Ignore,
+                    SerializationBinder = new ConfigPersister<T>.ConfigTypeBinder()
                 };
 
                 // A null result, as from a literal "null" in the file, is replaced by a fresh

@@ -107,9 +107,9 @@ namespace evreNia.Notebook.Common
                 // Picks the first id in curSelected that names a CPU curve in the new list; if
                 // none does, the result is Guid.Empty.
                 x.CurCpuCurveId = curSelected.FirstOrDefault(id => curves.Any(c => c.Id == id && c.Region == EnumFanControlRegion.CPU));
-                // Same rule for DGPU; the order of ids in curSelected decides which one wins when
-                // several match.
-                x.CurGpuCurveId = curSelected.FirstOrDefault(id => curves.Any(c => c.Id == id && c.Region == EnumFanControlRegion.DGPU));
+                // For DGPU the last matching id wins, since the GPU selection follows the CPU one in
+                // curSelected.
+                x.CurGpuCurveId = curSelected.LastOrDefault(id => curves.Any(c => c.Id == id && c.Region == EnumFanControlRegion.DGPU));
             });
         }
 

@@ -89,6 +89,7 @@ namespace evreNia.Notebook.Common
 
                     // Stored in the default "Configs" subfolder; writes are grouped within 500 ms.
                     _configPersister = new ConfigPersister<NotebookConfig>("NotColorfulNotebookConfig.json", debounceMs: 500);
+                    Loaded = true;
                 }
             }
             catch (Exception ex)

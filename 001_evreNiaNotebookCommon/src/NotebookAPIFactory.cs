@@ -41,21 +41,23 @@ namespace evreNia.Notebook.Common
 
                 // Map model name to specific SDK type
                 sdkType = NotebookMappings.GetNotebookSDKType(staticInfo.PCName);
+                INotebookAPI api;
                 if (sdkType == EnumNotebookSDK.Unknown)
                 {
-                    _instance = new NotColorfulNotebookAPI(); // Use default API if no mapping is found
+                    api = new NotColorfulNotebookAPI(); // Use default API if no mapping is found
                 }
 
                 // A model with no module file or no matching type gets null here and uses the
                 // basic fallback below.
-                _instance = LoadUsingReflection(sdkType);
-                if (_instance == null)
+                api = LoadUsingReflection(sdkType);
+                if (api == null)
                 {
-                    _instance = new NotColorfulNotebookAPI();
+                    api = new NotColorfulNotebookAPI();
                 }
                 // The hardware info is attached after the instance is chosen, so the fallback also
                 // gets it.
-                _instance.HardwareStaticInfo = staticInfo;
+                api.HardwareStaticInfo = staticInfo;
+                _instance = api;
             }
 
             return _instance;

@@ -110,13 +110,15 @@ namespace evreNia.Notebook.Common
                 // 加载API
                 try
                 {
-                    // A failed Load is ignored, and capabilities and state are still read from the
-                    // module.
+                    // A failed Load leaves the manager without an API, so nothing is read from or
+                    // applied to the module and callers take their no-notebook path.
                     NotebookAPI.Load();
                     sw.Restart();
                 }
                 catch (Exception)
                 {
+                    NotebookAPI = null;
+                    return;
                 }
 
                 // 获取硬件能力
@@ -156,6 +158,7 @@ namespace evreNia.Notebook.Common
             }
             catch (Exception)
             {
+                throw;
             }
         }
 

@@ -74,6 +74,7 @@ namespace evreNia.Notebook.Common.Util
         private void OnException(Exception ex)
         {
             // 不要抛出（避免 UI 线程崩溃）
+            System.Diagnostics.Trace.TraceError("AsyncRelayCommand execution failed: " + ex);
         }
     }
 }

@@ -130,6 +130,11 @@ namespace evreNia.Notebook.Common.Util
             }
             catch
             {
+                foreach (var counter in _gpuCounters)
+                {
+                    counter.Dispose();
+                }
+                _gpuCounters.Clear();
                 return 0;
             }
         }

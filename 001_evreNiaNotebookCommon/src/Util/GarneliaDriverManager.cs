@@ -116,17 +116,18 @@ namespace evreNia.Notebook.Common.Util
                     {
                         if (outtime == 0)
                         {
-                            // An outtime of 0 means wait with no limit.
+                            // An outtime of 0 means wait with no limit. Output is read before the
+                            // wait so the child never blocks on a full pipe buffer.
+                            output = pro.StandardOutput.ReadToEnd();
                             pro.WaitForExit();
                         }
                         else
                         {
                             pro.WaitForExit(outtime);
+                            // ReadToEnd blocks until the process closes stdout, so with a timeout it
+                            // can still wait past outtime.
+                            output = pro.StandardOutput.ReadToEnd();
                         }
-                        // ReadToEnd blocks until the process closes stdout, so with a timeout it
-                        // can still wait past outtime. Because output is read only after the wait,
-                        // a child that fills the pipe buffer may never exit.
-                        output = pro.StandardOutput.ReadToEnd();
                     }
                 }
                 catch (Exception)

@@ -31,6 +31,9 @@ namespace evreNia.Notebook.Common.Util
         private List<WaterCoolingCustomCurveInfo> _curves;
         private System.Timers.Timer _timer;
         private int _lock; // 重入锁
+        private readonly object _curvesLock = new object();
+        private readonly object _speedLock = new object();
+        private bool _running;
         /// <summary>
         /// One three-sample window per sensor index (CPU, GPU, Inlet, Outlet), so each tick uses
         /// the average of the latest readings; cleared on every Start.
@@ -146,10 +149,13 @@ namespace evreNia.Notebook.Common.Util
         {
             // The timer may be mid-tick on another thread; resetting the last duties and forcing
             // an update makes the next tick resend every curve from scratch.
-            _curves = curves ?? new List<WaterCoolingCustomCurveInfo>();
-            _lastDutys = new uint[_curves.Count];
-            _lastTemps = new double[_curves.Count];
-            bForceUpdate = true;
+            lock (_curvesLock)
+            {
+                _curves = curves ?? new List<WaterCoolingCustomCurveInfo>();
+                _lastDutys = new uint[_curves.Count];
+                _lastTemps = new double[_curves.Count];
+                bForceUpdate = true;
+            }
         }
 
         /// <summary>更新传感器数据（按 SensorSource 标志位）</summary>
@@ -255,6 +261,10 @@ namespace evreNia.Notebook.Common.Util
 
                 // Forces the first tick to send speeds even if they match the stale _lastDutys.
                 bForceUpdate = true;
+                lock (_speedLock)
+                {
+                    _running = true;
+                }
                 _timer.Start();
             }
             catch (Exception ex)
@@ -272,6 +282,10 @@ namespace evreNia.Notebook.Common.Util
         {
             // Returns fans to firmware control before the timer stops, so the fans are never left
             // at the last software duty once Stop runs.
+            lock (_speedLock)
+            {
+                _running = false;
+            }
             _onControlFailed?.Invoke();
 
             _timer.Stop();
@@ -312,7 +326,17 @@ namespace evreNia.Notebook.Common.Util
 
             try
             {
-                if (_curves == null || _curves.Count == 0)
+                List<WaterCoolingCustomCurveInfo> curves;
+                uint[] lastDutys;
+                double[] lastTemps;
+                lock (_curvesLock)
+                {
+                    curves = _curves;
+                    lastDutys = _lastDutys;
+                    lastTemps = _lastTemps;
+                }
+
+                if (curves == null || curves.Count == 0)
                 {
                     return;
                 }
@@ -364,12 +388,12 @@ namespace evreNia.Notebook.Common.Util
                 }
 
                 // One row per curve: column 0 holds the region id, column 1 the duty sent to it.
-                int[,] fanSpeed = new int[_curves.Count, 2];
+                int[,] fanSpeed = new int[curves.Count, 2];
                 bool hasChange = false;
                 var updateStRegions = new List<string>();
-                for (int i = 0; i < _curves.Count; ++i)
+                for (int i = 0; i < curves.Count; ++i)
                 {
-                    var curve = _curves[i];
+                    var curve = curves[i];
                     var index = i;
                     var sensorSource = NormalizeSensorSource(curve.SensorSource);
                     var currentTemp = ResolveEffectiveTemperature(sensorSource, averages);
@@ -382,8 +406,8 @@ namespace evreNia.Notebook.Common.Util
                     var calculatedDuty = CalculateDuty(curve, currentTemp);
 
                     // 加载作用域的上次状态
-                    var lastDuty = _lastDutys[index];
-                    var lastTemp = _lastTemps[index];
+                    var lastDuty = lastDutys[index];
+                    var lastTemp = lastTemps[index];
 
                     // 设置当前区域
                     fanSpeed[i, 0] = (int)curve.Region;
@@ -432,8 +456,8 @@ namespace evreNia.Notebook.Common.Util
                     // 确认变化：更新记录
                     if (hasChangeInIndex)
                     {
-                        _lastDutys[index] = (uint)fanSpeed[i, 1];
-                        _lastTemps[index] = currentTemp;
+                        lastDutys[index] = (uint)fanSpeed[i, 1];
+                        lastTemps[index] = currentTemp;
 
                         // 缓存调试信息
                         updateStRegions.Add(index.ToString());
@@ -487,15 +511,24 @@ namespace evreNia.Notebook.Common.Util
 
                 // Cleared after all curves have been processed, so a forced update covers every
                 // curve in the same tick.
-                if (bForceUpdate)
+                lock (_curvesLock)
                 {
-                    bForceUpdate = false;
+                    if (bForceUpdate && curves == _curves)
+                    {
+                        bForceUpdate = false;
+                    }
                 }
 
                 // 仅在转速有变化时才调用设置方法
                 if (hasChange)
                 {
-                    _setSpeed?.Invoke(fanSpeed);
+                    lock (_speedLock)
+                    {
+                        if (_running)
+                        {
+                            _setSpeed?.Invoke(fanSpeed);
+                        }
+                    }
                 }
             }
             catch (Exception)

@@ -288,6 +288,8 @@ namespace evreNia.Notebook.Common.ViewModel
                 Temp_FanDutyAry = points.Select(p => new uint[] { p.X, p.Y }).ToArray()
             };
 
+            if (!IsValid(newCurveInfo)) return;
+
             _allUserCurvesInfo.Add(newCurveInfo);
 
 
@@ -439,6 +441,7 @@ namespace evreNia.Notebook.Common.ViewModel
                 if (index != -1) _allUserCurvesInfo[index] = curve; else _allUserCurvesInfo.Add(curve);
 
                 _fanControl.SaveCustomFanCurves(_allUserCurvesInfo, new List<Guid> { _currentCpuId, _currentGpuId });
+                result = true;
 
                 string dirtyKey = $"{curve.Id}_{curve.Region}";
                 if (_dirtyConfigs.ContainsKey(dirtyKey)) _dirtyConfigs.Remove(dirtyKey);
@@ -450,8 +453,8 @@ namespace evreNia.Notebook.Common.ViewModel
             }
             finally
             {
-                // Confirm never sets result to true, so this finally block always runs and always
-                // switches the fans to automatic mode, even after a successful save.
+                // If the curve is invalid or the save fails, the fans are switched to automatic
+                // mode.
                 if (!result)
                 {
                     _fanControl.SetFanMode(EnumFanMode.Auto);

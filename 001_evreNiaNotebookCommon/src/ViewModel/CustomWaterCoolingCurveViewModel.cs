@@ -452,6 +452,7 @@ namespace evreNia.Notebook.Common.ViewModel
                 // The index is taken before the removal so the neighbour at the same position, or
                 // the new last item, gets selected.
                 var index = Configs.IndexOf(SelectedConfig);
+                var infoIndex = _allUserCurvesInfo.IndexOf(info);
                 _allUserCurvesInfo.Remove(info);
                 RefreshProfiles();
 
@@ -466,8 +467,16 @@ namespace evreNia.Notebook.Common.ViewModel
                         _currentPumpId = SelectedConfig.Id;
 
                     // A deletion is saved and sent to the cooler at once, together with any
-                    // pending edits to other profiles.
-                    ApplyAndSaveConfig();
+                    // pending edits to other profiles. If that fails, the profile is restored.
+                    if (!ApplyAndSaveConfig())
+                    {
+                        _allUserCurvesInfo.Insert(infoIndex, info);
+                        if (region == EnumControlRegion.Fan)
+                            _currentFanId = info.Id;
+                        else
+                            _currentPumpId = info.Id;
+                        RefreshProfiles();
+                    }
                 }
             }
         }

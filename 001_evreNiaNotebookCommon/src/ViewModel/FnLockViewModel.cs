@@ -59,6 +59,7 @@ namespace evreNia.Notebook.Common.ViewModel
                 var notebookAPI = _fnLockControl as INotebookAPI;
                 if (notebookAPI != null)
                 {
+                    notebookAPI.OnNotebookStateChanged -= OnNotebookStateChanged;
                     notebookAPI.OnNotebookStateChanged += OnNotebookStateChanged;
                 }
             }

@@ -19,6 +19,7 @@ namespace evreNia.Notebook.Common.ViewModel
         private readonly INotebookAPI _notebookAPI;
         private Timer? _debounceTimer;
         private bool _suppressApply;
+        private readonly object _configLock = new object();
         private EnumLEDModule _supportedModule;
 
         /// <summary>
@@ -537,6 +538,9 @@ namespace evreNia.Notebook.Common.ViewModel
                 // The field is set directly so that no apply is scheduled. Callers decide whether
                 // anything is sent.
                 _selectedLED = target;
+                _selectedZone = IsZoneModule(target.Module) || target.Module == EnumLEDModule.LightBar
+                    ? target.Module
+                    : EnumLEDModule.MultiZone_LightBar_ZoneA;
                 OnPropertyChanged(nameof(SelectedLED));
                 RefreshColorFromSelectedZone();
                 NotifyMultiZoneRelated();
@@ -676,52 +680,58 @@ namespace evreNia.Notebook.Common.ViewModel
 
         private void ApplyLedSettings()
         {
-            // The flag is checked again when the timer fires. If an external update is being
-            // applied at that moment, nothing is sent, so a half-applied state is not echoed back
-            // to the device.
-            if (_control == null || _suppressApply)
-                return;
-
-            // AlwaysOff always sends brightness 0, whatever the slider shows. The Brightness value
-            // itself is kept, so it can come back when another effect is chosen.
-            uint bri = SelectedAura == EnumAura.AlwaysOff ? 0 : Brightness;
-            if (bri > 0) _lastBri = bri;
-
-            // A speed of 0 is replaced by the last non-zero speed. For example, Speed 0 with
-            // _lastSpeed 3 sends 3.
-            uint speed = Speed > 0 ? Speed : _lastSpeed;
-            if (speed > 0) _lastSpeed = speed;
-
-            var zoneA = _colorA;
-            var zoneB = _colorB;
-            var zoneC = _colorC;
-            var zoneD = _colorD;
-            var barColor = _colorLightBar;
-
-            // In sync mode all four zones and the light bar get the selected zone's colour, even
-            // if the stored per-zone fields differ.
-            if (IsSync)
+            MultiZone_LightBarConfig config;
+            lock (_configLock)
             {
-                var c = GetZoneColor(_selectedZone);
-                zoneA = c;
-                zoneB = c;
-                zoneC = c;
-                zoneD = c;
-                barColor = c;
+                // The flag is checked again when the timer fires. If an external update is being
+                // applied at that moment, nothing is sent, so a half-applied state is not echoed back
+                // to the device.
+                if (_control == null || _suppressApply)
+                    return;
+
+                // AlwaysOff always sends brightness 0, whatever the slider shows. The Brightness value
+                // itself is kept, so it can come back when another effect is chosen.
+                uint bri = SelectedAura == EnumAura.AlwaysOff ? 0 : Brightness;
+                if (bri > 0) _lastBri = bri;
+
+                // A speed of 0 is replaced by the last non-zero speed. For example, Speed 0 with
+                // _lastSpeed 3 sends 3.
+                uint speed = Speed > 0 ? Speed : _lastSpeed;
+                if (speed > 0) _lastSpeed = speed;
+
+                var zoneA = _colorA;
+                var zoneB = _colorB;
+                var zoneC = _colorC;
+                var zoneD = _colorD;
+                var barColor = _colorLightBar;
+
+                // In sync mode all four zones and the light bar get the selected zone's colour, even
+                // if the stored per-zone fields differ.
+                if (IsSync)
+                {
+                    var c = GetZoneColor(_selectedZone);
+                    zoneA = c;
+                    zoneB = c;
+                    zoneC = c;
+                    zoneD = c;
+                    barColor = c;
+                }
+
+                config = new MultiZone_LightBarConfig
+                {
+                    KeyboardAuraMode = SelectedAura,
+                    KeyboardBrightness = bri,
+                    KeyboardLEDSpeed = speed,
+                    IsSync = IsSync,
+                    KeyboardAZoneLEDColor = zoneA,
+                    KeyboardBZoneLEDColor = zoneB,
+                    KeyboardCZoneLEDColor = zoneC,
+                    KeyboardDZoneLEDColor = zoneD,
+                    LightBarLEDColor = barColor,
+                };
             }
 
-            _control.SetMultiZone_LightBarLEDInfo(new MultiZone_LightBarConfig
-            {
-                KeyboardAuraMode = SelectedAura,
-                KeyboardBrightness = bri,
-                KeyboardLEDSpeed = speed,
-                IsSync = IsSync,
-                KeyboardAZoneLEDColor = zoneA,
-                KeyboardBZoneLEDColor = zoneB,
-                KeyboardCZoneLEDColor = zoneC,
-                KeyboardDZoneLEDColor = zoneD,
-                LightBarLEDColor = barColor,
-            });
+            _control.SetMultiZone_LightBarLEDInfo(config);
         }
 
         private void OnLEDConfigChanged(object? sender, INotebookLEDConfig e)
@@ -732,6 +742,7 @@ namespace evreNia.Notebook.Common.ViewModel
             // Fields are written directly and only notifications are raised, so no setter
             // schedules an apply. The flag also stops an already pending timer from sending while
             // this runs.
+            Monitor.Enter(_configLock);
             _suppressApply = true;
             try
             {
@@ -788,6 +799,7 @@ namespace evreNia.Notebook.Common.ViewModel
             finally
             {
                 _suppressApply = false;
+                Monitor.Exit(_configLock);
             }
         }
 

@@ -13,6 +13,7 @@ namespace evreNia.Notebook.Common.ViewModel
 
         private readonly IPerkeyLEDControl _control;
         private readonly INotebookAPI _notebookAPI;
+        private readonly SynchronizationContext _syncContext;
         private Timer _debounceTimer;
         private bool _suppressApply;
         private bool _suppressPaletteSync;
@@ -38,6 +39,7 @@ namespace evreNia.Notebook.Common.ViewModel
         {
             _notebookAPI = notebookAPI;
             _control = notebookAPI as IPerkeyLEDControl;
+            _syncContext = SynchronizationContext.Current;
         }
 
         private LEDAutoOffViewModel _autoOffViewModel;
@@ -493,10 +495,18 @@ namespace evreNia.Notebook.Common.ViewModel
             // sent back to the hardware. This avoids echoing the same values straight back.
             if (_suppressApply) return;
             _debounceTimer?.Dispose();
-            // The timer callback runs ApplyLedSettings on a thread-pool thread, not the UI thread,
+            // The timer callback posts ApplyLedSettings to the UI context when one was captured,
             // 200 ms after the last change. Each call disposes the pending timer and starts a new
             // one, so a burst of slider moves sends only the final state.
-            _debounceTimer = new Timer(_ => ApplyLedSettings(), null, DebounceDelay, Timeout.Infinite);
+            _debounceTimer = new Timer(_ => RunOnContext(ApplyLedSettings), null, DebounceDelay, Timeout.Infinite);
+        }
+
+        private void RunOnContext(Action action)
+        {
+            if (_syncContext == null)
+                action();
+            else
+                _syncContext.Post(_ => action(), null);
         }
 
         private void ApplyLedSettings()
@@ -535,6 +545,12 @@ namespace evreNia.Notebook.Common.ViewModel
             var config = e as PerkeyLEDConfig;
             if (config == null)
                 return;
+
+            if (_syncContext != null && SynchronizationContext.Current == null)
+            {
+                _syncContext.Post(_ => OnLEDConfigChanged(sender, e), null);
+                return;
+            }
 
             // The suppress flag is set before any field changes and cleared in finally. This keeps
             // every property notification raised here from calling DebounceApply, even if a

@@ -81,6 +81,7 @@ namespace evreNia.Notebook.Common.ViewModel
                         {
                             _isSync = true;
                             OnPropertyChanged(nameof(IsSync));
+                            OnPropertyChanged(nameof(IsModuleTabEnable));
                         }
 
                         _selectedZone = EnumLEDModule.KeyBacklightA;
@@ -116,6 +117,8 @@ namespace evreNia.Notebook.Common.ViewModel
                         EnumLEDModule targetZone = IsZoneModule(_selectedZone) ? _selectedZone : EnumLEDModule.KeyBacklightA;
                         SelectTabByModule(targetZone);
                     }
+
+                    OnPropertyChanged(nameof(IsModuleTabEnable));
 
                     RefreshColorFromSelectedZone();
                     DebounceApply();
@@ -183,6 +186,8 @@ namespace evreNia.Notebook.Common.ViewModel
                     OnPropertyChanged(nameof(CurAuraIdx));
                     OnPropertyChanged(nameof(IsColorEnabled));
                     OnPropertyChanged(nameof(IsBriVisbile));
+                    OnPropertyChanged(nameof(IsModuleTabVisible));
+                    OnPropertyChanged(nameof(IsModuleTabEnable));
                     DebounceApply();
                 }
             }
@@ -722,12 +727,19 @@ namespace evreNia.Notebook.Common.ViewModel
             // Disposing the old timer before creating the new one makes sure only one pending send
             // can exist at a time.
             _debounceTimer?.Dispose();
-            _debounceTimer = new System.Threading.Timer(_ => ApplyLedSettings(), null,DebounceDelay, System.Threading.Timeout.Infinite);
+            var context = SynchronizationContext.Current;
+            _debounceTimer = new System.Threading.Timer(_ =>
+            {
+                if (context != null)
+                    context.Post(__ => ApplyLedSettings(), null);
+                else
+                    ApplyLedSettings();
+            }, null,DebounceDelay, System.Threading.Timeout.Infinite);
 
         }
         
         /// <summary>
-        /// Runs on a timer thread once the pause ends. It rereads the current fields rather than
+        /// Runs on the scheduling thread's context once the pause ends. It rereads the current fields rather than
         /// capturing values, so whatever the view holds at that moment is what gets sent. It
         /// returns without sending while a hardware update is being mirrored into the view.
         /// </summary>
@@ -787,6 +799,8 @@ namespace evreNia.Notebook.Common.ViewModel
                     OnPropertyChanged(nameof(CurAuraIdx));
                     OnPropertyChanged(nameof(IsColorEnabled));
                     OnPropertyChanged(nameof(IsBriVisbile));
+                    OnPropertyChanged(nameof(IsModuleTabVisible));
+                    OnPropertyChanged(nameof(IsModuleTabEnable));
                 }
 
                 var brightness = ledConfig.KeyboardBrightness;
@@ -804,6 +818,7 @@ namespace evreNia.Notebook.Common.ViewModel
                 {
                     _isSync = ledConfig.IsSync.Value;
                     OnPropertyChanged(nameof(IsSync));
+                    OnPropertyChanged(nameof(IsModuleTabEnable));
                     // A change in sync state from outside also moves the selected tab: the sync
                     // tab when true, a zone tab when false.
                     SelectInitialTab(_isSync);

@@ -15,6 +15,7 @@ namespace evreNia.Notebook.Common.ViewModel
         private int _brightness;
         private readonly ScreenBriWatcher _watcher;
         private bool _isUpdatingInternally; // 防止硬件回调导致死循环
+        private readonly object _syncRoot = new object();
         private readonly Timer _throttleTimer; // 用于拖动节流的定时器
         private bool _isSupported;
 
@@ -33,13 +34,16 @@ namespace evreNia.Notebook.Common.ViewModel
             {
                 // Only a real change restarts the timer; setting the same value again neither
                 // notifies nor schedules a hardware write.
-                if (SetProperty(ref _brightness, value))
+                lock (_syncRoot)
                 {
-                    // 只有当变化不是由RaiseEvent触发时（即用户的真实拖动或API调用）
-                    if (!_isUpdatingInternally)
+                    if (SetProperty(ref _brightness, value))
                     {
-                        // 300ms 防抖，避免拉扯滑块时狂发硬件指令
-                        _throttleTimer.Change(300, Timeout.Infinite);
+                        // 只有当变化不是由RaiseEvent触发时（即用户的真实拖动或API调用）
+                        if (!_isUpdatingInternally)
+                        {
+                            // 300ms 防抖，避免拉扯滑块时狂发硬件指令
+                            _throttleTimer.Change(300, Timeout.Infinite);
+                        }
                     }
                 }
             }
@@ -116,16 +120,19 @@ namespace evreNia.Notebook.Common.ViewModel
         private void OnHardwareBrightnessChanged(object sender, ScreenBriChangedEventArgs e)
         {
             // While the flag is set, the setter skips the timer, so a change that came from the
-            // hardware is not written back to it. The flag is a plain field, so this guard relies
-            // on the callback and the setter not running at the same time.
-            _isUpdatingInternally = true;
-            try
+            // hardware is not written back to it. The callback and the setter run under the same
+            // lock, so the flag only affects the change made here.
+            lock (_syncRoot)
             {
-                Brightness = e.Brightness; // 更新到 UI 同步
-            }
-            finally
-            {
-                _isUpdatingInternally = false;
+                _isUpdatingInternally = true;
+                try
+                {
+                    Brightness = e.Brightness; // 更新到 UI 同步
+                }
+                finally
+                {
+                    _isUpdatingInternally = false;
+                }
             }
         }
 
@@ -138,9 +145,9 @@ namespace evreNia.Notebook.Common.ViewModel
         /// </summary>
         public void Dispose()
         {
-            // Only the watcher is released here; the throttle timer is not disposed in this
-            // method.
+            // The watcher and the throttle timer are released here.
             _watcher?.Dispose();
+            _throttleTimer?.Dispose();
         }
 
         #endregion

@@ -192,8 +192,9 @@ namespace evreNia.Notebook.Common.WaterCooling
                 return _registry;
             }
 
-            _registry = new BleProductRegistry();
-            _registry.RegisterFromAssembly(GetWaterCoolingAssembly());
+            var registry = new BleProductRegistry();
+            registry.RegisterFromAssembly(GetWaterCoolingAssembly());
+            _registry = registry;
             return _registry;
         }
 

@@ -515,6 +515,8 @@ namespace evreNia.Notebook.Common.WaterCooling
                 return false;
             }
 
+            IBluetoothDevice connectedDevice = null;
+
             try
             {
                 // Checked after taking the lock so two callers cannot both pass the connected test
@@ -550,6 +552,7 @@ namespace evreNia.Notebook.Common.WaterCooling
                     return false;
                 }
 
+                connectedDevice = _currentDevice;
                 _protocol = _loader.CreateProtocol(_currentDevice, _currentMatcher);
                 // The protocol is initialised before the connected state is set, so the auto
                 // controller started by SetConnected(true) finds _protocol in place.
@@ -562,6 +565,17 @@ namespace evreNia.Notebook.Common.WaterCooling
             catch (Exception ex)
             {
                 LogError("连接异常", ex);
+                if (connectedDevice != null)
+                {
+                    try
+                    {
+                        await connectedDevice.DisconnectAsync();
+                    }
+                    catch (Exception disconnectEx)
+                    {
+                        LogError("断开连接失败", disconnectEx);
+                    }
+                }
                 CleanupConnection();
                 return false;
             }
@@ -708,7 +722,7 @@ namespace evreNia.Notebook.Common.WaterCooling
         private void Device_ConnectionStateChanged(object sender, EnumBTConnectState state)
         {
             LogInfo($"蓝牙状态改变 - {state}， _isConnecting{_isConnecting}");
-            if (state == EnumBTConnectState.Connecting)
+            if (state == EnumBTConnectState.Connecting || state == EnumBTConnectState.Connected)
             {
                 return;
             }
@@ -721,7 +735,7 @@ namespace evreNia.Notebook.Common.WaterCooling
                 LogInfo("由于正在连接中，不进行CleanupConnection");
                 return;
             }
-            // Any other state change that is not Connecting, including Connected, clears the
+            // Any other state change that is neither Connecting nor Connected clears the
             // session and reports disconnected.
             CleanupConnection();
             SetConnected(false);
@@ -917,7 +931,6 @@ namespace evreNia.Notebook.Common.WaterCooling
                 return;
             }
 
-            _disposed = true;
             LogInfo($"释放 Service");
             _bluetoothStateWatch?.Dispose();
             _bluetoothStateWatch = null;
@@ -936,12 +949,15 @@ namespace evreNia.Notebook.Common.WaterCooling
             try
             {
                 // This blocks until the disconnect completes; exceptions are swallowed so the rest
-                // of disposal still runs.
-                DisconnectAsync().GetAwaiter().GetResult();
+                // of disposal still runs. It runs off the caller's context, so a UI-thread Dispose
+                // does not wait on a continuation queued to itself.
+                Task.Run(() => DisconnectAsync()).GetAwaiter().GetResult();
             }
             catch
             {
             }
+
+            _disposed = true;
 
             // The locks are disposed only after the disconnect, since a reconnect still running
             // would release them in its finally block.

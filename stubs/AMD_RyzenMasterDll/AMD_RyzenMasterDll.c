@@ -41,12 +41,12 @@ CPUParameters Dll_GetCPUParameters(void)
     return p;
 }
 
-int Dll_SetEcoMode(int mode) { eco = mode; return inited; }
+bool Dll_SetEcoMode(int mode) { eco = mode; return inited; }
 int Dll_SetAutoOverclockingCPU(unsigned f) { autoOc = f; return inited ? 0 : -1; }
-int Dll_SetOverclockFreqAllCores(unsigned f) { allCore = f; return inited; }
-int Dll_SetCurveOptimizerForAllCores(short offset) { curve = offset; return inited; }
-int Dll_SetVDDCR_SOC(double v) { soc = v; return inited; }
-int Dll_SetPBOScalar(int on) { pbo = on; return inited; }
+bool Dll_SetOverclockFreqAllCores(unsigned f) { allCore = f; return inited; }
+bool Dll_SetCurveOptimizerForAllCores(short offset) { curve = offset; return inited; }
+bool Dll_SetVDDCR_SOC(double v) { soc = v; return inited; }
+bool Dll_SetPBOScalar(int on) { pbo = on; return inited; }
 bool Dll_SetEXPOMode(uint8_t mode) { expoMode = mode; return inited; }
 bool Dll_GetEXPOMode(uint8_t *mode, bool *trained) { *mode = expoMode; *trained = expoApplied; return inited; }
 bool Dll_IsEXPOProfileApplied(bool *applied) { *applied = expoApplied; return inited; }

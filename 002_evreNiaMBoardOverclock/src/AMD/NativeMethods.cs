@@ -90,21 +90,26 @@ namespace evreNia.MBoard.Overclock.AMD
         internal static extern CPUParametersNative Dll_GetCPUParameters();
 
         [DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         internal static extern bool Dll_SetEcoMode(EcoMode mode);
 
         [DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
         internal static extern int Dll_SetAutoOverclockingCPU(uint freq);
 
         [DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         internal static extern bool Dll_SetOverclockFreqAllCores(uint freq);
 
         [DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         internal static extern bool Dll_SetCurveOptimizerForAllCores(short curveOptimizerOffset);
 
         [DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         internal static extern bool Dll_SetVDDCR_SOC(double soc);
 
         [DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]
+        [return: MarshalAs(UnmanagedType.I1)]
         internal static extern bool Dll_SetPBOScalar(bool pbo);
 
         [DllImport(DllName, CallingConvention = CallingConvention.Cdecl)]

@@ -573,6 +573,7 @@ namespace evreNia.MBoard.Overclock.Intel
                 if (!theOcLib.TuningLib.ApplyChanges(rebootPending))
                 {
                     Console.WriteLine("Unable to apply changes to the hardware!");
+                    return;
                 }
 
                 if (rebootPending)
@@ -582,7 +583,7 @@ namespace evreNia.MBoard.Overclock.Intel
                     theOcLib.TuningLib.Restart();
                 }
             }
-            catch (Exception e){  }
+            catch (Exception e){ Console.WriteLine("Unable to apply the tuning preset: " + e.Message); }
 
         }
         /// <summary>
@@ -656,7 +657,7 @@ namespace evreNia.MBoard.Overclock.Intel
                     theOcLib.TuningLib.Restart();
                 }
             }
-            catch (Exception ex) { }
+            catch (Exception ex) { Console.WriteLine("Unable to apply the tuning preset: " + ex.Message); }
 
         }
         /// <summary>
@@ -730,7 +731,7 @@ namespace evreNia.MBoard.Overclock.Intel
                     theOcLib.TuningLib.Restart();
                 }
             }
-            catch (Exception e) { }
+            catch (Exception e) { Console.WriteLine("Unable to apply the tuning preset: " + e.Message); }
 
         }
     }

@@ -126,6 +126,11 @@ namespace evreNia.AMDX3DCCD
                             
                             // GroupCount 字段在偏移38处
                             ushort groupCount = (ushort)Marshal.ReadInt16(ptr, 38);
+                            if (groupCount == 0)
+                            {
+                                // 旧版系统此字段为保留字段，仅有一个 GroupMask
+                                groupCount = 1;
+                            }
                             
                             // GroupMasks数组从偏移40开始
                             int groupMasksOffset = 40;
@@ -144,9 +149,9 @@ namespace evreNia.AMDX3DCCD
                                 }
                                 else
                                 {
-                                    // The 16-byte stride is kept for 32-bit processes too, so the
-                                    // record layout must match.
-                                    mask = (uint)Marshal.ReadInt32(ptr, groupMasksOffset + i * 16);
+                                    // On a 32-bit process GROUP_AFFINITY is 12 bytes (4-byte mask
+                                    // plus group and reserved fields).
+                                    mask = (uint)Marshal.ReadInt32(ptr, groupMasksOffset + i * 12);
                                 }
                                 
                                 // 从掩码中提取有效的逻辑处理器索引

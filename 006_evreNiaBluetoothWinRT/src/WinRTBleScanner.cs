@@ -31,9 +31,12 @@ namespace evreNia.Bluetooth.WinRT
         /// </summary>
         public void RegisterParser(IAdvertismentParser parser)
         {
-            if (parser != null && !_parsers.Contains(parser))
+            lock (_parsers)
             {
-                _parsers.Add(parser);
+                if (parser != null && !_parsers.Contains(parser))
+                {
+                    _parsers.Add(parser);
+                }
             }
         }
 
@@ -57,7 +60,11 @@ namespace evreNia.Bluetooth.WinRT
                         byte[] payload = new byte[reader.UnconsumedBufferLength];
                         reader.ReadBytes(payload);
 
-                        var parser = _parsers.FirstOrDefault(p => p.CanParse(message.CompanyId, payload));
+                        IAdvertismentParser parser;
+                        lock (_parsers)
+                        {
+                            parser = _parsers.FirstOrDefault(p => p.CanParse(message.CompanyId, payload));
+                        }
                         if (parser == null)
                         {
                             // With no matching parser, the company id and raw bytes are kept in a

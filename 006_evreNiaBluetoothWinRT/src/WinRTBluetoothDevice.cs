@@ -176,7 +176,7 @@ namespace evreNia.Bluetooth.WinRT
                     System.Globalization.NumberStyles.HexNumber, null, out var addr))
                     return false;
 
-                var device = await Windows.Devices.Bluetooth.BluetoothDevice.FromBluetoothAddressAsync(addr);
+                using var device = await Windows.Devices.Bluetooth.BluetoothDevice.FromBluetoothAddressAsync(addr);
                 if (device == null) return false;
 
                 var isPaired = device.DeviceInformation.Pairing.IsPaired;
@@ -188,9 +188,8 @@ namespace evreNia.Bluetooth.WinRT
 
                 // 检查 rfcomm 服务可用性(这是最关键的语音通路)
                 var services = await device.GetRfcommServicesAsync(BluetoothCacheMode.Uncached);
-                // Returns true whenever the query yields a result object, regardless of its status
-                // or service count.
-                return services is not null;
+                // Returns true only when the query succeeds and yields at least one service.
+                return services is not null && services.Error == BluetoothError.Success && services.Services.Count > 0;
             }
             catch (Exception exReg)
             {

@@ -103,6 +103,7 @@ namespace Windows.Devices.Bluetooth
 
     public enum BluetoothCacheMode { Cached, Uncached }
     public enum BluetoothConnectionStatus { Disconnected, Connected }
+    public enum BluetoothError { Success, OtherError }
 
     public sealed class BluetoothAdapter
     {
@@ -119,17 +120,24 @@ namespace Windows.Devices.Bluetooth
         public void Dispose() { }
     }
 
-    public sealed class BluetoothDevice
+    public sealed class BluetoothDevice : IDisposable
     {
         public Windows.Devices.Enumeration.DeviceInformation DeviceInformation { get; } = new Windows.Devices.Enumeration.DeviceInformation();
         public static IAsyncOperation<BluetoothDevice> FromBluetoothAddressAsync(ulong address) => new AsyncOperation<BluetoothDevice>(null);
         public IAsyncOperation<RfcommDeviceServicesResult> GetRfcommServicesAsync(BluetoothCacheMode cacheMode) => new AsyncOperation<RfcommDeviceServicesResult>(null);
+        public void Dispose() { }
     }
 }
 
 namespace Windows.Devices.Bluetooth.Rfcomm
 {
     public sealed class RfcommDeviceServicesResult
+    {
+        public BluetoothError Error { get; } = BluetoothError.OtherError;
+        public IReadOnlyList<RfcommDeviceService> Services { get; } = new RfcommDeviceService[0];
+    }
+
+    public sealed class RfcommDeviceService
     {
     }
 }

@@ -19,6 +19,7 @@ namespace evreNia.Contracts.LED
                 if (Woker == null)
                 {
                     Woker = new Thread(Server);
+                    Woker.IsBackground = true;
                     Woker.Start();
                 }
             }
@@ -42,6 +43,8 @@ namespace evreNia.Contracts.LED
             UdpClient Munal = new UdpClient(new IPEndPoint(System.Net.IPAddress.Parse(IP), PORT));
 
             IPEndPoint endPoint = new IPEndPoint(IPAddress.Any, PORT);
+            try
+            {
 
             while (true)
             {
@@ -91,6 +94,11 @@ namespace evreNia.Contracts.LED
                         nordeTiaEasyCalcAPI.nordeTiaEasyCalc_Calc_Effects(OLD);
                     }
                 }
+            }
+            }
+            finally
+            {
+                Munal.Close();
             }
 
         }

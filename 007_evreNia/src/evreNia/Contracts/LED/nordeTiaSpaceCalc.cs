@@ -180,12 +180,11 @@ namespace evreNia.Contracts.LED
             }
             catch (Exception ex)
             {
-                // Only an exception whose message contains this text, while Index is below 3,
-                // leads to a retry: the socket is closed and cleared, the thread waits one second
-                // and calls Server again. Any other exception ends the worker without a report
-                // while Woker stays set, so StartServer will not start a new thread until
-                // CloseService runs.
-                if(ex.Message.Contains("只允许使用一次")&&Index<3)
+                // Only an address-in-use error, while Index is below 3, leads to a retry: the
+                // socket is closed and cleared, the thread waits one second and calls Server
+                // again. Any other exception ends the worker; if Woker still refers to this thread,
+                // the socket is released and Woker cleared, so a later StartServer starts a new one.
+                if((ex.Message.Contains("只允许使用一次") || (ex as SocketException)?.SocketErrorCode == SocketError.AddressAlreadyInUse)&&Index<3)
                 {
                     if (udpClient != null)
                     {
@@ -195,6 +194,16 @@ namespace evreNia.Contracts.LED
                     }
                     Thread.Sleep(1000);
                     Server();
+                }
+                else if (Woker == Thread.CurrentThread)
+                {
+                    if (udpClient != null)
+                    {
+                        udpClient.Close();
+                        udpClient.Dispose();
+                        udpClient = null;
+                    }
+                    Woker = null;
                 }
             }
         }

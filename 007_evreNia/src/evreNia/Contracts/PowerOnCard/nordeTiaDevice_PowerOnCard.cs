@@ -69,6 +69,7 @@ namespace evreNia.Contracts.PowerOnCard
         private static string sentString = "";
         private static string readString = "";
         private static string log = "";
+        private static readonly object logLock = new object();
         private SerialPort SerialPort;
         public string PortName { set; get; }
         public string VID { set; get; }
@@ -82,7 +83,10 @@ namespace evreNia.Contracts.PowerOnCard
         public string DeviceMAC { set; get; }
         private static void SetLog(string str)
         {
-            log += str + "\r\n"; //记录日志
+            lock (logLock)
+            {
+                log += str + "\r\n"; //记录日志
+            }
         }
 
         /// <summary>
@@ -91,9 +95,12 @@ namespace evreNia.Contracts.PowerOnCard
         /// </summary>
         public string GetLog()
         {
-            string strTempLog = log;
-            log = "";
-            return strTempLog; //获取在记录
+            lock (logLock)
+            {
+                string strTempLog = log;
+                log = "";
+                return strTempLog; //获取在记录
+            }
         }
 
         /// <summary>
@@ -104,8 +111,11 @@ namespace evreNia.Contracts.PowerOnCard
             // Attached only while Open waits for the module to start; it overwrites readString
             // with each chunk that arrives and logs it.
             SerialPort sp = (SerialPort)sender;
-            readString = sp.ReadExisting();
-            SetLog(readString);
+            lock (logLock)
+            {
+                readString = sp.ReadExisting();
+                SetLog(readString);
+            }
         }
 
         /// <summary>
@@ -138,7 +148,7 @@ namespace evreNia.Contracts.PowerOnCard
             {
                 SetLog("打开失败: " + ex.Message);
             }
-            return SerialPort.IsOpen;
+            return SerialPort != null && SerialPort.IsOpen;
         }
 
         /// <summary>
@@ -215,11 +225,12 @@ namespace evreNia.Contracts.PowerOnCard
             }
             catch (Exception)
             {
-
+                WIFIList.Clear();
+                SetLog("返回值解析失败");
+                return false;
             }
 
-            // Also reached after a parse exception, with the access points added before it still
-            // in WIFIList.
+            // Reached only when the echo and OK checks pass and every access point line parsed.
             return true;
         }
         public bool GetWifiState()
@@ -371,7 +382,8 @@ namespace evreNia.Contracts.PowerOnCard
             }
             catch (Exception)
             {
-
+                SetLog("连接 WIFI 失败");
+                return false;
             }
 
             return true;
@@ -644,7 +656,8 @@ namespace evreNia.Contracts.PowerOnCard
             }
             catch (Exception)
             {
-
+                SetLog("设置 WIFI 模式失败");
+                return false;
             }
             return true;
         }

@@ -68,12 +68,12 @@ namespace evreNia.Contracts.PowerSupply
             // The working directory is set to the INF folder so pnputil can find the files the INF
             // refers to.
             var exitCode = await RunProcessAsync("pnputil", args, driverDir).ConfigureAwait(false);
-            if (exitCode != 0)
+            if (exitCode == -1)
             {
                 return false;
             }
-            // The install is checked again after the delay, so a zero exit code alone does not
-            // count as success.
+            // The install is checked again after the delay, so the exit code alone does not
+            // decide success.
             await Task.Delay(ReenumerateDelayMs).ConfigureAwait(false);
             return await IsInstalledAsync(driver).ConfigureAwait(false);
         }

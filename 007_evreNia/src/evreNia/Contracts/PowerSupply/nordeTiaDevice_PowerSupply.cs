@@ -159,9 +159,9 @@ namespace evreNia.Contracts.PowerSupply
 
             // The handlers below run on the serial receive thread, so they only complete these
             // sources and do no other work.
-            var sensorTcs = new TaskCompletionSource<bool>();
-            var infoTcs = new TaskCompletionSource<PowerSupplyDeviceInfo>();
-            var snTcs = new TaskCompletionSource<string>();
+            var sensorTcs = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            var infoTcs = new TaskCompletionSource<PowerSupplyDeviceInfo>(TaskCreationOptions.RunContinuationsAsynchronously);
+            var snTcs = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
 
             // Any valid 0x02 frame counts as the handshake reply; the 0x04 reply itself raises no
             // event.

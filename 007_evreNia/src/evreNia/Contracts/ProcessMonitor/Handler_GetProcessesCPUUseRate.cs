@@ -160,8 +160,14 @@ namespace evreNia.Contracts.ProcessMonitor
                     // baseline across passes.
                     if (!ProcessorDataList1.ContainsKey(LIDL[i]))
                     {
-                        var data = new ProcessorData(Process.GetProcessById(GetProcessID(i)));
-                        ProcessorDataList1.Add(LIDL[i], data);
+                        try
+                        {
+                            var data = new ProcessorData(Process.GetProcessById(LIDL[i]));
+                            ProcessorDataList1.Add(LIDL[i], data);
+                        }
+                        catch (ArgumentException)
+                        {
+                        }
                     }
                 }
 
@@ -184,14 +190,15 @@ namespace evreNia.Contracts.ProcessMonitor
                 // The one-second pause is the sampling interval that Flush divides by.
                 System.Threading.Thread.Sleep(1000);
 
-                // The public list is cleared and refilled on this thread with no locking, so a
-                // reader on another thread can see it half built.
-                ProcessMonitorDataList.Clear();
+                // The public list is built anew on this thread and then swapped in whole, so a
+                // reader on another thread never sees it half built.
+                List<ProcessMonitorData> newMonitorDataList = new List<ProcessMonitorData>();
                 foreach (var item in ProcessorDataList1)
                 {
                     item.Value.Flush();
-                    ProcessMonitorDataList.Add(item.Value.MonitorData);
+                    newMonitorDataList.Add(item.Value.MonitorData);
                 }
+                ProcessMonitorDataList = newMonitorDataList;
             }
         }
 

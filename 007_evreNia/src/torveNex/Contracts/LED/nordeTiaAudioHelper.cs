@@ -48,15 +48,15 @@ namespace torveNex.Contracts.LED
             using (Process SetupExe = new Process())
             {
                 SetupExe.StartInfo.FileName = nordeTiaAudioPath;
-                // Output is redirected but never read, and the Process is disposed right after
+                // The Process is disposed right after
                 // Start, so the installer is not waited on and its result is never checked.
-                SetupExe.StartInfo.UseShellExecute = false;
-                SetupExe.StartInfo.RedirectStandardInput = true;
-                SetupExe.StartInfo.RedirectStandardOutput = true;
-                SetupExe.StartInfo.RedirectStandardError = true;
+                SetupExe.StartInfo.UseShellExecute = true;
+                SetupExe.StartInfo.RedirectStandardInput = false;
+                SetupExe.StartInfo.RedirectStandardOutput = false;
+                SetupExe.StartInfo.RedirectStandardError = false;
                 SetupExe.StartInfo.CreateNoWindow = true;
-                // Verb is used only with UseShellExecute set to true; with false, as here, runas
-                // does not request elevation.
+                // Verb is used only with UseShellExecute set to true, as here, so runas
+                // requests elevation.
                 SetupExe.StartInfo.Verb = "runas";
                 SetupExe.Start();
             }

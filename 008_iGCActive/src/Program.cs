@@ -68,10 +68,12 @@ namespace iGCActive
                         var displayName = k?.GetValue("DisplayName") as string;
                         var installLocation = k?.GetValue("InstallLocation") as string;
                         // A case-insensitive substring match, so the first subkey whose
-                        // DisplayName contains the name is used, even if InstallLocation is null.
+                        // DisplayName contains the name and whose InstallLocation holds the exe is used.
                         if (!string.IsNullOrEmpty(displayName)
                             && displayName.IndexOf(appName,
-                                   StringComparison.OrdinalIgnoreCase) >= 0)
+                                   StringComparison.OrdinalIgnoreCase) >= 0
+                            && !string.IsNullOrEmpty(installLocation)
+                            && File.Exists(Path.Combine(installLocation, $"{appName}.exe")))
                         {
                             return installLocation;
                         }

@@ -50,6 +50,10 @@ namespace evreNia.Selvorio
             // SetLEDInfo both persists and applies the change, so the notice and event below
             // report a state that is already saved.
             SetLEDInfo(config);
+            if (_perkeyApplyFailed)
+            {
+                return;
+            }
 
             _osdControl.NotifyHotKeyPressed(osdType);
             OnLEDConfigChanged?.Invoke(this, config);
@@ -77,6 +81,10 @@ namespace evreNia.Selvorio
                 _lastKeyboardBri = currentBri;
 
                 SetLEDInfo(config);
+                if (_perkeyApplyFailed)
+                {
+                    return;
+                }
                 _osdControl.NotifyHotKeyPressed(EnumOSDType.NOTEBOOK_HOTKEY_TYPE_KEYBOARD_OFF);
             }
             else
@@ -92,6 +100,10 @@ namespace evreNia.Selvorio
                 config.KeyboardAuraMode = targetMode;
 
                 SetLEDInfo(config);
+                if (_perkeyApplyFailed)
+                {
+                    return;
+                }
                 _osdControl.NotifyHotKeyPressed(EnumOSDType.NOTEBOOK_HOTKEY_TYPE_KEYBOARD_ON);
             }
 
@@ -175,12 +187,15 @@ namespace evreNia.Selvorio
         }
 
 
+        private bool _perkeyApplyFailed;
+
         /// <summary>
         /// 设置外设兼容的 Perkey LED 配置(下发到 SDK 硬件 + 持久化)
         /// </summary>
         /// <param name="input">外设 Perkey LED 配置输入</param>
         public void SetLEDInfo(PerkeyLEDConfig input)
         {
+            _perkeyApplyFailed = true;
             // Without a persister the config is neither saved nor applied to hardware.
             if (input == null || _perkeyLEDConfigPersister == null)
                 return;
@@ -269,6 +284,7 @@ namespace evreNia.Selvorio
                 {
                     _lastKeyboardBri = bri;
                 }
+                _perkeyApplyFailed = false;
             }
             catch (System.Exception)
             {

@@ -27,6 +27,7 @@ namespace evreNia.Selvorio
                 {
                     //系统唤醒
                     GARNELIA.Instance.Initial(false, 0);
+                    GARNELIA.Instance.HotkeyEvent -= this.HotkeyEventHandler;
                     GARNELIA.Instance.HotkeyEvent += this.HotkeyEventHandler;
 
                     //重设键盘亮度和LED状态

@@ -432,13 +432,13 @@ namespace evreNia.Selvorio
                 }
                 else if (_ledKeyboardType == LEDKeyboardType.Fifteen_Colors)
                 {
-                    // This subtraction is done on uint after the cast, so a reported scale of 0
-                    // would wrap to uint.MaxValue instead of 0.
-                    return (uint)GalvaLia.GARNELIA.Instance.Get15ColorLEDKeyboardBrightnessScale() - 1;
+                    // A reported scale of 0 is raised to 1 before the subtraction, so the
+                    // maximum never goes below zero.
+                    return (uint)Math.Max(GalvaLia.GARNELIA.Instance.Get15ColorLEDKeyboardBrightnessScale(), 1) - 1;
                 }
                 else if (_ledKeyboardType == LEDKeyboardType.PerKey)
                 {
-                    return (uint)GalvaLia.GARNELIA.Instance.GetPerkeyKeyboardBrightnessScale() - 1;
+                    return (uint)Math.Max(GalvaLia.GARNELIA.Instance.GetPerkeyKeyboardBrightnessScale(), 1) - 1;
                 }
                 else if (_ledKeyboardType == LEDKeyboardType.Multizone || _ledKeyboardType == LEDKeyboardType.MultiZone_LightBar)
                 {
@@ -654,9 +654,8 @@ namespace evreNia.Selvorio
 
         private void UnInstallGarnelia()
         {
-            // The uninstall path differs from the install path. It points at GarneliaDCHUDriver
-            // directly under BaseDirectory.
-            string cmd = "cd /d " + AppDomain.CurrentDomain.BaseDirectory + "GarneliaDCHUDriver" + " && InstallDCHUDriver.exe" + " -u";
+            // The uninstall uses the same installer folder as the install.
+            string cmd = "cd /d " + AppDomain.CurrentDomain.BaseDirectory + "evreNia\\Notebook\\NotebookSDK\\Garnelia\\GarneliaDCHUDriver" + " && InstallDCHUDriver.exe" + " -u";
             Execute(cmd, 0);
         }
 

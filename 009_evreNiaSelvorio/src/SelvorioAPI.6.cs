@@ -47,13 +47,14 @@ namespace evreNia.Selvorio
                     {
                         if (outtime == 0)
                         {
+                            output = process.StandardOutput.ReadToEnd();
                             process.WaitForExit();
                         }
                         else
                         {
                             process.WaitForExit(outtime);
+                            output = process.StandardOutput.ReadToEnd();
                         }
-                        output = process.StandardOutput.ReadToEnd();
                     }
                 }
                 catch { }
@@ -244,19 +245,15 @@ namespace evreNia.Selvorio
                     }
                     else if (state.NotebookLEDConfig is NotebookLEDConfig ledConfig)
                     {
-                        if (ledConfig.KeyboardLEDAutoOff != null)
+                        // Simple colour is set when brightness and mode are present, whether or
+                        // not an auto-off value is stored.
+                        if (ledConfig.KeyboardBrightness != null 
+                            && ledConfig.KeyboardAuraMode.HasValue)
                         {
-                            // Simple colour is set only when auto-off is present as well as
-                            // brightness and mode, because this block is guarded by the same
-                            // auto-off check as the step below it.
-                            if (ledConfig.KeyboardBrightness != null 
-                                && ledConfig.KeyboardAuraMode.HasValue)
-                            {
-                                SetSimpleColorLED(EnumLEDModule.Keyboard,
-                                    ledConfig.KeyboardAuraMode.Value,
-                                    ledConfig.KeyboardBrightness.Value,
-                                    ledConfig.KeyboardLEDColor);
-                            }
+                            SetSimpleColorLED(EnumLEDModule.Keyboard,
+                                ledConfig.KeyboardAuraMode.Value,
+                                ledConfig.KeyboardBrightness.Value,
+                                ledConfig.KeyboardLEDColor);
                         }
 
                         if (ledConfig.KeyboardLEDAutoOff != null)

@@ -35,6 +35,7 @@ namespace evreNia.Selvorio
         private ConfigPersister<MultiZone_LightBarConfig> _multiZone_LightBarLEDConfigPersister;
         private bool isCustomBeforeSleep;
         private EnumGPUMode? _cachedGPUMode;
+        private bool _multiZoneApplyFailed;
 
         public MultiZone_LightBarConfig GetMultiZone_LightBarLEDInfo()
         {
@@ -96,6 +97,7 @@ namespace evreNia.Selvorio
 
         public void SetMultiZone_LightBarLEDInfo(MultiZone_LightBarConfig input)
         {
+            _multiZoneApplyFailed = true;
             if (input == null || _multiZone_LightBarLEDConfigPersister == null)
             {
                 return;
@@ -190,6 +192,7 @@ namespace evreNia.Selvorio
                 {
                     _lastKeyboardBri = bri;
                 }
+                _multiZoneApplyFailed = false;
             }
             catch (Exception)
             {
@@ -298,7 +301,7 @@ namespace evreNia.Selvorio
             {
                 KeyboardAuraMode = EnumAura.DirectMode,
                 KeyboardBrightness = GetMultiZoneMaxBrightness(),
-                KeyboardLEDSpeed = 1,
+                KeyboardLEDSpeed = GetMultiZoneMaxSpeed(),
                 IsSync = true,
                 KeyboardAZoneLEDColor = defaultColor,
                 KeyboardBZoneLEDColor = defaultColor,
@@ -372,6 +375,10 @@ namespace evreNia.Selvorio
             }
 
             SetMultiZone_LightBarLEDInfo(multiZoneInfo);
+            if (_multiZoneApplyFailed)
+            {
+                return;
+            }
             _osdControl.NotifyHotKeyPressed(osdType);
             // Listeners are told after the settings are stored and applied. They receive the
             // changed object, which is the same one that was passed to
@@ -394,6 +401,10 @@ namespace evreNia.Selvorio
                 multiZoneInfo.KeyboardAuraMode = EnumAura.Off;
                 _lastKeyboardBri = currentBri;
                 SetMultiZone_LightBarLEDInfo(multiZoneInfo);
+                if (_multiZoneApplyFailed)
+                {
+                    return;
+                }
                 _osdControl.NotifyHotKeyPressed(EnumOSDType.KeyboardLEDOff);
             }
             else
@@ -404,6 +415,10 @@ namespace evreNia.Selvorio
                 multiZoneInfo.KeyboardBrightness = restoreBri;
                 multiZoneInfo.KeyboardAuraMode = _lastMultiZoneAura == EnumAura.Off ? EnumAura.DirectMode : _lastMultiZoneAura;
                 SetMultiZone_LightBarLEDInfo(multiZoneInfo);
+                if (_multiZoneApplyFailed)
+                {
+                    return;
+                }
                 _osdControl.NotifyHotKeyPressed(EnumOSDType.KeyboardLEDOn);
             }
 

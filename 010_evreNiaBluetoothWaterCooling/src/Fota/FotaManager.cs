@@ -319,6 +319,7 @@ namespace evreNia.Bluetooth.WaterCooling.Fota
                         break;
 
                     case OtaStateCode.SameFirmware:
+                        shouldRetryAfterDelay = HandleOtaErrorStateLocked(stateCode);
                         break;
 
                     default:
@@ -454,23 +455,20 @@ namespace evreNia.Bluetooth.WaterCooling.Fota
 
         private async Task SendNextBlockAsync()
         {
-            // This is a double-checked creation. The lock is taken only when no send sequence is
-            // active.
-            if (_blockCts == null)
+            // The source is created if missing and its token is read under the lock, so a
+            // concurrent cancel cannot remove it in between.
+            CancellationToken token;
+            await _stateLock.WaitAsync().ConfigureAwait(false);
+            try
             {
-                await _stateLock.WaitAsync().ConfigureAwait(false);
-                try
-                {
-                    if (_blockCts == null)
-                        BeginBlockSend();
-                }
-                finally
-                {
-                    _stateLock.Release();
-                }
+                if (_blockCts == null)
+                    BeginBlockSend();
+                token = _blockCts.Token;
             }
-
-            CancellationToken token = _blockCts.Token;
+            finally
+            {
+                _stateLock.Release();
+            }
             try
             {
                 await SendBlockAsync(token).ConfigureAwait(false);

@@ -610,7 +610,8 @@ namespace evreNia.Bluetooth.WaterCooling
 
                 if (!allSent)
                 {
-                    _pendingRequests.TryRemove(cmd, out _);
+                    ((ICollection<KeyValuePair<EnumWaterCoolingCmd, TaskCompletionSource<byte[]>>>)_pendingRequests)
+                        .Remove(new KeyValuePair<EnumWaterCoolingCmd, TaskCompletionSource<byte[]>>(cmd, tcs));
                     tcs.TrySetResult(null);
                     return null;
                 }
@@ -619,11 +620,12 @@ namespace evreNia.Bluetooth.WaterCooling
             var delayTask = Task.Delay(timeoutMs);
             var completedTask = await Task.WhenAny(tcs.Task, delayTask);
 
-            // On timeout the entry is removed so a late reply is dropped; a newer request with the
-            // same cmd would also lose its entry here.
+            // On timeout this request's own entry is removed so a late reply is dropped; a newer
+            // request with the same cmd keeps its entry.
             if (completedTask == delayTask)
             {
-                _pendingRequests.TryRemove(cmd, out _);
+                ((ICollection<KeyValuePair<EnumWaterCoolingCmd, TaskCompletionSource<byte[]>>>)_pendingRequests)
+                    .Remove(new KeyValuePair<EnumWaterCoolingCmd, TaskCompletionSource<byte[]>>(cmd, tcs));
                 return null;
             }
 

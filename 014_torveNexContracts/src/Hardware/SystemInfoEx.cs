@@ -75,8 +75,8 @@ namespace torveNex.Contracts.Hardware
                 this.SystemName = name.Replace("Microsoft", "").Trim();
 
                 var regKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion");
-                var UBR = regKey.GetValue("UBR").ToString();
-                var DisplayVersion = regKey.GetValue("DisplayVersion").ToString();
+                var UBR = regKey.GetValue("UBR")?.ToString();
+                var DisplayVersion = regKey.GetValue("DisplayVersion")?.ToString();
                 if(!String.IsNullOrEmpty(v))
                 {
                     this.SystemVersions = v.Trim().Substring(0, v.Length - 2) + "." + UBR;
@@ -502,6 +502,7 @@ namespace torveNex.Contracts.Hardware
                 case 24: Type = "DDR3"; break;
                 case 25: Type = "FBD2"; break;
                 case 26: Type = "DDR4"; break;
+                case 34: Type = "DDR5"; break;
                 default: Type = "Undefined"; break;
             }
 
@@ -627,13 +628,13 @@ namespace torveNex.Contracts.Hardware
                 {
                     if (HttpDownload(downURL, DestinationPath))
                     {
-                        string Arguments = "vcredist_x64_2015_2022.exe /install /quiet /norestart";
+                        string Arguments = "/install /quiet /norestart";
                         InstallVC(DestinationPath, Arguments);
                         return SystemInfoEx.VCState.Success;
                     }
                     return SystemInfoEx.VCState.Fail;
                 }
-                string Arguments1 = "vcredist_x64_2015_2022.exe /install /quiet /norestart";
+                string Arguments1 = "/install /quiet /norestart";
 
                 InstallVC(DestinationPath, Arguments1);
 
@@ -696,6 +697,7 @@ public static void InstallVC(String FilePath, String installArguments)
 public static bool HttpDownload(string url, string path)
 {
     string tempPath = System.IO.Path.GetDirectoryName(path) + @"\temp";
+    bool tempPathExisted = System.IO.Directory.Exists(tempPath);
     System.IO.Directory.CreateDirectory(tempPath);  //创建临时文件目录  
     string tempFile = tempPath + @"\" + System.IO.Path.GetFileName(path) + ".temp"; //临时文件  
     if (System.IO.File.Exists(tempFile))
@@ -752,7 +754,10 @@ public static bool HttpDownload(string url, string path)
             fs.Close();
         if (ns != null)
             ns.Close();
-        System.IO.Directory.Delete(tempPath, true); //删除临时文件目录  
+        if (System.IO.File.Exists(tempFile))
+            System.IO.File.Delete(tempFile);
+        if (!tempPathExisted)
+            System.IO.Directory.Delete(tempPath, true); //删除临时文件目录  
     }
 
 }

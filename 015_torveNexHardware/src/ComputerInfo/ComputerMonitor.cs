@@ -110,9 +110,9 @@ namespace torveNex.Hardware.ComputerInfo
         {
             List<GPUInfo> gpuInfos = new List<GPUInfo>();
 
-            // This reads HwinfoMonitor without a null check, so calling it before Load throws,
-            // unlike the other getters.
-            if(HwinfoMonitor.isLoaded)
+            // Before Load, or when the HWiNFO monitor could not be created, an empty list is
+            // returned.
+            if(HwinfoMonitor != null && HwinfoMonitor.isLoaded)
             {
                 try
                 {
@@ -403,8 +403,8 @@ namespace torveNex.Hardware.ComputerInfo
             if (!string.IsNullOrEmpty(Brand))
             {
                 // Each match cuts Brand at the suffix, so later suffixes are searched in the
-                // already shortened text. For example, "ASUSTeK COMPUTER INC." becomes "ASUSTeK ",
-                // keeping the trailing space.
+                // already shortened and trimmed text. For example, "ASUSTeK COMPUTER INC." becomes
+                // "ASUSTeK".
                 for (int i = 0; i < _Brand.Count(); i++)
                 {
                     if (Brand.Contains(_Brand[i]))
@@ -415,7 +415,7 @@ namespace torveNex.Hardware.ComputerInfo
                         if (site < Brand.Length)
                         {
                             //截取到1字符串
-                            string result = Brand.Substring(0, site);
+                            string result = Brand.Substring(0, site).Trim();
                             //截取后的赋值给制造商属性
                             mainboardInfo.Manufacturer = result;
                             Brand = result;
@@ -759,10 +759,9 @@ namespace torveNex.Hardware.ComputerInfo
                                     if (!string.IsNullOrEmpty(item.HW_Monitor_Name_2))
                                     {
                                         int space = item.HW_Monitor_Name_2.IndexOf(' ');
-                                        // A name with no space that is not "Unknown" still enters
-                                        // this branch, and Substring(0, -1) throws there. The
-                                        // catch below then drops only the remaining fields.
-                                        if (!(item.HW_Monitor_Name_2.IndexOf(' ') == -1 && item.HW_Monitor_Name_2.Contains("Unknown")))
+                                        // A name with no space does not enter this branch, so
+                                        // the text before the first space can always be taken.
+                                        if (space != -1 && !(item.HW_Monitor_Name_2.IndexOf(' ') == -1 && item.HW_Monitor_Name_2.Contains("Unknown")))
                                         {
                                             var Manuf = item.HW_Monitor_Name_2.Substring(0, item.HW_Monitor_Name_2.IndexOf(' '));
                                             if (!string.IsNullOrEmpty(item.HW_Monitor_Manuf) && !string.IsNullOrEmpty(Manuf))
@@ -830,23 +829,23 @@ namespace torveNex.Hardware.ComputerInfo
                 string safeDrive = EscapeWql(systemDrive);
 
                 // 创建一个 ManagementObjectSearcher 对象，设置要查询的类和条件
-                ManagementObjectSearcher searcherDisk = new ManagementObjectSearcher("SELECT * FROM Win32_LogicalDisk WHERE DeviceID = '" + safeDrive + "'");
-
+                using (ManagementObjectSearcher searcherDisk = new ManagementObjectSearcher("SELECT * FROM Win32_LogicalDisk WHERE DeviceID = '" + safeDrive + "'"))
+                using (ManagementObjectCollection disks = searcherDisk.Get())
                 // 遍历查询结果
-                foreach (var item in searcherDisk.Get())
+                foreach (var item in disks)
                 {
                     var queryObj = (ManagementObject)item;
                     // 查询与系统盘相关联的分区
-                    ManagementObjectSearcher partitionSearcher = new ManagementObjectSearcher("ASSOCIATORS OF {Win32_LogicalDisk.DeviceID='" + safeDrive + "'} WHERE ResultClass=Win32_DiskPartition");
-
+                    using (ManagementObjectSearcher partitionSearcher = new ManagementObjectSearcher("ASSOCIATORS OF {Win32_LogicalDisk.DeviceID='" + safeDrive + "'} WHERE ResultClass=Win32_DiskPartition"))
+                    using (ManagementObjectCollection partitions = partitionSearcher.Get())
                     // 遍历关联的分区
-                    foreach (ManagementObject partition in partitionSearcher.Get())
+                    foreach (ManagementObject partition in partitions)
                     {
                         // 查询物理磁盘驱动器
-                        ManagementObjectSearcher driveSearcher = new ManagementObjectSearcher($"ASSOCIATORS OF {{Win32_DiskPartition.DeviceID='{EscapeWql(partition["DeviceID"]?.ToString())}'}} WHERE ResultClass=Win32_DiskDrive");
-
+                        using (ManagementObjectSearcher driveSearcher = new ManagementObjectSearcher($"ASSOCIATORS OF {{Win32_DiskPartition.DeviceID='{EscapeWql(partition["DeviceID"]?.ToString())}'}} WHERE ResultClass=Win32_DiskDrive"))
+                        using (ManagementObjectCollection drives = driveSearcher.Get())
                         // 遍历物理磁盘驱动器
-                        foreach (ManagementObject drive in driveSearcher.Get())
+                        foreach (ManagementObject drive in drives)
                         {
                             // 获取磁盘型号
                             var diskModel = drive["Model"]?.ToString();

@@ -317,8 +317,8 @@ namespace torveNex.Hardware.ComputerInfo.HwInfo
         }
 
         /// <summary>
-        /// Dispose skips the semaphore. It calls the native DeInit directly whenever the wrapper is
-        /// still initialized. It does not clear the initialized flag, and the disposed flag stops a
+        /// Dispose takes the semaphore. It calls the native DeInit whenever the wrapper is
+        /// still initialized. It clears the initialized flag, and the disposed flag stops a
         /// second call from deinitializing twice.
         /// </summary>
         public void Dispose()
@@ -329,9 +329,18 @@ namespace torveNex.Hardware.ComputerInfo.HwInfo
             }
             _disposed = true;
 
-            if (_initialized)
+            _lock.Wait();
+            try
             {
-                HWAPI.DeInit();
+                if (_initialized)
+                {
+                    HWAPI.DeInit();
+                    _initialized = false;
+                }
+            }
+            finally
+            {
+                _lock.Release();
             }
             _lock.Dispose();
         }

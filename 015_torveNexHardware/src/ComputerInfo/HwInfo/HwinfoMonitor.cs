@@ -275,7 +275,7 @@ namespace torveNex.Hardware.ComputerInfo.HwInfo
                                         if (!Load_m6 && FindXml(child3, local_m6, ref HWComputerInfo.HW_MB_Name))
                                         {
                                             Load_m6 = true;
-                                            break;
+                                            continue;
                                         }
 
                                         if (!Load_m4 && FindXml(child3, local_m4, ref HWComputerInfo.HW_MB_Brand))
@@ -298,7 +298,10 @@ namespace torveNex.Hardware.ComputerInfo.HwInfo
                                 else
                                 {
                                     layer_2 = layer_2.NextSibling;
+                                    continue;
                                 }
+
+                                layer_2 = layer_2.NextSibling;
                             }
                             break;
                         }
@@ -1399,10 +1402,13 @@ namespace torveNex.Hardware.ComputerInfo.HwInfo
         /// </summary>
         public void Dispose()
         {
-            isLoaded = false;
-            initHWiNFOSDK = false;
-            HWComputerInfo = null;
-            HWAPI.DeInit();
+            lock (lockobject)
+            {
+                isLoaded = false;
+                initHWiNFOSDK = false;
+                HWComputerInfo = null;
+                HWAPI.DeInit();
+            }
         }
     }
 

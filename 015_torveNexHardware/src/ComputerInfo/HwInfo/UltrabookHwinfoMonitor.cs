@@ -249,8 +249,8 @@ namespace torveNex.Hardware.ComputerInfo.HwInfo
                         if (nodeName.InnerText == "SMBIOS DMI")
                         {
                             XmlNode subnode = property.SelectSingleNode("SubNode");
-                            // subnode advances only in the final else. A matched section is left
-                            // once its done flag is set, which sends the next pass to that else.
+                            // subnode advances to the next sibling after every pass, whether the
+                            // section matched or not.
                             while (subnode != null)
                             {
                                 XmlNode subNodeName = GetXmlName(subnode, "NodeName");
@@ -294,13 +294,9 @@ namespace torveNex.Hardware.ComputerInfo.HwInfo
                                     entry = subnode.SelectSingleNode("Property");
                                     while (entry != null)
                                     {
-                                        // Finding the name breaks at once, so brand and version
-                                        // are filled only if their entries come before the name in
-                                        // the report.
                                         if (!bMBName && FindXml(entry, xmlMBName, ref HWComputerInfo.HW_MB_Name))
                                         {
                                             bMBName = true;
-                                            break;
                                         }
                                         else if (!bMBBrand && FindXml(entry, xmlMBBrand, ref HWComputerInfo.HW_MB_Brand))
                                         {
@@ -328,6 +324,7 @@ namespace torveNex.Hardware.ComputerInfo.HwInfo
                                     subnode = subnode.NextSibling;
                                     continue;
                                 }
+                                subnode = subnode.NextSibling;
 
 
                             }
@@ -1240,9 +1237,8 @@ namespace torveNex.Hardware.ComputerInfo.HwInfo
 
         public void Dispose()
         {
-            // Throws NullReferenceException if LoadHWAPI was never called, because hWrapper is
-            // then still null.
-            hWrapper.DeInit();
+            // Does nothing if LoadHWAPI was never called, because hWrapper is then still null.
+            hWrapper?.DeInit();
 
         }
     }

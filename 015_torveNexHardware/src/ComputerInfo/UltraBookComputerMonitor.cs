@@ -129,7 +129,7 @@ namespace torveNex.Hardware.ComputerInfo
                                     if (!string.IsNullOrEmpty(item.HW_Monitor_Name_2))
                                     {
                                         int index = item.HW_Monitor_Name_2.IndexOf(' ');
-                                        if (item.HW_Monitor_Name_2.IndexOf(' ') != -1 || !(item.HW_Monitor_Name_2.Contains("Unknown")))
+                                        if (item.HW_Monitor_Name_2.IndexOf(' ') != -1)
                                         {
                                             string name = item.HW_Monitor_Name_2.Substring(0, index);
                                             if (!string.IsNullOrEmpty(item.HW_Monitor_Manuf) && !string.IsNullOrEmpty(name))
@@ -202,18 +202,20 @@ namespace torveNex.Hardware.ComputerInfo
                 // Only the system drive is examined. The chain is logical disk → partition →
                 // physical drive, and each level is a separate WMI association query.
                 string query = $@"SELECT * FROM Win32_LogicalDisk WHERE DeviceID = '{systemDrive}'";
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(query);
-                foreach (ManagementObject logicalDisk in searcher.Get())
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(query))
+                using (ManagementObjectCollection logicalDisks = searcher.Get())
+                foreach (ManagementObject logicalDisk in logicalDisks)
                 {
                     // 查询物理磁盘信息
                     string physicalQuery = $@"ASSOCIATORS OF {{Win32_LogicalDisk.DeviceID='{systemDrive}'}} WHERE ResultClass=Win32_DiskPartition";
-                    ManagementObjectSearcher physicalSearcher = new ManagementObjectSearcher(physicalQuery);
-                    foreach (ManagementObject partition in physicalSearcher.Get())
+                    using (ManagementObjectSearcher physicalSearcher = new ManagementObjectSearcher(physicalQuery))
+                    using (ManagementObjectCollection partitions = physicalSearcher.Get())
+                    foreach (ManagementObject partition in partitions)
                     {
                         string physicalDiskQuery = $@"ASSOCIATORS OF {{Win32_DiskPartition.DeviceID='{partition["DeviceID"]}'}} WHERE ResultClass=Win32_DiskDrive";
-                        ManagementObjectSearcher diskSearcher = new ManagementObjectSearcher(physicalDiskQuery);
-
-                        foreach (ManagementObject diskDrive in diskSearcher.Get())
+                        using (ManagementObjectSearcher diskSearcher = new ManagementObjectSearcher(physicalDiskQuery))
+                        using (ManagementObjectCollection diskDrives = diskSearcher.Get())
+                        foreach (ManagementObject diskDrive in diskDrives)
                         {
                             string model = diskDrive["Model"]?.ToString();
                             string manufacturer = diskDrive["Manufacturer"]?.ToString();
@@ -475,9 +477,12 @@ namespace torveNex.Hardware.ComputerInfo
                         // first name.
                         if (info.GraphicsName == "NVIDIA")
                         {
-                            if (NvCards != null && NvCards.Count > 0)
+                            lock (_stateLock)
                             {
-                                info.GraphicsName = string.Format("{0} {1}", info.GraphicsName, NvCards.FirstOrDefault().Name);
+                                if (NvCards != null && NvCards.Count > 0)
+                                {
+                                    info.GraphicsName = string.Format("{0} {1}", info.GraphicsName, NvCards.FirstOrDefault().Name);
+                                }
                             }
                         }
                         infos.Add(info);
@@ -635,13 +640,18 @@ namespace torveNex.Hardware.ComputerInfo
                     ushort memType = Convert.ToUInt16(obj["SMBIOSMemoryType"]);
                     switch (memType)
                     {
-                        case 20: return "DDR";
-                        case 21: return "DDR2";
-                        case 22: return "DDR2 FB-DIMM";
+                        case 18: return "DDR";
+                        case 19: return "DDR2";
+                        case 20: return "DDR2 FB-DIMM";
                         case 24: return "DDR3";
                         case 26: return "DDR4";
-                        case 27: return "DDR5";
-                        default: return "DDR" + memType.ToString();
+                        case 27: return "LPDDR";
+                        case 28: return "LPDDR2";
+                        case 29: return "LPDDR3";
+                        case 30: return "LPDDR4";
+                        case 34: return "DDR5";
+                        case 35: return "LPDDR5";
+                        default: break;
                     }
                 }
 
@@ -866,9 +876,9 @@ namespace torveNex.Hardware.ComputerInfo
                 // 设置总频率
                 if (maxFreq > 0)
                 {
-                    // The doubled maximum speed mirrors the HWiNFO path, which doubles its clock.
-                    // For example, a WMI speed of 3200 is reported as 6400.
-                    double freq = Math.Ceiling(maxFreq * 2.0);
+                    // WMI already reports the data rate, so the maximum speed is used as is.
+                    // For example, a WMI speed of 3200 is reported as 3200.
+                    double freq = maxFreq;
                     memory.Freq = freq.ToString();
                 }
                 else
@@ -1059,7 +1069,7 @@ namespace torveNex.Hardware.ComputerInfo
         // 类级别的状态变量
         private readonly object _stateLock = new object();
         /// <summary>
-        /// Filled by Load and cleared by UnLoad. Read without the lock when a card name is
+        /// Filled by Load and cleared by UnLoad. Read under the lock when a card name is
         /// completed.
         /// </summary>
         List<NvCard> NvCards = new List<NvCard>();

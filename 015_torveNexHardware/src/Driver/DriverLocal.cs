@@ -173,9 +173,10 @@ namespace torveNex.Hardware.Driver
             string videoDriverVersion = "";
 
             //  获取显卡驱动
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_VideoController");
-            ManagementObjectCollection moc1 = searcher.Get();
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_VideoController"))
+            using (ManagementObjectCollection moc1 = searcher.Get())
             foreach (ManagementObject mo in moc1)
+            using (mo)
             {
                 // Takes the first video controller whose description contains "nvidia" in any
                 // case. Both videoDriverVersion and caption are computed but never used in the

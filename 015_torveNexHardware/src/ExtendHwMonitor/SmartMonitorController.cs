@@ -128,16 +128,19 @@ namespace torveNex.Hardware.ExtendHwMonitor
                 return;
             }
             
-            Boolean newValue, needHWAPI;
-            newValue = MergeInputs(out needHWAPI);
-
-            // 只有当合并结果发生变化时才执行操作
-            if (newValue == _lastMergedValue && needHWAPI == _monitor.IsLoadHWAPI())
+            lock (_syncLock)
             {
-                return;
+                Boolean newValue, needHWAPI;
+                newValue = MergeInputs(out needHWAPI);
+
+                // 只有当合并结果发生变化时才执行操作
+                if (newValue == _lastMergedValue && needHWAPI == _monitor.IsLoadHWAPI())
+                {
+                    return;
+                }
+                _lastMergedValue = newValue;
+                ScheduleAction(newValue, needHWAPI);
             }
-            _lastMergedValue = newValue;
-            ScheduleAction(newValue, needHWAPI);
         }
 
         public void StartControl()
@@ -314,20 +317,23 @@ namespace torveNex.Hardware.ExtendHwMonitor
 
                 // Checked again after the delay because cancellation can arrive right as the delay
                 // finishes.
-                if (token.IsCancellationRequested)
+                lock (_syncLock)
                 {
-                    return;
-                }
+                    if (token.IsCancellationRequested)
+                    {
+                        return;
+                    }
 
-                if (value)
-                {
-                    _monitor.Load(needHWAPI);
-                    Trace.WriteLine($"_monitor.Load, needHWAPI: {needHWAPI}");
-                }
-                else
-                {
-                    _monitor.Unload();
-                    Trace.WriteLine($"_monitor.Unload, needHWAPI: {needHWAPI}");
+                    if (value)
+                    {
+                        _monitor.Load(needHWAPI);
+                        Trace.WriteLine($"_monitor.Load, needHWAPI: {needHWAPI}");
+                    }
+                    else
+                    {
+                        _monitor.Unload();
+                        Trace.WriteLine($"_monitor.Unload, needHWAPI: {needHWAPI}");
+                    }
                 }
             }
             catch (TaskCanceledException)

@@ -609,6 +609,7 @@ namespace evreNia.N15_25
                         SetFanMode(EnumFanMode.Custom);
                         SetFanModeCustom();
                     }
+                    isCustomBeforeSleep = false;
 
                     _fanConfigPersister.Update(c => c.FanMode = curFanMode);
 
@@ -660,15 +661,14 @@ namespace evreNia.N15_25
 
         private bool GetKeyBriStatus() => MCUControl.KeyLightStatus();
 
-        public uint GetGpuFanDuty(uint? speed = 0)
+        public uint GetGpuFanDuty(uint? speed = null)
         {
-            // Only an explicit null reads the fan from hardware. Omitting the argument passes 0,
-            // which yields duty 0.
+            // A null or omitted speed reads the fan from hardware.
             speed ??= GetGpufanSpeed();
             return CalculateFanDuty(speed.Value);
         }
 
-        public uint GetCpuFanDuty(uint? speed = 0)
+        public uint GetCpuFanDuty(uint? speed = null)
         {
             speed ??= GetCpufanSpeed();
             return CalculateFanDuty(speed.Value);
@@ -730,6 +730,14 @@ namespace evreNia.N15_25
                 {
                     if (Loaded)
                         return;
+                    if (_powerControl != null)
+                    {
+                        _powerControl.OnPowerStateChanged -= OnPowerStateChanged;
+                        _powerControl.Dispose();
+                    }
+                    _configPersister?.Dispose();
+                    _fanConfigPersister?.Dispose();
+                    _ledConfigPersister?.Dispose();
                     _powerControl = new NotebookPowerControl();
                     _osdControl = new NotebookOSDControl();
                     _powerControl.OnPowerStateChanged += OnPowerStateChanged;
@@ -1211,6 +1219,7 @@ namespace evreNia.N15_25
                 if (module == EnumLEDModule.Keyboard)
                 {
                     n = 0;
+                    color ??= GetN15_25KeyboardColorInfos().First();
                     _ledConfigPersister.Update(c =>
                     {
                         c.KeyboardLEDColor = color ?? GetN15_25KeyboardColorInfos().First();
@@ -1221,6 +1230,7 @@ namespace evreNia.N15_25
                 else if (module == EnumLEDModule.Ambient)
                 {
                     n = 1;
+                    color ??= GetN15_25AmbientColorInfos().First();
                     _ledConfigPersister.Update(c =>
                     {
                         c.LogoLEDColor = color ?? GetN15_25AmbientColorInfos().First();
@@ -1553,9 +1563,9 @@ namespace evreNia.N15_25
             // The poll loop compares the current system and fan modes against the last seen
             // values. Only differences raise OSD pop-ups, events and persistence. The loop stops
             // when the token is cancelled, either between iterations or during the delay.
+            var token = _pollingSysModeCts.Token;
             _pollingSysModeTask = Task.Run(async () =>
             {
-                var token = _pollingSysModeCts.Token;
                 while (!token.IsCancellationRequested)
                 {
                     try
@@ -1611,7 +1621,7 @@ namespace evreNia.N15_25
                     }
                     await Task.Delay(_pollingSysModeInterval, token);
                 }
-            }, _pollingSysModeCts.Token);
+            }, token);
         }
     }
 }

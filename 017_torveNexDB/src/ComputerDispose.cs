@@ -32,6 +32,7 @@ namespace torveNex.DB
         private Thread th_ComputerData;
         private Queue<ComputerDataInfo> ComputerDataInfos = new Queue<ComputerDataInfo>();
         private bool IsRecordRunning;
+        private IDisposable hardwareSubscription;
 
       
         private ComputerDispose(IHardwareMonitor hardwareMonitor)
@@ -49,9 +50,8 @@ namespace torveNex.DB
         }
         void LoadData()
         {
-            // Each call adds a subscription; every reload adds another handler feeding the same
-            // queue.
-            hardwareMonitor.HardwareInfoObservable.Subscribe((HardwareInfo hardwareEntries) =>
+            // Each call adds a subscription; Dispose releases it before a reload adds another.
+            hardwareSubscription = hardwareMonitor.HardwareInfoObservable.Subscribe((HardwareInfo hardwareEntries) =>
             {
                 var info = new ComputerDataInfo();
                 info.CreateTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
@@ -84,7 +84,7 @@ namespace torveNex.DB
         {
             LoadData();
 
-            while (IsRecordRunning)
+            while (IsRecordRunning && th_ComputerData == Thread.CurrentThread)
             {
                 try
                 {
@@ -94,8 +94,10 @@ namespace torveNex.DB
                     // memory.
                     Thread.Sleep(5 * 60 * 1000);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    System.Diagnostics.Trace.WriteLine(ex);
+                    Thread.Sleep(5 * 60 * 1000);
                 }
             }
         }
@@ -122,6 +124,19 @@ namespace torveNex.DB
                 // so the thread can outlive this call.
                 th_ComputerData.Join(1000);
                 th_ComputerData = null;
+                try
+                {
+                    AddComputerData();
+                }
+                catch (Exception ex)
+                {
+                    System.Diagnostics.Trace.WriteLine(ex);
+                }
+            }
+            if (hardwareSubscription != null)
+            {
+                hardwareSubscription.Dispose();
+                hardwareSubscription = null;
             }
 
 

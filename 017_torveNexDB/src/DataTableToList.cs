@@ -40,7 +40,7 @@ namespace torveNex.DB
                             }
                             else
                             {
-                                v = Convert.ChangeType(item[i], info.PropertyType);
+                                v = info.PropertyType.IsEnum ? Enum.ToObject(info.PropertyType, item[i]) : Convert.ChangeType(item[i], info.PropertyType);
                             }
                             info.SetValue(_t, v, null);
                         }

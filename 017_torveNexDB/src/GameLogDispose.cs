@@ -189,7 +189,8 @@ namespace torveNex.DB
            
 
                     // Hardware samples are dropped while no session is active.
-                    if (GameInfo == null)
+                    var currentGameInfo = GameInfo;
+                    if (currentGameInfo == null)
                     {
                         return;
                     }
@@ -205,7 +206,7 @@ namespace torveNex.DB
                         new GameDataInfo
                         {
                             FPS = FPS,
-                            GameId = GameInfo.GameId,
+                            GameId = currentGameInfo.GameId,
                             CreateTime
 
 
@@ -366,7 +367,7 @@ namespace torveNex.DB
 
                 // Drops samples left over from an earlier session before the new GameId is
                 // assigned.
-                GameDataInfos.Clear();
+                lock (gameDataInfoLockObj) { GameDataInfos.Clear(); }
                 GameInfo = new GameInfo();
 
                 GameInfo.IridescencePlan = IridescencePlan;
@@ -482,7 +483,7 @@ namespace torveNex.DB
                 hwDisposable = null;
 
                 // Samples that arrive after the final flush are discarded here.
-                GameDataInfos.Clear();
+                lock (gameDataInfoLockObj) { GameDataInfos.Clear(); }
               
                 GameInfo = null;
                 // Forces a full collection after each session ends.

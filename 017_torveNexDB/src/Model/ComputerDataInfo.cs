@@ -12,7 +12,7 @@ namespace torveNex.DB.Model
         /// <summary>
         /// 数据ID
         /// </summary>
-        [Column(IsIdentity = true, IsPrimary = true, IsNullable = false)]
+        [Column(IsPrimary = true, IsNullable = false)]
         public string Id { get; set; } = Guid.NewGuid().ToString();
         /// <summary>
         /// 内存使用

@@ -16,7 +16,16 @@ namespace torveNex.DB.SQLite
         /// <summary>
         /// 数据库存放路径
         /// </summary>
-        public static string SqlFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DB", "DB_torveNex.db");
+        public static string SqlFile = EnsureFolder(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DB", "DB_torveNex.db"));
+
+        /// <summary>
+        /// 确保数据库文件夹存在
+        /// </summary>
+        private static string EnsureFolder(string file)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            return file;
+        }
 
         /// <summary>
         /// 创建数据库

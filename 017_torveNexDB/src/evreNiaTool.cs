@@ -86,27 +86,27 @@ namespace torveNex.DB
 
             /// <summary>
             /// Each name is copied as UTF-16 bytes into a 128-byte buffer, e.g. "Game" becomes 8
-            /// bytes with length 8. A name longer than 64 characters exceeds the buffer and throws
-            /// IndexOutOfRangeException. The length fields count bytes, not characters.
+            /// bytes with length 8. A name longer than 64 characters is cut to the first 128 bytes.
+            /// The length fields count bytes, not characters.
             /// </summary>
             public ProcessData2(ProcessData x)
             {
                 var temp = Encoding.Unicode.GetBytes(x.GameName);
-                GameNameLength = Encoding.Unicode.GetByteCount(x.GameName);
+                GameNameLength = Math.Min(Encoding.Unicode.GetByteCount(x.GameName), 128);
                 GameName = new byte[128];
                 for (var i = 0; i < GameNameLength; i++)
                 {
                     GameName[i] = temp[i];
                 }
                 temp = Encoding.Unicode.GetBytes(x.WindowName);
-                WindowNameLength = Encoding.Unicode.GetByteCount(x.WindowName);
+                WindowNameLength = Math.Min(Encoding.Unicode.GetByteCount(x.WindowName), 128);
                 WindowName = new byte[128];
                 for (var i = 0; i < WindowNameLength; i++)
                 {
                     WindowName[i] = temp[i];
                 }
                 temp = Encoding.Unicode.GetBytes(x.ProcessName);
-                ProcessNameLength = Encoding.Unicode.GetByteCount(x.ProcessName);
+                ProcessNameLength = Math.Min(Encoding.Unicode.GetByteCount(x.ProcessName), 128);
                 ProcessName = new byte[128];
                 for (var i = 0; i < ProcessNameLength; i++)
                 {

@@ -49,6 +49,7 @@ sealed class EcAccess
         IntPtr temp = GetProcAddress(lib, DriverApiName.WMIREcall);
         if (temp == IntPtr.Zero)
         {
+            FreeLibrary(lib);
             return 0;
         }
         // Marshalling or native exceptions raised from here on are not caught in this method and
@@ -136,6 +137,7 @@ sealed class EcAccess
         IntPtr temp = GetProcAddress(lib, DriverApiName.WMIVirtualFlashGetByte3);
         if (temp == IntPtr.Zero)
         {
+            FreeLibrary(lib);
             return 0;
         }
         IntIntByteRefDelegate func = (IntIntByteRefDelegate)Marshal.GetDelegateForFunctionPointer(temp, typeof(IntIntByteRefDelegate));
@@ -157,6 +159,7 @@ sealed class EcAccess
         IntPtr temp = GetProcAddress(lib, DriverApiName.WMIVirtualFlashSetByte3);
         if (temp == IntPtr.Zero)
         {
+            FreeLibrary(lib);
             return 0;
         }
         CommandByteRefDelegate func = (CommandByteRefDelegate)Marshal.GetDelegateForFunctionPointer(temp, typeof(CommandByteRefDelegate));
@@ -1240,10 +1243,12 @@ sealed class EventLogWriter
         {
             return;
         }
-        var log = new EventLog();
-        log.Source = Globle.G15xxSDKEventAppSourceName;
-        log.Log = Globle.G15xxSDKEventAppName;
-        log.WriteEntry(data);
+        using (var log = new EventLog())
+        {
+            log.Source = Globle.G15xxSDKEventAppSourceName;
+            log.Log = Globle.G15xxSDKEventAppName;
+            log.WriteEntry(data);
+        }
     }
 
     public static void WriteSecondaryEventLog(string data)
@@ -1253,10 +1258,12 @@ sealed class EventLogWriter
         {
             return;
         }
-        var log = new EventLog();
-        log.Source = Globle.G15xxSDKEventServiceName;
-        log.Log = Globle.G15xxSDKEventServiceAppName;
-        log.WriteEntry(data);
+        using (var log = new EventLog())
+        {
+            log.Source = Globle.G15xxSDKEventServiceName;
+            log.Log = Globle.G15xxSDKEventServiceAppName;
+            log.WriteEntry(data);
+        }
 
     }
 }

@@ -298,7 +298,7 @@ namespace GalvaLia.Device
 
 			if (Mode == 0xB0)
 			{
-				buffer[0] = 0;
+				buffer[0] = 1;
 				buffer[1] = Speed;
 				buffer[2] = Static_R;
 				buffer[3] = Static_G;

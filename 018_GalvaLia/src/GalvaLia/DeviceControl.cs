@@ -69,6 +69,7 @@ namespace GalvaLia.HID
 		/// </summary>
 		private static Guid GUID_DEVCLASS_HID = new Guid("745A17A0-74D3-11D0-B6FE-00A0C90F57DA");
 		private static Guid GUID_DEVCLASS_USB = new Guid("36FC9E60-C465-11CF-8056-444553540000");
+		private static Guid GUID_DEVCLASS_DISKDRIVE = new Guid("4D36E967-E325-11CE-BFC1-08002BE10318");
 
 		[DllImport("setupapi.dll", SetLastError = true)]
 		private static extern bool SetupDiEnumDeviceInfo(IntPtr DeviceInfoSet, uint MemberIndex, out DevInfoData DeviceInfoData);
@@ -263,7 +264,7 @@ namespace GalvaLia.HID
 		}
 
 		/// <summary>
-		/// Removes the first present USB-class device matching vendor 1a40 or USBSTOR and returns
+		/// Removes the first present USB- or disk-class device matching vendor 1a40 or USBSTOR and returns
 		/// 999; returns 99 when none matches.
 		/// </summary>
 		private int RemoveUSBHub()
@@ -285,7 +286,7 @@ namespace GalvaLia.HID
 
 					checkError(@"Garnelia Device SDK", -1);
 
-					if (DeviceInfoData.ClassGuid == GUID_DEVCLASS_USB)
+					if (DeviceInfoData.ClassGuid == GUID_DEVCLASS_USB || DeviceInfoData.ClassGuid == GUID_DEVCLASS_DISKDRIVE)
 					{
 						string hardwareId = null;
 						try
@@ -296,14 +297,15 @@ namespace GalvaLia.HID
                         {
                         }
                         if (hardwareId == null) continue;
-						if (hardwareId.Contains("VID_1a40") || hardwareId.Contains("USBSTOR"))
+						if (hardwareId.IndexOf("VID_1a40", StringComparison.OrdinalIgnoreCase) >= 0 || hardwareId.Contains("USBSTOR"))
 						{
 							int cr_dnDevInst = 0;
 							int cr_status = 0;
 							int ret = CM_Get_DevNode_Status(ref cr_status, ref cr_dnDevInst, DeviceInfoData.DevInst, 0);
 							bool cr = ret != 0;
 							if (cr) continue;
-							SetupDiRemoveDevice(hDevInfo, ref DeviceInfoData);
+							if (!SetupDiRemoveDevice(hDevInfo, ref DeviceInfoData))
+								checkError("SetupDiRemoveDevice", -1);
 							return 999;
 						}
 					}
@@ -353,8 +355,8 @@ namespace GalvaLia.HID
 				SetupDiGetDeviceRegistryProperty(devInfo, ref devData, property, out propertyRegDataType, buffer, bufferSize, ref requiredSize);
 
 				// Read into byte buffer.
-				byte[] propertyValueBytes = new byte[requiredSize];
-				Marshal.Copy(buffer, propertyValueBytes, 0, (int)requiredSize);
+				byte[] propertyValueBytes = new byte[Math.Min(requiredSize, bufferSize)];
+				Marshal.Copy(buffer, propertyValueBytes, 0, propertyValueBytes.Length);
 
 				int errorCode = Marshal.GetLastWin32Error();
 				// 13 is ERROR_INVALID_DATA, returned when the device lacks the property; callers
@@ -479,8 +481,10 @@ namespace GalvaLia.HID
 
 			try
 			{
-				ManagementObjectSearcher SDHC_ID = new ManagementObjectSearcher(@"root\CIMV2", "SELECT * FROM Win32_SDBusDevice WHERE Description like '%SD / MMC Stack%'");
-				foreach (ManagementObject mo in SDHC_ID.Get())
+				using (ManagementObjectSearcher SDHC_ID = new ManagementObjectSearcher(@"root\CIMV2", "SELECT * FROM Win32_SDBusDevice WHERE Description like '%SD / MMC Stack%'"))
+				using (ManagementObjectCollection SDHC_List = SDHC_ID.Get())
+				foreach (ManagementObject mo in SDHC_List)
+				using (mo)
 				{
 					if (mo["Description"] != null)
 					{
@@ -507,8 +511,10 @@ namespace GalvaLia.HID
 			bool isSDHCExist = false;
 			try
 			{
-				ManagementObjectSearcher SDHC_ID = new ManagementObjectSearcher(@"root\CIMV2", "SELECT * FROM Win32_SDBusDevice WHERE Name like '%SD / MMC Stack%'");
-				foreach (ManagementObject mo in SDHC_ID.Get())
+				using (ManagementObjectSearcher SDHC_ID = new ManagementObjectSearcher(@"root\CIMV2", "SELECT * FROM Win32_SDBusDevice WHERE Name like '%SD / MMC Stack%'"))
+				using (ManagementObjectCollection SDHC_List = SDHC_ID.Get())
+				foreach (ManagementObject mo in SDHC_List)
+				using (mo)
 				{
 					string strName = mo["Name"].ToString().ToUpper();
 					if (strName.Contains("SD / MMC STACK"))

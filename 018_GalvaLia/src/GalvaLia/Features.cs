@@ -302,6 +302,8 @@ namespace GalvaLia
                 EventLog.CreateEventSource(rlog.Source, rlog.Log);
             }
             rlog.EnableRaisingEvents = true;
+            elog.Dispose();
+            rlog.Dispose();
         }
 
         #region Init
@@ -473,6 +475,7 @@ namespace GalvaLia
             }
             // A missing value converts to 0 and reads as off.
             h1 = Convert.ToInt32(_hklm.GetValue("AAPThresholdAlpha"));
+            _hklm.Close();
             if (h1 == 1)
             {
                 return true;
@@ -497,6 +500,7 @@ namespace GalvaLia
                 return;
             }
             AAPThresholdAlpha = Convert.ToInt32(_hklm.GetValue("AAPThresholdAlpha"));
+            _hklm.Close();
 
             // Nothing is sent when the stored value already matches, or when it is neither 0 nor
             // 1.
@@ -1211,8 +1215,10 @@ namespace GalvaLia
             }
 
             //write the custom fanmod
-            response = InsydeDriver.RW_WMIPackage((int)InsydeDriver.CMD.CMD_READ_WMI, requestData29, ref responseData29);                
-            response = InsydeDriver.RW_WMIPackage((int)InsydeDriver.CMD.CMD_READ_WMI, requestData2B, ref responseData2B);
+            if (requestData29[0] == 0x29)
+                response = InsydeDriver.RW_WMIPackage((int)InsydeDriver.CMD.CMD_READ_WMI, requestData29, ref responseData29);                
+            if (requestData2B[0] == 0x2B)
+                response = InsydeDriver.RW_WMIPackage((int)InsydeDriver.CMD.CMD_READ_WMI, requestData2B, ref responseData2B);
             return response;
         }
 
@@ -1706,7 +1712,7 @@ namespace GalvaLia
         {
             // The default value of the key is read; a key that exists without that value reads as
             // 0 (off).
-            int result = (int)Registry.GetValue(@"HKEY_CURRENT_USER\Software\AirplaneModeHID", string.Empty, 0);
+            int result = Convert.ToInt32(Registry.GetValue(@"HKEY_CURRENT_USER\Software\AirplaneModeHID", string.Empty, 0));
             if (result == 1)
                 return true;
             else
@@ -1722,7 +1728,7 @@ namespace GalvaLia
         {
             bool ret = false;
             byte airplanemode_ON = 0;
-            int resluts = (int)Registry.GetValue(@"HKEY_CURRENT_USER\Software\AirplaneModeHID", string.Empty, 0);
+            int resluts = Convert.ToInt32(Registry.GetValue(@"HKEY_CURRENT_USER\Software\AirplaneModeHID", string.Empty, 0));
 
             // This toggles from the stored state. Firmware is written first, then the HID DLL,
             // then WMI 0x6D is cleared.
@@ -1984,10 +1990,10 @@ namespace GalvaLia
                 UInt32 PropertyRegDataType;
                 SetupDiGetDeviceRegistryPropertyW(handle, ref devInfo, Flags, out PropertyRegDataType, miBuffer, miBufferSize, ref RequiredSize);
 
-                // RequiredSize bytes are copied from a fixed 512-byte buffer. Error 13 is treated
-                // as the property being absent and returns null.
-                byte[] bytes = new byte[RequiredSize];
-                Marshal.Copy(miBuffer, bytes, 0, (int)RequiredSize);
+                // RequiredSize bytes, at most the fixed 512-byte buffer, are copied. Error 13 is
+                // treated as the property being absent and returns null.
+                byte[] bytes = new byte[Math.Min(RequiredSize, miBufferSize)];
+                Marshal.Copy(miBuffer, bytes, 0, bytes.Length);
 
                 int getLastError = Marshal.GetLastWin32Error();
                 if (getLastError == 13)
@@ -2170,32 +2176,39 @@ namespace GalvaLia
                 // the administer privilege. 
                 hklm = hklm.CreateSubKey("SYSTEM\\CurrentControlSet\\Enum");
 
-                string[] optionNames = hklm.GetSubKeyNames();
-                foreach (string subItemName in optionNames)
+                using (hklm)
                 {
-                    if (subItemName.ToLower().Contains("pci"))
+                    string[] optionNames = hklm.GetSubKeyNames();
+                    foreach (string subItemName in optionNames)
                     {
-                        RegistrySecurity securityPolicy1 = new RegistrySecurity();
-                        RegistryKey h1 = Registry.LocalMachine.CreateSubKey("SYSTEM\\CurrentControlSet\\Enum\\" + subItemName);
-                        string[] subSubItemNames = h1.GetSubKeyNames();
-                        foreach (string subSubItem in subSubItemNames)
+                        if (subItemName.ToLower().Contains("pci"))
                         {
-                            RegistryKey hklm1 = Registry.LocalMachine.CreateSubKey(
-                                                              "SYSTEM\\CurrentControlSet\\Enum\\" + subItemName
-                                                              + "\\" + subSubItem,
-                                                               Microsoft.Win32.RegistryKeyPermissionCheck.ReadWriteSubTree,
-                                                              securityPolicy1);
-                            // This sets Capabilities to 0 on every direct subkey of each Enum key
-                            // whose name contains "pci". CreateSubKey opens existing keys and
-                            // creates missing ones. Writing needs administrator rights; failures
-                            // are logged and stop the loop.
-                            hklm1.SetValue("Capabilities", 0, RegistryValueKind.DWord);
-                            hklm1.Close();
+                            RegistrySecurity securityPolicy1 = new RegistrySecurity();
+                            using (RegistryKey h1 = Registry.LocalMachine.CreateSubKey("SYSTEM\\CurrentControlSet\\Enum\\" + subItemName))
+                            {
+                                string[] subSubItemNames = h1.GetSubKeyNames();
+                                foreach (string subSubItem in subSubItemNames)
+                                {
+                                    using (RegistryKey hklm1 = Registry.LocalMachine.CreateSubKey(
+                                                                      "SYSTEM\\CurrentControlSet\\Enum\\" + subItemName
+                                                                      + "\\" + subSubItem,
+                                                                       Microsoft.Win32.RegistryKeyPermissionCheck.ReadWriteSubTree,
+                                                                      securityPolicy1))
+                                    {
+                                        // This sets Capabilities to 0 on every direct subkey of each Enum key
+                                        // whose name contains "pci". CreateSubKey opens existing keys and
+                                        // creates missing ones. Writing needs administrator rights; failures
+                                        // are logged and stop the loop.
+                                        hklm1.SetValue("Capabilities", 0, RegistryValueKind.DWord);
+                                        hklm1.Close();
+                                    }
+                                }
+                                h1.Close();
+                            }
                         }
-                        h1.Close();
                     }
+                    hklm.Close();
                 }
-                hklm.Close();
             }
             catch (Exception ex)
             {

@@ -164,6 +164,7 @@ namespace GalvaLia
         {
             const string serviceName = "WinRing0_1_2_0"; 
             string exePath = @"C:\Windows\SysWOW64\WinRing0x64.sys"; // 您的可執行文件路徑
+            Process process = null;
 
 
             try
@@ -179,14 +180,14 @@ namespace GalvaLia
                 var psi = new ProcessStartInfo()
                 {
                     FileName = "sc.exe",
-                    Arguments = $"create \"{serviceName}\" binPath= \"{exePath}\" start= auto",
+                    Arguments = $"create \"{serviceName}\" type= kernel binPath= \"{exePath}\" start= auto",
                     UseShellExecute = false,
                     CreateNoWindow = true,
                     WindowStyle = ProcessWindowStyle.Hidden,
                     RedirectStandardOutput = true,
                     RedirectStandardError = true
                 };
-                var process = new Process();
+                process = new Process();
                 process.StartInfo = psi;
                 process.Start();
 
@@ -257,6 +258,10 @@ namespace GalvaLia
             {
                 Console.WriteLine("錯誤: " + ex.Message);
             }
+            finally
+            {
+                process?.Dispose();
+            }
         }
 
 
@@ -270,7 +275,7 @@ namespace GalvaLia
                 // Keeps the text after the first dot. With no dot, IndexOf returns -1 and
                 // Substring(0) keeps the whole name, e.g. "WinRing0_1_2_0" stays "WinRing0_1_2_0".
                 string resourceName = file.Substring(file.IndexOf('.') + 1);
-                exePath = @"C:\Windows\SysWOW64\" + resourceName;
+                exePath = @"C:\Windows\SysWOW64\WinRing0x64.sys";
 
 
                 Console.WriteLine("嘗試提取資源: " + file + " 到: " + exePath);
@@ -793,13 +798,13 @@ namespace GalvaLia
         bool IsValidValue(int type,int value)
         {
 
-            // Compares against the value cast to byte, which keeps only its low 8 bits, e.g. 336
-            // compares as 80. Any other type number returns false.
+            // Compares against the value itself. Zero ends a list, so it never matches. Any other
+            // type number returns false.
             if (type == 1)
             {
                 for (int i = 16; i <= 31; i++)
                 {
-                    if (flexiChargerSettings[i] == (byte)value)
+                    if (value != 0 && flexiChargerSettings[i] == value)
                     {
                         return true;
                     }
@@ -811,7 +816,7 @@ namespace GalvaLia
             {
                 for (int i = 32; i <= 47; i++)
                 {
-                    if (flexiChargerSettings[i] == (byte)value)
+                    if (value != 0 && flexiChargerSettings[i] == value)
                     {
                         return true;
                     }

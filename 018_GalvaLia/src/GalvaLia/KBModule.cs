@@ -1342,6 +1342,7 @@ namespace GalvaLia
         public void SetPerkeyStaticColorWithReg(byte key, Color color)
         {
             Perkey.SendColorCommand(key, color);
+            SetPerkeyStaticColorOnlyReg(key, color);
         }
 
         public bool SupportPerkeyCustomStatic()

@@ -552,7 +552,7 @@ namespace iGCExtendsAPI.Manage
                             // Leaving early saves only the elapsed time, with zero rewards, and
                             // keeps SelectedHurdle for the next start.
                             var hurdleValue = ConstConfig.HurdleValues
-                            .Where(h => h.HurdleNo == ConstConfig.SelectedHurdle.HurdleNo)
+                            .Where(h => h.HurdleNo == ConstConfig.SelectedHurdle?.HurdleNo)
                             .FirstOrDefault();
                             if (hurdleValue != null)
                             {
@@ -1079,7 +1079,7 @@ namespace iGCExtendsAPI.Manage
             {
                 int index = Text0.IndexOf("选择一");
                 string FirstText = Text0.Substring(0, index);
-                string LaseText = Text0.Substring(index, Text0.Length - 1 - index);
+                string LaseText = Text0.Substring(index, Text0.Length - index);
 
                 if (LaseText.Contains("。"))
                 {

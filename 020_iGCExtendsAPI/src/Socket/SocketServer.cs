@@ -51,13 +51,15 @@ namespace iGCExtendsAPI.Socket
                 // Each read holds at most 1024 bytes, so a longer message arrives as several
                 // MessageReceived events.
                 var buffer = new byte[1024];
+                var decoder = Encoding.UTF8.GetDecoder();
+                var chars = new char[Encoding.UTF8.GetMaxCharCount(buffer.Length)];
                 while (socket.Connected)
                 {
                     int bytesReceived = await socket.ReceiveAsync(new ArraySegment<byte>(buffer), SocketFlags.None);
                     // Zero bytes means the peer closed its side.
                     if (bytesReceived == 0) break;
 
-                    string request = Encoding.UTF8.GetString(buffer, 0, bytesReceived);
+                    string request = new string(chars, 0, decoder.GetChars(buffer, 0, bytesReceived, chars, 0));
                     Console.WriteLine("接收到客户端的消息： " + request);
                     // 检查是否是心跳包
                     if (!request.Contains("\u001c\0\0\0\u0002\0\0心跳包，可忽略"))
@@ -90,7 +92,18 @@ namespace iGCExtendsAPI.Socket
                 // No delimiter is added, so clients receive back-to-back JSON objects.
                 string jsonResult = Newtonsoft.Json.JsonConvert.SerializeObject(message);
                 var responseBuffer = Encoding.UTF8.GetBytes(jsonResult);
-                client.Send(responseBuffer, SocketFlags.None);
+                try
+                {
+                    client.Send(responseBuffer, SocketFlags.None);
+                }
+                catch (SocketException ex)
+                {
+                    Console.WriteLine($"Send error: {ex.Message}");
+                }
+                catch (ObjectDisposedException ex)
+                {
+                    Console.WriteLine($"Send error: {ex.Message}");
+                }
             }
 
         }

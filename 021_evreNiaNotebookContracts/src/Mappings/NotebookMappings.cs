@@ -348,7 +348,7 @@ namespace evreNia.Notebook.Contracts.Mappings
                 try
                 {
                     // 1. 必须以该 Key 结尾
-                    if (pcName.EndsWith(keyName))
+                    if (string.Join(" ", requestParts).EndsWith(keyName))
                     {
                         // EndsWith alone would accept "AX15" for "X15". Comparing whole words
                         // rejects that case.

@@ -89,6 +89,7 @@ namespace evreNia.N14
             try
             {
                 var curSysMode = e.Performance.ConvertSysMode();
+                var prevSysMode = this.GetSysMode();
                 // With the dGPU active, Quiet is not offered, so a Quiet request from the hardware
                 // is forced to Balance and written back.
                 if (this.GetGPUMode() == EnumGPUMode.dGPU && curSysMode == EnumSysMode.Quiet)
@@ -98,7 +99,7 @@ namespace evreNia.N14
                 }
                 // The notice shows only when the mode differs from the saved one; the saved mode
                 // is updated afterwards so this comparison uses the old value.
-                if (this.GetSysMode() != curSysMode)
+                if (prevSysMode != curSysMode)
                 {
                     OSDControl.NotifySysModeHotKeyPressed(curSysMode);
                 }

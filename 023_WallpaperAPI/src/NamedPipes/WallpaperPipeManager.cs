@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO.Pipes;
 using System.Linq;
 using System.Threading;
@@ -211,6 +212,9 @@ namespace WallpaperAPI.NamedPipes
                 connection.MachineName = hello.MachineName;
                 connection.StartedAt = hello.StartedAt;
 
+                // Screen numbers of zero or below never take a slot, matching HasWorker and Remove.
+                if (connection.ScreenNumber <= 0) return;
+
                 // A second helper for the same screen makes the older one receive a close; the
                 // check on the same reference stops a re-register from closing itself.
                 if (workers.TryGetValue(connection.ScreenNumber, out WallpaperPipeConnection oldConnection) && !ReferenceEquals(oldConnection, connection))
@@ -241,9 +245,8 @@ namespace WallpaperAPI.NamedPipes
 
             // Removes the entry only if this connection still owns the screen; a replaced
             // connection closing later must not evict its successor.
-            if (workers.TryGetValue(connection.ScreenNumber, out WallpaperPipeConnection current) && ReferenceEquals(current, connection))
+            if (((ICollection<KeyValuePair<int, WallpaperPipeConnection>>)workers).Remove(new KeyValuePair<int, WallpaperPipeConnection>(connection.ScreenNumber, connection)))
             {
-                workers.TryRemove(connection.ScreenNumber, out _);
                 WorkerDisconnected?.Invoke(this, new WallpaperWorkerEventArgs(connection));
             }
         }

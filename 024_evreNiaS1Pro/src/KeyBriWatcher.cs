@@ -55,6 +55,13 @@ namespace evreNia.S1Pro
             }
             catch (Exception)
             {
+                var failed = _watcher;
+                _watcher = null;
+                if (failed != null)
+                {
+                    failed.EventArrived -= Wacher_EventArrived;
+                    failed.Dispose();
+                }
                 throw;
             }
         }

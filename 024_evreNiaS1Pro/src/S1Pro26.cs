@@ -18,8 +18,9 @@ namespace evreNia.S1Pro
             {
                 string query = $"SELECT * FROM {className} WHERE Active = TRUE";
                 using (var searcher = new ManagementObjectSearcher(WmiNamespace, query))
+                using (var results = searcher.Get())
                 {
-                    foreach (ManagementObject mo in searcher.Get())
+                    foreach (ManagementObject mo in results)
                     {
                         return mo;
                     }
@@ -48,6 +49,10 @@ namespace evreNia.S1Pro
                 // Invocation failures, unlike lookup failures, are rethrown with the method and
                 // class names attached.
                 throw new Exception($"Failed to invoke {methodName} on {className}: {ex.Message}", ex);
+            }
+            finally
+            {
+                obj.Dispose();
             }
         }
 
@@ -96,6 +101,10 @@ namespace evreNia.S1Pro
             catch (Exception ex)
             {
                 Console.WriteLine($"Failed to invoke {methodName} on {className}: {ex.Message}");
+            }
+            finally
+            {
+                obj.Dispose();
             }
             return -1;
         }
@@ -202,6 +211,10 @@ namespace evreNia.S1Pro
                 catch (Exception ex)
                 {
                     Console.WriteLine("GetEcVersion Error: " + ex.Message);
+                }
+                finally
+                {
+                    obj.Dispose();
                 }
             }
             // Returned for every failure path, including a missing object or an unparseable

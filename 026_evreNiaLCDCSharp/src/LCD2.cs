@@ -18,7 +18,8 @@ namespace evreNia.LCD.CSharp
         private LCD2_UploadImageProgressFunc uploadImageProgressFunc;
         public List<LCD2DisplayMode> DisplayModes { get; set; } = new List<LCD2DisplayMode> { LCD2DisplayMode.FanSpeed, LCD2DisplayMode.RamUsage, LCD2DisplayMode.Freq, LCD2DisplayMode.Temperature, LCD2DisplayMode.SystemInfo, LCD2DisplayMode.GPULoad };
         public bool AutoSwitching { get; set; } = true;
-        private bool IsUploading;
+        private volatile bool IsUploading;
+        private readonly object uploadLock = new object();
 
         public LCD2(IntPtr gHandle, LCD_IC_VERSION version)
         {
@@ -177,9 +178,13 @@ namespace evreNia.LCD.CSharp
 
         public void UploadImage(string path, bool isAnimation)
         {
-            if (IsUploading)
+            lock (uploadLock)
             {
-                return;
+                if (IsUploading)
+                {
+                    return;
+                }
+                IsUploading = true;
             }
 
             Task.Run(() =>
@@ -241,7 +246,7 @@ namespace evreNia.LCD.CSharp
         private void AutoSwitchingElapsedEventHandler(object sender, ElapsedEventArgs e)
         {
             // 每过10秒切换下显示模式
-            if (TickCount * BackTimer.Interval > SwitchTime)
+            if (TickCount * BackTimer.Interval >= SwitchTime)
             {
                 if (AutoSwitching && Enabled)
                 {

@@ -310,6 +310,8 @@ namespace evreNia.LCD.CSharp
             {
                 text = text.Replace("\r", "");
                 var texts = text.Split('\n');
+                distextModel.TextLine2 = "";
+                distextModel.TextLine3 = "";
                 if (texts.Length > 0)
                 {
                     distextModel.TextLine1 = texts[0];
@@ -540,11 +542,11 @@ namespace evreNia.LCD.CSharp
             {
                 return;
             }
+            IsUploading = true;
             Task.Run(() =>
             {
                 try
                 {
-                    IsUploading = true;
                     object obj = new object();
                     UploadResult = -1;
                     UploadPercent = 0;

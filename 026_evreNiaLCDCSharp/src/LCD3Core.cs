@@ -591,7 +591,7 @@ namespace evreNia.LCD.CSharp
             }
 
             //100% = 2500MHZ
-            gpuFrequency = gpuAndMemClock.gpuClock / 2500 * 100;
+            gpuFrequency = (int)((double)gpuAndMemClock.gpuClock / 2500 * 100);
 
             //100% = 8000MHZ
             gram = (int)((double)gpuAndMemClock.memoryClock / 8000 * 100);
@@ -978,7 +978,7 @@ namespace evreNia.LCD.CSharp
                 return false;
             }
 
-            int length = data[3] << 8 | data[4] + 5;
+            int length = ((data[3] << 8) | data[4]) + 5;
 
             if (data.Length < length)
             {

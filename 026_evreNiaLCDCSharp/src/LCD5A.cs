@@ -484,6 +484,7 @@ namespace evreNia.LCD.CSharp
         {
             if (IsUploading)
                 return true;
+            IsUploading = true;
 
             await System.Threading.Tasks.Task.Run(() =>
             {
@@ -537,7 +538,13 @@ namespace evreNia.LCD.CSharp
             // This routes through the Brightness setter, which already sends a brightness-only
             // setting, so the device receives two settings in turn.
             Brightness = setting.Bri;
+            var bri = setting.Bri;
+            if (!_Enabled)
+            {
+                setting.Bri = 0;
+            }
             LCD5ACore.SetSetting(setting);
+            setting.Bri = bri;
         }
 
         public void SetLang(int lang)

@@ -367,9 +367,9 @@ namespace evreNia.LCD.CSharp
                 return GPUName;
             if (AllGPUName != null & isAllName)
                 return AllGPUName;
-            // Returns null when the name is empty and nothing is cached yet; callers copy the
-            // result without checking.
-            return null;
+            // Returns a one-byte placeholder when the name is empty and nothing is cached yet;
+            // callers copy the result without checking.
+            return nullGPUByte;
         }
 
         private LCD5AGeneralType CPU2General(LCD5ACPUType type)
@@ -499,7 +499,7 @@ namespace evreNia.LCD.CSharp
                 case LCD5AGeneralType.GpuFanSpeed2:
                     // Fans 2 and 3 are read from FanDatas by index; their speed is clamped to 100%
                     // above GpuFanMax, which is 3000 rpm.
-                    if (GpuLoadInfo.FanDatas.Count < 2)
+                    if (GpuLoadInfo.FanDatas == null || GpuLoadInfo.FanDatas.Count < 2)
                     {
                         break;
                     }
@@ -525,7 +525,7 @@ namespace evreNia.LCD.CSharp
                     break;
 
                 case LCD5AGeneralType.GpuFanSpeed3:
-                    if (GpuLoadInfo.FanDatas.Count < 3)
+                    if (GpuLoadInfo.FanDatas == null || GpuLoadInfo.FanDatas.Count < 3)
                     {
                         break;
                     }
@@ -1310,9 +1310,8 @@ namespace evreNia.LCD.CSharp
             lock (this)
             {
                 List<LCD5AFileInfo> fileNames = new List<LCD5AFileInfo>();
-                // The reply is read using the GetSetting size, so over I2C 296 bytes are read
-                // rather than 512.
-                byte[] resultE = ReadDataC(CreateCommand(LCD5ACmdID.GetFiles, null), (int)LCD5ACmdID.GetSetting);
+                // The reply is read using the GetFiles size, so over I2C 512 bytes are read.
+                byte[] resultE = ReadDataC(CreateCommand(LCD5ACmdID.GetFiles, null), (int)LCD5ACmdID.GetFiles);
                 if (resultE.Length <= 10)
                 {
                     logFun?.Invoke("读取数据为空");
@@ -1359,6 +1358,10 @@ namespace evreNia.LCD.CSharp
             lock (this)
             {
                 byte[] resultE = ReadDataC(CreateCommand(LCD5ACmdID.GetSD, null), (int)LCD5ACmdID.GetSD);
+                if (resultE == null || resultE.Length < 11)
+                {
+                    return 0;
+                }
                 byte[] sizeByte = new byte[4];
                 // The SD size is the 4 bytes right after the 7-byte frame prefix.
                 for (int j = 0; j < 4; j++)
@@ -1713,14 +1716,13 @@ namespace evreNia.LCD.CSharp
             }
 
             // lastIndex points at the checksum's low byte and must lie inside the data.
-            if (lastIndex > data.Length)
+            if (lastIndex >= data.Length)
             {
                 return false;
             }
 
-            // Only the low length byte is used here, so replies longer than 255 bytes are checked
-            // only through lastIndex.
-            int length = (int)(data[4] + 5);
+            // The full 16-bit length field gives the frame size.
+            int length = ((data[3] << 8) | data[4]) + 5;
             if (data.Length < length)
             {
                 return false;
@@ -1963,13 +1965,14 @@ namespace evreNia.LCD.CSharp
             SerialPort result = null;
             foreach (var portName in SerialPort.GetPortNames())
             {
+                SerialPort serialPort = null;
                 try
                 {
                     if (IsCOMCondition(portName))
                     {
                         // Candidate ports are opened at 115200 baud with a write buffer big enough
                         // for one 0x4000-byte chunk plus its frame.
-                        var serialPort = new SerialPort(portName, 115200);
+                        serialPort = new SerialPort(portName, 115200);
                         serialPort.WriteBufferSize = 0x4100;
                         serialPort.ReadTimeout = 500;
                         serialPort.WriteTimeout = 1000;
@@ -1996,6 +1999,13 @@ namespace evreNia.LCD.CSharp
                 }
                 catch (Exception)
                 {
+                }
+                finally
+                {
+                    if (serialPort != null && serialPort != result)
+                    {
+                        serialPort.Close();
+                    }
                 }
             }
             return result;

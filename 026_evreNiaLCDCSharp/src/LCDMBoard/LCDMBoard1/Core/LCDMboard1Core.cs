@@ -22,7 +22,7 @@ namespace evreNia.LCD.CSharp.LCDMBoard.LCDMBoard1.Core
         public const int LCDMboard1Flag = 23199;
         public bool IsUploading { get; set; } = false;
 
-        private static LogCallbackFun logFun;
+        private LogCallbackFun logFun;
 
         private evreNia.Contracts.LCD.LCDMboard1Setting LcdMboard1Setting = new evreNia.Contracts.LCD.LCDMboard1Setting();
         public LCDMboard1Lang CurrentLang { get; set; } = LCDMboard1Lang.Ch;
@@ -77,8 +77,8 @@ namespace evreNia.LCD.CSharp.LCDMBoard.LCDMBoard1.Core
             return CPUName;
         }
         /// <summary>
-        /// Rebuilt on every call. An empty name keeps the previously stored GPUName, and null is
-        /// returned only if there has never been one.
+        /// Rebuilt on every call. An empty name keeps the previously stored GPUName, and an empty
+        /// encoded name is returned only if there has never been one.
         /// </summary>
         private byte[] GetGPUName()
         {
@@ -105,7 +105,7 @@ namespace evreNia.LCD.CSharp.LCDMBoard.LCDMBoard1.Core
                 {
                     return GPUName;
                 }
-            return null;
+            return GetData2Byte("");
         }
         public bool IsNVDIA { get; set; }
         /// <summary>
@@ -705,7 +705,7 @@ namespace evreNia.LCD.CSharp.LCDMBoard.LCDMBoard1.Core
                 var data = ReadDataC(CreateCommand(LCDMboard1CmdID.GetFiles,null), (int)LCDMboard1CmdID.GetFiles);
                 if (data.Length <= 10)
                 {
-                    logFun("读取数据为空");
+                    logFun?.Invoke("读取数据为空");
                     return images;
                 }
                 List<byte> ldata = data.Skip(7).ToList();
@@ -782,6 +782,10 @@ namespace evreNia.LCD.CSharp.LCDMBoard.LCDMBoard1.Core
             lock (this)
             {
                 var data = ReadDataC(CreateCommand(LCDMboard1CmdID.GetSD, null), (int)LCDMboard1CmdID.GetSD);
+                if (data.Length < 15)
+                {
+                    return 0;
+                }
                 byte[] total = new byte[4];
                 byte[] usesize = new byte[4];
                 for (int i = 0; i < 4; i++)
@@ -854,7 +858,7 @@ namespace evreNia.LCD.CSharp.LCDMBoard.LCDMBoard1.Core
                 }
                 catch (Exception)
                 {
-                    logFun("LCD设置读取失败");
+                    logFun?.Invoke("LCD设置读取失败");
                     return LcdMboard1Setting;
                 }
                 return LcdMboard1Setting;
@@ -885,7 +889,7 @@ namespace evreNia.LCD.CSharp.LCDMBoard.LCDMBoard1.Core
             WriteData(CreateCommand(LCDMboard1CmdID.WriteFileHeader, data));
             Thread.Sleep(1000);
             var result = ReadData((int)LCDMboard1CmdID.WriteFileData);
-            return result != null ? result[result.Length - 3] == 0x01 : false;
+            return result != null && result.Length >= 3 ? result[result.Length - 3] == 0x01 : false;
         }
         /// <summary>
         /// Sends the file in packets of PackageSizeUSB bytes, each prefixed by a 2-byte packet
@@ -952,9 +956,8 @@ namespace evreNia.LCD.CSharp.LCDMBoard.LCDMBoard1.Core
                         else if (retdata[retdata.Length - 3] == 0x01)
                         {
                             // Progress is the percentage of packets acknowledged. For example,
-                            // after packet 2 of 4 it reports 50. func must not be null once a
-                            // packet is accepted.
-                            func((i + 1) / (double)num * 100.0);
+                            // after packet 2 of 4 it reports 50. func may be null.
+                            func?.Invoke((i + 1) / (double)num * 100.0);
                             w = true;
                             break;
                         }
@@ -1028,8 +1031,8 @@ namespace evreNia.LCD.CSharp.LCDMBoard.LCDMBoard1.Core
                 return false;
             }
 
-            // Only the low length byte is used here, so the frame span is taken as data[4] + 5.
-            var l1 = data[4] + 5;
+            // The frame span is taken as the 16-bit length field + 5.
+            var l1 = ((data[3] << 8) | data[4]) + 5;
             if (data.Length < l1)
             {
                 return false;

@@ -561,9 +561,14 @@ namespace evreNia.LCD.CSharp
         {
             // A second call during an upload returns true at once without uploading, so true does
             // not mean this file was sent.
-            if (this.IsUploading)
+            lock (this)
             {
-                return true;
+                if (this.IsUploading)
+                {
+                    return true;
+                }
+
+                this.IsUploading = true;
             }
 
             // The serial transfer runs on a worker thread; UploadResult and UploadPercent are the
@@ -622,8 +627,13 @@ namespace evreNia.LCD.CSharp
         public void SetSetting(LCDMboard1Setting setting)
         {
             // Storing the brightness first keeps Brightness in step with the value that is then
-            // sent in full to the core.
+            // sent in full to the core; while disabled the brightness is sent as 0.
             this.Brightness = setting.Bri;
+            if (!this._Enabled)
+            {
+                setting.Bri = 0;
+            }
+
             this.LCDMboard1Core.SetSetting(setting);
         }
 

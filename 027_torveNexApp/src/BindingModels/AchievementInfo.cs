@@ -572,19 +572,19 @@ namespace torveNex.App.BindingModels
             List<AchievementInfo> list = new List<AchievementInfo>();
 
 
-            // The contains check ignores case, but IndexOf looks for "RTX " with that exact case
-            // and a space. On a mismatch, IndexOf gives -1 and Substring then reads from index 3.
+            // Both the contains check and IndexOf ignore case, and any spaces that follow "RTX"
+            // are skipped before the model number is read.
             if (NvCardName.ToLower().Contains("RTX".ToLower()))
             {
                 try
                 {
 
-                    string tem = "RTX ";
-                    int istart = NvCardName.IndexOf(tem);
-                    // Takes exactly four characters after "RTX ", for example "RTX 4090 D" gives
+                    string tem = "RTX";
+                    int istart = NvCardName.IndexOf(tem, StringComparison.OrdinalIgnoreCase);
+                    // Takes exactly four characters after "RTX" and any spaces, for example "RTX 4090 D" gives
                     // "4090". A name that is too short throws, and the exception is swallowed,
                     // leaving the list empty.
-                    string nianNum = NvCardName.Substring(istart + tem.Length, 4);
+                    string nianNum = NvCardName.Substring(istart + tem.Length).TrimStart().Substring(0, 4);
                     int nianN;
                     if (!string.IsNullOrWhiteSpace(nianNum) && int.TryParse(nianNum, out nianN))
                     {

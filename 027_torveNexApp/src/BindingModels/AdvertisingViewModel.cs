@@ -159,7 +159,7 @@ namespace torveNex.App.BindingModels
 
 
         /// <summary>
-        /// Each call writes a new file named from the timestamp down to milliseconds, so repeated
+        /// Each call writes a new file named from the timestamp down to milliseconds plus a unique suffix, so repeated
         /// downloads pile up in the cache. The path is taken from the current directory, not the
         /// executable's folder.
         /// </summary>
@@ -175,7 +175,7 @@ namespace torveNex.App.BindingModels
             {
                 System.IO.Directory.CreateDirectory(filePath);
             }
-            string fileFullPath = filePath + "\\" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".png";
+            string fileFullPath = filePath + "\\" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + "_" + Guid.NewGuid().ToString("N") + ".png";
             // On a failed download, ImageSource keeps its previous value.
             if (HttpHelper.HttpDownload(url, fileFullPath))
             {

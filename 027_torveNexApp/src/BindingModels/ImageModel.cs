@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 using Stylet;
 
 namespace torveNex.App.BindingModels
@@ -86,9 +87,24 @@ namespace torveNex.App.BindingModels
                     Arguments = string.Format("-i \"{0}\" -y -f image2 -ss 1 \"{1}\"", quotedVideoFileName, imageFilePath)
                 };
                 var thumbCmd = Process.Start(processStart);
+                thumbCmd.BeginErrorReadLine();
                 // The wait is capped at 500 ms; the converter may still be writing the image when
                 // ImageFile is set below.
-                thumbCmd.WaitForExit(500);
+                if (thumbCmd.WaitForExit(500))
+                {
+                    thumbCmd.Dispose();
+                }
+                else
+                {
+                    Task.Run(() =>
+                    {
+                        using (thumbCmd)
+                        {
+                            thumbCmd.WaitForExit();
+                        }
+                        NotifyOfPropertyChange(() => ImageFile);
+                    });
+                }
             }
             // ImageFile is set to the expected path whether or not the image has been produced
             // yet.

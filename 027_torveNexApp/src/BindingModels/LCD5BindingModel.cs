@@ -212,6 +212,7 @@ namespace torveNex.App.BindingModels
                     Title = Language.LCD4_BS0025;
                     // TimeModeType 0 picks the general clock, 1 picks Vulcan and any other value
                     // picks Kudan.
+                    if (selectItem == null) break;
                     if (selectItem.TimeModeType == 0)
                         BackgroundBitmap = @"\Resource\Images\HardwareControl\LCD5\Time_General.png";
                     else if (selectItem.TimeModeType == 1)

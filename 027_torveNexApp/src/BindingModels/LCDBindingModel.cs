@@ -64,7 +64,7 @@ namespace torveNex.App.BindingModels
                     // path.
                     return new BitmapImage(new System.Uri(@"\Resource\Images\HardwareControl\LCD4\NotFound .png", System.UriKind.Relative));
                 }
-                else if (LCDModelType != LCDModelType.自定义 && BackgroundBitmap != @"\Resource\Images\HardwareControl\LCD4\Custom.png")
+                else if (LCDModelType != LCDModelType.自定义 && !string.IsNullOrEmpty(BackgroundBitmap) && BackgroundBitmap != @"\Resource\Images\HardwareControl\LCD4\Custom.png")
                 {
                     return new BitmapImage(new System.Uri(BackgroundBitmap, System.UriKind.Relative));
                 }
@@ -116,10 +116,14 @@ namespace torveNex.App.BindingModels
                 case LCDModelType.CPU参数:
                     Title = Language.LCD4_BS0019;
                     // The default CPU background applies only while the vendor is 自动; a chosen
-                    // vendor keeps the background SetBackgroundBitmap gave it.
+                    // vendor takes its background from SetBackgroundBitmap.
                     if (ConcentrationType == ConcentrationType.自动)
                     {
                         BackgroundBitmap = @"\Resource\Images\HardwareControl\LCD4\CPU_Inter.png";
+                    }
+                    else
+                    {
+                        SetBackgroundBitmap();
                     }
                     break;
                 case LCDModelType.GPU参数:
@@ -127,6 +131,10 @@ namespace torveNex.App.BindingModels
                     if (ConcentrationType == ConcentrationType.自动)
                     {
                         BackgroundBitmap = @"\Resource\Images\HardwareControl\LCD4\GPU_Vulacn.png";
+                    }
+                    else
+                    {
+                        SetBackgroundBitmap();
                     }
                     break;
                 case LCDModelType.自定义序列1:

@@ -67,9 +67,9 @@ namespace torveNex.App.BindingModels
 
         /// <summary>
         /// Checks in this order. NotFound with a file that exists on disk loads it through
-        /// App.Utils.Utils.Path2Bitmap. Otherwise a non-empty path becomes an application-relative
-        /// resource URI. A null or empty path gives null, which is what the default branch of
-        /// SetPresets produces.
+        /// App.Utils.Utils.Path2Bitmap. Otherwise a non-empty path that parses as a relative URI
+        /// becomes an application-relative resource URI. Any other path, and a null or empty path,
+        /// gives null, which is what the default branch of SetPresets produces.
         /// </summary>
         public BitmapImage BackgroundBitmapUI
         {
@@ -81,9 +81,9 @@ namespace torveNex.App.BindingModels
                 }
                 else
                 {
-                    if (!string.IsNullOrEmpty(BackgroundBitmap))
+                    if (!string.IsNullOrEmpty(BackgroundBitmap) && Uri.TryCreate(BackgroundBitmap, UriKind.Relative, out Uri relativeUri))
                     {
-                        return new BitmapImage(new Uri(BackgroundBitmap, UriKind.Relative));
+                        return new BitmapImage(relativeUri);
                     }
                     return null;
                 }

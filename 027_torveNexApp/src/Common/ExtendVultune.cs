@@ -187,6 +187,7 @@ namespace torveNex.App.Common
             }
             catch (Exception ex)
             {
+                System.Diagnostics.Trace.TraceError("Vultune command failed: " + ex);
 
             }
 

@@ -34,20 +34,20 @@ namespace torveNex.App.Common.Notebook
 
         public torveNex.Contracts.Hardware.NotebookHardwareInfo GetHardwareInfo()
         {
-            // Copies from the buffer field on each access, so a refresh during the copy can mix
-            // values from two readings.
+            // Reads the buffer field once, so every value in the copy comes from the same reading.
+            var buffer = Volatile.Read(ref this._notebookHardwareInfoBuffer);
             return new torveNex.Contracts.Hardware.NotebookHardwareInfo()
             {
-                CPUTemperature = this._notebookHardwareInfoBuffer.CPUTemperature,
-                CPUFanDuty = this._notebookHardwareInfoBuffer.CPUFanDuty,
-                CPUFanSpeed = this._notebookHardwareInfoBuffer.CPUFanSpeed,
-                CPUDuty = this._notebookHardwareInfoBuffer.CPUDuty,
-                GPUTemperature = this._notebookHardwareInfoBuffer.GPUTemperature,
-                GPUFanDuty = this._notebookHardwareInfoBuffer.GPUFanDuty,
-                GPUFanSpeed = this._notebookHardwareInfoBuffer.GPUFanSpeed,
-                GPUDuty = this._notebookHardwareInfoBuffer.GPUDuty,
-                DRAMDuty = this._notebookHardwareInfoBuffer.DRAMDuty,
-                DRAMUsed = this._notebookHardwareInfoBuffer.DRAMUsed
+                CPUTemperature = buffer.CPUTemperature,
+                CPUFanDuty = buffer.CPUFanDuty,
+                CPUFanSpeed = buffer.CPUFanSpeed,
+                CPUDuty = buffer.CPUDuty,
+                GPUTemperature = buffer.GPUTemperature,
+                GPUFanDuty = buffer.GPUFanDuty,
+                GPUFanSpeed = buffer.GPUFanSpeed,
+                GPUDuty = buffer.GPUDuty,
+                DRAMDuty = buffer.DRAMDuty,
+                DRAMUsed = buffer.DRAMUsed
 
             };
         }

@@ -49,6 +49,9 @@ namespace torveNex.App.Common
         // 笔记本硬件监控器
         private readonly INotebookHardwareMonitor _hardwareMonitor;
 
+        // 超极本硬件监控器（外层）
+        private readonly UltrabookHardwareMonitor _ultrabookMonitor;
+
         // 水冷模块属性更改事件处理程序
         private PropertyChangedEventHandler _waterCoolingPropertyChangedHandler;
 
@@ -132,6 +135,7 @@ namespace torveNex.App.Common
             this._smartMonitorController = smartMonitorController;
 
             // 获取散热监控器实例
+            _ultrabookMonitor = hardwareMonitor as UltrabookHardwareMonitor;
             _hardwareMonitor = (hardwareMonitor as UltrabookHardwareMonitor)?.NotebookMonitor as INotebookHardwareMonitor;
 
             // Without a notebook API every view model stays null and IsInit stays false, so
@@ -160,8 +164,8 @@ namespace torveNex.App.Common
 
             if (NotebookMappings.IsUltrabook(manager.NotebookAPI.HardwareStaticInfo.PCName))
             {
-                // On AC, Quiet is offered and PowerSave hidden, and Silent becomes Normal; on
-                // battery the reverse, and Normal becomes PowerSave. Only mode pairs that are no
+                // On AC, Quiet is offered and PowerSave hidden, and PowerSave becomes Normal; on
+                // battery the reverse, and Quiet becomes PowerSave. Only mode pairs that are no
                 // longer valid are moved.
                 manager.NotebookAPI.PowerControl.OnPowerStateChanged += (s, e) =>
                 {
@@ -179,7 +183,7 @@ namespace torveNex.App.Common
                                 Manager.SysModeViewModel.IsPowerSaveVisible = false;
                             }
 
-                            if (Manager.SysModeViewModel.SysMode == EnumSysMode.SilentMode)
+                            if (Manager.SysModeViewModel.SysMode == EnumSysMode.PowerSaveMode)
                             {
                                 Manager.SysModeViewModel.SysMode = EnumSysMode.NormalMode;
                             }
@@ -196,7 +200,7 @@ namespace torveNex.App.Common
                                 Manager.SysModeViewModel.IsPowerSaveVisible = true;
                             }
 
-                            if (Manager.SysModeViewModel.SysMode == EnumSysMode.NormalMode)
+                            if (Manager.SysModeViewModel.SysMode == EnumSysMode.Quiet)
                             {
                                 Manager.SysModeViewModel.SysMode = EnumSysMode.PowerSaveMode;
                             }
@@ -264,7 +268,7 @@ namespace torveNex.App.Common
 
             if (isRegister == true)
             {
-                if (waterCooling == null)
+                if (waterCooling == null || !waterCooling.IsSupported)
                 {
                     return;
                 }
@@ -396,12 +400,13 @@ namespace torveNex.App.Common
                                 // When IsOn is true the integrated GPU name is shown and its
                                 // temperature hidden; when false the discrete name is shown with
                                 // temperature.
+                                if (SystemInfo != null)
                                 if (manager.NotebookAPI.HardwareStaticInfo.IGPUNames != null && manager.NotebookAPI.HardwareStaticInfo.IGPUNames.Length >= 1)
                                 {
                                     string gpuName_ = manager.NotebookAPI.HardwareStaticInfo.IGPUNames[0];
                                     // SystemInfo is set only by Handle; it stays null until the
                                     // first SystemInfoEventMessage arrives, and these writes
-                                    // depend on that.
+                                    // are skipped until then.
                                     SystemInfo.GraphicsCardName = gpuName_;
                                     _eventAggregator.Publish(new SystemInfoEventMessage()
                                     {
@@ -429,6 +434,7 @@ namespace torveNex.App.Common
                             }
                             else
                             {
+                                if (SystemInfo != null)
                                 if (manager.NotebookAPI.HardwareStaticInfo.DGPUNames != null && manager.NotebookAPI.HardwareStaticInfo.DGPUNames.Length >= 1)
                                 {
                                     string gpuName_ = manager.NotebookAPI.HardwareStaticInfo.DGPUNames[0];
@@ -471,6 +477,7 @@ namespace torveNex.App.Common
                             {
                                 if (vm.IsOn)
                                 {
+                                    if (SystemInfo != null)
                                     if (manager.NotebookAPI.HardwareStaticInfo.IGPUNames != null && manager.NotebookAPI.HardwareStaticInfo.IGPUNames.Length >= 1)
                                     {
                                         string gpuName_ = manager.NotebookAPI.HardwareStaticInfo.IGPUNames[0];
@@ -503,6 +510,7 @@ namespace torveNex.App.Common
                                 }
                                 else
                                 {
+                                    if (SystemInfo != null)
                                     if (manager.NotebookAPI.HardwareStaticInfo.DGPUNames != null && manager.NotebookAPI.HardwareStaticInfo.DGPUNames.Length >= 1)
                                     {
                                         string gpuName_ = manager.NotebookAPI.HardwareStaticInfo.DGPUNames[0];
@@ -534,6 +542,7 @@ namespace torveNex.App.Common
                             }
                             else
                             {
+                                if (SystemInfo != null)
                                 if (manager.NotebookAPI.HardwareStaticInfo.DGPUNames != null && manager.NotebookAPI.HardwareStaticInfo.DGPUNames.Length >= 1)
                                 {
                                     string gpuName_ = manager.NotebookAPI.HardwareStaticInfo.DGPUNames[0];
@@ -546,9 +555,6 @@ namespace torveNex.App.Common
                                         });
                                     }
 
-                                    // Here the flag is set only when a cached discrete name
-                                    // exists, not after the WMI fallback.
-                                    isShowGPUTemp = true;
                                 }
                                 else
                                 {
@@ -563,6 +569,10 @@ namespace torveNex.App.Common
                                         });
                                     }
                                 }
+
+                                // The flag is set whether the discrete name was cached or looked
+                                // up through WMI.
+                                isShowGPUTemp = true;
                             }
                         }
                     };
@@ -631,7 +641,7 @@ namespace torveNex.App.Common
             }
 
             // 释放监控器资源
-            if (_hardwareMonitor is UltrabookHardwareMonitor monitor)
+            if (_ultrabookMonitor is UltrabookHardwareMonitor monitor)
             {
                 monitor.Dispose();
                 Console.WriteLine($"{DateTime.Now} - NotebookManagerWrapper - monitor.Dispose完毕");

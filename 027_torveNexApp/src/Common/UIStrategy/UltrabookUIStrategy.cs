@@ -66,9 +66,8 @@ namespace torveNex.App.Common.UIStrategy
             IsShowMonitor = false;
         }
         /// <summary>
-        /// Returns RimbookUI, not UltrabookUI, so callers checking the type cannot tell the two
-        /// apart.
+        /// Returns UltrabookUI, so callers checking the type can tell it apart from RimbookUI.
         /// </summary>
-        public override EnumUIStrategy GetUIType() { return EnumUIStrategy.RimbookUI; }
+        public override EnumUIStrategy GetUIType() { return EnumUIStrategy.UltrabookUI; }
     }
 }

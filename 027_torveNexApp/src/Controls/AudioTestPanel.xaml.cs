@@ -93,7 +93,6 @@ namespace torveNex.App.Controls
 
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
-            Unloaded -= OnUnloaded;
             // Stops any preview that is still playing and frees its buffer when the panel leaves
             // the tree.
             StopPreview();

@@ -189,11 +189,15 @@ namespace torveNex.App.Controls
             try
             {
                 // Text that is not a number, including an empty box, becomes "255"; values above
-                // 255 are capped the same way. Negative values are not changed here.
+                // 255 are capped the same way. Negative values are raised to "0".
                 var s = Convert.ToInt32(tb.Text);
                 if (s > 255)
                 {
                     tb.Text = "255";
+                }
+                else if (s < 0)
+                {
+                    tb.Text = "0";
                 }
             }
             catch (Exception)
@@ -216,10 +220,10 @@ namespace torveNex.App.Controls
         public void PageChangedTimerCallback(object state)
         {
             // The timer fires on a thread-pool thread, so the notice is marshalled back to the UI
-            // thread. The handler is invoked without a null check.
+            // thread. The handler is invoked only if a subscriber remains.
             this.Dispatcher.Invoke(new Action(delegate ()
             {
-                ColorChangedEvent(this, new ColorEventArgs() { Color = Color });
+                ColorChangedEvent?.Invoke(this, new ColorEventArgs() { Color = Color });
             }));
         }
     }

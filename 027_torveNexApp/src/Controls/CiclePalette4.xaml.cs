@@ -180,11 +180,15 @@ namespace torveNex.App.Controls
             try
             {
                 // Non-numeric text, including an empty box, becomes "255"; values above 255 are
-                // capped the same way. Negative values are left alone.
+                // capped the same way. Negative values become "0".
                 var s = Convert.ToInt32(tb.Text);
                 if (s > 255)
                 {
                     tb.Text = "255";
+                }
+                else if (s < 0)
+                {
+                    tb.Text = "0";
                 }
             }
             catch (Exception)
@@ -206,10 +210,14 @@ namespace torveNex.App.Controls
         public void PageChangedTimerCallback(object state)
         {
             // Timer callbacks run off the UI thread, so this marshals back before raising the
-            // notice. The handler is invoked without a null check.
+            // notice. The handler is invoked only if one is attached.
             this.Dispatcher.Invoke(new Action(delegate ()
             {
-                ColorChangedEvent(this, new ColorEventArgs() { Color = Color });
+                var handler = ColorChangedEvent;
+                if (handler != null)
+                {
+                    handler(this, new ColorEventArgs() { Color = Color });
+                }
             }));
         }
     }

@@ -11,7 +11,7 @@ namespace torveNex.App.Controls
         public static readonly DependencyProperty ColorConfigProperty = DependencyProperty.Register("ColorConfig", typeof(System.Windows.Media.Color), typeof(CiclePalette5), new FrameworkPropertyMetadata(default(System.Windows.Media.Color), FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, SelectedColorPropertyChangedCallback));
         private Color Color;
         private int Index;
-        public static readonly DependencyProperty NumProperty = DependencyProperty.Register(nameof(Num), typeof(int), typeof(CiclePalette), new PropertyMetadata(0));
+        public static readonly DependencyProperty NumProperty = DependencyProperty.Register(nameof(Num), typeof(int), typeof(CiclePalette5), new PropertyMetadata(0));
         private bool Init;
         public static readonly DependencyProperty SkipProperty = DependencyProperty.Register("Skip", typeof(int), typeof(CiclePalette5), new PropertyMetadata(3));
         private Timer Timer;

@@ -197,7 +197,7 @@ namespace torveNex.App.Controls
             var colorPalette = d as ColorPaletteEx;
             if (colorPalette != null)
             {
-                if (!colorPalette.IsSelfChanged)
+                if (!colorPalette.IsSelfChanged && colorPalette.gradientStopS != null)
                 {
                     Color color = (Color)e.NewValue;
                     colorPalette.nbx_R.CurValue = color.R;
@@ -208,9 +208,11 @@ namespace torveNex.App.Controls
                     // these go straight into the sliders. For example, (128, 0, 0) gives H 0, S 1
                     // and V about 0.5.
                     Hsv hsv = new Rgb() { R = color.R, G = color.G, B = color.B }.To<Hsv>();
+                    colorPalette.IsInputRgb = true;
                     colorPalette.ciclePalette.Hue = hsv.H;
                     colorPalette.slider_S.Value = hsv.S;
                     colorPalette.slider_V.Value = hsv.V;
+                    colorPalette.IsInputRgb = false;
 
                     // The gradient ends always show the hue at full saturation and value, so (128,
                     // 0, 0) still paints them (255, 0, 0).

@@ -214,6 +214,18 @@ namespace torveNex.App.Controls
         }
 
         /// <summary>
+        /// Maps a value in Minimum..Maximum onto the 0..100 scale the offset formula uses.
+        /// </summary>
+        private int ToTrackUnits(int value)
+        {
+            if (Maximum == Minimum)
+            {
+                return 0;
+            }
+            return (int)Math.Round((value - Minimum) * 100.0 / (Maximum - Minimum));
+        }
+
+        /// <summary>
         /// 最小值改变。
         /// </summary>
         private void MinValuePropertyChanged()
@@ -232,32 +244,34 @@ namespace torveNex.App.Controls
                 MaxValue = MinValue + 2;
             }
 
-            bool isEven = MinValue % 2 == 0;
+            int from = ToTrackUnits(MinValue);
+            bool isEven = from % 2 == 0;
             double temp = 0.0;
-            if (isEven && MinValue > 0 && MinValue != 100)
+            if (isEven && from > 0 && from != 100)
             {
-                // MinValue / 2 * 2 uses integer division, so it rounds down to even. The result is
-                // an offset of about 7 pixels per unit: 10 gives 60 + 9 = 69, 11 gives 66 + 10 =
+                // from / 2 * 2 uses integer division, so it rounds down to even. The result is
+                // an offset of about 7 pixels per track unit: 10 gives 60 + 9 = 69, 11 gives 66 + 10 =
                 // 76, 0 gives 0, and 100 gives 700, the track width.
-                temp = MinValue / 2 * 2 - 1;
+                temp = from / 2 * 2 - 1;
             }
             else
             {
-                temp = MinValue / 2 * 2;
+                temp = from / 2 * 2;
             }
-            _offsetFrom = MinValue * 6 + temp;
+            _offsetFrom = from * 6 + temp;
 
-            bool isEven1 = MaxValue % 2 == 0;
+            int to = ToTrackUnits(MaxValue);
+            bool isEven1 = to % 2 == 0;
             double temp1 = 0.0;
-            if (isEven1 && MaxValue > 0 && MaxValue != 100)
+            if (isEven1 && to > 0 && to != 100)
             {
-                temp1 = MaxValue / 2 * 2 - 1;
+                temp1 = to / 2 * 2 - 1;
             }
             else
             {
-                temp1 = MaxValue / 2 * 2;
+                temp1 = to / 2 * 2;
             }
-            _offsetTo = MaxValue * 6 + temp1;
+            _offsetTo = to * 6 + temp1;
 
             // Only ellFrom is moved here. ellTo moves only in MaxValuePropertyChanged.
             Canvas.SetLeft(ellFrom, _offsetFrom);
@@ -285,29 +299,31 @@ namespace torveNex.App.Controls
                 MinValue = MaxValue - 2;
             }
 
-            bool isEven = MinValue % 2 == 0;
+            int from = ToTrackUnits(MinValue);
+            bool isEven = from % 2 == 0;
             double temp = 0.0;
-            if (isEven && MinValue > 0 && MinValue != 100)
+            if (isEven && from > 0 && from != 100)
             {
-                temp = MinValue / 2 * 2 - 1;
+                temp = from / 2 * 2 - 1;
             }
             else
             {
-                temp = MinValue / 2 * 2;
+                temp = from / 2 * 2;
             }
-            _offsetFrom = MinValue * 6 + temp;
+            _offsetFrom = from * 6 + temp;
 
-            bool isEven1 = MaxValue % 2 == 0;
+            int to = ToTrackUnits(MaxValue);
+            bool isEven1 = to % 2 == 0;
             double temp1 = 0.0;
-            if (isEven1 && MaxValue > 0 && MaxValue != 100)
+            if (isEven1 && to > 0 && to != 100)
             {
-                temp1 = MaxValue / 2 * 2 - 1;
+                temp1 = to / 2 * 2 - 1;
             }
             else
             {
-                temp1 = MaxValue / 2 * 2;
+                temp1 = to / 2 * 2;
             }
-            _offsetTo = MaxValue * 6 + temp1;
+            _offsetTo = to * 6 + temp1;
 
             // Uses the same value-to-pixel mapping as above; only ellTo is placed here.
             Canvas.SetLeft(ellTo, _offsetTo);

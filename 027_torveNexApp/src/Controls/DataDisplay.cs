@@ -23,6 +23,7 @@ namespace torveNex.App.Controls
         private double yInterval;
         private Path AlinePath;
         private Task TaskDraw;
+        private int DrawVersion;
         private Line MaxLine;
         private Line MinLine;
         private Line MeanLine;
@@ -69,10 +70,10 @@ namespace torveNex.App.Controls
         public DataType DataType { get => (DataType)GetValue(DataTypeProperty); set => SetValue(DataTypeProperty, value); }
         public HardwareConfigInfo HardwareConfigInfo { get => (HardwareConfigInfo)GetValue(HardwareConfigInfoProperty); set => SetValue(HardwareConfigInfoProperty, value); }
 
-        public static readonly DependencyProperty ItemSourceProperty = DependencyProperty.Register("ItemSource", typeof(List<GameDataInfo>), typeof(DataDisplay), new PropertyMetadata(null));
-        public static readonly DependencyProperty GameReportInfoProperty = DependencyProperty.Register("GameReportInfo", typeof(GameReportInfo), typeof(DataDisplay), new PropertyMetadata(null));
+        public static readonly DependencyProperty ItemSourceProperty = DependencyProperty.Register("ItemSource", typeof(List<GameDataInfo>), typeof(DataDisplay), new PropertyMetadata(null, OnItemSourcePropertyChange));
+        public static readonly DependencyProperty GameReportInfoProperty = DependencyProperty.Register("GameReportInfo", typeof(GameReportInfo), typeof(DataDisplay), new PropertyMetadata(null, OnItemSourcePropertyChange));
         public static readonly DependencyProperty DataTypeProperty = DependencyProperty.Register("DataType", typeof(DataType), typeof(DataDisplay), new PropertyMetadata(DataType.FPS, OnItemSourcePropertyChange));
-        public static readonly DependencyProperty HardwareConfigInfoProperty = DependencyProperty.Register("HardwareConfigInfo", typeof(HardwareConfigInfo), typeof(DataDisplay), new PropertyMetadata(null));
+        public static readonly DependencyProperty HardwareConfigInfoProperty = DependencyProperty.Register("HardwareConfigInfo", typeof(HardwareConfigInfo), typeof(DataDisplay), new PropertyMetadata(null, OnItemSourcePropertyChange));
         private static void OnItemSourcePropertyChange(DependencyObject d, DependencyPropertyChangedEventArgs args)
         {
             DataDisplay _this = d as DataDisplay;
@@ -133,9 +134,13 @@ namespace torveNex.App.Controls
 
         public void Dispose()
         {
+            DrawVersion++;
             if (TaskDraw != null)
             {
-                TaskDraw.Dispose();
+                if (TaskDraw.IsCompleted)
+                {
+                    TaskDraw.Dispose();
+                }
                 TaskDraw = null;
             }
         }
@@ -172,6 +177,7 @@ namespace torveNex.App.Controls
             GameDataInfo[] GameDataInfos = new GameDataInfo[ItemSource.Count];
             ItemSource.CopyTo(GameDataInfos, 0);
             DataType DataType = this.DataType;
+            int version = DrawVersion;
             Task.Run(() =>
             {
                 const int DrawTime = 750;
@@ -181,6 +187,7 @@ namespace torveNex.App.Controls
                 int index = DrawTime % GameDataInfos.Length == 0 ? DrawTime / GameDataInfos.Length : DrawTime / GameDataInfos.Length + 1;
                 for (int i = 0; i < GameDataInfos.Length; i++)
                 {
+                    if (version != DrawVersion) { break; }
                     Stopwatch StopWatch = new Stopwatch();
                     StopWatch.Start();
                     double value = 0d;
@@ -332,7 +339,7 @@ namespace torveNex.App.Controls
                 SetTop(GameFloatingBorder, (Height - GameFloatingBorder.Height) / 2);
                 // Flips the card to the left of the cursor when placing it on the right would push
                 // it past the right edge.
-                if (Point.X + 20 + GameFloatingBorder.Width > Width + 20)
+                if (Point.X + 20 + GameFloatingBorder.Width > Width)
                 {
                     SetLeft(GameFloatingBorder, Point.X - 20 - GameFloatingBorder.Width);
                 }

@@ -562,8 +562,8 @@ namespace torveNex.App.Controls
 
             HasValidationError = false;
 
-            // CanExecute is checked with null, but Execute is given the current name.
-            if (SaveCommand?.CanExecute(null) == true)
+            // CanExecute and Execute are both given the current name.
+            if (SaveCommand?.CanExecute(Text) == true)
             {
                 SaveCommand.Execute(Text);
             }

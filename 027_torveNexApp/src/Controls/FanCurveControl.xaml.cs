@@ -209,6 +209,9 @@ namespace torveNex.App.Controls
                 }
             }
 
+            if (this.m_CurrentNodeIndex >= 0)
+                CaptureMouse();
+
             InvalidateVisual();
         }
 
@@ -216,6 +219,14 @@ namespace torveNex.App.Controls
         {
             e.Handled = true;
 
+            m_CurrentNodeIndex = -1;
+            ReleaseMouseCapture();
+            InvalidateVisual();
+        }
+
+        protected override void OnLostMouseCapture(System.Windows.Input.MouseEventArgs e)
+        {
+            base.OnLostMouseCapture(e);
             m_CurrentNodeIndex = -1;
             InvalidateVisual();
         }
@@ -483,8 +494,10 @@ namespace torveNex.App.Controls
             const int xAxisLeft = 22;
             const int yAxisBottom = 20;
 
-            this.m_iGridBlockWidth = Convert.ToInt32((constraint.Width - xAxisLeft - 15) / 10);
-            this.m_iGridBlockHeight = Convert.ToInt32((constraint.Height - yAxisBottom - 5) / 10);
+            if (!double.IsInfinity(constraint.Width))
+                this.m_iGridBlockWidth = Convert.ToInt32((constraint.Width - xAxisLeft - 15) / 10);
+            if (!double.IsInfinity(constraint.Height))
+                this.m_iGridBlockHeight = Convert.ToInt32((constraint.Height - yAxisBottom - 5) / 10);
 
             if (this.m_iGridBlockWidth > this.m_iGridBlockHeight)
                 this.m_iGridBlockWidth = this.m_iGridBlockHeight;
@@ -547,6 +560,10 @@ namespace torveNex.App.Controls
                 else if (control.m_lRealNodes.Count <= 0)
                 {
                     control.resetNodes();
+                }
+                else
+                {
+                    control.NotifyCollectionChangedEventHandler(control.m_lRealNodes, null);
                 }
 
 

@@ -68,7 +68,7 @@ namespace torveNex.App.Controls
                     {
                         StartCol = (int)EquipmentLighModel.CoordinateDatas.FirstOrDefault().StartCol;
                     }
-                    if(EquipmentLighModel.CoordinateDatas != null && EquipmentLighModel.CoordinateDatas.Count == 0)
+                    if(EquipmentLighModel.CoordinateDatas == null || EquipmentLighModel.CoordinateDatas.Count == 0)
                     {
                         EquipmentLighModel.CoordinateDatas = new List<CoordinateData>() { new CoordinateData() { Index = 1, LEDCount = EquipmentLighModel.LEDCount, StartCol = StartCol, StartRow = StartRow } };
                     }
@@ -109,14 +109,13 @@ namespace torveNex.App.Controls
                     }
                     else
                     {
-                        EquipmentLighModel.CoordinateDatas.Clear();
+                        EquipmentLighModel.CoordinateDatas = new List<CoordinateData>();
                         StartRow = 50;
                         StartCol = StartCol = (Col - (int)EquipmentLighModel.LEDCount) / 2;
                         for (int i = 0; i < EquipmentLighModel.LEDCount; i++)
                         {
                             EquipmentLighModel.CoordinateDatas.Add(new CoordinateData() { Index = i + 1, StartCol = StartCol, StartRow = StartRow, LEDCount = 1 });
-                            EquipmentLighModel.CoordinateDatas = new List<CoordinateData>() { new CoordinateData() { Index = 1, LEDCount = 1, StartCol = StartCol, StartRow = StartRow } };
-                            var graphichRect2 = new GraphichRect(i + 1, EquipmentLighModel, StartRow, StartCol, spacing, 1, EquipmentLighModel.LEDCount, EquipmentLighModel.StrokeColor, Color.FromArgb(1, 255, 255, 255));
+                            var graphichRect2 = new GraphichRect(i + 1, EquipmentLighModel, StartRow, StartCol, spacing, 1, 1, EquipmentLighModel.StrokeColor, Color.FromArgb(1, 255, 255, 255));
                             graphichRect2.IsShowText = true;
                             graphichRect2.PropertyChanged += GraphichRect_StartRowPropertyChanged;
                             GraphichRects.Add(graphichRect2);

@@ -187,6 +187,7 @@ namespace torveNex.App.Controls
                     if (Math.Abs(cur.Y - m_lCoorNodes[i].Y) <= m_iNodeRadius)
                     {
                         m_CurrentNodeIndex = i;
+                        CaptureMouse();
                         break;
                     }
                 }
@@ -197,6 +198,14 @@ namespace torveNex.App.Controls
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
             e.Handled = true;
+            m_CurrentNodeIndex = -1;
+            ReleaseMouseCapture();
+            InvalidateVisual();
+        }
+
+        protected override void OnLostMouseCapture(MouseEventArgs e)
+        {
+            base.OnLostMouseCapture(e);
             m_CurrentNodeIndex = -1;
             InvalidateVisual();
         }
@@ -533,10 +542,13 @@ namespace torveNex.App.Controls
         {
             double leftEdge = 22;
             double bottomEdge = 20;
-            // The grid width spans 10 blocks, and each block is one fifth of the width that
-            // remains after the 22 left and 15 right margins.
-            m_iGridBlockWidth = Convert.ToInt32((constraint.Width - leftEdge - 15) / 5);
-            m_iGridBlockHeight = Convert.ToInt32((constraint.Height - bottomEdge - 5) / 10);
+            // The grid width spans 10 blocks, and each block is one tenth of the width that
+            // remains after the 22 left and 15 right margins. An unbounded dimension keeps the
+            // previous block size.
+            if (!double.IsInfinity(constraint.Width))
+                m_iGridBlockWidth = Convert.ToInt32((constraint.Width - leftEdge - 15) / 10);
+            if (!double.IsInfinity(constraint.Height))
+                m_iGridBlockHeight = Convert.ToInt32((constraint.Height - bottomEdge - 5) / 10);
             m_iGridWidth = m_iGridBlockWidth * 10;
             m_iGridHeight = m_iGridBlockHeight * 10;
             m_iGridStartX = (int)leftEdge;

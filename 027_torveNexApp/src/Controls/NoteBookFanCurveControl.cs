@@ -272,6 +272,13 @@ namespace torveNex.App.Controls
             InvalidateVisual();
         }
 
+        protected override void OnMouseLeave(MouseEventArgs e)
+        {
+            base.OnMouseLeave(e);
+            m_MouseOverNodeIndex = -1;
+            InvalidateVisual();
+        }
+
         protected override void OnLostMouseCapture(MouseEventArgs e)
         {
             base.OnLostMouseCapture(e);
@@ -364,8 +371,10 @@ namespace torveNex.App.Controls
                 else if (i != dragIndex && i == mouseOverIndex)
                 {
                     // 鼠标悬停节点 (LeftButton 未按下) 
-                    if (dragIndex <= 0)
+                    if (dragIndex < 0)
                         painter.DrawEllipse(_nodeActiveBrush, _nodeMouseOverPen, new Point(coorNodes[i].X, coorNodes[i].Y), (m_iNodeRadius + 1), (m_iNodeRadius + 1));
+                    else
+                        painter.DrawEllipse(_nodeNormalBrush, _nodeNormalPen, new Point(coorNodes[i].X, coorNodes[i].Y), m_iNodeRadius, m_iNodeRadius);
                 }
                 else if (i == dragIndex)
                 {
@@ -388,9 +397,9 @@ namespace torveNex.App.Controls
             }
             else
             {
-                if (Mouse.OverrideCursor != Cursors.Arrow)
+                if (Mouse.OverrideCursor == Cursors.Hand)
                 {
-                    Mouse.OverrideCursor = Cursors.Arrow;
+                    Mouse.OverrideCursor = null;
                 }
             }
 
@@ -413,8 +422,10 @@ namespace torveNex.App.Controls
             // Fits 20 columns and 10 rows into the space left after fixed margins. Each block is
             // rounded to whole pixels, so the grid can end a little short of the edge or run a
             // little past it.
-            m_iGridBlockWidth = System.Convert.ToInt32((constraint.Width - iStartX - 20) / 20);
-            m_iGridBlockHeight = System.Convert.ToInt32((constraint.Height - iStartY - 30) / 10);
+            if (!double.IsInfinity(constraint.Width))
+                m_iGridBlockWidth = System.Convert.ToInt32((constraint.Width - iStartX - 20) / 20);
+            if (!double.IsInfinity(constraint.Height))
+                m_iGridBlockHeight = System.Convert.ToInt32((constraint.Height - iStartY - 30) / 10);
 
             m_iGridWidth = m_iGridBlockWidth * 20;
             m_iGridHeight = m_iGridBlockHeight * 10;
@@ -449,6 +460,7 @@ namespace torveNex.App.Controls
         /// </summary>
         public void ResetNodes(List<Point> pts)
         {
+            m_MouseOverNodeIndex = -1;
             m_lRealNodes.Clear();
             foreach (var item in pts)
             {
@@ -507,6 +519,8 @@ namespace torveNex.App.Controls
                 }
                 else if (e.NewValue is null)
                 {
+                    if (e.OldValue is ObservableCollection<FanCurvePoint> prev)
+                        prev.CollectionChanged -= source.NotifyCollectionChangedEventHandler;
                     return;
                 }
 

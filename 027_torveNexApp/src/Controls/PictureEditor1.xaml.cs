@@ -130,7 +130,7 @@ namespace torveNex.App.Controls
                         PictureEditor.Rect1.Rect = new Rect(0, 0, PictureEditor.ActualWidth, PictureEditor.ActualHeight);
                         // Due time is 500 ms and period is -1, so the callback fires once. Each
                         // call restarts the countdown.
-                        PictureEditor.Timer.Change(500, -1);
+                        PictureEditor.Timer?.Change(500, -1);
                     });
                 });
 

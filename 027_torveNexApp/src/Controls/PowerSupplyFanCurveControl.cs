@@ -419,8 +419,8 @@ namespace torveNex.App.Controls
                 else if (!isSelected && isOver)
                 {
                     // While a node is being dragged, another node under the cursor gets no
-                    // highlight. With index 0 being dragged this is not the case.
-                    if (currentIdx <= 0)
+                    // highlight.
+                    if (currentIdx < 0)
                     {
                         painter.DrawEllipse(_nodeActiveBrush, _nodeMouseOverPen, new Point(localCoor[i].X, localCoor[i].Y), m_iNodeRadius + 1, m_iNodeRadius + 1);
                     }
@@ -433,11 +433,11 @@ namespace torveNex.App.Controls
 
             if (mouseOverIdx >= 0)
             {
-                // The cursor is set globally through Mouse.OverrideCursor, so it stays Hand or
-                // Arrow outside this control until it is set again.
-                if (Mouse.OverrideCursor != Cursors.Hand)
+                // The cursor is set on this control only, so other controls keep their own
+                // cursors.
+                if (Cursor != Cursors.Hand)
                 {
-                    Mouse.OverrideCursor = Cursors.Hand;
+                    Cursor = Cursors.Hand;
                 }
 
                 FormattedText contentTemp = new FormattedText(localReal[mouseOverIdx].X.ToString("F0") + "℃", System.Globalization.CultureInfo.CurrentCulture,
@@ -450,9 +450,9 @@ namespace torveNex.App.Controls
             }
             else
             {
-                if (Mouse.OverrideCursor != Cursors.Arrow)
+                if (Cursor != Cursors.Arrow)
                 {
-                    Mouse.OverrideCursor = Cursors.Arrow;
+                    Cursor = Cursors.Arrow;
                 }
             }
         }
@@ -464,8 +464,10 @@ namespace torveNex.App.Controls
             // The space is split into 20 columns and 10 rows after the margins for labels are
             // taken off. Example: a width of 242 gives (242 - 22 - 20) / 20 = 10 pixels per
             // column, so the grid is 200 wide.
-            m_iGridBlockWidth = Convert.ToInt32((constraint.Width - dbXWidth - 20) / (20));
-            m_iGridBlockHeight = Convert.ToInt32((constraint.Height - dbYHeight - 30) / (10));
+            if (!double.IsInfinity(constraint.Width))
+                m_iGridBlockWidth = Convert.ToInt32((constraint.Width - dbXWidth - 20) / (20));
+            if (!double.IsInfinity(constraint.Height))
+                m_iGridBlockHeight = Convert.ToInt32((constraint.Height - dbYHeight - 30) / (10));
             m_iGridWidth = m_iGridBlockWidth * 20;
             m_iGridHeight = m_iGridBlockHeight * 10;
             m_iGridStartX = dbXWidth;
@@ -546,7 +548,7 @@ namespace torveNex.App.Controls
             if (newVal != null)
             {
                 // A collection of any length other than 21 replaces the curve with the defaults; a
-                // null value returns early, before the subscription swap.
+                // null value only drops the subscription to the old collection.
                 if (newVal.Count != CurvePointCount)
                     ctrl.ResetNodes();
                 else
@@ -556,7 +558,12 @@ namespace torveNex.App.Controls
                 }
             }
             else if (e.NewValue == null)
+            {
+                var oldCurve = e.OldValue as ObservableCollection<FanCurvePoint>;
+                if (oldCurve != null)
+                    oldCurve.CollectionChanged -= ctrl.NotifyCollectionChangedEventHandler;
                 return;
+            }
 
             var oldVal = (e.OldValue as ObservableCollection<FanCurvePoint>);
             if (oldVal != null)

@@ -139,6 +139,13 @@ namespace torveNex.App.Controls
                 _border2.Visibility = Visibility.Collapsed;
                 _border3.Visibility = Visibility.Collapsed;
             }
+            else
+            {
+                _border1.Visibility = Bool2Vis(this.Value <= 50);
+                _border2.Visibility = Bool2Vis(this.Value <= 75 && this.Value > 50);
+                _border3.Visibility = Bool2Vis(this.Value > 75);
+                _TextTemp.Foreground = this.Value <= 50 ? brush1 : (this.Value <= 75 ? brush2 : brush3);
+            }
 
             _TextTemp.Visibility = Bool2Vis(this.IsTemp);
             _TextRatio.Visibility = Bool2Vis(!this.IsTemp);

@@ -6,7 +6,7 @@
 using evreNia.Notebook.Common;
 using System.Windows.Controls;
 using System.Windows;
-using System.Drawing;
+using System.Windows.Media;
 
 namespace torveNex.App.Controls
 {

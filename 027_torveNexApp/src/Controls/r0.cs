@@ -179,9 +179,10 @@ namespace torveNex.App.Controls
                             if (PictureEditor.CanvasAdorner == null)
                             {
                                 PictureEditor.layer = AdornerLayer.GetAdornerLayer(PictureEditor.border);
-                                PictureEditor.CanvasAdorner = new CanvasAdorner(PictureEditor.border);
-                                PictureEditor.CanvasAdorner.PositionChangeEvent += PictureEditor.CanvasAdorner_PositionChangeEvent;
-                                PictureEditor.layer.Add(PictureEditor.CanvasAdorner);
+                                var adorner = new CanvasAdorner(PictureEditor.border);
+                                adorner.PositionChangeEvent += PictureEditor.CanvasAdorner_PositionChangeEvent;
+                                PictureEditor.layer.Add(adorner);
+                                PictureEditor.CanvasAdorner = adorner;
                             }
                         }
                         catch (Exception)
@@ -189,7 +190,7 @@ namespace torveNex.App.Controls
 
                         }
 
-                        if (PictureEditor != null)
+                        if (PictureEditor.CanvasAdorner != null)
                         {
                             PictureEditor.CanvasAdorner.Visibility = Visibility.Visible;
                             PictureEditor.CanvasAdorner.SetSize(PictureEditor.ActualWidth, PictureEditor.ActualHeight);

@@ -187,22 +187,24 @@ namespace torveNex.App.Hardware
                 Verb = "runas",
             };
             string uuid = "";
-            Process p = new Process
+            using (Process p = new Process
             {
                 StartInfo = psi
-            };
-            // Each output line is appended to uuid with no separator as it arrives on a background
-            // thread.
-            p.OutputDataReceived += (x, y) =>
+            })
             {
-                if (y != null)
-                    uuid += y.Data;
-            };
-            p.Start();
-            p.BeginOutputReadLine();
-            // WaitForExit without a timeout also waits for the asynchronous output to drain, so
-            // uuid is complete after this call.
-            p.WaitForExit();
+                // Each output line is appended to uuid with no separator as it arrives on a background
+                // thread.
+                p.OutputDataReceived += (x, y) =>
+                {
+                    if (y != null)
+                        uuid += y.Data;
+                };
+                p.Start();
+                p.BeginOutputReadLine();
+                // WaitForExit without a timeout also waits for the asynchronous output to drain, so
+                // uuid is complete after this call.
+                p.WaitForExit();
+            }
             // Removes the header word and the surrounding whitespace, for example "UUID  "
             // followed by "ABCD-1234  " and then "" becomes "ABCD-1234".
             uuid = uuid.Replace("UUID", "").Trim();
@@ -247,7 +249,7 @@ namespace torveNex.App.Hardware
                 // Looks up each interface's Connection subkey by its Id under the network class
                 // key; interfaces with no such key are skipped.
                 string keyHead = "SYSTEM\\CurrentControlSet\\Control\\Network\\{4D36E972-E325-11CE-BFC1-08002BE10318}\\" + networkInterface.Id + "\\Connection";
-                RegistryKey RegKey = Registry.LocalMachine.OpenSubKey(keyHead, false);
+                using (RegistryKey RegKey = Registry.LocalMachine.OpenSubKey(keyHead, false))
                 if (RegKey != null)
                 {
                     string PnpInstanceID = RegKey.GetValue("PnpInstanceID", "").ToString();

@@ -199,9 +199,8 @@ namespace torveNex.App.Utils
             {
                 double minValue = GetMinValue(textBox);
                 int decimalPlaces = GetDecimalPlaces(textBox);
-                // The "F" format ignores the input mode, so an integer field with the default
-                // DecimalPlaces of 2 shows "100.00" after losing focus.
-                string format = "F" + decimalPlaces;
+                // Integer fields are shown with no decimal places; decimal fields use DecimalPlaces.
+                string format = (GetIsIntegerOnly(textBox) || GetIsNegativeIntegerOnly(textBox)) ? "F0" : "F" + decimalPlaces;
 
                 // 1. 处理空白、无效文本（取 MinValue 并按小数位数格式化）
                 if (!double.TryParse(textBox.Text, out var currentValue))

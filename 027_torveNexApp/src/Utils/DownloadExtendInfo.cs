@@ -193,18 +193,20 @@ namespace torveNex.App.Utils
             var resultExtend=await nordeTiaServerClient.GetDownloadExtend("0", ExtendType);
             if (resultExtend!=null&&resultExtend.Code==0&&resultExtend.Success)
             {
-                DownloadType = DownloadType.Downloading;
-                DownloadEventChanged?.Invoke(this,new DownloadEventArgs(DownloadType.Downloading));
                 List<DownloadExtendDto> extendDtos = resultExtend.Data;
                 if (extendDtos.Count==0)
                 {
+                    ReloadView();
                     return;
                 }
                 DownloadExtendDto DownloadExtendDto= GetMaxVersion(extendDtos);
                 if (DownloadExtendDto == null)
                 {
+                    ReloadView();
                     return;
                 }
+                DownloadType = DownloadType.Downloading;
+                DownloadEventChanged?.Invoke(this,new DownloadEventArgs(DownloadType.Downloading));
                 foreach (var item in Process.GetProcessesByName(AppName))
                 {
                     item.Kill();
@@ -213,14 +215,20 @@ namespace torveNex.App.Utils
                 {
                     foreach (var item in Process.GetProcessesByName("python"))
                     {
-                        item.Kill();
+                        if (IsProcessUnder(item, currentDirectory))
+                        {
+                            item.Kill();
+                        }
                     }
                 }
                 else if (ExtendType == "7")
                 {
                     foreach (var item in Process.GetProcessesByName("python"))
                     {
-                        item.Kill();
+                        if (IsProcessUnder(item, currentDirectory))
+                        {
+                            item.Kill();
+                        }
                     }
                 }
                 Thread.Sleep(500);
@@ -256,6 +264,10 @@ namespace torveNex.App.Utils
                 }
                 catch (Exception ex)
                 {
+                    ReloadView();
+                    DownloadType = DownloadType.Downloaded;
+                    DownloadEventChanged?.Invoke(this,new DownloadEventArgs(DownloadType.Downloaded));
+                    return;
                 }
                 string FileName = DownloadExtendDto.Title+ DownloadExtendDto.Version;
                 string packageExt = GetDownloadPackageExtension(DownloadUrl);
@@ -311,6 +323,19 @@ namespace torveNex.App.Utils
                     
                 });
 
+            }
+        }
+
+        private static bool IsProcessUnder(Process process, string directory)
+        {
+            try
+            {
+                string path = process.MainModule?.FileName;
+                return path != null && Path.GetFullPath(path).StartsWith(Path.GetFullPath(directory), StringComparison.OrdinalIgnoreCase);
+            }
+            catch (Exception)
+            {
+                return false;
             }
         }
 
@@ -422,6 +447,7 @@ namespace torveNex.App.Utils
                     }
                     catch (Exception ex)
                     {
+                        throw;
                     }
                 }
             }

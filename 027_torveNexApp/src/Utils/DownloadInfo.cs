@@ -140,7 +140,7 @@ namespace torveNex.App.Utils
         }
         protected override void OnPropertyChanged(string propertyName)
         {
-            if (propertyName == "ShowUpdate"|| propertyName== "ShowList")
+            if (propertyName == "ShowUpdate"|| propertyName== "ShowList" || propertyName == "ShowDownload" || propertyName == "ShowRate")
             {
                 ModeIsNew();
             }

@@ -42,7 +42,7 @@ namespace torveNex.App.Utils
         {
             using (RegistryKey HKLM = Registry.LocalMachine)
             {
-                RegistryKey Run = HKLM.CreateSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Run");
+                using (RegistryKey Run = HKLM.CreateSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Run"))
                 if (Run != null)
                 {
                     if (Started == true)
@@ -70,7 +70,7 @@ namespace torveNex.App.Utils
             // CreateSubKey opens the Run key writable and creates it if absent, so even this check
             // needs write access to HKLM. The result is true whenever a value with this name
             // exists, whatever path it holds.
-            RegistryKey Rkey = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Run");
+            using (RegistryKey Rkey = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Run"))
             return Rkey.GetValue(name) != null;
         }
 
@@ -293,14 +293,17 @@ namespace torveNex.App.Utils
             string param = Convert.ToBase64String(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(clipParam)));
             // The helper path is built from the current directory, not the executable's folder.
             // The call blocks until the helper exits.
-            Process.Start(new ProcessStartInfo()
+            using (Process process = Process.Start(new ProcessStartInfo()
             {
                 FileName = Directory.GetCurrentDirectory() + "\\ImageProcessor\\torveNex.ImageProcessor.exe",
                 Arguments = param,
                 CreateNoWindow = true,
                 UseShellExecute = false,
                 WorkingDirectory = Directory.GetCurrentDirectory()
-            }).WaitForExit();
+            }))
+            {
+                process.WaitForExit();
+            }
         }
 
         // download centre, AI drawing, VIP

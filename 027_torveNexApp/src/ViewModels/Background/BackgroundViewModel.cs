@@ -236,7 +236,7 @@ namespace torveNex.App.ViewModels.Background
                                 {
                                     Directory.CreateDirectory(path);
                                 }
-                                string newFilePath = $"{path}\\{DateTime.Now.ToString("yyyyMMddHHmmssfff")}{System.IO.Path.GetExtension(FileName)}";
+                                string newFilePath = $"{path}\\{DateTime.Now.ToString("yyyyMMddHHmmssfff")}_{Guid.NewGuid():N}{System.IO.Path.GetExtension(FileName)}";
                                 File.Copy(FileName, newFilePath);
                                 ImageSourcePath = newFilePath;
                                 SaveImagePath = $"{path}\\";

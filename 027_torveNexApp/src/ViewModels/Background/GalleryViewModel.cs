@@ -493,12 +493,11 @@ namespace torveNex.App.ViewModels.Background
                                 continue;
                             }
 
-                            // Index takes the current list length. With the 15 built-ins already
-                            // present, the first restored image gets Index 15 and the next gets
-                            // 16.
+                            // Index takes the current list length added to the largest built-in
+                            // Index, so it never equals the fixed key of a built-in.
                             CusImage CusImage = new CusImage
                             {
-                                Index = CusImages.Count,
+                                Index = SourceCusImages.Max(i => i.Index) + CusImages.Count,
                                 Name = item.Name,
                                 ThumbnailPath = item.ThumbnailPath,
                                 ThumbnailPathImgSource = item.ThumbnailPathImgSource,
@@ -862,7 +861,7 @@ namespace torveNex.App.ViewModels.Background
                 CusImage cusImage = new CusImage
                 {
                     BackgroundOpacity = BackgroundViewModel.BackgroundOpacity,
-                    Index = this.CusImages.Count,
+                    Index = SourceCusImages.Max(i => i.Index) + this.CusImages.Count,
                     SelectIndexName = Guid.NewGuid().ToString(),
                     IsDelete = true,
                     ThumbnailPath = BackgroundViewModel.ResultPath,

@@ -262,7 +262,7 @@ namespace torveNex.App.ViewModels.Background
                         {
                             System.IO.Directory.CreateDirectory(TmpPath);
                         }
-                        var SaveFileName = TmpPath + "\\" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + System.IO.Path.GetExtension(CapFile);
+                        var SaveFileName = TmpPath + "\\" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + "_" + Guid.NewGuid().ToString("N") + System.IO.Path.GetExtension(CapFile);
                         System.IO.File.Copy(CapFile, SaveFileName);
                         this.ImageSourcePath = SaveFileName;
                         this.SaveImagePath = TmpPath + "\\";

@@ -457,6 +457,7 @@ namespace torveNex.App.ViewModels.Background
             private WallpaperDataService wallpaperDataService;
             private WallpaperControlCenter controller;
             private WallpaperAddViewModel addViewModel;
+            private readonly object controllerLock = new object();
 
             public bool ShowMonitor_1
             {
@@ -925,14 +926,17 @@ namespace torveNex.App.ViewModels.Background
             /// </summary>
             private void EnsureWallpaperController()
             {
-                if (controller == null)
+                lock (controllerLock)
                 {
-                    controller = new WallpaperControlCenter();
-                }
+                    if (controller == null)
+                    {
+                        controller = new WallpaperControlCenter();
+                    }
 
-                if (!controller.IsRunThread)
-                {
-                    controller.Init();
+                    if (!controller.IsRunThread)
+                    {
+                        controller.Init();
+                    }
                 }
             }
 
@@ -1000,9 +1004,9 @@ namespace torveNex.App.ViewModels.Background
                 {
                     foreach (var item in WallpaperList)
                     {
-                        // Static cards are skipped because their thumbnail is their own image file
+                        // User static cards are skipped because their thumbnail is their own image file
                         // and does not come from a downloaded resource folder.
-                        if (item == null || item.IsAdd || item.ItemType == Contracts.Wallpaper.WallpaperItemType.Static)
+                        if (item == null || item.IsAdd || (item.ItemType == Contracts.Wallpaper.WallpaperItemType.Static && !item.IsSystemWallpaper))
                         {
                             continue;
                         }
@@ -1132,6 +1136,7 @@ namespace torveNex.App.ViewModels.Background
                 }
                 catch (Exception e)
                 {
+                    load = false;
                     _logger.Error(e.ToString());
                     WindowManagerEx.ShowMessageBoxEx(_windowManager, e.ToString(), "", MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.None, MessageBoxResult.None, null, null, 430d);
                 }
@@ -1732,7 +1737,7 @@ namespace torveNex.App.ViewModels.Background
                     Thread.Sleep(80);
                     core.RunProcess(JsonConvert.SerializeObject(GetSendModel(model)));
                     Thread.Sleep(500);
-                    RefreshWallpaperDataService(true);
+                    Execute.OnUIThread(() => RefreshWallpaperDataService(true));
                 });
             }
 

@@ -20,7 +20,7 @@ namespace torveNex.App.ViewModels
                     return;
                 }
                 _gameFPSViewModel = value;
-                OnPropertyChanged(nameof(GameFPSViewModel));
+                NotifyOfPropertyChange(nameof(GameFPSViewModel));
             }
         }
 
@@ -36,7 +36,7 @@ namespace torveNex.App.ViewModels
                     return;
                 }
                 _configurationListViewModel = value;
-                OnPropertyChanged(nameof(ConfigurationListViewModel));
+                NotifyOfPropertyChange(nameof(ConfigurationListViewModel));
             }
         }
 

@@ -989,6 +989,7 @@ namespace torveNex.App.ViewModels
                 {
                     IsUploadGameData = true;
                     Phone = message.UserDto.Phone;
+                    nordeTiaLogDispose.SetUpload(IsUploadGameData);
                     SaveConfig();
                 }
             }

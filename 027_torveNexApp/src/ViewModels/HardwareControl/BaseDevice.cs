@@ -16,7 +16,7 @@ namespace torveNex.App.ViewModels.HardwareControl
             {
                 if (String.Equals(thumbnail, value, StringComparison.Ordinal)) return;
                 thumbnail = value;
-                 OnPropertyChanged(nameof(Thumbnail));
+                NotifyOfPropertyChange(nameof(Thumbnail));
             }
         }
 
@@ -31,7 +31,7 @@ namespace torveNex.App.ViewModels.HardwareControl
             {
                 if (deviceType == value) return;
                 deviceType = value;
-                OnPropertyChanged(nameof(DeviceType));
+                NotifyOfPropertyChange(nameof(DeviceType));
             }
         }
     }

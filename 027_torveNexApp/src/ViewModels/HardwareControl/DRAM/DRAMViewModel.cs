@@ -185,7 +185,7 @@ namespace torveNex.App.ViewModels.HardwareControl.DRAM
             }
             string image = defaultImage;
             this.Thumbnail = defaultImage;
-            this.LEDContainerViewModel.DeviceImage = image;
+            if (this.LEDContainerViewModel != null) this.LEDContainerViewModel.DeviceImage = image;
         }
 
         public void Handle(ClientMemOutEventMessage message)
@@ -193,7 +193,7 @@ namespace torveNex.App.ViewModels.HardwareControl.DRAM
             if (!String.IsNullOrEmpty(message.FileUri)&&System.IO.File.Exists(message.FileUri))
             {
                 this.Thumbnail = message.FileUri;
-                this.LEDContainerViewModel.DeviceImage = message.FileUri;
+                if (this.LEDContainerViewModel != null) this.LEDContainerViewModel.DeviceImage = message.FileUri;
             }
         }
     }

@@ -37,7 +37,7 @@ namespace torveNex.App.ViewModels.HardwareControl.GCard
                 if (switchTime == value)
                     return;
                 switchTime = value;
-                OnPropertyChanged("SwitchTime");
+                NotifyOfPropertyChange("SwitchTime");
             }
         }
 
@@ -52,7 +52,7 @@ namespace torveNex.App.ViewModels.HardwareControl.GCard
                 if (isEnableLCD == value)
                     return;
                 isEnableLCD = value;
-                OnPropertyChanged("IsEnableLCD");
+                NotifyOfPropertyChange("IsEnableLCD");
             }
         }
 

@@ -429,13 +429,15 @@ namespace evreNia.Notebook.Common.ViewModel
                 Temp_FanDutyAry = points.Select(p => new uint[] { p.X, p.Y }).ToArray()
             };
 
+            if (!IsValid(info))
+                return;
+
             _allUserCurvesInfo.Add(info);
             RefreshProfiles();
             // Selecting the new profile runs OnConfigChanged, which makes it the current id before
             // Confirm writes the ids out.
             SelectedConfig = Configs.FirstOrDefault(x => x.Id == newId);
-            // Confirm saves only when the 8-point curve is valid. An invalid new profile stays in
-            // the list but is not persisted here.
+            // Confirm saves the whole curve list with the new profile.
             Confirm(info);
         }
 

@@ -102,6 +102,21 @@ namespace Tests.Part001
         }
 
         [Fact]
+        public void Gpu_curve_choice_is_saved_while_the_cpu_uses_the_balanced_curve()
+        {
+            var persister = new ConfigPersister<NotebookFanConfig>("GpuChoiceFanConfig.json");
+            var curves = persister.GetCustomFanCurves(out _);
+            var gpuCurve = new CustomFanCurveInfo { Id = Guid.NewGuid(), Name = "Quiet (1)", Region = EnumFanControlRegion.DGPU, Temp_FanDutyAry = curves[1].Temp_FanDutyAry };
+            curves.Add(gpuCurve);
+
+            persister.SaveCustomFanCurves(curves, new List<Guid> { ConfigConst.BalanceFanCurveId, gpuCurve.Id });
+            persister.GetCustomFanCurves(out var selected);
+            persister.Dispose();
+
+            Assert.Equal(new[] { ConfigConst.BalanceFanCurveId, gpuCurve.Id }, selected);
+        }
+
+        [Fact]
         public async Task Media_hotkey_raises_the_osd()
         {
             var api = new NotColorfulNotebookAPI();

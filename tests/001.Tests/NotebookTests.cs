@@ -117,6 +117,19 @@ namespace Tests.Part001
         }
 
         [Fact]
+        public void Unreadable_config_file_is_kept_as_a_backup()
+        {
+            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "torveNex", "Notebook", "Configs", "CutShortFanConfig.json");
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, "{ \"FanMode\": 2, \"FanCur");
+
+            using (var persister = new ConfigPersister<NotebookFanConfig>("CutShortFanConfig.json"))
+                persister.Update(c => c.FanMode = EnumFanMode.Auto);
+
+            Assert.Equal("{ \"FanMode\": 2, \"FanCur", File.ReadAllText(path + ".bak"));
+        }
+
+        [Fact]
         public async Task Media_hotkey_raises_the_osd()
         {
             var api = new NotColorfulNotebookAPI();

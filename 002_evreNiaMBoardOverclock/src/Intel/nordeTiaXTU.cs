@@ -499,6 +499,7 @@ namespace evreNia.MBoard.Overclock.Intel
             if (!theOcLib.TuningLib.ApplyChanges(rebootPending))
             {
                 Console.WriteLine("Unable to apply changes to the hardware!");
+                return;
             }
 
             // A restart happens only when the proposal reported that one is needed. The 10000 ms
@@ -646,6 +647,7 @@ namespace evreNia.MBoard.Overclock.Intel
                 if (!theOcLib.TuningLib.ApplyChanges(rebootPending))
                 {
                     Console.WriteLine("Unable to apply changes to the hardware!");
+                    return;
                 }
 
                 // The machine restarts after 10 seconds, and only when the proposal reported that
@@ -720,6 +722,7 @@ namespace evreNia.MBoard.Overclock.Intel
                 if (!theOcLib.TuningLib.ApplyChanges(rebootPending))
                 {
                     Console.WriteLine("Unable to apply changes to the hardware!");
+                    return;
                 }
 
                 // The restart waits 10 seconds and happens only when ProposeChange reported that a

@@ -168,7 +168,7 @@ namespace evreNia.Contracts.PowerOnCard
                 SetLog("关闭失败: " + ex.Message);
             }
             // Returns the port state after closing, so false means the port is now closed.
-            return SerialPort.IsOpen;
+            return SerialPort != null && SerialPort.IsOpen;
         }
         public bool ScanWiFi()
         {

@@ -588,7 +588,7 @@ namespace evreNia.Contracts.PowerOnCard
                     return false;
                 }
                 // Any other second line, or a reply too short to index, falls through to the init
-                // command below, which then returns true even if its reply cannot be indexed.
+                // command below.
                 if (strings[1] == "+CWINIT:1")
                 {
                     SetLog("开机卡目前 WIFI 状态已初始化完成，无需再次初始化。");
@@ -624,7 +624,8 @@ namespace evreNia.Contracts.PowerOnCard
             }
             catch (Exception)
             {
-
+                SetLog("开机卡 WIFI 模块初始化失败");
+                return false;
             }
             return true;
         }

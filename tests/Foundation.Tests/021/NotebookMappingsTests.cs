@@ -17,6 +17,13 @@ namespace Tests.Part021
         }
 
         [Fact]
+        public void PaddedOrDoubleSpacedModelNameStillMatches()
+        {
+            Assert.Equal(NotebookMappings.X16_Pro_IXA1, NotebookMappings.MatchKey("COLORFUL X16 Pro IXA1 "));
+            Assert.Equal(NotebookMappings.X16_Pro_IXA1, NotebookMappings.MatchKey("COLORFUL X16  Pro IXA1"));
+        }
+
+        [Fact]
         public void PcNameGivesItsModelKeyAndOnlyPAndGSeriesNamesTheirBackground()
         {
             Assert.True(NotebookMappings.GetNotebookDesktopInfoByPCName("P16 Pro IXA1", out var res, out _, out var background));

@@ -81,7 +81,7 @@ namespace Tests.Part015
 
             Assert.Equal("12", monitor.LoadProcessor().CPUNumberOfCores);
             var board = monitor.LoadBaseboard();
-            Assert.Equal(("Intel Z790", "Colorful ", "BATTLE-AX B550M-T PRO V14", "Notebook"), (board.ChipSet, board.Manufacturer, board.MainboardNameAndVersion, board.PCCaseType));
+            Assert.Equal(("Intel Z790", "Colorful", "BATTLE-AX B550M-T PRO V14", "Notebook"), (board.ChipSet, board.Manufacturer, board.MainboardNameAndVersion, board.PCCaseType));
             Assert.Equal("16", monitor.LoadMemory().DRAMSize);
             Assert.Equal(12, monitor.LoadGraphicsCardInfo().Single().VideoMemory);
             monitor.Unload();

@@ -581,9 +581,9 @@ namespace torveNex.Hardware.ComputerInfo
 
                 if (!string.IsNullOrEmpty(manufacturer))
                 {
-                    // Each corporate suffix found is cut off along with everything after it. For
-                    // example, "ASUSTeK COMPUTER INC." becomes "ASUSTeK ", with the trailing space
-                    // kept. Later suffixes are checked against the already shortened text.
+                    // Each corporate suffix found is cut off along with everything after it, and
+                    // the rest is trimmed. For example, "ASUSTeK COMPUTER INC." becomes "ASUSTeK".
+                    // Later suffixes are checked against the already shortened text.
                     for (var i = 0; i < _Brand.Count(); i++)
                     {
                         if (manufacturer.Contains(_Brand[i]))
@@ -591,7 +591,7 @@ namespace torveNex.Hardware.ComputerInfo
                             var index = manufacturer.IndexOf(_Brand[i]);
                             if (index < manufacturer.Length)
                             {
-                                var newStr = manufacturer.Substring(0, index);
+                                var newStr = manufacturer.Substring(0, index).Trim();
                                 mainboardInfo.Manufacturer = newStr;
                                 manufacturer = newStr;
                             }

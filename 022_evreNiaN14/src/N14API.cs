@@ -998,18 +998,17 @@ namespace evreNia.N14
             }, curves);
         }
 
-        public uint GetGpuFanDuty(uint? speed = 0)
+        public uint GetGpuFanDuty(uint? speed = null)
         {
-            // Only an explicit null reads the live fan speed; the default argument is 0, so a call
-            // with no argument converts 0 and returns duty 0.
+            // A null or omitted speed reads the live fan speed.
             if (speed == null)
                 speed = GetGpufanSpeed();
             return CalculateFanDuty(speed!.Value);
         }
 
-        public uint GetCpuFanDuty(uint? speed = 0)
+        public uint GetCpuFanDuty(uint? speed = null)
         {
-            // Same rule as the GPU variant: pass null to read the live CPU fan speed, otherwise
+            // Same rule as the GPU variant: null or omitted reads the live CPU fan speed, otherwise
             // the given RPM is converted as is.
             if (speed == null)
                 speed = GetCpufanSpeed();

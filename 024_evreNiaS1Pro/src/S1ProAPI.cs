@@ -451,19 +451,17 @@ namespace evreNia.S1Pro
         }
         #region GetCurrentFanSpeed获取实时的RPM
         /// <summary>
-        /// The default argument is 0, not null, so a call with no argument gives 0. Only an
-        /// explicit null reads the fan speed.
+        /// A null or omitted speed reads the fan speed.
         /// </summary>
-        public uint GetGpuFanDuty(uint? speed = 0)
+        public uint GetGpuFanDuty(uint? speed = null)
         {
             if (speed == null) { speed = GetGpufanSpeed(); }
             return CalculateFanDuty((uint)speed);
         }
         /// <summary>
-        /// The default argument is 0, not null, so a call with no argument gives 0. Only an
-        /// explicit null reads the CPU fan speed.
+        /// A null or omitted speed reads the CPU fan speed.
         /// </summary>
-        public uint GetCpuFanDuty(uint? speed = 0)
+        public uint GetCpuFanDuty(uint? speed = null)
         {
             if (speed == null) { speed = GetCpufanSpeed(); }
             return CalculateFanDuty((uint)speed);

@@ -79,6 +79,7 @@ namespace evreNia.Selvorio
                         // here.
                         SetFanMode(fanMode);
                     }
+                    isCustomBeforeSleep = false;
                     // SetFanMode already saves the mode. This second Set keeps the persisted value
                     // in step even if SetFanMode failed partway.
                     _fanConfigPersister.Set((c, v) => c.FanMode = v, fanMode);

@@ -142,6 +142,7 @@ namespace evreNia.N14
                                 curFanMode = EnumFanMode.Custom;
                                 SetFanModeCustom();
                             }
+                            isCustomBeforeSleep = false;
                             _fanConfigPersister.Update(c => c.FanMode = curFanMode);
                             OnFanConfigChanged?.Invoke(this, new NotebookFanConfig
                             {

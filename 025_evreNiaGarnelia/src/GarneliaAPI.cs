@@ -157,7 +157,7 @@ namespace evreNia.Garnelia
 
         public void InstallGarnelia() => _driverManager.Execute(@"cd /d """ + AppDomain.CurrentDomain.BaseDirectory + @"evreNia\Notebook\NotebookSDK\Garnelia\GarneliaDCHUDriver"" && InstallDCHUDriver.exe -i");
 
-        public void UnInstallGarnelia() => _driverManager.Execute(@"cd /d """ + AppDomain.CurrentDomain.BaseDirectory + @"GarneliaDCHUDriver"" && InstallDCHUDriver.exe -u");
+        public void UnInstallGarnelia() => _driverManager.Execute(@"cd /d """ + AppDomain.CurrentDomain.BaseDirectory + @"evreNia\Notebook\NotebookSDK\Garnelia\GarneliaDCHUDriver"" && InstallDCHUDriver.exe -u");
 
         public bool IsInstallGarnelia(string deviceName = "Acpi Bridge") => _driverManager.IsInstallGarnelia(deviceName);
 

@@ -48,10 +48,9 @@ namespace evreNia.Notebook.Common.Util
         /// </summary>
         private void UnInstallGarnelia()
         {
-            // This path points straight at base\GarneliaDCHUDriver and does not include the
-            // NotebookSDK/sdkType subfolders used by InstallGarnelia.
+            // The uninstaller is the one InstallGarnelia runs from the Garnelia2024 driver folder.
             string dosCommand = @"cd /d """ + AppDomain.CurrentDomain.BaseDirectory
-                + @"GarneliaDCHUDriver"" && InstallDCHUDriver.exe" + " -u";
+                + @"evreNia\Notebook\NotebookSDK\" + EnumNotebookSDK.Garnelia2024.ToString() + @"\GarneliaDCHUDriver"" && InstallDCHUDriver.exe" + " -u";
             Execute(dosCommand);
         }
 

@@ -23,7 +23,16 @@ namespace evreNia.Notebook.Common
             if (_watcher != null) return;
             _watcher = new ManagementEventWatcher(new ManagementScope(@"\\.\root\WMI"), new WqlEventQuery(WqlQuery));
             _watcher.EventArrived += (s, e) => EventOccurred?.Invoke(this, CreateEvent(ExtractValue(e)));
-            _watcher.Start();
+            try
+            {
+                _watcher.Start();
+            }
+            catch (Exception)
+            {
+                _watcher.Dispose();
+                _watcher = null;
+                throw;
+            }
         }
 
         public void Dispose()

@@ -18,6 +18,7 @@ namespace Tests.Part010
     public sealed class FakeCooler : IBluetoothDevice
     {
         public readonly List<byte[]> Sent = new List<byte[]>();
+        public bool Acks = true;
         public string Name => "XF26";
         public string MacAddress => "A1B2C3D4E5F6";
         public uint MTU { get; set; } = 20;
@@ -30,7 +31,7 @@ namespace Tests.Part010
         public Task<bool> SendDataAsync(byte[] data, bool withResponse, bool autoChunk = false)
         {
             Sent.Add(data);
-            Task.Run(() => Receive(data[0], data[1], 0x02, 0x00, 0x01, 0x00));
+            if (Acks) Task.Run(() => Receive(data[0], data[1], 0x02, 0x00, 0x01, 0x00));
             return Task.FromResult(true);
         }
 
@@ -105,6 +106,20 @@ namespace Tests.Part010
             var cooler = Cooler();
             Assert.True(await Connect(cooler).SetFanDutyAsync(EnumFanCommand.On, 60));
             Assert.Equal(new byte[] { 0x00, 0x25, 0x01, 0x00, 0x02, (byte)EnumFanCommand.On, 60 }, cooler.Sent.Single());
+        }
+
+        [Fact]
+        public async Task Reply_reaches_a_request_sent_while_an_older_one_timed_out()
+        {
+            var cooler = Cooler();
+            cooler.Acks = false;
+            var protocol = (WaterCoolingProtocol)Connect(cooler);
+            var first = protocol.SendRequestAsync(EnumWaterCoolingCmd.FanSetDuty, new byte[] { 1, 60 }, true, 300);
+            var second = protocol.SendRequestAsync(EnumWaterCoolingCmd.FanSetDuty, new byte[] { 1, 70 }, true, 3000);
+            Assert.Null(await first);
+            byte[] sent = cooler.Sent.Last();
+            cooler.Receive(sent[0], sent[1], 0x02, 0x00, 0x01, 0x00);
+            Assert.Equal(new byte[] { 0 }, await second);
         }
 
         [Fact]

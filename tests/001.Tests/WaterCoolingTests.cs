@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using evreNia.Bluetooth.WaterCooling;
+using evreNia.Bluetooth.WaterCooling.Fota;
 using evreNia.Notebook.Common.Util;
 using evreNia.Notebook.Common.WaterCooling;
 using evreNia.Notebook.Contracts;
@@ -120,6 +121,17 @@ namespace Tests.Part010
             byte[] sent = cooler.Sent.Last();
             cooler.Receive(sent[0], sent[1], 0x02, 0x00, 0x01, 0x00);
             Assert.Equal(new byte[] { 0 }, await second);
+        }
+
+        [Fact]
+        public void Same_firmware_state_tells_that_no_update_is_needed()
+        {
+            var cooler = Cooler();
+            var fota = new FotaManager(Connect(cooler));
+            var told = new TaskCompletionSource<bool>();
+            fota.OnOtaNoUpdateNeeded += () => told.TrySetResult(true);
+            cooler.Receive(0x00, (byte)EnumWaterCoolingCmd.OtaStateNotify, 0x03, 0x00, 0x01, OtaStateCode.SameFirmware);
+            Assert.True(told.Task.Wait(2000));
         }
 
         [Fact]

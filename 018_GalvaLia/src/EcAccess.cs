@@ -73,6 +73,7 @@ sealed class EcAccess
         IntPtr temp = GetProcAddress(lib, DriverApiName.WMIVirtualFlashSetByte);
         if (temp == IntPtr.Zero)
         {
+            FreeLibrary(lib);
             return 0;
         }
         BufferDelegate func = (BufferDelegate)Marshal.GetDelegateForFunctionPointer(temp, typeof(BufferDelegate));
@@ -94,6 +95,7 @@ sealed class EcAccess
         IntPtr temp = GetProcAddress(lib, DriverApiName.WMIVirtualFlashGetByte);
         if (temp == IntPtr.Zero)
         {
+            FreeLibrary(lib);
             return 0;
         }
         BufferByteRefDelegate func = (BufferByteRefDelegate)Marshal.GetDelegateForFunctionPointer(temp, typeof(BufferByteRefDelegate));
@@ -115,6 +117,7 @@ sealed class EcAccess
         IntPtr temp = GetProcAddress(lib, DriverApiName.WMIVirtualFlashGetByte2);
         if (temp == IntPtr.Zero)
         {
+            FreeLibrary(lib);
             return 0;
         }
         ByteRefDelegate func = (ByteRefDelegate)Marshal.GetDelegateForFunctionPointer(temp, typeof(ByteRefDelegate));

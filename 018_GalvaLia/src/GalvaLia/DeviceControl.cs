@@ -241,7 +241,7 @@ namespace GalvaLia.HID
 						{
 						}
 						if (hardwareId == null) continue;
-						if (hardwareId.Contains("VID_12d1") || hardwareId.Contains("VID_413c"))//Huawei or Dell
+						if (hardwareId.IndexOf("VID_12d1", StringComparison.OrdinalIgnoreCase) >= 0 || hardwareId.IndexOf("VID_413c", StringComparison.OrdinalIgnoreCase) >= 0)//Huawei or Dell
 						{
 							int cr_dnDevInst = 0;
 							int cr_status = 0;

@@ -54,12 +54,14 @@ namespace iGCExtendsAPI.Socket
             try
             {
                 var buffer = new byte[1024];
+                var decoder = Encoding.UTF8.GetDecoder();
+                var chars = new char[Encoding.UTF8.GetMaxCharCount(buffer.Length)];
                 while (socket.Connected)
                 {
                     int bytesReceived = await socket.ReceiveAsync(new ArraySegment<byte>(buffer), SocketFlags.None);
                     if (bytesReceived == 0) break;
 
-                    string request = Encoding.UTF8.GetString(buffer, 0, bytesReceived);
+                    string request = new string(chars, 0, decoder.GetChars(buffer, 0, bytesReceived, chars, 0));
                     // Same pet framing as SocketServer: heartbeats dropped, length/type prefixes removed.
                     if (!request.Contains("\u001c\0\0\0\u0002\0\0心跳包，可忽略"))
                     {
@@ -83,7 +85,18 @@ namespace iGCExtendsAPI.Socket
         public void Send(object message)
         {
             string jsonResult = Newtonsoft.Json.JsonConvert.SerializeObject(message);
-            _socket?.Send(Encoding.UTF8.GetBytes(jsonResult), SocketFlags.None);
+            try
+            {
+                _socket?.Send(Encoding.UTF8.GetBytes(jsonResult), SocketFlags.None);
+            }
+            catch (SocketException ex)
+            {
+                Console.WriteLine($"Send error: {ex.Message}");
+            }
+            catch (ObjectDisposedException ex)
+            {
+                Console.WriteLine($"Send error: {ex.Message}");
+            }
         }
 
         public void Stop()

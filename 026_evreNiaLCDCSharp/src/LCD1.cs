@@ -104,7 +104,7 @@ namespace evreNia.LCD.CSharp
 
         private void AutoSwitchingElapsedEventHandler(object sender, ElapsedEventArgs e)
         {
-            if (TickCount * BackTimer.Interval > SwitchTime)
+            if (TickCount * BackTimer.Interval >= SwitchTime)
             {
                 if (AutoSwitching && Enabled)
                 {

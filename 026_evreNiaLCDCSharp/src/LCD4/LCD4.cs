@@ -303,6 +303,7 @@ namespace evreNia.LCD.CSharp.LCD4
         {
             if (IsUploading)
                 return true;
+            IsUploading = true;
             await System.Threading.Tasks.Task.Run(() =>
             {
                 try

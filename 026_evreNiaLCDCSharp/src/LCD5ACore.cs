@@ -1765,7 +1765,7 @@ namespace evreNia.LCD.CSharp
 
             // Full 16-bit length: for example a length of 0x0124 gives 0x0124 + 5 = 297 total
             // bytes, which covers flag, header, length field and checksum.
-            int length = data[3] << 8 | (int)(data[4] + 5);
+            int length = ((data[3] << 8) | data[4]) + 5;
             if (data.Length < length)
             {
                 return false;

@@ -1060,7 +1060,7 @@ namespace evreNia.LCD.CSharp.LCDMBoard.LCDMBoard1.Core
         {
             if (data == null || data.Length < 9)
                 return false;
-            var l1 = (data[3] << 8) | data[4] + 5;
+            var l1 = ((data[3] << 8) | data[4]) + 5;
             if (data.Length < l1)
             {
                 return false;

@@ -764,7 +764,7 @@ namespace evreNia.LCD.CSharp.LCDMBoard.LCDMBoard1.Core
                 }
                 catch (Exception e)
                 {
-                    logFun(e.ToString());
+                    logFun?.Invoke(e.ToString());
                     return 11;
                 }
                 finally

@@ -37,7 +37,7 @@ namespace evreNia.LCD.CSharp
         /// <summary>
         /// 日志回调
         /// </summary>
-        private static LogCallbackFun logFun = null;
+        private LogCallbackFun logFun = null;
 
         #region 自定义
 

@@ -101,6 +101,15 @@ namespace Tests.Part017
         }
 
         [Fact]
+        public void LongWindowNameGoesIntoTheMonitorList()
+        {
+            var list = new evreNiaTool.ProcessDataList(0) { ListLength = 1 };
+            list.List[0].WindowName = "Marvel's Spider-Man Remastered v1.1025.0.0 - DirectX 12 - Ultra Preset";
+            var sent = new evreNiaTool.ProcessDataList2(list);
+            Assert.Equal(128, sent.List[0].WindowNameLength);
+        }
+
+        [Fact]
         public void PcStatsAreStored()
         {
             var stats = ComputerDispose.GetComputerDispose(Monitor());

@@ -103,6 +103,20 @@ namespace Tests.Part026
         }
 
         [Fact]
+        public void Mboard_panel_id_is_read_from_its_settings_reply()
+        {
+            var body = Enumerable.Repeat((byte)10, 287).ToArray();
+            body[6] = 3; // frame byte 13
+            using (var panel = new Panel(f => Cmd(f) == 0xE01F ? Frame(0x5A9F, 0xE01F, body) : null))
+            {
+                var lcd = new LCDMboard1(panel.Port);
+                int id = lcd.GetID();
+                lcd.Close();
+                Assert.Equal(3, id);
+            }
+        }
+
+        [Fact]
         public void Hardware_values_are_pushed_to_mboard_panel()
         {
             using (var panel = new Panel(f => null))

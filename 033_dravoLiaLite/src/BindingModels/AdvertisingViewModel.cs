@@ -167,10 +167,10 @@ namespace dravoLia.Lite.BindingModels
             var dir = Directory.GetCurrentDirectory() + "\\Resource\\Advertising";
             if (!Directory.Exists(dir))
                 Directory.CreateDirectory(dir);
-            // The millisecond timestamp gives a new 17-digit name for each download, so nothing
-            // here overwrites or removes earlier files. The name always ends in .png, whatever the
-            // image format is.
-            var fileName = dir + "\\" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".png";
+            // The millisecond timestamp and a unique suffix give a new name for each download, so
+            // nothing here overwrites or removes earlier files. The name always ends in .png,
+            // whatever the image format is.
+            var fileName = dir + "\\" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + "_" + Guid.NewGuid().ToString("N") + ".png";
             // ImageSource is set only when the download reports true.
             if (HttpHelper.HttpDownload(url, fileName))
                 ImageSource = fileName;

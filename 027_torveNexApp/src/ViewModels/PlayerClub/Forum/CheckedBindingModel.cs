@@ -2,6 +2,7 @@ using Stylet;
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 using NLog;
 
 namespace torveNex.App.ViewModels.PlayerClub.Forum
@@ -153,9 +154,24 @@ namespace torveNex.App.ViewModels.PlayerClub.Forum
                 // Grabs one frame at the 1 second mark; -y overwrites the output.
                 startInfo.Arguments = string.Format("-i \"{0}\" -y -f image2 -ss 1 \"{1}\"", videoFileName, imageFileName);
                 Process              p = Process.Start(startInfo);
+                p.BeginErrorReadLine();
                 // Waits at most 500 ms, so ImageFile may point to a file ffmpeg has not finished
-                // writing yet. Stderr is redirected but never read.
-                p.WaitForExit(500);
+                // writing yet; it is notified again once ffmpeg exits.
+                if (p.WaitForExit(500))
+                {
+                    p.Dispose();
+                }
+                else
+                {
+                    Task.Run(() =>
+                    {
+                        using (p)
+                        {
+                            p.WaitForExit();
+                        }
+                        NotifyOfPropertyChange(nameof(ImageFile));
+                    });
+                }
 
             }
             ImageFile = imageFileName;

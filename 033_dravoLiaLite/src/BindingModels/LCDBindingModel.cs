@@ -68,13 +68,13 @@ namespace dravoLia.Lite.BindingModels
                     return Utils.Utils.Path2Bitmap(BackgroundBitmap);
 
                 // In Picture mode with no file, the getter falls back to a fixed relative
-                // resource. Other modes return null for the custom placeholder path, and otherwise
-                // wrap the path as a relative Uri. For example, Time mode with the Time.png path
-                // builds a new BitmapImage on every read.
+                // resource. Other modes return null for an unset path or the custom placeholder
+                // path, and otherwise wrap the path as a relative Uri. For example, Time mode with
+                // the Time.png path builds a new BitmapImage on every read.
                 return LCDModelType == LCDModelType.Picture
                     ? new BitmapImage(new System.Uri("\\Resource\\Images\\HardwareControl\\LCD4\\NotFound .png",
                         System.UriKind.Relative))
-                    : BackgroundBitmap == "\\Resource\\Images\\HardwareControl\\LCD4\\Custom.png"
+                    : string.IsNullOrEmpty(BackgroundBitmap) || BackgroundBitmap == "\\Resource\\Images\\HardwareControl\\LCD4\\Custom.png"
                         ? null
                         : new BitmapImage(new System.Uri(BackgroundBitmap, System.UriKind.Relative));
             }
@@ -126,15 +126,19 @@ namespace dravoLia.Lite.BindingModels
                 case LCDModelType.CPU:
                     Title = Language.LCD4_BS0019;
                     // CPU and GPU apply a default background only when no ConcentrationType is
-                    // chosen. For example, with AMD already selected, switching to CPU keeps
-                    // CPU_AMD.png.
+                    // chosen; a chosen one takes its background from SetBackgroundBitmap. For
+                    // example, with AMD already selected, switching to CPU gives CPU_AMD.png.
                     if (ConcentrationType == ConcentrationType.None)
                         BackgroundBitmap = "\\Resource\\Images\\HardwareControl\\LCD4\\CPU_Inter.png";
+                    else
+                        SetBackgroundBitmap();
                     break;
                 case LCDModelType.GPU:
                     Title = Language.LCD4_BS0020;
                     if (ConcentrationType == ConcentrationType.None)
                         BackgroundBitmap = "\\Resource\\Images\\HardwareControl\\LCD4\\GPU_Vulacn.png";
+                    else
+                        SetBackgroundBitmap();
                     break;
                 case LCDModelType.VulacnOP:
                     Title = Language.LCD4_BS0021;

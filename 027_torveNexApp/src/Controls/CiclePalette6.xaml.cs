@@ -171,6 +171,10 @@ namespace torveNex.App.Controls
                 {
                     tb.Text = "255";
                 }
+                else if (s < 0)
+                {
+                    tb.Text = "0";
+                }
             }
             catch (Exception)
             {

@@ -123,7 +123,7 @@ namespace torveNex.App.Controls
             set { SetValue(SkipProperty, value); }
         }
 
-        public static readonly DependencyProperty NumProperty = DependencyProperty.Register("Num", typeof(int), typeof(CiclePalette), new PropertyMetadata(0));
+        public static readonly DependencyProperty NumProperty = DependencyProperty.Register("Num", typeof(int), typeof(CiclePalette6), new PropertyMetadata(0));
         public static readonly DependencyProperty SkipProperty = DependencyProperty.Register("Skip", typeof(int), typeof(CiclePalette6), new PropertyMetadata(3));
 
         private void square_picker_ColorChanged(object sender, RoutedEventArgs e)

@@ -178,6 +178,18 @@ namespace dravoLia.Lite.Controls
         }
 
         /// <summary>
+        /// Maps a value in Minimum..Maximum onto the 0..100 scale the offset formula uses.
+        /// </summary>
+        private int ToTrackUnits(int value)
+        {
+            if (Maximum == Minimum)
+            {
+                return 0;
+            }
+            return (int)System.Math.Round((value - Minimum) * 100.0 / (Maximum - Minimum));
+        }
+
+        /// <summary>
         /// Runs after every MinValue change. It clamps and enforces the gap first, then recomputes
         /// both offsets. It moves only the lower thumb, and it resizes both clips.
         /// </summary>
@@ -200,29 +212,31 @@ namespace dravoLia.Lite.Controls
             // The offset is value*6 plus a step term that adds about one more pixel per step. For
             // 10 (even): 10/2*2-1 = 9, giving 60+9 = 69. For 11 (odd): 11/2*2 = 10, giving 66+10 =
             // 76. 0 gives 0 and 100 gives 700, the track ends.
-            var flagFrom = MinValue % 2 == 0;
+            int from = ToTrackUnits(MinValue);
+            int to = ToTrackUnits(MaxValue);
+            var flagFrom = from % 2 == 0;
             double FromDouble = 0;
-            if (flagFrom&&MinValue>0 && MinValue!=100)
+            if (flagFrom&&from>0 && from!=100)
             {
-                FromDouble = MinValue / 2 * 2 - 1;
+                FromDouble = from / 2 * 2 - 1;
             }
             else
             {
-                FromDouble = MinValue / 2 * 2;
+                FromDouble = from / 2 * 2;
             }
-            _offsetFrom = MinValue * 6 + FromDouble;
+            _offsetFrom = from * 6 + FromDouble;
 
-            var flagTo = MaxValue % 2 == 0;
+            var flagTo = to % 2 == 0;
             double ToDouble = 0;
-            if (flagTo&&MaxValue>0 && MaxValue!=100)
+            if (flagTo&&to>0 && to!=100)
             {
-                ToDouble = MaxValue / 2 * 2 - 1;
+                ToDouble = to / 2 * 2 - 1;
             }
             else
             {
-                ToDouble = MaxValue / 2 * 2;
+                ToDouble = to / 2 * 2;
             }
-            _offsetTo = MaxValue * 6 + ToDouble;
+            _offsetTo = to * 6 + ToDouble;
 
             // The grey clip covers 0 to the lower thumb over the blue clip, which runs 0 to the
             // upper thumb. Only the band between the thumbs shows blue.
@@ -260,29 +274,31 @@ namespace dravoLia.Lite.Controls
                 MinValue = MaxValue - 2;
             }
 
-            var flagFrom = MinValue % 2 == 0;
+            int from = ToTrackUnits(MinValue);
+            int to = ToTrackUnits(MaxValue);
+            var flagFrom = from % 2 == 0;
             double FromDouble = 0;
-            if (flagFrom &&MinValue>0 && MinValue!=100)
+            if (flagFrom &&from>0 && from!=100)
             {
-                FromDouble = MinValue / 2 * 2 - 1;
+                FromDouble = from / 2 * 2 - 1;
             }
             else
             {
-                FromDouble = MinValue / 2 * 2;
+                FromDouble = from / 2 * 2;
             }
-            _offsetFrom = MinValue * 6 + FromDouble;
+            _offsetFrom = from * 6 + FromDouble;
 
-            var flagTo = MaxValue % 2 == 0;
+            var flagTo = to % 2 == 0;
             double ToDouble = 0; ;
-            if (flagTo&&MaxValue>0 && MaxValue!=100)
+            if (flagTo&&to>0 && to!=100)
             {
-                ToDouble = MaxValue / 2 * 2 - 1;
+                ToDouble = to / 2 * 2 - 1;
             }
             else
             {
-                ToDouble = MaxValue / 2 * 2;
+                ToDouble = to / 2 * 2;
             }
-            _offsetTo = MaxValue * 6 + ToDouble;
+            _offsetTo = to * 6 + ToDouble;
 
             Canvas.SetLeft(ellTo, _offsetTo);
 

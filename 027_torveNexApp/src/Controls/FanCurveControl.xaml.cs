@@ -432,7 +432,7 @@ namespace torveNex.App.Controls
                 else if (i != CurrentNodeIndex && i == currentIndex)
                 {
                     //  mouse movement
-                    if (CurrentNodeIndex <= 0)
+                    if (CurrentNodeIndex < 0)
                     {
                         var mousePointClr = Color.FromArgb(200, 255, 37, 79);
                         var mousePointBrush = new SolidColorBrush(mousePointClr);
@@ -441,6 +441,12 @@ namespace torveNex.App.Controls
                         dc.DrawEllipse(mousePointBrush, mousePointPen,
                             new Point(nodes[i].X, nodes[i].Y),
                              this.m_iNodeRadius + 1, this.m_iNodeRadius + 1);
+                    }
+                    else
+                    {
+                        dc.DrawEllipse(new SolidColorBrush(Color.FromArgb(200, 255, 37, 79)), new Pen(new SolidColorBrush(Color.FromArgb(150, 255, 255, 255)), 1.5),
+                            new Point(nodes[i].X, nodes[i].Y),
+                             this.m_iNodeRadius, this.m_iNodeRadius);
                     }
 
 

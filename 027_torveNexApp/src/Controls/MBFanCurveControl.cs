@@ -471,13 +471,21 @@ namespace torveNex.App.Controls
                     {
                         // While a node is being dragged, the hover highlight is suppressed on
                         // other nodes. With no drag in progress, iIndex2 is -1.
-                        if (iIndex2 <= 0)
+                        if (iIndex2 < 0)
                         {
                             color = new Color() { A = 200, R = 255, G = 37, B = 79 };
                             SolidColorBrush solidBodyBrush = new SolidColorBrush(color);
                             color = new Color() { A = 200, R = 255, G = 255, B = 255 };
                             Pen borderPen = new Pen(new SolidColorBrush(color), 1.5);
                             dc.DrawEllipse(solidBodyBrush, borderPen, coor[i], m_iNodeRadius + 1, m_iNodeRadius + 1);
+                        }
+                        else
+                        {
+                            color = new Color() { A = 255, R = 218, G = 43, B = 46 };
+                            SolidColorBrush solidBodyBrush = new SolidColorBrush(color);
+                            color = new Color() { A = 150, R = 255, G = 255, B = 255 };
+                            Pen borderPen = new Pen(new SolidColorBrush(color), 1.5);
+                            dc.DrawEllipse(solidBodyBrush, borderPen, coor[i], m_iNodeRadius, m_iNodeRadius);
                         }
                     }//当前点
                     else if (i == iIndex2)

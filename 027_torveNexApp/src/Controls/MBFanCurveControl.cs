@@ -501,11 +501,11 @@ namespace torveNex.App.Controls
                 // 数值悬浮提示文字
                 if (iIndex >= 0 && iIndex != m_lRealNodes.Count() || iIndex >= 0 && Is4Point == true)
                 {
-                    // Mouse.OverrideCursor is global to the application, so this cursor stays in
-                    // effect beyond the control until a later render resets it.
-                    if (System.Windows.Input.Mouse.OverrideCursor != System.Windows.Input.Cursors.Hand)
+                    // The cursor is set on this control only, so other controls keep their own
+                    // cursors.
+                    if (Cursor != System.Windows.Input.Cursors.Hand)
                     {
-                        System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Hand;
+                        Cursor = System.Windows.Input.Cursors.Hand;
                     }
                     Pen textPen = new Pen(solidColorTextBrush, borderWidth);
                     FormattedText xTempFormattedText = new FormattedText(real[iIndex].X.ToString("F0") + "℃", CultureInfo.CurrentCulture,
@@ -519,9 +519,9 @@ namespace torveNex.App.Controls
                 }
                 else
                 {
-                    if (System.Windows.Input.Mouse.OverrideCursor != System.Windows.Input.Cursors.Arrow)
+                    if (Cursor != System.Windows.Input.Cursors.Arrow)
                     {
-                        System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
+                        Cursor = System.Windows.Input.Cursors.Arrow;
                     }
                 }
             }

@@ -424,6 +424,10 @@ namespace torveNex.App.Controls
                     {
                         painter.DrawEllipse(_nodeActiveBrush, _nodeMouseOverPen, new Point(localCoor[i].X, localCoor[i].Y), m_iNodeRadius + 1, m_iNodeRadius + 1);
                     }
+                    else
+                    {
+                        painter.DrawEllipse(_nodeNormalBrush, _nodeNormalPen, new Point(localCoor[i].X, localCoor[i].Y), m_iNodeRadius, m_iNodeRadius);
+                    }
                 }
                 else if (isSelected)
                 {

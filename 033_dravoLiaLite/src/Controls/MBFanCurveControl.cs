@@ -199,6 +199,7 @@ namespace dravoLia.Lite.Controls {
                 if (Math.Abs(mousePoint.X - m_lCoorNodes[i].X) <= m_iNodeRadius) {
                     if (Math.Abs(mousePoint.Y - m_lCoorNodes[i].Y) <= m_iNodeRadius) {
                         m_CurrentNodeIndex = i;
+                        CaptureMouse();
                         break;
                     }
                 }
@@ -211,6 +212,13 @@ namespace dravoLia.Lite.Controls {
         /// </summary>
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e) {
             e.Handled = true;
+            m_CurrentNodeIndex = -1;
+            ReleaseMouseCapture();
+            this.InvalidateVisual();
+        }
+
+        protected override void OnLostMouseCapture(MouseEventArgs e) {
+            base.OnLostMouseCapture(e);
             m_CurrentNodeIndex = -1;
             this.InvalidateVisual();
         }

@@ -552,8 +552,12 @@ namespace dravoLia.Lite.Controls {
         protected override Size MeasureOverride(Size constraint) {
             int leftControl = 22;
             int topControl = 20;
-            m_iGridBlockWidth = Convert.ToInt32((constraint.Width - leftControl - 15) / 10);
-            m_iGridBlockHeight = Convert.ToInt32((constraint.Height - topControl - 5) / 10);
+            if (!double.IsInfinity(constraint.Width)) {
+                m_iGridBlockWidth = Convert.ToInt32((constraint.Width - leftControl - 15) / 10);
+            }
+            if (!double.IsInfinity(constraint.Height)) {
+                m_iGridBlockHeight = Convert.ToInt32((constraint.Height - topControl - 5) / 10);
+            }
             if (m_iGridBlockWidth > m_iGridBlockHeight) {
                 m_iGridBlockWidth = m_iGridBlockHeight;
             }

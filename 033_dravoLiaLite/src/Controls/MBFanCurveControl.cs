@@ -473,8 +473,8 @@ namespace dravoLia.Lite.Controls {
             dc.DrawText(leftCornerText, new Point(-5, m_iGridStartY - 25));
             dc.DrawText(rightBottomText, new Point(m_iGridStartX + m_iGridWidth + 25, m_iGridStartY + m_iGridHeight + 9));
             // The first and last entries never get a circle. The others are drawn plain, hovered
-            // (one pixel larger) or dragged (two larger). While tempCurNodeIndex is above zero, a
-            // hovered node gets no circle at all.
+            // (one pixel larger) or dragged (two larger). While a node is dragged, a hovered node
+            // is drawn plain.
             for (int i = 0; i < CorrdinateList.Count; i++) {
                 if (i != 0 && i != CorrdinateList.Count - 1) {
                     if (i != tempCurNodeIndex && i != tempMouseOverNodeIndex) {
@@ -482,10 +482,14 @@ namespace dravoLia.Lite.Controls {
                         Pen colorBorder = new Pen(new SolidColorBrush(Color.FromArgb(150, 255, 255, 255)), 1.5);
                         dc.DrawEllipse(fillColor, colorBorder, new Point(CorrdinateList[i].X, CorrdinateList[i].Y), m_iNodeRadius, m_iNodeRadius);
                     } else if (i != tempCurNodeIndex && i == tempMouseOverNodeIndex) {
-                        if (tempCurNodeIndex <= 0) {
+                        if (tempCurNodeIndex < 0) {
                             SolidColorBrush fillColor = new SolidColorBrush(Color.FromArgb(200, 255, 37, 79));
                             Pen colorBorder = new Pen(new SolidColorBrush(Color.FromArgb(200, 255, 255, 255)), 1.5);
                             dc.DrawEllipse(fillColor, colorBorder, new Point(CorrdinateList[i].X, CorrdinateList[i].Y), m_iNodeRadius + 1, m_iNodeRadius + 1);
+                        } else {
+                            SolidColorBrush fillColor = new SolidColorBrush(Color.FromArgb(255, 218, 43, 46));
+                            Pen colorBorder = new Pen(new SolidColorBrush(Color.FromArgb(150, 255, 255, 255)), 1.5);
+                            dc.DrawEllipse(fillColor, colorBorder, new Point(CorrdinateList[i].X, CorrdinateList[i].Y), m_iNodeRadius, m_iNodeRadius);
                         }
                     } else if (i == tempCurNodeIndex) {
                         SolidColorBrush fillColor = new SolidColorBrush(Color.FromArgb(200, 255, 37, 79));

@@ -503,11 +503,11 @@ namespace dravoLia.Lite.Controls {
 
 
             // Shows the hovered entry's temperature and percentage, rounded to whole numbers,
-            // above it. Mouse.OverrideCursor applies to the whole application, so the hand cursor
-            // stays until a later render sets the arrow.
+            // above it. The cursor is set on this control only, so other controls keep their own
+            // cursors.
             if (tempMouseOverNodeIndex >= 0) {
-                if (Mouse.OverrideCursor != Cursors.Hand) {
-                    Mouse.OverrideCursor = Cursors.Hand;
+                if (Cursor != Cursors.Hand) {
+                    Cursor = Cursors.Hand;
                 }
                 Pen textDrawingPen = new Pen(new SolidColorBrush(Color.FromArgb(255, 255, 255, 255)), diagonalThickness);
 
@@ -523,8 +523,8 @@ namespace dravoLia.Lite.Controls {
                 dc.DrawText(firstText, new Point(CorrdinateList[tempMouseOverNodeIndex].X - 2.0 * m_iNodeRadius, CorrdinateList[tempMouseOverNodeIndex].Y - m_iNodeRadius - 30));
                 dc.DrawText(secondText, new Point(CorrdinateList[tempMouseOverNodeIndex].X - 2.0 * m_iNodeRadius, CorrdinateList[tempMouseOverNodeIndex].Y - m_iNodeRadius - 15));
             } else {
-                if (Mouse.OverrideCursor != Cursors.Arrow) {
-                    Mouse.OverrideCursor = Cursors.Arrow;
+                if (Cursor != Cursors.Arrow) {
+                    Cursor = Cursors.Arrow;
                 }
             }
             #endregion

@@ -282,6 +282,7 @@ namespace torveNex.App.Controls.Notebook.WaterCooling
                     Math.Abs(point.Y - m_lCoorNodes[i].Y) <= m_iNodeRadius)
                 {
                     m_CurrentNodeIndex = i;
+                    CaptureMouse();
                     break;
                 }
             }
@@ -294,6 +295,14 @@ namespace torveNex.App.Controls.Notebook.WaterCooling
             e.Handled = true;
             // Releasing the button anywhere ends the drag. A move without a pressed node only
             // updates the hover state.
+            m_CurrentNodeIndex = -1;
+            ReleaseMouseCapture();
+            this.InvalidateVisual();
+        }
+
+        protected override void OnLostMouseCapture(MouseEventArgs e)
+        {
+            base.OnLostMouseCapture(e);
             m_CurrentNodeIndex = -1;
             this.InvalidateVisual();
         }

@@ -424,11 +424,15 @@ namespace torveNex.App.Controls.Notebook.WaterCooling
                 }
                 else if (i != localCurrentIndex && i == localMouseOverIndex)
                 {
-                    // The hover ring is drawn only while no node is held, or while node 0 is held.
-                    // When another node is held, the hovered node is not drawn at all.
-                    if (localCurrentIndex <= 0)
+                    // The hover ring is drawn only while no node is held. While a node is held,
+                    // the hovered node is drawn plain.
+                    if (localCurrentIndex < 0)
                     {
                         painter.DrawEllipse(_nodeActiveBrush, _nodeMouseOverPen, new Point(localCoorNodes[i].X, localCoorNodes[i].Y), m_iNodeRadius + 1, m_iNodeRadius + 1);
+                    }
+                    else
+                    {
+                        painter.DrawEllipse(_nodeNormalBrush, _nodeNormalPen, new Point(localCoorNodes[i].X, localCoorNodes[i].Y), m_iNodeRadius, m_iNodeRadius);
                     }
                 }
                 else if (i == localCurrentIndex)

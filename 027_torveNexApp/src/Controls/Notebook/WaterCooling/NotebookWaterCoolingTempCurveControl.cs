@@ -300,6 +300,13 @@ namespace torveNex.App.Controls.Notebook.WaterCooling
             this.InvalidateVisual();
         }
 
+        protected override void OnMouseLeave(MouseEventArgs e)
+        {
+            base.OnMouseLeave(e);
+            m_MouseOverNodeIndex = -1;
+            this.InvalidateVisual();
+        }
+
         protected override void OnLostMouseCapture(MouseEventArgs e)
         {
             base.OnLostMouseCapture(e);
@@ -443,8 +450,8 @@ namespace torveNex.App.Controls.Notebook.WaterCooling
 
             if (localMouseOverIndex >= 0)
             {
-                // Rendering also sets the global Mouse.OverrideCursor. This affects the whole
-                // application, not just this control.
+                // Rendering also sets the global Mouse.OverrideCursor while a node is hovered; it is
+                // cleared again when no node is.
                 if (Mouse.OverrideCursor != Cursors.Hand)
                 {
                     Mouse.OverrideCursor = Cursors.Hand;
@@ -458,9 +465,9 @@ namespace torveNex.App.Controls.Notebook.WaterCooling
             }
             else
             {
-                if (Mouse.OverrideCursor != Cursors.Arrow)
+                if (Mouse.OverrideCursor == Cursors.Hand)
                 {
-                    Mouse.OverrideCursor = Cursors.Arrow;
+                    Mouse.OverrideCursor = null;
                 }
             }
 

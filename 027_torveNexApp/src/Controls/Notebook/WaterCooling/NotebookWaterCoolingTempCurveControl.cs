@@ -516,6 +516,7 @@ namespace torveNex.App.Controls.Notebook.WaterCooling
         /// </summary>
         public void ResetNodes(List<Point> pts)
         {
+            m_MouseOverNodeIndex = -1;
             m_lRealNodes.Clear();
             foreach (Point p in pts)
             {

@@ -493,8 +493,10 @@ namespace torveNex.App.Controls.Notebook.WaterCooling
             // The grid is divided into 20 by 10 whole-pixel blocks. For example, a width of 442
             // gives (442-22-20)/20 = 20 px blocks, so the grid is 400 px wide. Rounding can leave
             // a few pixels unused.
-            m_iGridBlockWidth = Convert.ToInt32((constraint.Width - LeftBorderWidth - 20) / 20);
-            m_iGridBlockHeight = Convert.ToInt32((constraint.Height - BottomBorderHeight - 30) / 10);
+            if (!double.IsInfinity(constraint.Width))
+                m_iGridBlockWidth = Convert.ToInt32((constraint.Width - LeftBorderWidth - 20) / 20);
+            if (!double.IsInfinity(constraint.Height))
+                m_iGridBlockHeight = Convert.ToInt32((constraint.Height - BottomBorderHeight - 30) / 10);
             m_iGridWidth = m_iGridBlockWidth * 20;
             m_iGridHeight = m_iGridBlockHeight * 10;
             m_iGridStartX = LeftBorderWidth;

@@ -581,7 +581,9 @@ namespace torveNex.App.Controls.Notebook.WaterCooling
                 }
                 else if (e.NewValue == null)
                 {
-                    // A null value returns before the old collection is unsubscribed.
+                    // A null value only drops the subscription to the old collection.
+                    if (e.OldValue is ObservableCollection<FanCurvePoint> prev)
+                        prev.CollectionChanged -= curve.NotifyCollectionChangedEventHandler;
                     return;
                 }
 

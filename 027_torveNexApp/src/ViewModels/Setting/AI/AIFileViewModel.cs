@@ -309,7 +309,7 @@ namespace torveNex.App.ViewModels.Setting.AI
                         {
                             System.IO.Directory.CreateDirectory(copyPath);
                         }
-                        string newPath = copyPath + "\\" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + System.IO.Path.GetExtension(filePath);
+                        string newPath = copyPath + "\\" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + "_" + Guid.NewGuid().ToString("N") + System.IO.Path.GetExtension(filePath);
                         System.IO.File.Copy(filePath, newPath);
 
                         ImageSourcePath = newPath;

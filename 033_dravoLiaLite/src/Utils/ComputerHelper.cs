@@ -21,6 +21,7 @@ namespace dravoLia.Lite.Utils
                     continue;
                 }
                 string PnpInstanceID = registryKey.GetValue("PnpInstanceID", "").ToString();
+                registryKey.Close();
                 if (PnpInstanceID.Length > 3 && PnpInstanceID.Substring(0, 3) == "PCI")
                 {
                     NetworkCardDto networkCardDto = new NetworkCardDto();

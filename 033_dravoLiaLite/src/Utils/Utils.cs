@@ -33,7 +33,7 @@ namespace dravoLia.Lite.Utils
             try
             {
 
-                RegistryKey run = key.CreateSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Run");//HKEY_LOCAL_MACHINE->Run
+                using (RegistryKey run = key.CreateSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Run"))//HKEY_LOCAL_MACHINE->Run
                 if (run != null)
                 {
                     if (Started)
@@ -66,7 +66,7 @@ namespace dravoLia.Lite.Utils
         public static bool IsRunWhenStart(string name)
         { 
             var key = Registry.LocalMachine;
-            RegistryKey run = key.CreateSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Run");//HKEY_LOCAL_MACHINE->Run
+            using (RegistryKey run = key.CreateSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Run"))//HKEY_LOCAL_MACHINE->Run
             if (run.GetValue(name)!=null)
             { 
                 return true;
@@ -274,8 +274,10 @@ namespace dravoLia.Lite.Utils
                 UseShellExecute = false,
                 WorkingDirectory = Directory.GetCurrentDirectory()
             };
-            Process process = Process.Start(startInfo);
-            process.WaitForExit();
+            using (Process process = Process.Start(startInfo))
+            {
+                process.WaitForExit();
+            }
         }
 
         public static void CloseMonitorProcess()

@@ -55,7 +55,7 @@ namespace torveNex.App.ViewModels.Devices.GCard
                     return;
                 }
                 switchTime = value;
-                OnPropertyChanged("SwitchTime");
+                NotifyOfPropertyChange("SwitchTime");
             }
         }
 
@@ -70,7 +70,7 @@ namespace torveNex.App.ViewModels.Devices.GCard
                     return;
                 }
                 isEnableLCD = value;
-                OnPropertyChanged("IsEnableLCD");
+                NotifyOfPropertyChange("IsEnableLCD");
             }
         }
 

@@ -33,7 +33,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             {
                 if (switchTime == value) return;
                 switchTime = value;
-                OnPropertyChanged(nameof(SwitchTime));
+                NotifyOfPropertyChange(nameof(SwitchTime));
             }
         }
 
@@ -44,7 +44,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             {
                 if (isEnableLCD == value) return;
                 isEnableLCD = value;
-                OnPropertyChanged(nameof(IsEnableLCD));
+                NotifyOfPropertyChange(nameof(IsEnableLCD));
             }
         }
 

@@ -41,7 +41,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
                 }
 
                 switchTime = value;
-                OnPropertyChanged("SwitchTime");
+                NotifyOfPropertyChange("SwitchTime");
             }
         }
 
@@ -60,7 +60,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
                     return;
                 }
                 isEnableLCD = value;
-                OnPropertyChanged("IsEnableLCD");
+                NotifyOfPropertyChange("IsEnableLCD");
             }
         }
         #endregion

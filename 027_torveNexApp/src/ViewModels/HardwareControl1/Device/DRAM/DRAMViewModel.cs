@@ -609,9 +609,10 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.DRAM
             if (!string.IsNullOrEmpty(message.FileUri) && File.Exists(message.FileUri))
             {
                 Thumbnail = message.FileUri;
-                // LEDContainerViewModel is dereferenced without a null check, unlike in
-                // InitDeviceImage.
-                this.LEDContainerViewModel.DeviceImage = message.FileUri;
+                if (this.LEDContainerViewModel != null)
+                {
+                    this.LEDContainerViewModel.DeviceImage = message.FileUri;
+                }
 
             }
         }

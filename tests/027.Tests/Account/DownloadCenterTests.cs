@@ -75,6 +75,30 @@ namespace Tests.Part027.Account
             }
         }
 
+        // When the server lists no package for this client, a download leaves the progress view
+        // and the page shows the extension's state again.
+        [Fact]
+        public async Task Download_WithNoPackageForThisClient_LeavesProgress()
+        {
+            using (var server = new StandInServer())
+            {
+                server.Store["download-extend@1"] = new JArray(new JObject
+                {
+                    ["ExtendType"] = "3",
+                    ["Title"] = "iGCWebBrowser",
+                    ["Version"] = "1.0.0.1",
+                    ["ClientVersion"] = "1.0.0.1",
+                    ["DownloadUrl"] = "http://127.0.0.1/none.zip",
+                });
+                var extension = new DownloadExtendInfo(new nordeTiaServerClient(new WebConfig { BaseUrl = server.Url }));
+                extension.Load("3", "iGCWebBrowser");
+
+                extension.Download();
+                Assert.True(extension.DownloadInfo.ShowRate);
+                await Until(() => !extension.DownloadInfo.ShowRate);
+            }
+        }
+
         private static async Task Until(Func<bool> condition)
         {
             for (int i = 0; i < 200 && !condition(); i++)

@@ -145,9 +145,14 @@ namespace torveNex.App.Controls
             TextBox tb = (TextBox)sender;
             try
             {
-                if (Convert.ToInt32(tb.Text) > 255)
+                var s = Convert.ToInt32(tb.Text);
+                if (s > 255)
                 {
                     tb.Text = "255";
+                }
+                else if (s < 0)
+                {
+                    tb.Text = "0";
                 }
             }
             catch (Exception)

@@ -27,6 +27,7 @@ namespace evreNia.Selvorio
                 {
                     //系统唤醒
                     GARNELIA.Instance.Initial(false, 0);
+                    GARNELIA.Instance.HotkeyEvent -= this.HotkeyEventHandler;
                     GARNELIA.Instance.HotkeyEvent += this.HotkeyEventHandler;
 
                     //重设键盘亮度和LED状态
@@ -78,6 +79,7 @@ namespace evreNia.Selvorio
                         // here.
                         SetFanMode(fanMode);
                     }
+                    isCustomBeforeSleep = false;
                     // SetFanMode already saves the mode. This second Set keeps the persisted value
                     // in step even if SetFanMode failed partway.
                     _fanConfigPersister.Set((c, v) => c.FanMode = v, fanMode);

@@ -49,6 +49,7 @@ sealed class EcAccess
         IntPtr temp = GetProcAddress(lib, DriverApiName.WMIREcall);
         if (temp == IntPtr.Zero)
         {
+            FreeLibrary(lib);
             return 0;
         }
         // Marshalling or native exceptions raised from here on are not caught in this method and
@@ -72,6 +73,7 @@ sealed class EcAccess
         IntPtr temp = GetProcAddress(lib, DriverApiName.WMIVirtualFlashSetByte);
         if (temp == IntPtr.Zero)
         {
+            FreeLibrary(lib);
             return 0;
         }
         BufferDelegate func = (BufferDelegate)Marshal.GetDelegateForFunctionPointer(temp, typeof(BufferDelegate));
@@ -93,6 +95,7 @@ sealed class EcAccess
         IntPtr temp = GetProcAddress(lib, DriverApiName.WMIVirtualFlashGetByte);
         if (temp == IntPtr.Zero)
         {
+            FreeLibrary(lib);
             return 0;
         }
         BufferByteRefDelegate func = (BufferByteRefDelegate)Marshal.GetDelegateForFunctionPointer(temp, typeof(BufferByteRefDelegate));
@@ -114,6 +117,7 @@ sealed class EcAccess
         IntPtr temp = GetProcAddress(lib, DriverApiName.WMIVirtualFlashGetByte2);
         if (temp == IntPtr.Zero)
         {
+            FreeLibrary(lib);
             return 0;
         }
         ByteRefDelegate func = (ByteRefDelegate)Marshal.GetDelegateForFunctionPointer(temp, typeof(ByteRefDelegate));
@@ -136,6 +140,7 @@ sealed class EcAccess
         IntPtr temp = GetProcAddress(lib, DriverApiName.WMIVirtualFlashGetByte3);
         if (temp == IntPtr.Zero)
         {
+            FreeLibrary(lib);
             return 0;
         }
         IntIntByteRefDelegate func = (IntIntByteRefDelegate)Marshal.GetDelegateForFunctionPointer(temp, typeof(IntIntByteRefDelegate));
@@ -157,6 +162,7 @@ sealed class EcAccess
         IntPtr temp = GetProcAddress(lib, DriverApiName.WMIVirtualFlashSetByte3);
         if (temp == IntPtr.Zero)
         {
+            FreeLibrary(lib);
             return 0;
         }
         CommandByteRefDelegate func = (CommandByteRefDelegate)Marshal.GetDelegateForFunctionPointer(temp, typeof(CommandByteRefDelegate));
@@ -1240,10 +1246,12 @@ sealed class EventLogWriter
         {
             return;
         }
-        var log = new EventLog();
-        log.Source = Globle.G15xxSDKEventAppSourceName;
-        log.Log = Globle.G15xxSDKEventAppName;
-        log.WriteEntry(data);
+        using (var log = new EventLog())
+        {
+            log.Source = Globle.G15xxSDKEventAppSourceName;
+            log.Log = Globle.G15xxSDKEventAppName;
+            log.WriteEntry(data);
+        }
     }
 
     public static void WriteSecondaryEventLog(string data)
@@ -1253,10 +1261,12 @@ sealed class EventLogWriter
         {
             return;
         }
-        var log = new EventLog();
-        log.Source = Globle.G15xxSDKEventServiceName;
-        log.Log = Globle.G15xxSDKEventServiceAppName;
-        log.WriteEntry(data);
+        using (var log = new EventLog())
+        {
+            log.Source = Globle.G15xxSDKEventServiceName;
+            log.Log = Globle.G15xxSDKEventServiceAppName;
+            log.WriteEntry(data);
+        }
 
     }
 }

@@ -89,6 +89,7 @@ namespace evreNia.N14
             try
             {
                 var curSysMode = e.Performance.ConvertSysMode();
+                var prevSysMode = this.GetSysMode();
                 // With the dGPU active, Quiet is not offered, so a Quiet request from the hardware
                 // is forced to Balance and written back.
                 if (this.GetGPUMode() == EnumGPUMode.dGPU && curSysMode == EnumSysMode.Quiet)
@@ -98,7 +99,7 @@ namespace evreNia.N14
                 }
                 // The notice shows only when the mode differs from the saved one; the saved mode
                 // is updated afterwards so this comparison uses the old value.
-                if (this.GetSysMode() != curSysMode)
+                if (prevSysMode != curSysMode)
                 {
                     OSDControl.NotifySysModeHotKeyPressed(curSysMode);
                 }
@@ -141,6 +142,7 @@ namespace evreNia.N14
                                 curFanMode = EnumFanMode.Custom;
                                 SetFanModeCustom();
                             }
+                            isCustomBeforeSleep = false;
                             _fanConfigPersister.Update(c => c.FanMode = curFanMode);
                             OnFanConfigChanged?.Invoke(this, new NotebookFanConfig
                             {
@@ -997,18 +999,17 @@ namespace evreNia.N14
             }, curves);
         }
 
-        public uint GetGpuFanDuty(uint? speed = 0)
+        public uint GetGpuFanDuty(uint? speed = null)
         {
-            // Only an explicit null reads the live fan speed; the default argument is 0, so a call
-            // with no argument converts 0 and returns duty 0.
+            // A null or omitted speed reads the live fan speed.
             if (speed == null)
                 speed = GetGpufanSpeed();
             return CalculateFanDuty(speed!.Value);
         }
 
-        public uint GetCpuFanDuty(uint? speed = 0)
+        public uint GetCpuFanDuty(uint? speed = null)
         {
-            // Same rule as the GPU variant: pass null to read the live CPU fan speed, otherwise
+            // Same rule as the GPU variant: null or omitted reads the live CPU fan speed, otherwise
             // the given RPM is converted as is.
             if (speed == null)
                 speed = GetCpufanSpeed();

@@ -429,13 +429,15 @@ namespace evreNia.Notebook.Common.ViewModel
                 Temp_FanDutyAry = points.Select(p => new uint[] { p.X, p.Y }).ToArray()
             };
 
+            if (!IsValid(info))
+                return;
+
             _allUserCurvesInfo.Add(info);
             RefreshProfiles();
             // Selecting the new profile runs OnConfigChanged, which makes it the current id before
             // Confirm writes the ids out.
             SelectedConfig = Configs.FirstOrDefault(x => x.Id == newId);
-            // Confirm saves only when the 8-point curve is valid. An invalid new profile stays in
-            // the list but is not persisted here.
+            // Confirm saves the whole curve list with the new profile.
             Confirm(info);
         }
 
@@ -452,6 +454,7 @@ namespace evreNia.Notebook.Common.ViewModel
                 // The index is taken before the removal so the neighbour at the same position, or
                 // the new last item, gets selected.
                 var index = Configs.IndexOf(SelectedConfig);
+                var infoIndex = _allUserCurvesInfo.IndexOf(info);
                 _allUserCurvesInfo.Remove(info);
                 RefreshProfiles();
 
@@ -466,8 +469,16 @@ namespace evreNia.Notebook.Common.ViewModel
                         _currentPumpId = SelectedConfig.Id;
 
                     // A deletion is saved and sent to the cooler at once, together with any
-                    // pending edits to other profiles.
-                    ApplyAndSaveConfig();
+                    // pending edits to other profiles. If that fails, the profile is restored.
+                    if (!ApplyAndSaveConfig())
+                    {
+                        _allUserCurvesInfo.Insert(infoIndex, info);
+                        if (region == EnumControlRegion.Fan)
+                            _currentFanId = info.Id;
+                        else
+                            _currentPumpId = info.Id;
+                        RefreshProfiles();
+                    }
                 }
             }
         }

@@ -499,6 +499,7 @@ namespace evreNia.MBoard.Overclock.Intel
             if (!theOcLib.TuningLib.ApplyChanges(rebootPending))
             {
                 Console.WriteLine("Unable to apply changes to the hardware!");
+                return;
             }
 
             // A restart happens only when the proposal reported that one is needed. The 10000 ms
@@ -573,6 +574,7 @@ namespace evreNia.MBoard.Overclock.Intel
                 if (!theOcLib.TuningLib.ApplyChanges(rebootPending))
                 {
                     Console.WriteLine("Unable to apply changes to the hardware!");
+                    return;
                 }
 
                 if (rebootPending)
@@ -582,7 +584,7 @@ namespace evreNia.MBoard.Overclock.Intel
                     theOcLib.TuningLib.Restart();
                 }
             }
-            catch (Exception e){  }
+            catch (Exception e){ Console.WriteLine("Unable to apply the tuning preset: " + e.Message); }
 
         }
         /// <summary>
@@ -645,6 +647,7 @@ namespace evreNia.MBoard.Overclock.Intel
                 if (!theOcLib.TuningLib.ApplyChanges(rebootPending))
                 {
                     Console.WriteLine("Unable to apply changes to the hardware!");
+                    return;
                 }
 
                 // The machine restarts after 10 seconds, and only when the proposal reported that
@@ -656,7 +659,7 @@ namespace evreNia.MBoard.Overclock.Intel
                     theOcLib.TuningLib.Restart();
                 }
             }
-            catch (Exception ex) { }
+            catch (Exception ex) { Console.WriteLine("Unable to apply the tuning preset: " + ex.Message); }
 
         }
         /// <summary>
@@ -719,6 +722,7 @@ namespace evreNia.MBoard.Overclock.Intel
                 if (!theOcLib.TuningLib.ApplyChanges(rebootPending))
                 {
                     Console.WriteLine("Unable to apply changes to the hardware!");
+                    return;
                 }
 
                 // The restart waits 10 seconds and happens only when ProposeChange reported that a
@@ -730,7 +734,7 @@ namespace evreNia.MBoard.Overclock.Intel
                     theOcLib.TuningLib.Restart();
                 }
             }
-            catch (Exception e) { }
+            catch (Exception e) { Console.WriteLine("Unable to apply the tuning preset: " + e.Message); }
 
         }
     }

@@ -209,6 +209,9 @@ namespace torveNex.App.Controls
                 }
             }
 
+            if (this.m_CurrentNodeIndex >= 0)
+                CaptureMouse();
+
             InvalidateVisual();
         }
 
@@ -216,6 +219,14 @@ namespace torveNex.App.Controls
         {
             e.Handled = true;
 
+            m_CurrentNodeIndex = -1;
+            ReleaseMouseCapture();
+            InvalidateVisual();
+        }
+
+        protected override void OnLostMouseCapture(System.Windows.Input.MouseEventArgs e)
+        {
+            base.OnLostMouseCapture(e);
             m_CurrentNodeIndex = -1;
             InvalidateVisual();
         }
@@ -421,7 +432,7 @@ namespace torveNex.App.Controls
                 else if (i != CurrentNodeIndex && i == currentIndex)
                 {
                     //  mouse movement
-                    if (CurrentNodeIndex <= 0)
+                    if (CurrentNodeIndex < 0)
                     {
                         var mousePointClr = Color.FromArgb(200, 255, 37, 79);
                         var mousePointBrush = new SolidColorBrush(mousePointClr);
@@ -430,6 +441,12 @@ namespace torveNex.App.Controls
                         dc.DrawEllipse(mousePointBrush, mousePointPen,
                             new Point(nodes[i].X, nodes[i].Y),
                              this.m_iNodeRadius + 1, this.m_iNodeRadius + 1);
+                    }
+                    else
+                    {
+                        dc.DrawEllipse(new SolidColorBrush(Color.FromArgb(200, 255, 37, 79)), new Pen(new SolidColorBrush(Color.FromArgb(150, 255, 255, 255)), 1.5),
+                            new Point(nodes[i].X, nodes[i].Y),
+                             this.m_iNodeRadius, this.m_iNodeRadius);
                     }
 
 
@@ -483,8 +500,10 @@ namespace torveNex.App.Controls
             const int xAxisLeft = 22;
             const int yAxisBottom = 20;
 
-            this.m_iGridBlockWidth = Convert.ToInt32((constraint.Width - xAxisLeft - 15) / 10);
-            this.m_iGridBlockHeight = Convert.ToInt32((constraint.Height - yAxisBottom - 5) / 10);
+            if (!double.IsInfinity(constraint.Width))
+                this.m_iGridBlockWidth = Convert.ToInt32((constraint.Width - xAxisLeft - 15) / 10);
+            if (!double.IsInfinity(constraint.Height))
+                this.m_iGridBlockHeight = Convert.ToInt32((constraint.Height - yAxisBottom - 5) / 10);
 
             if (this.m_iGridBlockWidth > this.m_iGridBlockHeight)
                 this.m_iGridBlockWidth = this.m_iGridBlockHeight;
@@ -547,6 +566,10 @@ namespace torveNex.App.Controls
                 else if (control.m_lRealNodes.Count <= 0)
                 {
                     control.resetNodes();
+                }
+                else
+                {
+                    control.NotifyCollectionChangedEventHandler(control.m_lRealNodes, null);
                 }
 
 

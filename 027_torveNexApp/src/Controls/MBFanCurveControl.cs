@@ -187,6 +187,7 @@ namespace torveNex.App.Controls
                     if (Math.Abs(cur.Y - m_lCoorNodes[i].Y) <= m_iNodeRadius)
                     {
                         m_CurrentNodeIndex = i;
+                        CaptureMouse();
                         break;
                     }
                 }
@@ -197,6 +198,14 @@ namespace torveNex.App.Controls
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
             e.Handled = true;
+            m_CurrentNodeIndex = -1;
+            ReleaseMouseCapture();
+            InvalidateVisual();
+        }
+
+        protected override void OnLostMouseCapture(MouseEventArgs e)
+        {
+            base.OnLostMouseCapture(e);
             m_CurrentNodeIndex = -1;
             InvalidateVisual();
         }
@@ -462,13 +471,21 @@ namespace torveNex.App.Controls
                     {
                         // While a node is being dragged, the hover highlight is suppressed on
                         // other nodes. With no drag in progress, iIndex2 is -1.
-                        if (iIndex2 <= 0)
+                        if (iIndex2 < 0)
                         {
                             color = new Color() { A = 200, R = 255, G = 37, B = 79 };
                             SolidColorBrush solidBodyBrush = new SolidColorBrush(color);
                             color = new Color() { A = 200, R = 255, G = 255, B = 255 };
                             Pen borderPen = new Pen(new SolidColorBrush(color), 1.5);
                             dc.DrawEllipse(solidBodyBrush, borderPen, coor[i], m_iNodeRadius + 1, m_iNodeRadius + 1);
+                        }
+                        else
+                        {
+                            color = new Color() { A = 255, R = 218, G = 43, B = 46 };
+                            SolidColorBrush solidBodyBrush = new SolidColorBrush(color);
+                            color = new Color() { A = 150, R = 255, G = 255, B = 255 };
+                            Pen borderPen = new Pen(new SolidColorBrush(color), 1.5);
+                            dc.DrawEllipse(solidBodyBrush, borderPen, coor[i], m_iNodeRadius, m_iNodeRadius);
                         }
                     }//当前点
                     else if (i == iIndex2)
@@ -484,11 +501,11 @@ namespace torveNex.App.Controls
                 // 数值悬浮提示文字
                 if (iIndex >= 0 && iIndex != m_lRealNodes.Count() || iIndex >= 0 && Is4Point == true)
                 {
-                    // Mouse.OverrideCursor is global to the application, so this cursor stays in
-                    // effect beyond the control until a later render resets it.
-                    if (System.Windows.Input.Mouse.OverrideCursor != System.Windows.Input.Cursors.Hand)
+                    // The cursor is set on this control only, so other controls keep their own
+                    // cursors.
+                    if (Cursor != System.Windows.Input.Cursors.Hand)
                     {
-                        System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Hand;
+                        Cursor = System.Windows.Input.Cursors.Hand;
                     }
                     Pen textPen = new Pen(solidColorTextBrush, borderWidth);
                     FormattedText xTempFormattedText = new FormattedText(real[iIndex].X.ToString("F0") + "℃", CultureInfo.CurrentCulture,
@@ -502,9 +519,9 @@ namespace torveNex.App.Controls
                 }
                 else
                 {
-                    if (System.Windows.Input.Mouse.OverrideCursor != System.Windows.Input.Cursors.Arrow)
+                    if (Cursor != System.Windows.Input.Cursors.Arrow)
                     {
-                        System.Windows.Input.Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
+                        Cursor = System.Windows.Input.Cursors.Arrow;
                     }
                 }
             }
@@ -533,10 +550,13 @@ namespace torveNex.App.Controls
         {
             double leftEdge = 22;
             double bottomEdge = 20;
-            // The grid width spans 10 blocks, and each block is one fifth of the width that
-            // remains after the 22 left and 15 right margins.
-            m_iGridBlockWidth = Convert.ToInt32((constraint.Width - leftEdge - 15) / 5);
-            m_iGridBlockHeight = Convert.ToInt32((constraint.Height - bottomEdge - 5) / 10);
+            // The grid width spans 10 blocks, and each block is one tenth of the width that
+            // remains after the 22 left and 15 right margins. An unbounded dimension keeps the
+            // previous block size.
+            if (!double.IsInfinity(constraint.Width))
+                m_iGridBlockWidth = Convert.ToInt32((constraint.Width - leftEdge - 15) / 10);
+            if (!double.IsInfinity(constraint.Height))
+                m_iGridBlockHeight = Convert.ToInt32((constraint.Height - bottomEdge - 5) / 10);
             m_iGridWidth = m_iGridBlockWidth * 10;
             m_iGridHeight = m_iGridBlockHeight * 10;
             m_iGridStartX = (int)leftEdge;

@@ -199,6 +199,7 @@ namespace dravoLia.Lite.Controls {
                 if (Math.Abs(mousePoint.X - m_lCoorNodes[i].X) <= m_iNodeRadius) {
                     if (Math.Abs(mousePoint.Y - m_lCoorNodes[i].Y) <= m_iNodeRadius) {
                         m_CurrentNodeIndex = i;
+                        CaptureMouse();
                         break;
                     }
                 }
@@ -211,6 +212,13 @@ namespace dravoLia.Lite.Controls {
         /// </summary>
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e) {
             e.Handled = true;
+            m_CurrentNodeIndex = -1;
+            ReleaseMouseCapture();
+            this.InvalidateVisual();
+        }
+
+        protected override void OnLostMouseCapture(MouseEventArgs e) {
+            base.OnLostMouseCapture(e);
             m_CurrentNodeIndex = -1;
             this.InvalidateVisual();
         }
@@ -465,8 +473,8 @@ namespace dravoLia.Lite.Controls {
             dc.DrawText(leftCornerText, new Point(-5, m_iGridStartY - 25));
             dc.DrawText(rightBottomText, new Point(m_iGridStartX + m_iGridWidth + 25, m_iGridStartY + m_iGridHeight + 9));
             // The first and last entries never get a circle. The others are drawn plain, hovered
-            // (one pixel larger) or dragged (two larger). While tempCurNodeIndex is above zero, a
-            // hovered node gets no circle at all.
+            // (one pixel larger) or dragged (two larger). While a node is dragged, a hovered node
+            // is drawn plain.
             for (int i = 0; i < CorrdinateList.Count; i++) {
                 if (i != 0 && i != CorrdinateList.Count - 1) {
                     if (i != tempCurNodeIndex && i != tempMouseOverNodeIndex) {
@@ -474,10 +482,14 @@ namespace dravoLia.Lite.Controls {
                         Pen colorBorder = new Pen(new SolidColorBrush(Color.FromArgb(150, 255, 255, 255)), 1.5);
                         dc.DrawEllipse(fillColor, colorBorder, new Point(CorrdinateList[i].X, CorrdinateList[i].Y), m_iNodeRadius, m_iNodeRadius);
                     } else if (i != tempCurNodeIndex && i == tempMouseOverNodeIndex) {
-                        if (tempCurNodeIndex <= 0) {
+                        if (tempCurNodeIndex < 0) {
                             SolidColorBrush fillColor = new SolidColorBrush(Color.FromArgb(200, 255, 37, 79));
                             Pen colorBorder = new Pen(new SolidColorBrush(Color.FromArgb(200, 255, 255, 255)), 1.5);
                             dc.DrawEllipse(fillColor, colorBorder, new Point(CorrdinateList[i].X, CorrdinateList[i].Y), m_iNodeRadius + 1, m_iNodeRadius + 1);
+                        } else {
+                            SolidColorBrush fillColor = new SolidColorBrush(Color.FromArgb(255, 218, 43, 46));
+                            Pen colorBorder = new Pen(new SolidColorBrush(Color.FromArgb(150, 255, 255, 255)), 1.5);
+                            dc.DrawEllipse(fillColor, colorBorder, new Point(CorrdinateList[i].X, CorrdinateList[i].Y), m_iNodeRadius, m_iNodeRadius);
                         }
                     } else if (i == tempCurNodeIndex) {
                         SolidColorBrush fillColor = new SolidColorBrush(Color.FromArgb(200, 255, 37, 79));
@@ -491,11 +503,11 @@ namespace dravoLia.Lite.Controls {
 
 
             // Shows the hovered entry's temperature and percentage, rounded to whole numbers,
-            // above it. Mouse.OverrideCursor applies to the whole application, so the hand cursor
-            // stays until a later render sets the arrow.
+            // above it. The cursor is set on this control only, so other controls keep their own
+            // cursors.
             if (tempMouseOverNodeIndex >= 0) {
-                if (Mouse.OverrideCursor != Cursors.Hand) {
-                    Mouse.OverrideCursor = Cursors.Hand;
+                if (Cursor != Cursors.Hand) {
+                    Cursor = Cursors.Hand;
                 }
                 Pen textDrawingPen = new Pen(new SolidColorBrush(Color.FromArgb(255, 255, 255, 255)), diagonalThickness);
 
@@ -511,8 +523,8 @@ namespace dravoLia.Lite.Controls {
                 dc.DrawText(firstText, new Point(CorrdinateList[tempMouseOverNodeIndex].X - 2.0 * m_iNodeRadius, CorrdinateList[tempMouseOverNodeIndex].Y - m_iNodeRadius - 30));
                 dc.DrawText(secondText, new Point(CorrdinateList[tempMouseOverNodeIndex].X - 2.0 * m_iNodeRadius, CorrdinateList[tempMouseOverNodeIndex].Y - m_iNodeRadius - 15));
             } else {
-                if (Mouse.OverrideCursor != Cursors.Arrow) {
-                    Mouse.OverrideCursor = Cursors.Arrow;
+                if (Cursor != Cursors.Arrow) {
+                    Cursor = Cursors.Arrow;
                 }
             }
             #endregion
@@ -544,8 +556,12 @@ namespace dravoLia.Lite.Controls {
         protected override Size MeasureOverride(Size constraint) {
             int leftControl = 22;
             int topControl = 20;
-            m_iGridBlockWidth = Convert.ToInt32((constraint.Width - leftControl - 15) / 10);
-            m_iGridBlockHeight = Convert.ToInt32((constraint.Height - topControl - 5) / 10);
+            if (!double.IsInfinity(constraint.Width)) {
+                m_iGridBlockWidth = Convert.ToInt32((constraint.Width - leftControl - 15) / 10);
+            }
+            if (!double.IsInfinity(constraint.Height)) {
+                m_iGridBlockHeight = Convert.ToInt32((constraint.Height - topControl - 5) / 10);
+            }
             if (m_iGridBlockWidth > m_iGridBlockHeight) {
                 m_iGridBlockWidth = m_iGridBlockHeight;
             }

@@ -282,6 +282,7 @@ namespace torveNex.App.Controls.Notebook.WaterCooling
                     Math.Abs(point.Y - m_lCoorNodes[i].Y) <= m_iNodeRadius)
                 {
                     m_CurrentNodeIndex = i;
+                    CaptureMouse();
                     break;
                 }
             }
@@ -294,6 +295,21 @@ namespace torveNex.App.Controls.Notebook.WaterCooling
             e.Handled = true;
             // Releasing the button anywhere ends the drag. A move without a pressed node only
             // updates the hover state.
+            m_CurrentNodeIndex = -1;
+            ReleaseMouseCapture();
+            this.InvalidateVisual();
+        }
+
+        protected override void OnMouseLeave(MouseEventArgs e)
+        {
+            base.OnMouseLeave(e);
+            m_MouseOverNodeIndex = -1;
+            this.InvalidateVisual();
+        }
+
+        protected override void OnLostMouseCapture(MouseEventArgs e)
+        {
+            base.OnLostMouseCapture(e);
             m_CurrentNodeIndex = -1;
             this.InvalidateVisual();
         }
@@ -415,11 +431,15 @@ namespace torveNex.App.Controls.Notebook.WaterCooling
                 }
                 else if (i != localCurrentIndex && i == localMouseOverIndex)
                 {
-                    // The hover ring is drawn only while no node is held, or while node 0 is held.
-                    // When another node is held, the hovered node is not drawn at all.
-                    if (localCurrentIndex <= 0)
+                    // The hover ring is drawn only while no node is held. While a node is held,
+                    // the hovered node is drawn plain.
+                    if (localCurrentIndex < 0)
                     {
                         painter.DrawEllipse(_nodeActiveBrush, _nodeMouseOverPen, new Point(localCoorNodes[i].X, localCoorNodes[i].Y), m_iNodeRadius + 1, m_iNodeRadius + 1);
+                    }
+                    else
+                    {
+                        painter.DrawEllipse(_nodeNormalBrush, _nodeNormalPen, new Point(localCoorNodes[i].X, localCoorNodes[i].Y), m_iNodeRadius, m_iNodeRadius);
                     }
                 }
                 else if (i == localCurrentIndex)
@@ -430,8 +450,8 @@ namespace torveNex.App.Controls.Notebook.WaterCooling
 
             if (localMouseOverIndex >= 0)
             {
-                // Rendering also sets the global Mouse.OverrideCursor. This affects the whole
-                // application, not just this control.
+                // Rendering also sets the global Mouse.OverrideCursor while a node is hovered; it is
+                // cleared again when no node is.
                 if (Mouse.OverrideCursor != Cursors.Hand)
                 {
                     Mouse.OverrideCursor = Cursors.Hand;
@@ -445,9 +465,9 @@ namespace torveNex.App.Controls.Notebook.WaterCooling
             }
             else
             {
-                if (Mouse.OverrideCursor != Cursors.Arrow)
+                if (Mouse.OverrideCursor == Cursors.Hand)
                 {
-                    Mouse.OverrideCursor = Cursors.Arrow;
+                    Mouse.OverrideCursor = null;
                 }
             }
 
@@ -473,8 +493,10 @@ namespace torveNex.App.Controls.Notebook.WaterCooling
             // The grid is divided into 20 by 10 whole-pixel blocks. For example, a width of 442
             // gives (442-22-20)/20 = 20 px blocks, so the grid is 400 px wide. Rounding can leave
             // a few pixels unused.
-            m_iGridBlockWidth = Convert.ToInt32((constraint.Width - LeftBorderWidth - 20) / 20);
-            m_iGridBlockHeight = Convert.ToInt32((constraint.Height - BottomBorderHeight - 30) / 10);
+            if (!double.IsInfinity(constraint.Width))
+                m_iGridBlockWidth = Convert.ToInt32((constraint.Width - LeftBorderWidth - 20) / 20);
+            if (!double.IsInfinity(constraint.Height))
+                m_iGridBlockHeight = Convert.ToInt32((constraint.Height - BottomBorderHeight - 30) / 10);
             m_iGridWidth = m_iGridBlockWidth * 20;
             m_iGridHeight = m_iGridBlockHeight * 10;
             m_iGridStartX = LeftBorderWidth;
@@ -496,6 +518,7 @@ namespace torveNex.App.Controls.Notebook.WaterCooling
         /// </summary>
         public void ResetNodes(List<Point> pts)
         {
+            m_MouseOverNodeIndex = -1;
             m_lRealNodes.Clear();
             foreach (Point p in pts)
             {
@@ -558,7 +581,9 @@ namespace torveNex.App.Controls.Notebook.WaterCooling
                 }
                 else if (e.NewValue == null)
                 {
-                    // A null value returns before the old collection is unsubscribed.
+                    // A null value only drops the subscription to the old collection.
+                    if (e.OldValue is ObservableCollection<FanCurvePoint> prev)
+                        prev.CollectionChanged -= curve.NotifyCollectionChangedEventHandler;
                     return;
                 }
 

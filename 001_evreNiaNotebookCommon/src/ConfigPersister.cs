@@ -145,21 +145,28 @@ namespace evreNia.Notebook.Common
             }
             catch
             {
-                try
-                {
-                    // Keep a copy of the unreadable file so the next save does not lose its contents.
-                    if (File.Exists(_filePath))
-                    {
-                        File.Copy(_filePath, _filePath + ".bak", true);
-                    }
-                }
-                catch
-                {
-                }
+                KeepUnreadableCopy(_filePath);
                 lock (_lock)
                 {
                     _config = new T();
                 }
+            }
+        }
+
+        /// <summary>
+        /// Keeps a copy of an unreadable config file, so the next save does not lose its contents.
+        /// </summary>
+        internal static void KeepUnreadableCopy(string filePath)
+        {
+            try
+            {
+                if (File.Exists(filePath))
+                {
+                    File.Copy(filePath, filePath + ".bak", true);
+                }
+            }
+            catch
+            {
             }
         }
 

@@ -157,17 +157,7 @@ namespace evreNia.Notebook.Common
             catch
             {
                 // 静默容错:加载失败(如文件损坏或权限问题)回退到默认初始化配置,保证业务主流程不中断
-                try
-                {
-                    // Keep a copy of the unreadable file so the next save does not lose its contents.
-                    if (File.Exists(_filePath))
-                    {
-                        File.Copy(_filePath, _filePath + ".bak", true);
-                    }
-                }
-                catch
-                {
-                }
+                ConfigPersister<T>.KeepUnreadableCopy(_filePath);
                 lock (_lock)
                 {
                     // Any read or parse failure leaves defaults in memory; the damaged file is

@@ -730,14 +730,7 @@ namespace evreNia.N15_25
                 {
                     if (Loaded)
                         return;
-                    if (_powerControl != null)
-                    {
-                        _powerControl.OnPowerStateChanged -= OnPowerStateChanged;
-                        _powerControl.Dispose();
-                    }
-                    _configPersister?.Dispose();
-                    _fanConfigPersister?.Dispose();
-                    _ledConfigPersister?.Dispose();
+                    DisposePowerControlAndPersisters();
                     _powerControl = new NotebookPowerControl();
                     _osdControl = new NotebookOSDControl();
                     _powerControl.OnPowerStateChanged += OnPowerStateChanged;
@@ -1222,7 +1215,7 @@ namespace evreNia.N15_25
                     color ??= GetN15_25KeyboardColorInfos().First();
                     _ledConfigPersister.Update(c =>
                     {
-                        c.KeyboardLEDColor = color ?? GetN15_25KeyboardColorInfos().First();
+                        c.KeyboardLEDColor = color;
                         c.KeyboardAuraMode = enumAura;
                         c.KeyboardBrightness = bri;
                     });
@@ -1233,7 +1226,7 @@ namespace evreNia.N15_25
                     color ??= GetN15_25AmbientColorInfos().First();
                     _ledConfigPersister.Update(c =>
                     {
-                        c.LogoLEDColor = color ?? GetN15_25AmbientColorInfos().First();
+                        c.LogoLEDColor = color;
                         c.LogoAuraMode = enumAura;
                         c.LogoBrightness = bri;
                     });
@@ -1446,18 +1439,27 @@ namespace evreNia.N15_25
 
             try
             {
-                if (_powerControl != null)
-                {
-                    _powerControl.OnPowerStateChanged -= OnPowerStateChanged;
-                    _powerControl.Dispose();
-                }
-                _configPersister?.Dispose();
-                _ledConfigPersister?.Dispose();
-                _fanConfigPersister?.Dispose();
+                DisposePowerControlAndPersisters();
             }
             catch (Exception ex)
             {
             }
+        }
+
+        /// <summary>
+        /// Unhooks and disposes the power events and the config persisters; Load calls it too, so
+        /// a reload leaves no earlier ones behind.
+        /// </summary>
+        private void DisposePowerControlAndPersisters()
+        {
+            if (_powerControl != null)
+            {
+                _powerControl.OnPowerStateChanged -= OnPowerStateChanged;
+                _powerControl.Dispose();
+            }
+            _configPersister?.Dispose();
+            _ledConfigPersister?.Dispose();
+            _fanConfigPersister?.Dispose();
         }
 
         public EnumHardwareMonitorCapability GetSupportedHardwareMonitor()

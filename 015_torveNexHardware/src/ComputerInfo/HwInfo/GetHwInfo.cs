@@ -329,19 +329,7 @@ namespace torveNex.Hardware.ComputerInfo.HwInfo
             }
             _disposed = true;
 
-            _lock.Wait();
-            try
-            {
-                if (_initialized)
-                {
-                    HWAPI.DeInit();
-                    _initialized = false;
-                }
-            }
-            finally
-            {
-                _lock.Release();
-            }
+            DeInit();
             _lock.Dispose();
         }
     }

@@ -295,11 +295,6 @@ namespace torveNex.Hardware.ComputerInfo.HwInfo
                                         }
                                     }
                                 }
-                                else
-                                {
-                                    layer_2 = layer_2.NextSibling;
-                                    continue;
-                                }
 
                                 layer_2 = layer_2.NextSibling;
                             }

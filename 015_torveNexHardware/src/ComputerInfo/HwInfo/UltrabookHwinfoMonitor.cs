@@ -319,11 +319,6 @@ namespace torveNex.Hardware.ComputerInfo.HwInfo
                                     }
 
                                 }
-                                else
-                                {
-                                    subnode = subnode.NextSibling;
-                                    continue;
-                                }
                                 subnode = subnode.NextSibling;
 
 

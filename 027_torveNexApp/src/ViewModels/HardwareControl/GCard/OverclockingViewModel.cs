@@ -615,6 +615,10 @@ namespace torveNex.App.ViewModels.HardwareControl.GCard
             LockMemFre.Minimum = 0;
             LockMemFre.IsSupported = d;
             LockMemFre.Value = LockinfoMin.freqMHzMax;
+            if (d && LockinfoMin.limitMax && LockinfoMin.limitMin)
+            {
+                IsLockMemFre = true;
+            }
 
             VolPercentage.Maximum = 100;
             VolPercentage.Default = 0;
@@ -651,6 +655,7 @@ namespace torveNex.App.ViewModels.HardwareControl.GCard
                 if (currentFans.fanInfo[l].fanMode == 1)
                 {
                     fanBindingModel.Value = (int)currentFans.fanInfo[l].targetLevel;
+                    FansModes[l][FanMode.DEFAULT].IsChecked = false;
                     FansModes[l][FanMode.MANUAL].IsChecked = true;
                 }
                 else

@@ -332,10 +332,10 @@ namespace torveNex.App.ViewModels.HardwareControl.LCD
                     string fileUrl = item.DownloadUrl;
                     string fileUri = GetFileUri(item.LocalName);
                     string fileID = item.Name.Replace(" ", "").Trim();
-                    downloadInfos.Add(new DownloadInfo()
+                    Execute.OnUIThread(() => downloadInfos.Add(new DownloadInfo()
                     {
                         Name = fileID
-                    });
+                    }));
                     downloadQueue.AddTaskAndRuning(new TaskData()
                     {
                         Name = fileID,

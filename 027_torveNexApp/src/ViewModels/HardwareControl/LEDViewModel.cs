@@ -881,6 +881,7 @@ namespace torveNex.App.ViewModels.HardwareControl
                 if (dRAMViewModel.LEDContainerViewModel.LEDViewModels.Count > SelectedDramIndex)
                 {
                     dRAMViewModel.LEDContainerViewModel.LEDViewModels[SelectedDramIndex].Loaded();
+                    dRAMViewModel.LEDContainerViewModel.LEDViewModels[SelectedDramIndex].LoadEffect -= HardwareControlViewModel.LoadEffect;
                     dRAMViewModel.LEDContainerViewModel.LEDViewModels[SelectedDramIndex].LoadEffect += HardwareControlViewModel.LoadEffect;
                     LoadEffect(dRAMViewModel.LEDContainerViewModel.LEDViewModels[SelectedDramIndex]);
                 }

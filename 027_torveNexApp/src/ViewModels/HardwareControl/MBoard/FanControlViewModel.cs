@@ -358,7 +358,7 @@ namespace torveNex.App.ViewModels.HardwareControl.MBoard
             List<evreNia.Contracts.MBFan.MBoardDataModel> fanNames = null;
             do
             {
-                if (forCunt > 10) return false;
+                if (forCunt > 10) break;
                 Thread.Sleep(10);
                 fanNames = MBFanAPIService.GetFan();
                 forCunt++;
@@ -485,13 +485,13 @@ namespace torveNex.App.ViewModels.HardwareControl.MBoard
 
         private void FanControlViewModel_Deactivated(object sender, DeactivationEventArgs e)
         {
-            timer.Enabled = true;
+            timer.Enabled = false;
         }
 
         private void FanControlViewModel_Activated(object sender, ActivationEventArgs e)
         {
-            timer.Enabled = false;
-            timer.Stop();
+            if (Init)
+                timer.Start();
         }
         /// <summary>
         /// 返回选择驱动页面

@@ -485,7 +485,10 @@ namespace torveNex.App.ViewModels.HardwareControl.MBoard
             else
             {
                 //关闭窗口
-                this.RequestClose(Correct());
+                if (Correct())
+                {
+                    this.RequestClose(true);
+                }
             }
         }
         #endregion

@@ -88,7 +88,7 @@ namespace torveNex.App.ViewModels.HardwareControl.MBoard
                 MBoardInfo MBoard = Utils.Utils.GetMBoardInfo();
                 DisplayName = MBoard.Product;
                 //当型号中没有包含后缀名时增加后缀名
-                if (!string.IsNullOrEmpty(MBoard.BaseBoardVersion) && !DisplayName.Contains(MBoard.BaseBoardVersion))
+                if (!string.IsNullOrEmpty(DisplayName) && !string.IsNullOrEmpty(MBoard.BaseBoardVersion) && !DisplayName.Contains(MBoard.BaseBoardVersion))
                 {
                     DisplayName += " " + MBoard.BaseBoardVersion;
                 }
@@ -123,7 +123,8 @@ namespace torveNex.App.ViewModels.HardwareControl.MBoard
             if (!string.IsNullOrEmpty(message.FileUri) && File.Exists(message.FileUri))
             {
                 this.Thumbnail = message.FileUri;
-                this.LEDViewModel.DeviceImage = message.FileUri;
+                if (this.LEDViewModel != null)
+                    this.LEDViewModel.DeviceImage = message.FileUri;
             }
         }
 

@@ -735,6 +735,7 @@ namespace torveNex.App.ViewModels.HardwareControl.SpaceLight
             {
                 lighting = SelectedLightingEffectModel.LightingEffect;
             }
+            var colors = LightingEffectModels.ToDictionary(l => l.LightingEffect, l => l.Color);
             LightingEffectModels.Clear();
             LightingEffectModels = new BindableCollection<LightingEffectModel>()
             {
@@ -746,6 +747,11 @@ namespace torveNex.App.ViewModels.HardwareControl.SpaceLight
                 new LightingEffectModel(){Lighting="Music2", LightingName=Language.SpaceLight_BS0033, LightingEffect= nordeTiaSpaceCalc_LEDType.Music2},
                 new LightingEffectModel(){Lighting="Ocean", LightingName=Language.SpaceLight_BS0050, LightingEffect= nordeTiaSpaceCalc_LEDType.Ocean},
             };
+            foreach (var item in LightingEffectModels)
+            {
+                System.Windows.Media.Color color;
+                if (colors.TryGetValue(item.LightingEffect, out color)) item.Color = color;
+            }
             if (lighting != nordeTiaSpaceCalc_LEDType.Off)
             {
                 SelectedLightingEffectModel = LightingEffectModels.ToList().Where(l => l.LightingEffect == lighting).FirstOrDefault();

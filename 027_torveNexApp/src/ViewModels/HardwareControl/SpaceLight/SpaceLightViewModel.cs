@@ -339,7 +339,7 @@ namespace torveNex.App.ViewModels.HardwareControl.SpaceLight
             Sensitivity = SpaceLightConfig.Config.Sensitivity;
             SelectedLightingEffectModel = LightingEffectModels.Where(L => L.LightingEffect == SpaceLightConfig.Config.SelectEffect).FirstOrDefault();
             SpaceLightModels = SpaceLightConfig.Config.SpaceLightModels;
-            SelectedColor = new Color() { R = SpaceLightConfig.Config.Color.R, G = SpaceLightConfig.Config.Color.G, B = SpaceLightConfig.Config.Color.B };
+            SelectedColor = Color.FromRgb(SpaceLightConfig.Config.Color.R, SpaceLightConfig.Config.Color.G, SpaceLightConfig.Config.Color.B);
             BetaCheck = SpaceLightConfig.Config.BetaCheck;
             ComputerCheck = SpaceLightConfig.Config.ComputerCheck;
             BackgroundCheck = SpaceLightConfig.Config.BackgroundCheck;
@@ -654,7 +654,6 @@ namespace torveNex.App.ViewModels.HardwareControl.SpaceLight
         {
             if (IsStartUp == false)
             {
-                BackTimer.Start();
                 nordeTiaSpaceCalc_LEDParameter SpaceCalcParam;
                 if (SelectedLightingEffectModel == null)
                 {
@@ -688,6 +687,7 @@ namespace torveNex.App.ViewModels.HardwareControl.SpaceLight
                             Points =new nordeTiaSpaceCalc_Point[100]
                         }
                     };
+                    int pointIndex = 0;
                     switch ((LEDSort)EquipmentLigh.LEDSort)
                     {
                         case LEDSort.Horizontal:
@@ -695,10 +695,10 @@ namespace torveNex.App.ViewModels.HardwareControl.SpaceLight
                             {
                                 for (int i = 0; i < coordinateData.LEDCount; i++)
                                 {
-                                    if ((int)coordinateData.StartCol + i >= 0 && (int)coordinateData.StartCol + i <= 100 && 100 - (int)coordinateData.StartRow >= 0 && 100 - (int)coordinateData.StartRow <= 100)
+                                    if (pointIndex < SpaceLED.PointList.Points.Length && (int)coordinateData.StartCol + i >= 0 && (int)coordinateData.StartCol + i <= 100 && 100 - (int)coordinateData.StartRow >= 0 && 100 - (int)coordinateData.StartRow <= 100)
                                     {
                                         nordeTiaSpaceCalc_Point nordeTiaSpaceCalc_Point = new nordeTiaSpaceCalc_Point() { X = (int)coordinateData.StartCol + i - rect.X, Y = 100 - (int)coordinateData.StartRow - rect.Y };
-                                        SpaceLED.PointList.Points[i] = nordeTiaSpaceCalc_Point;
+                                        SpaceLED.PointList.Points[pointIndex++] = nordeTiaSpaceCalc_Point;
                                         LEDRGBDatas.Add(nordeTiaSpaceCalc_Point);
                                     }
                                 }
@@ -709,10 +709,10 @@ namespace torveNex.App.ViewModels.HardwareControl.SpaceLight
                             {
                                 for (int i = 0; i < coordinateData.LEDCount; i++)
                                 {
-                                    if ((int)coordinateData.StartCol >= 0 && (int)coordinateData.StartCol <= 100 && 100 - (int)coordinateData.StartRow - i >= 0 && 100 - (int)coordinateData.StartRow - i <= 100)
+                                    if (pointIndex < SpaceLED.PointList.Points.Length && (int)coordinateData.StartCol >= 0 && (int)coordinateData.StartCol <= 100 && 100 - (int)coordinateData.StartRow - i >= 0 && 100 - (int)coordinateData.StartRow - i <= 100)
                                     {
                                         nordeTiaSpaceCalc_Point nordeTiaSpaceCalc_Point = new nordeTiaSpaceCalc_Point() { X = (int)(coordinateData.StartCol - rect.X), Y = 100 - (int)coordinateData.StartRow - i - rect.Y };
-                                        SpaceLED.PointList.Points[i] = nordeTiaSpaceCalc_Point;
+                                        SpaceLED.PointList.Points[pointIndex++] = nordeTiaSpaceCalc_Point;
                                         LEDRGBDatas.Add(nordeTiaSpaceCalc_Point);
                                     }
                                 }
@@ -755,6 +755,7 @@ namespace torveNex.App.ViewModels.HardwareControl.SpaceLight
                         }
                     });
                 }
+                BackTimer.Start();
                 IsStartUp = true;
                 SaveConfig();
             }
@@ -840,6 +841,11 @@ namespace torveNex.App.ViewModels.HardwareControl.SpaceLight
 
         private void TimerElapsedEventHandler(object sender, System.Timers.ElapsedEventArgs e)
         {
+            if (Application.Current?.Dispatcher.CheckAccess() == false)
+            {
+                Execute.OnUIThreadSync(() => TimerElapsedEventHandler(sender, e));
+                return;
+            }
             if (BetaCheck == false && BackgroundCheck == false)
             {
                 CanvasBackground = null;
@@ -1100,7 +1106,7 @@ namespace torveNex.App.ViewModels.HardwareControl.SpaceLight
             {
                 if (message.IsOpen == false)
                 {
-                    BackTimer.Stop();
+                    BackTimer?.Stop();
                     IsStartUp = false;
                     CanvasBackground = null;
                     ExceptionTool.ServiceFuncExcute(windowManager, logger, () =>

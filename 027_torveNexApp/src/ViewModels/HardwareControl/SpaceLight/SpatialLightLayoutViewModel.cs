@@ -574,6 +574,7 @@ namespace torveNex.App.ViewModels.HardwareControl.SpaceLight
                     data.PointList = new nordeTiaSpaceCalc_PointList();
                     data.PointList.Length = item.LEDCount;
                     data.PointList.Points = new nordeTiaSpaceCalc_Point[100];
+                    int pointIndex = 0;
                     LEDSort lEDSort = (LEDSort)item.LEDSort;
                     switch (lEDSort)
                     {
@@ -584,10 +585,10 @@ namespace torveNex.App.ViewModels.HardwareControl.SpaceLight
 
                                 for (int i = 0; i < cData.LEDCount; i++)
                                 {
-                                    if ((int)cData.StartCol + i >= 0 && (int)cData.StartCol + i <= 100 && 100 - (int)cData.StartRow >= 0 && 100 - (int)cData.StartRow <= 100)
+                                    if (pointIndex < data.PointList.Points.Length && (int)cData.StartCol + i >= 0 && (int)cData.StartCol + i <= 100 && 100 - (int)cData.StartRow >= 0 && 100 - (int)cData.StartRow <= 100)
                                     {
                                         nordeTiaSpaceCalc_Point point = new nordeTiaSpaceCalc_Point() { X = (int)cData.StartCol + i - MinRect.X, Y = (100 - (int)cData.StartRow) - MinRect.Y };
-                                        data.PointList.Points[i] = point;
+                                        data.PointList.Points[pointIndex++] = point;
                                         LEDRGBDatas.Add(point);
                                     }
                                 }
@@ -599,10 +600,10 @@ namespace torveNex.App.ViewModels.HardwareControl.SpaceLight
                             {
                                 for (int i = 0; i < cData.LEDCount; i++)
                                 {
-                                    if ((int)cData.StartCol >= 0 && (int)cData.StartCol <= 100 && 100 - (int)cData.StartRow - i >= 0 && 100 - (int)cData.StartRow - i <= 100)
+                                    if (pointIndex < data.PointList.Points.Length && (int)cData.StartCol >= 0 && (int)cData.StartCol <= 100 && 100 - (int)cData.StartRow - i >= 0 && 100 - (int)cData.StartRow - i <= 100)
                                     {
                                         nordeTiaSpaceCalc_Point point = new nordeTiaSpaceCalc_Point() { X = (int)(cData.StartCol - MinRect.X), Y = 100 - (int)cData.StartRow - i - MinRect.Y };
-                                        data.PointList.Points[i] = point;
+                                        data.PointList.Points[pointIndex++] = point;
                                         LEDRGBDatas.Add(point);
                                     }
                                 }
@@ -628,8 +629,9 @@ namespace torveNex.App.ViewModels.HardwareControl.SpaceLight
                     list.Add(data);
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                logger.Error("GetLEDDataParameters failed", ex);
             }
 
             return list;

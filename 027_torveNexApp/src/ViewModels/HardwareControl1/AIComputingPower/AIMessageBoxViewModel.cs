@@ -282,6 +282,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.AIComputingPower
             }
             #endregion
 
+            double BestGFlops = 0;
             for(int i = 0; i < nordeTiaCUDABenchMark.nordeTiaCUDABenchMark_DeviceCount; i++)
             {
                 ProgressBarValue = 0;
@@ -304,7 +305,11 @@ namespace torveNex.App.ViewModels.HardwareControl1.AIComputingPower
                     });
                     Thread.Sleep(10);
                 }
-                return Convert.ToInt32(MaxGFlops);
+                BestGFlops = Math.Max(BestGFlops, MaxGFlops);
+            }
+            if (BestGFlops > 0)
+            {
+                return Convert.ToInt32(BestGFlops);
             }
             return -100;
         }

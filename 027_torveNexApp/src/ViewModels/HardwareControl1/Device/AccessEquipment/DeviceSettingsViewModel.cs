@@ -114,6 +114,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.AccessEquipment
                 if (EarPhone != null)
                 {
                     EarPhone.SetEnable_SpeakerShifterControl(ModelSelectedIndex == 1 ? true : false);
+                    EarPhone.SetEnable_VirtualSurroundEffectControl(ModelSelectedIndex == 1 ? true : false);
                 }
             }
             Receive108BTemp = Receive[2];

@@ -315,18 +315,19 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.AccessEquipment
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread once the 500 ms delay ends; it sends the effect, then
-        /// clears Loading and saves.
+        /// Fires on a thread-pool thread once the 500 ms delay ends; on the UI thread it sends the
+        /// effect, then clears Loading and saves.
         /// </summary>
         public void PageChangedTimerCallback(object state)
         {
-
-            if (USBHIDDevice != null && SelectedModel != null)
-                USBHIDDevice.SendMSG(this.EarphoneLEDType, this.Speed * 3, SelectedModel.Color.R,
-                    SelectedModel.Color.G, SelectedModel.Color.B);
-            Loading = false;
-            SaveConfig();
-
+            Execute.OnUIThread(() =>
+            {
+                if (USBHIDDevice != null && SelectedModel != null)
+                    USBHIDDevice.SendMSG(this.EarphoneLEDType, this.Speed * 3, SelectedModel.Color.R,
+                        SelectedModel.Color.G, SelectedModel.Color.B);
+                Loading = false;
+                SaveConfig();
+            });
         }
 
         #endregion

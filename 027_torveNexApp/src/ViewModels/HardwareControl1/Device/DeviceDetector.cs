@@ -673,9 +673,16 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device
                                             usbled = usbs != null && usbs.Length != 0 ? usbs.First() : null;
                                         }
 
-                                        var earphone = new EarphoneViewModel(_configManager1, _eventAggregator, device, micphone, usbled);
-                                        Devices.Add(earphone);
-                                        USBDevices.Add(earphone);
+                                        try
+                                        {
+                                            var earphone = new EarphoneViewModel(_configManager1, _eventAggregator, device, micphone, usbled);
+                                            Devices.Add(earphone);
+                                            USBDevices.Add(earphone);
+                                        }
+                                        catch (Exception ex)
+                                        {
+                                            _logger.Error("DeviceDetector - 耳机 - ex:" + ex.ToString());
+                                        }
                                     }
                                 }
                                 SaverEarphoneConfig(true);

@@ -36,8 +36,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.AccessEquipment
             IsSupportLED = false;
             IsGlobalLighting = false;
             this.DeviceType = BindingModels.DeviceType.Earphone;
-            // A failure while building the child view models is swallowed, leaving them null, but
-            // the thumbnail below is still set.
+            // A failure while building the child view models is passed on to the caller, so no
+            // half-built device is returned.
             try
             {
                 DisplayName = "Earphone";
@@ -62,8 +62,9 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.AccessEquipment
             }
             catch (Exception ex)
             {
+                throw;
             }
-            // Runs outside the try block so the thumbnail is always set.
+            // Runs outside the try block once the child view models are built.
             InitDeviceImage();
         }
 

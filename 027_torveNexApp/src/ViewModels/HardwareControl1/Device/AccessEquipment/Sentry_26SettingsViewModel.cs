@@ -594,12 +594,14 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.AccessEquipment
         /// </summary>
         private void RefreshMagicVoiceItemNames()
         {
-            // Items are updated in place, and MagicVoiceItem raises no change notification of its
-            // own. The two notifications below make bindings re-read the names.
-            foreach (var item in MagicVoiceItems)
-            {
-                item.UpdateName(GetDisplayName(item.Value));
-            }
+            // MagicVoiceItem raises no change notification of its own, so the items are replaced
+            // with new ones carrying the current names and the previous selection is restored.
+            var selected = CurMagicVoice?.Value;
+            var renamed = MagicVoiceItems.Select(i => new MagicVoiceItem(i.Value, GetDisplayName(i.Value))).ToList();
+            MagicVoiceItems.Clear();
+            MagicVoiceItems.AddRange(renamed);
+            if (selected.HasValue)
+                SyncCurMagicVoice(selected.Value);
             NotifyOfPropertyChange(nameof(MagicVoiceItems));
             NotifyOfPropertyChange(nameof(CurMagicVoice));
         }
@@ -787,8 +789,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.AccessEquipment
         }
 
         /// <summary>
-        /// Raises no property change. Callers must notify bindings themselves, as
-        /// RefreshMagicVoiceItemNames does.
+        /// Raises no property change. Callers must notify bindings themselves.
         /// </summary>
         public void UpdateName(string name)
         {

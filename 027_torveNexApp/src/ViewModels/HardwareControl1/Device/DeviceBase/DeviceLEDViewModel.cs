@@ -93,6 +93,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.DeviceBase
             IsAD = false;
             this.BaseDevice = BaseDevice;
             SelectedADIndex = 0;
+            IsSelectAD = false;
             IsMainboard = false;
 
             IsExternalSupport = false;
@@ -625,6 +626,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.DeviceBase
         /// </summary>
         public void LoadEffect(LightingBase LightingBase)
         {
+            IsLoad = false;
             this.LightingBase = LightingBase;
 
             this.CanUserEffects = LightingBase.CanUserEffects;
@@ -1095,7 +1097,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.DeviceBase
                 if (BaseDevice.DeviceType == DeviceType.DRAM)
                 {
                     DRAMViewModel dramucControl = (DRAMViewModel)BaseDevice;
-                    if (dramucControl.LEDContainerViewModel.LEDViewModels.Count > SelectedDramIndex)
+                    if (SelectedDramIndex >= 0 && dramucControl.LEDContainerViewModel.LEDViewModels.Count > SelectedDramIndex)
                     {
                         dramucControl.LEDContainerViewModel.LEDViewModels[SelectedDramIndex].Loaded();
                         LoadEffect(dramucControl.LEDContainerViewModel.LEDViewModels[SelectedDramIndex]);

@@ -328,10 +328,10 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.DeviceBase
                             // tab is skipped for this DRAM.
                             if (dram.LEDContainerViewModel.LEDViewModels.Count > 0)
                             {
-                                // The module labels are built once, on the shared
-                                // DeviceLEDViewModel1. Later DRAM loads reuse them even if the
-                                // module count differs.
-                                if (DeviceLEDViewModel1.Drams == null)
+                                // The module labels are built on the shared DeviceLEDViewModel1.
+                                // Later DRAM loads reuse them unless the number of labelled
+                                // modules differs.
+                                if (DeviceLEDViewModel1.Drams == null || DeviceLEDViewModel1.Drams.Count() != Math.Min(dram.LEDContainerViewModel.LEDViewModels.Count, 4))
                                 {
                                     // Modules are labelled by position: 0 is A through 3 is D. For
                                     // example, 6 modules get labels only for indexes 0 to 3. Any
@@ -347,9 +347,10 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.DeviceBase
                                     }
                                     DeviceLEDViewModel1.Drams = Drams;
                                 }
-                                // SelectedDramIndex indexes LEDViewModels directly. It must be
-                                // below Count, or this throws ArgumentOutOfRangeException.
-                                dram.LEDContainerViewModel.LEDViewModels[DeviceLEDViewModel1.SelectedDramIndex].Loaded();
+                                // SelectedDramIndex indexes LEDViewModels. When it is negative
+                                // or not below Count, the first module is used instead.
+                                var dramIndex = DeviceLEDViewModel1.SelectedDramIndex >= 0 && DeviceLEDViewModel1.SelectedDramIndex < dram.LEDContainerViewModel.LEDViewModels.Count ? DeviceLEDViewModel1.SelectedDramIndex : 0;
+                                dram.LEDContainerViewModel.LEDViewModels[dramIndex].Loaded();
                                 // Every module gets the busy-state handler, not just the selected
                                 // one, so a load on any module drives Loading.
                                 foreach (var item in dram.LEDContainerViewModel.LEDViewModels)
@@ -359,7 +360,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.DeviceBase
                                 }
                                 DeviceLEDViewModel1.Load(baseDevice);
 
-                                DeviceLEDViewModel1.LoadEffect(dram.LEDContainerViewModel.LEDViewModels[DeviceLEDViewModel1.SelectedDramIndex]);
+                                DeviceLEDViewModel1.LoadEffect(dram.LEDContainerViewModel.LEDViewModels[dramIndex]);
                                 // Syncing is switched on only when there are at least two modules.
                                 // Otherwise the value already held by the shared view model is
                                 // left as it is.
@@ -661,7 +662,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.DeviceBase
                             var Strs =   item.ProductName.Split('/');
                             foreach(var Str in Strs)
                             {
-                                if (baseDevice.SourceName.ToUpper().Trim().Contains(Str.ToUpper().Trim()))
+                                if (!string.IsNullOrWhiteSpace(Str) && baseDevice.SourceName.ToUpper().Trim().Contains(Str.ToUpper().Trim()))
                                 {
                                     baseDevice.ProductNickNameDto = item;
                                     baseDevice.SetNickName(new LanguageChangedEventMessage() { CurrentLanguage = _languageManager.CurrentLanguage });

@@ -471,7 +471,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device
                 }
                 // This handles every other IC version directly from the dictionary, whether or not
                 // a graphics card is present.
-                foreach (var LCD_Info in LCDInfos)
+                foreach (var LCD_Info in LCDInfos ?? new Dictionary<string, LCDInfo>())
                 {
                     if (LCD_Info.Value.LCD_IC_VERSION != LCD_IC_VERSION.GC9305 && LCD_Info.Value.LCD_IC_VERSION != LCD_IC_VERSION.GC9307 && LCD_Info.Value.LCD_IC_VERSION != LCD_IC_VERSION.GC9503)
                     {

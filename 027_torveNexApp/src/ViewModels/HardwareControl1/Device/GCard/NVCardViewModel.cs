@@ -89,7 +89,6 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GCard
         {
             var tempThumbnail = @"/torveNex.Resource;component/Images/Devices/GCards/Normal2.png";
             var cardInfo = NvCard.CardInfo;
-            var gpuName = NvCard.Name;
             var pcInfo = hardwareMonitor.LoadBaseboard();
             if (cardInfo.cardMainType == evreNia_CardMainType.GENERAL_GAME
                 || cardInfo.cardMainType == evreNia_CardMainType.MMO
@@ -100,26 +99,6 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GCard
                 || cardInfo.cardSubType == evreNia_CardSubType.NVIDIA_5090
                 || cardInfo.cardBrandType == evreNia_CardBrandType.ROG)
             {
-                if (cardInfo.cardMainType == evreNia_CardMainType.VCARD)
-                {
-                    // Cuts the name right after "Ultra" and then appends a colour suffix. This
-                    // only happens when "Ultra" is not at the start, since index 0 is skipped. The
-                    // result is not assigned to any property.
-                    int index = gpuName.IndexOf("Ultra");
-                    if (index > 0)
-                    {
-                        gpuName = gpuName.Substring(0, index + 5);
-                        if (DeviceColor == 0)
-                        {
-                            gpuName += " Ultra";
-                        }
-                        else
-                        {
-                            gpuName += " Ultra W";
-                        }
-                    }
-                }
-
                 DeviceInfoUpdate();
                 eventAggregator.Publish(new ClientResInEventMessage()
                 {
@@ -168,6 +147,27 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GCard
             else
             {
                 DisplayName = NvCard.CardInfo.displayName;
+            }
+            if (NvCard.CardInfo.cardMainType == evreNia_CardMainType.VCARD)
+            {
+                // Cuts the name right before "Ultra" and then appends a colour suffix. This
+                // only happens when "Ultra" is not at the start, since index 0 is skipped. The
+                // result becomes the display name.
+                var gpuName = NvCard.Name;
+                int index = gpuName.IndexOf("Ultra");
+                if (index > 0)
+                {
+                    gpuName = gpuName.Substring(0, index).TrimEnd();
+                    if (DeviceColor == 0)
+                    {
+                        gpuName += " Ultra";
+                    }
+                    else
+                    {
+                        gpuName += " Ultra W";
+                    }
+                    DisplayName = gpuName;
+                }
             }
         }
 

@@ -874,6 +874,10 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GCard
             LockMemFre.Minimum = 0;
             LockMemFre.IsSupported = memoryFrequencyLock;
             LockMemFre.Value = memoryFrequencyLockInfo.freqMHzMax;
+            if (memoryFrequencyLock && memoryFrequencyLockInfo.limitMax && memoryFrequencyLockInfo.limitMin)
+            {
+                IsLockMemFre = true;
+            }
             var VolPercentageDelta = NvCard.VolPercentageDelta;
             VolPercentage.Maximum = 100;
             VolPercentage.Default = 0;
@@ -927,6 +931,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GCard
                 {
                     Fanui.Value = (int)FanInfo.fanInfo[i].targetLevel;
 
+                    FansModes[i][FanMode.Auto].IsChecked = false;
                     FansModes[i][FanMode.Manual].IsChecked = true;
                 }
                 else
@@ -1329,8 +1334,10 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GCard
                     }
                     foreach (var item in FansModes)
                     {
-                        // Only Manual is set to checked here. The other entries keep their state,
-                        // so the first checked key in dictionary order decides FansMode.
+                        // Manual is checked and the other entries are cleared, so FansMode
+                        // reads Manual for every fan.
+                        item[FanMode.Auto].IsChecked = false;
+                        item[FanMode.Custom].IsChecked = false;
                         item[FanMode.Manual].IsChecked = true;
                     }
                 }
@@ -1338,15 +1345,22 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GCard
                 {
                     foreach (var item in FansCurve)
                     {
-                        // Empty curves are left alone. A non-empty curve shorter than AllFansCurve
-                        // would make the indexer throw.
-                        if (item.Count != 0)
+                        // Every curve, including an empty or shorter one, receives the shared
+                        // curve's points.
+                        if (AllFansCurve.Count != 0)
                         {
                             for (int i = 0; i < AllFansCurve.Count; i++)
                             {
-                                // Points are copied by index, replacing them in place without
-                                // resizing the curve.
-                                item[i] = AllFansCurve[i];
+                                // Existing points are replaced in place by index, and missing
+                                // points are appended.
+                                if (i < item.Count)
+                                {
+                                    item[i] = AllFansCurve[i];
+                                }
+                                else
+                                {
+                                    item.Add(AllFansCurve[i]);
+                                }
                             }
                         }
                     }

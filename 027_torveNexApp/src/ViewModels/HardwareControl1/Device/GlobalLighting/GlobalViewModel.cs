@@ -130,8 +130,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting
         public bool IsExLedDev { get => isExLedDev; set { if (isExLedDev == value) return; isExLedDev = value; NotifyOfPropertyChange(() => IsExLedDev); } }
         /// <summary>
         /// Can be called more than once. Each call builds a new LED view and rebuilds the device
-        /// list. Each call also adds further handlers to IsEnableGlobalLightingChanged and
-        /// LoadEffect, so the handlers stack up.
+        /// list. The handlers on IsEnableGlobalLightingChanged and LoadEffect are attached once
+        /// and use the detector from the latest call.
         /// </summary>
         public void Load(IViewModelFactory _viewModelFactory, DeviceDetector DeviceDetector)
         {
@@ -143,19 +143,13 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting
             LEDViewModel = new GlobalLEDViewModel(_viewModelFactory, eventAggregator, GlobalLightingViewModel, DeviceDetector);
             GetLEDsToDevice(DeviceDetector);
             IsEnableGlobalLighting = GlobalLightingViewModel.IsEnableGlobalLighting;
+            GlobalLightingViewModel.IsEnableGlobalLightingChanged -= GlobalLightingViewModel_IsEnableGlobalLightingChanged;
             GlobalLightingViewModel.IsEnableGlobalLightingChanged += GlobalLightingViewModel_IsEnableGlobalLightingChanged;
             // Whenever the space light effect loads, every detected lighting device is switched
             // into global lighting mode, whatever Result holds.
-            SpaceLightViewModel.LoadEffect += (bool Result) =>
-            {
-                if (DeviceDetector != null)
-                {
-                    foreach (BaseDevice dev in DeviceDetector.LEDDevices)
-                    {
-                        dev.IsGlobalLighting = true;
-                    }
-                }
-            };
+            currentDeviceDetector = DeviceDetector;
+            SpaceLightViewModel.LoadEffect -= SpaceLightViewModel_LoadEffect;
+            SpaceLightViewModel.LoadEffect += SpaceLightViewModel_LoadEffect;
             // DeviceDetector is dereferenced here and in GetLEDsToDevice without the null check
             // used inside the handler, so a null detector throws before this point.
             if (DeviceDetector.LEDDevices.Count > 0)
@@ -232,6 +226,19 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting
         private void GlobalLightingViewModel_IsEnableGlobalLightingChanged(bool IsEnableGlobalLighting)
         {
             this.IsEnableGlobalLighting = IsEnableGlobalLighting;
+        }
+
+        private DeviceDetector currentDeviceDetector;
+
+        private void SpaceLightViewModel_LoadEffect(bool Result)
+        {
+            if (currentDeviceDetector != null)
+            {
+                foreach (BaseDevice dev in currentDeviceDetector.LEDDevices)
+                {
+                    dev.IsGlobalLighting = true;
+                }
+            }
         }
 
 

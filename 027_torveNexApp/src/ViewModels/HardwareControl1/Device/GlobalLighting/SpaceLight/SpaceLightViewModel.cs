@@ -646,17 +646,18 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
 
         /// <summary>
         /// Runs on a thread-pool thread when the one-shot Timer fires, 500 ms after the last
-        /// settings change. While Loading is set, further calls return at once, so overlapping
-        /// applies are dropped rather than queued.
+        /// settings change. While Loading is set, further calls reschedule the timer and return at
+        /// once, so overlapping applies are deferred rather than run together.
         /// </summary>
         public async void PageChangedTimerCallback(object state)
         {
+            if (Loading)
+            {
+                Timer.Change(500, -1);
+                return;
+            }
             try
             {
-                if (Loading)
-                {
-                    return;
-                }
                 Loading = true;
                 if (!IsStartUp)
                 {
@@ -673,7 +674,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
                 LoadEffect?.Invoke(true);
                 eventAggregator.Publish(new DailyTaskEventMessage());
                 // Loading stays set for a further 500 ms after the effect is sent, so a callback
-                // arriving in that window is dropped. The finally block clears Loading even when
+                // arriving in that window is deferred. The finally block clears Loading even when
                 // an exception skips this line.
                 await Task.Delay(500);
                 Loading = false;
@@ -942,6 +943,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
             {
                 EffectLED = SelectedLightingEffectModel.LightingEffect;
             }
+            var oldColors = LightingEffectModels.ToDictionary(l => l.LightingEffect, l => l.Color);
             LightingEffectModels.Clear();
             LightingEffectModels = new BindableCollection<LightingEffectModel>()
             {
@@ -998,6 +1000,13 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
                     Lighting = "Flame", LightingName = Language.SpaceLight_BS0062, LightingEffect = nordeTiaSpaceCalc_LEDType.Flame,
                 },
             };
+            foreach (var K in LightingEffectModels)
+            {
+                if (oldColors.TryGetValue(K.LightingEffect, out Color oldColor))
+                {
+                    K.Color = oldColor;
+                }
+            }
             // None means that nothing was selected, so the selection stays empty.
             if (EffectLED!= nordeTiaSpaceCalc_LEDType.None)
             {

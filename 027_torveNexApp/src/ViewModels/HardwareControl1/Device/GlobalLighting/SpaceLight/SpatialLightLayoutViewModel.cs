@@ -639,8 +639,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
                     nordeTiaSpaceCalc_LEDDataParameter.PointList = new nordeTiaSpaceCalc_PointList();
                     nordeTiaSpaceCalc_LEDDataParameter.PointList.Length = item.LEDCount;
                     // There are always 100 slots. A channel with more than 100 points indexes past
-                    // the end. The exception is caught below, and the list built so far is
-                    // returned without the rest.
+                    // the end. The exception is logged below and passed on to the caller.
                     nordeTiaSpaceCalc_LEDDataParameter.PointList.Points = new nordeTiaSpaceCalc_Point[100];
 
                     switch ((LEDSort)item.LEDSort)
@@ -714,6 +713,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
             }
             catch (Exception ex)
             {
+                logger.Error("Building LED point lists failed.", ex);
+                throw;
             }
 
             return nordeTiaSpaceCalc_LEDDataParameters;
@@ -869,7 +870,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
                     switch (item.DeviceType)
                     {
                         case evreNia_DeviceType.GPU:
-                            item.EquipmentName = (res ? "显卡_" : "GPU_")  + item.Index;
+                            item.EquipmentName = (res ? "显卡_" : "GPU_")  + (item.Index + 1).ToString();
                             break;
                         case evreNia_DeviceType.MBoardLED:
                             var HttpMBoard = res ? "主板_" : "MBoard_";

@@ -221,7 +221,9 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.Keyboard
                 }
             }
             catch (Exception ex)
-            { }
+            {
+                WindowManagerEx.ShowMessageBoxEx(windowManager, ex.Message, "", System.Windows.MessageBoxButton.OK);
+            }
         }
         /// <summary>
         /// 说明书
@@ -257,7 +259,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.Keyboard
         {
             try
             {
-                Process process = new Process();
+                using (Process process = new Process())
+                {
                 process.StartInfo.FileName = iGCWebBrowserPath; //命令[运行文件]
                 process.StartInfo.Arguments = "\"" + ChangeTheKeyUrl.Replace("\"", "") + "\" " + LanguageManager.CurrentLanguage;
                 process.StartInfo.Verb = "runas";
@@ -267,6 +270,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.Keyboard
                 process.StartInfo.RedirectStandardError = true;
                 process.Start();
                 return true;
+                }
             }
             catch (Exception ex)
             {

@@ -88,7 +88,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.Keyboard
                 {
                     LEDViewModel = new LEDViewModel(windowManager, logFactory, configManagerFactory, ledServiceApi, deviceInfo);
                 }
-                int Flag = ledServiceApi.Service.Get_KeyBoardFlag(deviceInfo.ID);
+                int Flag = ledServiceApi?.Service?.Get_KeyBoardFlag(deviceInfo.ID) ?? 0;
                 // Each flag picks the configurator address handed to the controls view model.
                 // Flags 5 and 7 share one address, and so do 1 with 2 and 3 with 4. Any other
                 // value leaves KeyboardControlsViewModel null.

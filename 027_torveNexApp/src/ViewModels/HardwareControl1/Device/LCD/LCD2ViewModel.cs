@@ -535,13 +535,17 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                         UseShellExecute = false,
                         CreateNoWindow = true
                     };
-                    System.Diagnostics.Process myprocess = System.Diagnostics.Process.Start(startInfo);
-                    myprocess.WaitForExit();
+                    using (System.Diagnostics.Process myprocess = System.Diagnostics.Process.Start(startInfo))
+                    {
+                        myprocess.WaitForExit();
+                    }
                 }
                 else
                 {
-                    var uploadImage = System.Drawing.Image.FromFile(filePath);
-                    ImageHelper.ToBMP565(uploadImage, UploadImagePath);
+                    using (var uploadImage = System.Drawing.Image.FromFile(filePath))
+                    {
+                        ImageHelper.ToBMP565(uploadImage, UploadImagePath);
+                    }
                 }
 
                 return true;
@@ -582,7 +586,6 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                     {
                         Directory.CreateDirectory(SpecialPath.TempDir);
                     }
-                    Utils.Utils.DeleteDirFiles(dec);
                     dec += fileName;
 
                     isAnimation = ImageHelper.IsGif(SelectImageName);
@@ -702,6 +705,18 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                         });
 
                         return;
+                    }
+                    foreach (var oldThumbnail in Directory.GetFiles(Path.GetDirectoryName(dec)))
+                    {
+                        if (string.Equals(oldThumbnail, dec, StringComparison.OrdinalIgnoreCase))
+                            continue;
+                        try
+                        {
+                            File.Delete(oldThumbnail);
+                        }
+                        catch (Exception)
+                        {
+                        }
                     }
                     SelectedCusImage = new CusImage
                     {

@@ -895,7 +895,10 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                 }
                 else
                 {
-                    ImageHelper.ToBMP565(Image.FromFile(filePath), UploadImagePath);
+                    using (var srcImage = Image.FromFile(filePath))
+                    {
+                        ImageHelper.ToBMP565(srcImage, UploadImagePath);
+                    }
                 }
                 return true;
             }
@@ -952,9 +955,10 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                     {
                         Directory.CreateDirectory(SpecialPath.TempDir);
                     }
-                    // Old previews for this device are deleted before a new one is written. A
-                    // fresh GUID name prevents the image control from showing a cached old file.
-                    Utils.Utils.DeleteDirFiles(thumnPath);
+                    // Previews no longer used by any image of this device are deleted before a
+                    // new one is written. A fresh GUID name prevents the image control from
+                    // showing a cached old file.
+                    DeleteUnusedThumbnails(thumnPath);
                     thumnPath = thumnPath + Guid.NewGuid().ToString().ToUpper();
                     isAnime = ImageHelper.IsGif(SelectImageName);
                     // The device-side name ends in .savi for animations and .bmp for stills. The
@@ -1113,6 +1117,22 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                     Loading = false;
                 }
             });
+        }
+        private void DeleteUnusedThumbnails(string dir)
+        {
+            foreach (var file in Directory.GetFiles(dir))
+            {
+                if (!CusImages.Any(x => x != null && string.Equals(x.ThumbnailPath, file, StringComparison.OrdinalIgnoreCase)))
+                {
+                    try
+                    {
+                        File.Delete(file);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+            }
         }
         /// <summary>
         /// Removes the image locally and keeps a trailing null "add" tile. If the deleted image was
@@ -1359,9 +1379,9 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                 {
                     this.CusImages.Add(null);
                 }
-                foreach (var a in configManager.Config.CusImages)
+                foreach (var a in CusImages)
                 {
-                    if (a.Name == configManager.Config.SelectedCusImage?.Name)
+                    if (a != null && a.Name == configManager.Config.SelectedCusImage?.Name)
                     {
                         SelectedCusImage = a;
                     }
@@ -1540,7 +1560,14 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         /// </summary>
         public void GetFWVersion()
         {
-            FWVersion = "Ver:" + LCD3APIService.GetFWVersion();
+            try
+            {
+                FWVersion = "Ver:" + LCD3APIService.GetFWVersion();
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex.ToString());
+            }
         }
 
         /// <summary>

@@ -662,6 +662,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
 
         public void GetSetting()
         {
+            ExceptionTool.ServiceFuncExcute(windowManager, logger, () =>
+            {
             var result=LCD4APIService.GetSetting();
             // A firmware major version of 3 shows the WuShanWuXing option and turns off the
             // default animation flag.
@@ -684,12 +686,19 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             if (configManager.Config.OpType == 0)
                 IsVulcanAnimation = true;
             else if (configManager.Config.OpType == 1)
+            {
+                IsVulcanAnimation = false;
                 IsKudanAnimation = true;
+            }
             else if (configManager.Config.OpType == 2)
+            {
+                IsVulcanAnimation = false;
                 IsWuShanWuXing = true;
+            }
             // Clears the other two flags so that at most one animation stays set. Vulcan wins over
             // Kudan, and Kudan wins over WuShanWuXing.
             CheckOpType();
+            });
         }
 
         /// <summary>
@@ -746,7 +755,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                         {
                             // Matching is by substring, so a name that appears inside any service
                             // file name counts as present.
-                            IEnumerable<LCD4AFileInfo> lCD4AFileInfos = lCD4As.Where(l => l.FileName.Contains(lCD4DisplayMode.LCD4DataMode.ImageName));
+                            IEnumerable<LCD4AFileInfo> lCD4AFileInfos = lCD4As?.Where(l => l.FileName.Contains(lCD4DisplayMode.LCD4DataMode.ImageName));
 
                             if (lCD4As != null && lCD4AFileInfos.Count() > 0)
                             {
@@ -823,10 +832,24 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         /// <param name="state"></param>
         public void PageChangedTimerCallback(Object state)
         {
-            if (LaterAction != null)
+            Action action = Interlocked.Exchange(ref LaterAction, null);
+            if (action != null)
             {
-                LaterAction.Invoke();
+                action.Invoke();
             }
+        }
+
+        /// <summary>
+        /// Adds the action to the pending delayed actions once and restarts the wait.
+        /// </summary>
+        private void ScheduleLaterAction(Action action)
+        {
+            Action pending = LaterAction;
+            if (pending == null || !pending.GetInvocationList().Contains(action))
+            {
+                LaterAction = pending + action;
+            }
+            Timer.Change(800, Timeout.Infinite);
         }
 
         /// <summary>
@@ -1082,13 +1105,13 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                         {
                             LCDBindingModel.ImageName = LCD4ImgViewModel.SelectedCusImage.Name;
                             LCDBindingModel.BackgroundBitmap = path;
-                            // The preview and the push happen only when the edited slot is the
-                            // selected one. Otherwise the new picture is not saved or sent here.
+                            // The preview is updated only when the edited slot is the
+                            // selected one.
                             if (LCDBindingModel == SelectedLCDBindingModel)
                             {
                                 ImageSource = LCDBindingModel.BackgroundImageSource;
-                                SetDisplayModes();
                             }
+                            SetDisplayModes();
                         }
                     }
                 }
@@ -1139,8 +1162,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             }
             // Opacity and brightness share one delayed save and send, so dragging a slider sends
             // only the value from the end of the drag.
-            LaterAction = LCDSettingChanged;
-            Timer.Change(800, Timeout.Infinite);
+            ScheduleLaterAction(LCDSettingChanged);
         }
 
         /// <summary>
@@ -1152,8 +1174,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             {
                 return;
             }
-            LaterAction = LCDSettingChanged;
-            Timer.Change(800, Timeout.Infinite);
+            ScheduleLaterAction(LCDSettingChanged);
         }
 
 
@@ -1183,6 +1204,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             {
                 return;
             }
+            SaveConfig();
             ExceptionTool.ServiceFuncExcute(windowManager, logger, () =>
             {
                 if (IsOpenScreenProtection)
@@ -1248,8 +1270,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             {
                 return;
             }
-            LaterAction = DisplayModesChanged;
-            Timer.Change(800, System.Threading.Timeout.Infinite);
+            ScheduleLaterAction(DisplayModesChanged);
         }
 
 
@@ -1588,7 +1609,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         /// <summary>
         /// One-shot debounce timer shared by every delayed change. Each Timer.Change(800,
         /// Timeout.Infinite) restarts the 800 ms wait, so a burst of changes fires the callback
-        /// once. Only the action last stored in LaterAction runs. The callback runs on a
+        /// once. Each distinct action stored in LaterAction since the last callback runs once. The callback runs on a
         /// thread-pool thread, not the UI thread.
         /// </summary>
         Timer Timer;/// <summary>

@@ -287,8 +287,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         {
             base.OnViewLoaded();
             // The handler is detached before GetImages clears and refills the list, so reloading
-            // does not push a start image for each intermediate change. It is attached again only
-            // on the first load, because Inited stays true afterwards.
+            // does not push a start image for each intermediate change. It is attached again after
+            // every load.
             CusImages.CollectionChanged -= CusImages_CollectionChanged;
             InitConfig();
             GetImages();
@@ -300,8 +300,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             if (!Inited)
             {
                 Inited = true;
-                CusImages.CollectionChanged += CusImages_CollectionChanged;
             }
+            CusImages.CollectionChanged += CusImages_CollectionChanged;
         }
 
         /// <summary>
@@ -766,7 +766,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         }
 
         /// <summary>
-        /// Sends the names of all listed pictures, as .pak, to DeleteMovWhiteList after the user
+        /// Sends the names of all listed pictures, with the extension that the device version uses
+        /// for uploads, to DeleteMovWhiteList after the user
         /// confirms; the name suggests these are kept while other files are removed. The free space
         /// is refreshed afterwards.
         /// </summary>
@@ -781,14 +782,15 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             {
                 if(item != null)
                 {
-                    var name = Path.GetFileNameWithoutExtension(item.Name) +".pak";
+                    var name = Path.GetFileNameWithoutExtension(item.Name);
                     List.Add(name);
 
                 }
             }
             ExceptionTool.ServiceFuncExcute(_windowManager, _logger, () =>
             {
-                _lCD5AApiSerivce.DeleteMovWhiteList(List);
+                var ext = _lCD5AApiSerivce.GetVersion() == LCD_IC_VERSION.V5 ? ".pak" : ".h264";
+                _lCD5AApiSerivce.DeleteMovWhiteList(List.Select(x => x + ext).ToList());
             });
             GetLCDSize();
         }
@@ -828,9 +830,10 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             }
             ExceptionTool.ServiceFuncExcute(_windowManager, _logger, () =>
             {
-                // The device file is always deleted as .pak, whatever the extension it was
-                // uploaded with.
-                _lCD5AApiSerivce.DeleteMov(cusimg.Name + ".pak");
+                // The device file is deleted with the extension that the device version uses for
+                // uploads.
+                var ext = _lCD5AApiSerivce.GetVersion() == LCD_IC_VERSION.V5 ? ".pak" : ".h264";
+                _lCD5AApiSerivce.DeleteMov(cusimg.Name + ext);
                 GetLCDSize();
             });
             o = null;

@@ -18,7 +18,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                 // nothing.
                 if (_lcdModelType == value) return;
                 _lcdModelType = value;
-                OnPropertyChanged("LCDModelType");
+                NotifyOfPropertyChange("LCDModelType");
             }
         }
 
@@ -39,7 +39,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             {
                 if (Equals(_CheckedBindingModels, value)) return;
                 _CheckedBindingModels = value;
-                OnPropertyChanged("LCDBindingModels");
+                NotifyOfPropertyChange("LCDBindingModels");
             }
         }
 

@@ -873,15 +873,20 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         private bool IsInited;
 
         /// <summary>
-        /// Runs on a thread-pool thread whenever the 800 ms timer elapses; it invokes whatever
-        /// action was stored last and does nothing if none was stored.
+        /// Runs whenever the 800 ms timer elapses; it invokes the stored actions on the UI thread
+        /// and does nothing if none was stored.
         /// </summary>
         public void PageChangedTimerCallback(object state)
         {
-            if (LaterAction != null)
+            Execute.OnUIThread(() =>
             {
-                this.LaterAction();
-            }
+                Action action = LaterAction;
+                LaterAction = null;
+                if (action != null)
+                {
+                    action();
+                }
+            });
         }
 
 
@@ -1171,12 +1176,11 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                         tempModel.ImageName = lcd5ImgViewModel.SelectedCusImage.Name;
                         tempModel.BackgroundBitmap = bitmapPath;
                         // The preview is refreshed only when the edited slot is the selected one.
-                        // The debounced push is scheduled only in that case too.
                         if (tempModel == SelectedLCDBindingModel)
                         {
                             ImageSource = tempModel.BackgroundImageSource;
-                            SetDisplayModes();
                         }
+                        SetDisplayModes();
                     }
                 }
             }
@@ -1282,12 +1286,12 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             {
                 return;
             }
-            // LaterAction is shared with BrightnessChanged, so whichever was requested last within
-            // the 800 ms window is the only one that runs; a pending display-mode push can be
-            // replaced by a brightness push and the other way round.
-            LaterAction = DisplayModesChanged;
+            // LaterAction is shared with BrightnessChanged; each pending push is kept once, so
+            // both run when both were requested within the 800 ms window.
+            LaterAction -= DisplayModesChanged;
+            LaterAction += DisplayModesChanged;
             // Restarts a single one-shot timer, so several edits within 800 ms collapse into one
-            // service call; the callback runs on a thread-pool thread, not the UI thread.
+            // service call; the callback hands the work to the UI thread.
             Timer.Change(800, Timeout.Infinite);
         }
         private void GetSetting()
@@ -1424,17 +1428,16 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                 case LCD5ModeType.General_1:
                     {
                         GeneralCheck(model.SelectItem.Data, 1);
-                        // The fan choice is restored only when Data2 is Fan2_RPM; Fan 0, 1 and 2
-                        // map to Fan1, Fan2 and Fan3.
-                        if (model.SelectItem.Data2 == LCD5DataType.Fan2_RPM && model.SelectItem.Fan == 0)
+                        // Fan 0, 1 and 2 map to Fan1, Fan2 and Fan3.
+                        if (model.SelectItem.Fan == 0)
                         {
                             Display_General1.Fan1 = true;
                         }
-                        else if (model.SelectItem.Data2 == LCD5DataType.Fan2_RPM && model.SelectItem.Fan == 1)
+                        else if (model.SelectItem.Fan == 1)
                         {
                             Display_General1.Fan2 = true;
                         }
-                        else if (model.SelectItem.Data2 == LCD5DataType.Fan2_RPM && model.SelectItem.Fan == 2)
+                        else if (model.SelectItem.Fan == 2)
                         {
                             Display_General1.Fan3 = true;
                         }
@@ -1727,10 +1730,9 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                             if (File.Exists(item.LCD5ModeData.ImageSouce))
                             {
                                 // Matching is by substring of the service file name. If the
-                                // GetImages call failed, LCD5AFileInfos is null and this line
-                                // throws.
-                                var IfNotChange = LCD5AFileInfos.Where(p => p.FileName.Contains(item.LCD5ModeData.ImageName));
-                                if (IfNotChange != null && IfNotChange.Count() > 0)
+                                // GetImages call failed, LCD5AFileInfos is null and the slot is kept.
+                                var IfNotChange = LCD5AFileInfos?.Where(p => p.FileName.Contains(item.LCD5ModeData.ImageName));
+                                if (LCD5AFileInfos == null || (IfNotChange != null && IfNotChange.Count() > 0))
                                 {
                                     lCD5BindingModel.BackgroundBitmap = item.LCD5ModeData.ImageSouce;
                                 }
@@ -1815,9 +1817,10 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             {
                 return;
             }
-            // Shares LaterAction and the timer with SetDisplayModes, so a brightness change inside
-            // the 800 ms window replaces a pending display-mode push.
-            LaterAction = LCDSettingChanged;
+            // Shares LaterAction and the timer with SetDisplayModes; a pending display-mode push
+            // is kept alongside the brightness push.
+            LaterAction -= LCDSettingChanged;
+            LaterAction += LCDSettingChanged;
             // Due time 800 with an infinite period makes the timer fire once; each new slider
             // value restarts the wait, so dragging sends only the final brightness.
             Timer.Change(800, Timeout.Infinite);

@@ -388,12 +388,15 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                                         // Matching uses the same space-free name that DownImage
                                         // stores, so a queued item shows Downloading after paging
                                         // away and back.
-                                        for (int i = 0; i < downloadInfos.Count; i++)
+                                        lock (downloadInfos)
                                         {
-                                            if (downloadInfos[i].Name == lcdLibData.Name.Replace(" ", "").Trim())
+                                            for (int i = 0; i < downloadInfos.Count; i++)
                                             {
-                                                lcdLibData.State = ProgressType.Downloading;
-                                                break;
+                                                if (downloadInfos[i].Name == lcdLibData.Name.Replace(" ", "").Trim())
+                                                {
+                                                    lcdLibData.State = ProgressType.Downloading;
+                                                    break;
+                                                }
                                             }
                                         }
                                         // Runs after the download check, so a file already on disk
@@ -518,7 +521,10 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                     // The same space-free key as LocalName and as the DownloadInfo name, which is
                     // what lets InitData and the queue refer to the same file.
                     string fileID = item.Name.Replace(" ", "").Trim();
-                    downloadInfos.Add(new DownloadInfo { Name = fileID });
+                    lock (downloadInfos)
+                    {
+                        downloadInfos.Add(new DownloadInfo { Name = fileID });
+                    }
                     downloadQueue.AddTaskAndRuning(new TaskData
                     {
                         Name = fileID,
@@ -715,7 +721,10 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             {
                 return;
             }
-            downloadInfos.RemoveAll(d => d.Name == name);
+            lock (downloadInfos)
+            {
+                downloadInfos.RemoveAll(d => d.Name == name);
+            }
             if (item != null)
             {
                 item.State = ProgressType.Open;

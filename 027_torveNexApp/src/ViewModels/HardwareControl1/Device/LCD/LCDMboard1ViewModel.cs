@@ -1037,7 +1037,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD {
                             }
                         } else {
                             // 更改为初始数据
-                            if (QueueList[QueueIndex].LCDModelType == LCDMboard1ContentType.游戏两分屏) {
+                            if (UIContentCheckItem == LCDMboard1ContentType.游戏两分屏) {
                                 // Indices 12 and 13 of UIDataCheckList are GPU5 and GPU6 in the
                                 // initializer order. Reordering that list changes these defaults.
                                 UITwoScreenList[0].DataType = this.UIDataCheckList[12].Type;
@@ -1113,9 +1113,11 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD {
         /// LCD设置发生改变
         /// </summary>
         void LCDSettingChanged() {
-            SaveConfig();
-            // Only brightness is sent in this setting object.
-            ExceptionTool.ServiceFuncExcute(_windowManager, _logger, () => _lcdMboardAPIService.SetSetting(new LCDMboard1Setting() { Bri = Bri }));
+            Execute.OnUIThread(() => {
+                SaveConfig();
+                // Only brightness is sent in this setting object.
+                ExceptionTool.ServiceFuncExcute(_windowManager, _logger, () => _lcdMboardAPIService.SetSetting(new LCDMboard1Setting() { Bri = Bri }));
+            });
         }
 
         /// <summary>
@@ -1358,7 +1360,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD {
                     await Task.Delay(100);
                     GetLCDSize();
                 } catch (Exception ex) {
-                    WindowManagerEx.ShowMessageBoxEx(_windowManager, ex.Message, "", MessageBoxButton.OK);
+                    Execute.OnUIThreadSync(() => WindowManagerEx.ShowMessageBoxEx(_windowManager, ex.Message, "", MessageBoxButton.OK));
                     _logger.Error(ex.ToString());
                 } finally {
                     IsUploading = false;
@@ -1639,6 +1641,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD {
             });
             if (!Directory.Exists(ThumbnailDir))
                 Directory.CreateDirectory(ThumbnailDir);
+            if (imgList == null)
+                return;
             // Library slots are filled from index 0 in device order, and only for images that have
             // a local thumbnail. A device image without a thumbnail takes no slot.
             if (imgList.Count > 0) {

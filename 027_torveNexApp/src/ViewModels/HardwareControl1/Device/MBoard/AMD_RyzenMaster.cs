@@ -406,7 +406,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.MBoard
             // This SDK call reports success as an int equal to 0, unlike the other setters, which
             // return bool.
             return AmdSdkDispatcher.Run(() =>
-                IsReady() ? SafeInvoke<int>(methodSetAutoOC, freq) == 0 : false);
+                IsReady() ? SafeInvoke<int>(methodSetAutoOC, freq) == 0 && LastInvokeError.Length == 0 : false);
         }
 
         /// <summary>

@@ -868,7 +868,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.NoteBook
             }
             else
             {
-                PowerList_MinIndex = PowerList_Min.IndexOf(95);
+                PowerList_MinIndex = PowerList_Min.Count - 1;
                 PowerList_MaxIndex = PowerList_Max.IndexOf(100);
                 return false;
             }

@@ -443,7 +443,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.NoteBook
             // The keyboard is set to black first and then to the stored colour. LoadKeyBoard
             // repeats the same pair on resume.
             _garneliaAPI.Set15ColorLEDKeyboardColor(new ColorInfo("", System.Drawing.ColorTranslator.FromHtml("#000000")));
-            _garneliaAPI.Set15ColorLEDKeyboardColor(new ColorInfo("", System.Drawing.ColorTranslator.FromHtml(KeyBoardColorList[KeyBoardColorIdx].Color)));
+            if (KeyBoardColorIdx > -1 && KeyBoardColorIdx < KeyBoardColorList.Count)
+                _garneliaAPI.Set15ColorLEDKeyboardColor(new ColorInfo("", System.Drawing.ColorTranslator.FromHtml(KeyBoardColorList[KeyBoardColorIdx].Color)));
             _garneliaAPI.SetKeyboardBrightness(KeyBoardBri);
 
             #endregion
@@ -496,7 +497,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.NoteBook
             if (!_garneliaAPI.Loaded)
                 return;
             _garneliaAPI.Set15ColorLEDKeyboardColor(new ColorInfo("", System.Drawing.ColorTranslator.FromHtml("#000000")));
-            _garneliaAPI.Set15ColorLEDKeyboardColor(new ColorInfo("", System.Drawing.ColorTranslator.FromHtml(KeyBoardColorList[KeyBoardColorIdx].Color)));
+            if (KeyBoardColorIdx > -1 && KeyBoardColorIdx < KeyBoardColorList.Count)
+                _garneliaAPI.Set15ColorLEDKeyboardColor(new ColorInfo("", System.Drawing.ColorTranslator.FromHtml(KeyBoardColorList[KeyBoardColorIdx].Color)));
             KeyBoardColorIdx = _config.Config.GarneliaNotebook.KeyColorIndex;
             KeyBoardBri = _config.Config.GarneliaNotebook.KeyBri;
             _garneliaAPI.SetKeyboardBrightness(KeyBoardBri);
@@ -691,7 +693,10 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.NoteBook
             if (Power_Custom)
             {
                 if (!_garneliaAPI.Loaded)
+                {
+                    UpdatingPower = false;
                     return;
+                }
                 _garneliaAPI.SetFlexiChargerSettings(PowerMinData, PowerMaxData);
                 SaveConfig();
             }
@@ -716,7 +721,10 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.NoteBook
             if (Power_Custom)
             {
                 if (!_garneliaAPI.Loaded)
+                {
+                    UpdatingPower = false;
                     return;
+                }
                 _garneliaAPI.SetFlexiChargerSettings(PowerMinData, PowerMaxData);
                 SaveConfig();
             }

@@ -277,7 +277,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.NoteBook
         #region 生命周期
 
         /// <summary>
-        /// async void is needed because this overrides a void method. The empty catch stops an
+        /// async void is needed because this overrides a void method. The catch logs and stops an
         /// exception during view load from reaching the dispatcher.
         /// </summary>
         protected override async void OnViewLoaded()
@@ -294,8 +294,9 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.NoteBook
                     WaterCoolingViewModel.RescanCommand.Execute(null);
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                _logger.Error("视图加载或重新扫描失败", ex);
             }
         }
 

@@ -146,9 +146,9 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device
                             DeviceViewModel deviceViewModel = new DeviceViewModel() { Id = device.Id, DeviceName = device.DeviceName + "_" + i };
                             deviceViewModel.ChannelViewModels = new ObservableCollection<ChannelViewModel>();
                             logger.Info($"DeviceName={device.DeviceName}, ChannelCount={device.ChannelInfos?.Count ?? 0}");
-                            // A null ChannelInfos throws here. The outer catch then returns before
-                            // Inited is set, which leaves the devices listed so far in the
-                            // collection and makes the next load add them again.
+                            // A null ChannelInfos throws here. The outer catch then clears the
+                            // devices listed so far and returns before Inited is set, so the next
+                            // load starts from an empty list.
                             foreach (var channel in device.ChannelInfos)
                             {
                                 deviceViewModel.ChannelViewModels.Add(new ChannelViewModel() { Index = (uint)channel.Index, ChannelName = Language.RGBCorrection_BS0010 + $"_{channel.Index}", R = channel.R, G = channel.G, B = channel.B });
@@ -161,6 +161,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device
                 catch (Exception ex)
                 {
                     logger.Error($"GetLEDDeviceChannel failed.", ex);
+                    DeviceViewModels.Clear();
                     // Returning here skips creating the timer. Later Save, Reset and
                     // official-value calls then show Loading and never clear it.
                     return;
@@ -227,10 +228,9 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device
             {
                 IsEnableDevice = false;
             }
-            // This check also runs on the hide path. There IsExistDataToService keeps its last
-            // value, so a previous match can reselect the first device and channel when the view
-            // hides.
-            if (IsExistDataToService)
+            // Only a show with a match reselects the first device and channel; hiding leaves the
+            // user's selection as it is.
+            if (RGBTitleViewModel.IsStart && IsExistDataToService)
             {
                 SelectedDevice = DeviceViewModels.FirstOrDefault();
                 // Always true in practice, because DeviceViewModels is known to be non-empty
@@ -364,10 +364,9 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device
                 var i = 0;
                 foreach (var ch in item.ChannelViewModels)
                 {
-                    // The stored Index is the channel's position in the list, not
-                    // ChannelViewModel.Index. The two differ whenever the device reports channel
-                    // indexes that are not 0, 1, 2 in order.
-                    deviceChannelInfo.ChannelInfos.Add(new torveNex.Contracts.LED.RGBChannelInfo() { B = ch.B, G = ch.G, R = ch.R, Index = i});
+                    // The stored Index is the channel's real ChannelViewModel.Index, not its
+                    // position in the list.
+                    deviceChannelInfo.ChannelInfos.Add(new torveNex.Contracts.LED.RGBChannelInfo() { B = ch.B, G = ch.G, R = ch.R, Index = (int)ch.Index});
                     i++;
                 }
                 infos.Add(deviceChannelInfo);
@@ -507,28 +506,25 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device
             // while this timer callback is running.
             var SelectedDevice = this.SelectedDevice;
             var SelectedChannel = this.SelectedChannel;
-            if (SelectedDevice is null || SelectedChannel is null)
-            {
-                return;
-            }
-            float r = SelectedChannel.R;
-            float g = SelectedChannel.G;
-            float b = SelectedChannel.B;
 
             try
             {
-                // Only the selected channel is sent to the device, but SaveConfig then writes
-                // every channel of every device. Channels changed by Reset or
-                // SetOfficialConfiguration are therefore saved, but only the selected one is
-                // applied on this call.
-                ledApiService.Service.SetLEDDeviceChannel(SelectedDevice.Id, (int)SelectedChannel.Index, r, g, b);
+                // Every channel of every device is sent to the device, matching what SaveConfig
+                // writes, so Reset and SetOfficialConfiguration apply even with no selection.
+                foreach (var device in DeviceViewModels)
+                {
+                    foreach (var ch in device.ChannelViewModels)
+                    {
+                        ledApiService.Service.SetLEDDeviceChannel(device.Id, (int)ch.Index, ch.R, ch.G, ch.B);
+                    }
+                }
                 // The config is saved only after the device call succeeds. A throw skips the save,
                 // so the stored values never get ahead of what the device accepted.
                 SaveConfig();
             }
             catch (Exception ex)
             {
-                logger.Error($"SetLEDDeviceChannel failed. deviceId={SelectedDevice.Id}, channelIndex={SelectedChannel.Index}", ex);
+                logger.Error($"SetLEDDeviceChannel failed. deviceId={SelectedDevice?.Id}, channelIndex={SelectedChannel?.Index}", ex);
             }
         }
         /// <summary>

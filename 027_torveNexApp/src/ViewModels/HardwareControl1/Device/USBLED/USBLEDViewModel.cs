@@ -137,7 +137,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.USBLED
                 LEDViewModel = new LEDViewModel(windowManager, logFactory, configManagerFactory, ledServiceApi, deviceInfo);
                 LEDOrderViewModel = new LEDOrderViewModel(windowManager, eventAggregator, logFactory, configManagerFactory, ledServiceApi, DeviceType, deviceInfo.ID);
                 var list = new List<evreNia_LEDCalc_LightingDeviceInfo>();
-                list.AddRange(list);
+                list.Add(deviceInfo);
                 // ProductIdentifyId and DisplayName are read at this point, so the name override
                 // above must run first.
                 RGBCorrectionViewModel = new RGBCorrectionViewModel(windowManager, logFactory, configManagerFactory, ledServiceApi, list, iiGameServerClient, evreNia_DeviceType.USBLED, ProductIdentifyId, DisplayName);
@@ -159,7 +159,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.USBLED
             var img = $@"/torveNex.Resource;component/Images/Devices/USB/Normal.png";
             // Only assigns the fallback image when no device image is set yet, so an image loaded
             // earlier is kept.
-            if (string.IsNullOrEmpty(LEDViewModel.DeviceImage))
+            if (LEDViewModel != null && string.IsNullOrEmpty(LEDViewModel.DeviceImage))
             {
                 if (LEDViewModel != null)
                 {

@@ -206,6 +206,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.MBoard
                 {
                     
                     process.Start();                      // 开启进程，执行startInfo中设置好的程序
+                    process.BeginOutputReadLine();
+                    process.BeginErrorReadLine();
                     process.WaitForExit();                // 阻塞等待进程结束
                     toolCode = process.ExitCode;
                     if (toolCode == 0)

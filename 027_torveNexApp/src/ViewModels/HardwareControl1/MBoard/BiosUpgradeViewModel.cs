@@ -488,6 +488,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.MBoard
                 else if (htmlText[index] == '&' && index + 5 < length &&
                          htmlText.Substring(index, 6) == "&nbsp;")
                 {
+                    sb.Append(' ');
                     index += 6;  // 跳过"&nbsp;"
                 }
                 //处理正常字符

@@ -142,10 +142,6 @@ namespace torveNex.App.ViewModels.HardwareControl1.MBoard
             {
                 logger.Error("主板驱动异常" + ex.ToString());
             }
-            finally
-            {
-                Loading = false;
-            }
 
             try
             {
@@ -355,7 +351,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.MBoard
                 int notebookType = ConstConfig.IsNoteBook ? 2 : 1;
                 if (string.IsNullOrEmpty(driveCategory) || notebookType == 0 || string.IsNullOrEmpty(gCardIndex))
                 {
-                    return addModel;
+                    return null;
                 }
 
                 var driverList = await iiGameServerClient.GetDriveList(gCardIndex, notebookType, driveCategory);

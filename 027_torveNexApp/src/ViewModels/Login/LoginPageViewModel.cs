@@ -181,7 +181,7 @@ namespace torveNex.App.ViewModels.Login
                 ResponseInfo<User.UserAuthLoginOut> responseInfo = new ResponseInfo<User.UserAuthLoginOut>
                 {
                     Code = 10004,
-                    Success = true,
+                    Success = false,
                     Message = AssUser.Token
                 };
                 str = JsonConvert.SerializeObject(responseInfo);
@@ -503,14 +503,21 @@ namespace torveNex.App.ViewModels.Login
 
         private async void GetAreasAsync()
         {
-            AreaDto[] areaDtos = await iiGameServerClient.GetAreasAsync(SelectProvinceDto.Code, SelectCityDto.Code);
-
-            if (areaDtos != null)
+            try
             {
-                AreaDtos = areaDtos;
-                SelectAreaDto = null;
+                AreaDto[] areaDtos = await iiGameServerClient.GetAreasAsync(SelectProvinceDto.Code, SelectCityDto.Code);
 
-                UserAddressDto.Area = "";
+                if (areaDtos != null)
+                {
+                    AreaDtos = areaDtos;
+                    SelectAreaDto = null;
+
+                    UserAddressDto.Area = "";
+                }
+            }
+            catch (Exception v)
+            {
+                logger.Info(v.ToString());
             }
         }
 
@@ -556,8 +563,6 @@ namespace torveNex.App.ViewModels.Login
                 return;
             }
 
-            UserDto.NickName = NickName;
-
             if (string.IsNullOrEmpty(NickName))
             {
                 NickNameErr = Language.Login_BS0029;
@@ -571,6 +576,8 @@ namespace torveNex.App.ViewModels.Login
                 IsUpdate = true;
                 return;
             }
+
+            UserDto.NickName = NickName;
 
             IsName = true;
 
@@ -590,12 +597,12 @@ namespace torveNex.App.ViewModels.Login
                 return;
             }
 
-            UserAddressDto.Address = Address;
             if (!string.IsNullOrEmpty(Address) && Address.Length > 60)
             {
                 AddresseErr = Language.Login_BS0041;
                 return;
             }
+            UserAddressDto.Address = Address;
 
             IsName = false;
 
@@ -882,7 +889,7 @@ namespace torveNex.App.ViewModels.Login
 
                         if (!string.IsNullOrEmpty(UserAddressDto.Province) && ProvinceDtos != null)
                         {
-                            var ProvinceDto = ProvinceDtos.Where(p => p.Name == UserAddressDto.Province).First();
+                            var ProvinceDto = ProvinceDtos.Where(p => p.Name == UserAddressDto.Province).FirstOrDefault();
 
                             if (ProvinceDto != null)
                             {
@@ -1153,18 +1160,25 @@ namespace torveNex.App.ViewModels.Login
         {
             if (ConstConfig.UserDto != null)
             {
-                var response = await iiGameServerClient.GetUserInfo();
-                if (response != null)
+                try
                 {
-                    if (response.Success && response.Code == 0)
+                    var response = await iiGameServerClient.GetUserInfo();
+                    if (response != null)
                     {
-                        UserDto = response.Data;
-                        NickName = UserDto.NickName;
-                        eventAggregator.Publish(new UserInfoEventMessage
+                        if (response.Success && response.Code == 0 && response.Data != null)
                         {
-                            UserDto = UserDto
-                        });
+                            UserDto = response.Data;
+                            NickName = UserDto.NickName;
+                            eventAggregator.Publish(new UserInfoEventMessage
+                            {
+                                UserDto = UserDto
+                            });
+                        }
                     }
+                }
+                catch (Exception v)
+                {
+                    logger.Info(v.ToString());
                 }
             }
         }

@@ -193,7 +193,7 @@ namespace torveNex.App.ViewModels.Login
             }
             catch (Exception ex)
             {
-
+                logger.Info(ex.ToString());
             }
 
             logger.Info("RefreshToken刷新失败");

@@ -287,6 +287,7 @@ namespace torveNex.App.ViewModels.Login
             }
             catch (Exception ex)
             {
+                windowManager.ShowMessageBoxEx(ex.Message, "");
             }
         }
 

@@ -103,7 +103,12 @@ namespace torveNex.App.ViewModels.Login
                 string tmpStr = "";
                 if (url.Contains("code"))
                 {
-                    int startidx = url.IndexOf("=");
+                    int startidx = url.IndexOf("code=");
+                    if (startidx < 0)
+                    {
+                        return;
+                    }
+                    startidx += "code".Length;
                     int endidx = url.IndexOf('&', startidx);
                     if (endidx < 0)
                     {
@@ -148,7 +153,7 @@ namespace torveNex.App.ViewModels.Login
             }
             catch (Exception ex)
             {
-
+                logger.Error(ex.ToString());
             }
         }
 

@@ -260,7 +260,7 @@ namespace torveNex.App.ViewModels.MonitorLog.Config
             {
                 foreach (var item in Games)
                 {
-                    if (SearchGameFPSInfos.Count > 6)
+                    if (SearchGameFPSInfos.Count >= 6)
                         return;
                     SearchGameFPSInfos.Add(item);
                 }

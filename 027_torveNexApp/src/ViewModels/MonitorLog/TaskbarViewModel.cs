@@ -352,8 +352,8 @@ namespace torveNex.App.ViewModels.MonitorLog
         public const double GB = 1048576.0;
         /// <summary>
         /// Speeds are taken as KB/s and scaled down to a unit with one decimal. For example, 500
-        /// becomes 0.5 KB, 2048 becomes 2 MB and 3145728 becomes 3 GB. Exactly 1024 or exactly
-        /// 1048576 matches neither range, so it falls through to KB as 1 or 1024. The down flag is
+        /// stays 500 KB, 2048 becomes 2 MB and 3145728 becomes 3 GB. Exactly 1024 or exactly
+        /// 1048576 matches neither range, so it falls through to KB as 1024 or 1048576. The down flag is
         /// not read.
         /// </summary>
         private NetUnit GetNetSpeed(ref double speed,bool down)
@@ -368,7 +368,7 @@ namespace torveNex.App.ViewModels.MonitorLog
                 speed = Math.Round(speed / 1048576, 1);
                 return NetUnit.GB;
             }
-            speed = Math.Round(speed / 1024, 1);
+            speed = Math.Round(speed, 1);
             return NetUnit.KB;
 
         }

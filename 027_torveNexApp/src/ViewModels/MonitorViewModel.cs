@@ -270,7 +270,11 @@ namespace torveNex.App.ViewModels
                         var its = (i + 1);
                         if (name.IndexOf('#') >= 0 && name.Count() > name.IndexOf('#') + 1)
                         {
-                            its = Convert.ToInt32(name[name.IndexOf('#') + 1].ToString() ?? "");
+                            var digits = new string(name.Skip(name.IndexOf('#') + 1).TakeWhile(char.IsDigit).ToArray());
+                            if (int.TryParse(digits, out var number))
+                            {
+                                its = number;
+                            }
                         }
 
                         monitors.Add(sensors[i].Identifier, new MonitorBindingModel

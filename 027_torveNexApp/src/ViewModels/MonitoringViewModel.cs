@@ -119,7 +119,7 @@ namespace torveNex.App.ViewModels
                     {
                         try
                         {
-                            if (GameLogViewModel.LoadDate())
+                            if (GameLogViewModel.LoadDate() && selectedModelIndex == GameLogIndex)
                             {
                                 IsShowDate = true;
                             }

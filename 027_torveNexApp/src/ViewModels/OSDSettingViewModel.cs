@@ -82,7 +82,7 @@ namespace torveNex.App.ViewModels
 
         public void PageChangedTimerCallback(Object state)
         {
-            SettingChanged();
+            Execute.OnUIThread(SettingChanged);
         }
         
         public void FontColorChanged()

@@ -286,6 +286,9 @@ namespace torveNex.App.ViewModels
             OsdSetting.FontColor = configManager.Config.FontColor.ToColor();
             OsdSetting.FontFamily = configManager.Config.FontFamily;
             OsdSetting.FontSize = configManager.Config.FontSize;
+            FontSizeValue = OsdSetting.FontSize;
+            FontSizeName = OsdSetting.FontSize * 2.0 / 3;
+            FontSizeUnit = OsdSetting.FontSize * 4.0 / 7;
             OsdSetting.IsShowCpuInfo = configManager.Config.IsShowCpuInfo;
             OsdSetting.IsShowGameInfo = configManager.Config.IsShowGameInfo;
             OsdSetting.IsShowGpuInfo = configManager.Config.IsShowGpuInfo;

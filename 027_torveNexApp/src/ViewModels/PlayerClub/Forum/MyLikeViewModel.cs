@@ -227,14 +227,14 @@ namespace torveNex.App.ViewModels.PlayerClub.Forum
             {
                 SkipIndex = 0;
             }
-            // Clamps the page to 1..PageCount. With PageCount 0 it ends at 0.
+            // Clamps the page to 1..PageCount. With PageCount 0 it ends at 1.
+            if (SkipIndex > UserLikePage.PageCount)
+            {
+                SkipIndex = UserLikePage.PageCount;
+            }
             if (SkipIndex < 1)
             {
                 SkipIndex = 1;
-            }
-            else if (SkipIndex > UserLikePage.PageCount)
-            {
-                SkipIndex = UserLikePage.PageCount;
             }
             UserLikePage.Page = SkipIndex;
             UserRecReplySelectionChanged();

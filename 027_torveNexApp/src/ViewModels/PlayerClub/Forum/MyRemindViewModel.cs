@@ -68,6 +68,7 @@ namespace torveNex.App.ViewModels.PlayerClub.Forum
         ///  初始化参数
         /// </summary>
         bool Inited = false;
+        private int remindRequestVersion;
         /// <summary>
         /// Loading the view sets the flag and nothing else; no data is fetched here.
         /// </summary>
@@ -90,6 +91,7 @@ namespace torveNex.App.ViewModels.PlayerClub.Forum
             if (ConstConfig.UserDto is not null)
             {
                 AllPostingBindingModes.Clear();
+                remindRequestVersion++;
                 GetUserRemindList(ConstConfig.UserDto.UserId);
                 GetUserRecLikeList(ConstConfig.UserDto.UserId);
             }
@@ -173,7 +175,12 @@ namespace torveNex.App.ViewModels.PlayerClub.Forum
         {
             // The rest of the method runs after the server responds, independently of the reply
             // request.
+            var version = remindRequestVersion;
             var resultDto = await iiGameServerClient?.GetUserRecLikeList(userId);
+            if (version != remindRequestVersion)
+            {
+                return;
+            }
 
             if (resultDto is not null)
             {
@@ -237,7 +244,12 @@ namespace torveNex.App.ViewModels.PlayerClub.Forum
         /// <param name="userId"></param>
         public async void GetUserRemindList(string userId)
         {
+            var version = remindRequestVersion;
             var resultDto = await iiGameServerClient?.UserRemindList(userId);
+            if (version != remindRequestVersion)
+            {
+                return;
+            }
 
             if (resultDto is not null)
             {

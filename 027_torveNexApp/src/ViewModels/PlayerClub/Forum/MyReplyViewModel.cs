@@ -347,13 +347,13 @@ namespace torveNex.App.ViewModels.PlayerClub.Forum
                 this.SkipIndex = 0;
             }
 
+            if (this.SkipIndex > this.PageCount)
+            {
+                this.SkipIndex = this.PageCount;
+            }
             if (this.SkipIndex < 1)
             {
                 this.SkipIndex = 1;
-            }
-            else if (this.SkipIndex > this.PageCount)
-            {
-                this.SkipIndex = this.PageCount;
             }
 
             this.Page = this.SkipIndex;

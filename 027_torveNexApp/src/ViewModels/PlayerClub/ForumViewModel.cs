@@ -1275,13 +1275,13 @@ namespace torveNex.App.ViewModels.PlayerClub
         }
 
         /// <summary>
-        /// Shared by all four child pages. It returns to the list but keeps the current Page,
-        /// unlike Back.
+        /// Shared by all four child pages. It returns to the list at page 1, like Back.
         /// </summary>
         private void BackClick(object sender, System.Windows.RoutedEventArgs e)
         {
             PageSelectIndex = 0;
             PostsSelectIndex = 0;
+            Page = 1;
             TimerAction = GetPostingList;
 
             Timer.Change(500, Timeout.Infinite);

@@ -71,16 +71,22 @@ namespace torveNex.App.ViewModels.PlayerClub.Jigsaw
         private async void GetLotteryExplain()
         {
             // If the client were null, the ?. would yield a null task, and awaiting that throws.
-            var res = await iiGameServerClient?.GetLotteryExplain();
-            if (res!=null && res.Code == 0 && res.Success && res.Data!=null)
+            try
             {
-                // The list is cleared only after a good response, so a failed call keeps whatever
-                // was shown.
-                LotteryExplainOutModels.Clear(); 
-                foreach (var item in res.Data)
+                var res = await iiGameServerClient?.GetLotteryExplain();
+                if (res!=null && res.Code == 0 && res.Success && res.Data!=null)
                 {
-                    LotteryExplainOutModels.Add(new LotteryExplainOutModel { Description=item.Description,Name=item.Name});
+                    // The list is cleared only after a good response, so a failed call keeps whatever
+                    // was shown.
+                    LotteryExplainOutModels.Clear(); 
+                    foreach (var item in res.Data)
+                    {
+                        LotteryExplainOutModels.Add(new LotteryExplainOutModel { Description=item.Description,Name=item.Name});
+                    }
                 }
+            }
+            catch (Exception)
+            {
             }
         }
 

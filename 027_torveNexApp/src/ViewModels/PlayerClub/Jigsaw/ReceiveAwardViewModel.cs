@@ -30,7 +30,7 @@ namespace torveNex.App.ViewModels.PlayerClub.Jigsaw
                 }
 
                 this.userWallpaperBindingModel = value;
-                this.OnPropertyChanged("UserWallpaperBindingModel");
+                this.NotifyOfPropertyChange("UserWallpaperBindingModel");
             }
         }
 

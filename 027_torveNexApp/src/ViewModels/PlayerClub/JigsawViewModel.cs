@@ -176,7 +176,7 @@ namespace torveNex.App.ViewModels.PlayerClub
             LotteryViewModel.DrawTenAction = this.DrawTen;
             this.DailyTaskUpdateTime = DateTime.Now;
         }
-        protected override void OnViewLoaded()
+        protected override async void OnViewLoaded()
         {
             if (!Inited)
             {
@@ -193,7 +193,7 @@ namespace torveNex.App.ViewModels.PlayerClub
             TimeSpan ts = currentTime - updateTime;
             if (ts.TotalDays >= 1 && ConstConfig.UserDto != null)
             {
-                GetAllDailyTask();
+                await this.iiGameServerClient?.GetAllDailyTask(ConstConfig.UserDto.UserId);
                 DailyTaskUpdateTime = DateTime.Now;
             }
             GetDailyTaskList();
@@ -353,11 +353,7 @@ namespace torveNex.App.ViewModels.PlayerClub
                 }
             }
 
-            if (DownUserWallpaperBindingModels == null)
-            {
-                DownUserWallpaperBindingModels = new List<UserWallpaperBindingModel>();
-                DownUserWallpaperBindingModels.AddRange(UserWallpaperBindingModels);
-            }
+            DownUserWallpaperBindingModels = new List<UserWallpaperBindingModel>(UserWallpaperBindingModels);
 
             Task.Run(() =>
             {
@@ -377,6 +373,7 @@ namespace torveNex.App.ViewModels.PlayerClub
                                 }
                             }
                         }
+                        IsDownloadWallpaper = false;
                     }
                 }
             });
@@ -561,9 +558,9 @@ namespace torveNex.App.ViewModels.PlayerClub
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                this.windowManager.ShowMessageBoxEx(ex.Message);
             }
             finally
             {

@@ -207,8 +207,12 @@ namespace torveNex.App.ViewModels.PlayerClub
                 {
                     return;
                 }
-                // This expects UserFavoriteAchievementDtos to be loaded already. A null list
-                // throws here, and the catch below swallows it.
+                // This expects UserFavoriteAchievementDtos to be loaded already. With no list
+                // loaded there is nothing to match yet.
+                if (UserFavoriteAchievementDtos == null)
+                {
+                    return;
+                }
                 foreach (var item in UserFavoriteAchievementDtos)
                 {
                     if (AchievementInfo.ClassNo == item.ClassNo)
@@ -222,9 +226,8 @@ namespace torveNex.App.ViewModels.PlayerClub
                         foreach (var task in item.UserFavoriteTask)
                         {
                             // TradeName is compared without regard to case, while Type and Detail
-                            // must match exactly. A null TradeName on either side throws, and the
-                            // catch swallows it.
-                            if (task.Type == AchievementInfo.Type && task.TradeName.ToLower() == AchievementInfo.TradeName.ToLower() && task.Detail == AchievementInfo.Detail)
+                            // must match exactly. A null TradeName only matches another null one.
+                            if (task.Type == AchievementInfo.Type && task.TradeName?.ToLower() == AchievementInfo.TradeName?.ToLower() && task.Detail == AchievementInfo.Detail)
                             {
                                 // Each matching task that is still locked gets an exchange request
                                 // carrying the claim's SNCode. The first matching task already
@@ -232,7 +235,14 @@ namespace torveNex.App.ViewModels.PlayerClub
                                 if (task.IsUnlock == false)
                                 {
                                     string userId = ConstConfig.UserDto.UserId;
-                                    await this.iiGameServerClient.AddUserAchievementExchange(userId, AchievementInfo.ClassNo.ToString(), task.FavoriteTaskId, AchievementInfo.SNCode);
+                                    try
+                                    {
+                                        await this.iiGameServerClient.AddUserAchievementExchange(userId, AchievementInfo.ClassNo.ToString(), task.FavoriteTaskId, AchievementInfo.SNCode);
+                                    }
+                                    catch (Exception exchangeEx)
+                                    {
+                                        Log.Logger.Error(exchangeEx);
+                                    }
                                 }
                                 else
                                 {
@@ -246,7 +256,7 @@ namespace torveNex.App.ViewModels.PlayerClub
             }
             catch (Exception ex)
             {
-
+                Log.Logger.Error(ex);
             }
         }
 

@@ -124,8 +124,8 @@ namespace torveNex.App.ViewModels.PlayerClub
         {
             if (ConstConfig.UserDto == null) return;
             var res = await iiGameServerClient.GetUserDeviceCollect_V2(ConstConfig.UserDto.UserId, deviceType);
-            // Any failed call or empty result falls to the else branch, which clears both the
-            // shown list and the collection.
+            // Any failed call or empty result falls to the else branch, which clears the shown
+            // list, and the collection only for a successful type 0 query.
             if (res != null && res.Success && res.Code == 0 && res.Data != null && res.Data.Count > 0)
             {
                 if (AllDeviceCollectDtos == null)
@@ -165,10 +165,13 @@ namespace torveNex.App.ViewModels.PlayerClub
                 // Runs on the continuation's context, not through Execute.OnUIThread like the
                 // success branch.
                 UserDeviceCollectDtos = null;
-                eventAggregator.Publish(new EventMessages.ProductToCollectionEventMessage()
+                if (deviceType == 0 && res != null && res.Success && res.Code == 0)
                 {
-                    UserDeviceCollectDtos = new List<UserDeviceCollectDto>()
-                });
+                    eventAggregator.Publish(new EventMessages.ProductToCollectionEventMessage()
+                    {
+                        UserDeviceCollectDtos = new List<UserDeviceCollectDto>()
+                    });
+                }
             }
         }
 

@@ -277,7 +277,7 @@ namespace torveNex.App.ViewModels.Setting
                         Sort = FunctionVoteDto.Sort,
                         Title = FunctionVoteDto.Title,
 
-                        VoteNumber = FunctionVoteDto.VoteNumber > FunctionVoteDto.MaxValue ? 970 : FunctionVoteDto.VoteNumber,
+                        VoteNumber = FunctionVoteDto.VoteNumber > FunctionVoteDto.MaxValue ? FunctionVoteDto.MaxValue : FunctionVoteDto.VoteNumber,
 
                         VoteNumberStr=  FunctionVoteDto.VoteNumber>999? 999: FunctionVoteDto.VoteNumber,
                         PathSolidColorBrush = SolidColorBrushs[solidColorBrushIndex],
@@ -523,8 +523,7 @@ namespace torveNex.App.ViewModels.Setting
         public void ClickiGCVPet()
         {
             // The switch is flipped before acting, so the new value decides whether to start the
-            // pet or ask it to close. If the executable is missing, the switch still shows on with
-            // nothing started.
+            // pet or ask it to close. If the executable is missing, the switch is turned back off.
             IsOpenVPet = !IsOpenVPet;
             if (IsOpenVPet)
             {
@@ -580,6 +579,10 @@ namespace torveNex.App.ViewModels.Setting
                             }
                         });
                     }
+                }
+                else
+                {
+                    IsOpenVPet = false;
                 }
             }
             else

@@ -315,6 +315,10 @@ namespace torveNex.App.ViewModels.Setting
                 windowManager?.ShowMessageBoxEx(Language.AI_BS0032, "");
                 return;
             }
+            if (CusImage == null || ConstConfig.UserDto == null)
+            {
+                return;
+            }
             Loading = true;
             IsEnabled = false;
             //显示GIF
@@ -451,6 +455,12 @@ namespace torveNex.App.ViewModels.Setting
                 }
                 //提示请求错误
                 windowManager?.ShowMessageBoxEx(Language.AI_BS0024, "");
+            }
+            catch (Exception ex)
+            {
+                logger?.Error("AI draw failed", ex);
+                //提示请求错误
+                Execute.OnUIThread(() => windowManager?.ShowMessageBoxEx(Language.AI_BS0024, ""));
             }
             finally
             {

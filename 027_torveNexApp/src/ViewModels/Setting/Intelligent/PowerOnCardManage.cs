@@ -298,7 +298,8 @@ namespace torveNex.App.ViewModels.Setting.Intelligent
             }
             catch (Exception ex)
             {
-                // 忽略整体扫描错误
+                // 整体扫描错误交由调用方处理
+                throw;
             }
 
             return devices;

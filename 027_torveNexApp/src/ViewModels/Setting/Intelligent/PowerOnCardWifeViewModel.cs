@@ -186,7 +186,7 @@ namespace torveNex.App.ViewModels.Setting.Intelligent
                                 // card is linked again with the stored password, and that network
                                 // is not added to the list. Only the other networks go into
                                 // CopyWifi.
-                                if (!string.IsNullOrEmpty(WifiName) && WifiName.Contains(item.ssid))
+                                if (!string.IsNullOrEmpty(WifiName) && string.Equals(WifiName, item.ssid, StringComparison.Ordinal))
                                 {
                                     PowerOnCardManage.SelectedPowerOnCard.LinkWifi(item, wIFIViewModel.Password);
                                 }
@@ -239,8 +239,19 @@ namespace torveNex.App.ViewModels.Setting.Intelligent
                 catch (OperationCanceledException)
                 {
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Execute.OnUIThreadSync(() =>
+                    {
+                        WindowManagerEx.ShowMessageBoxEx(windowManager, ex.Message, "",
+                        MessageBoxButton.OK,
+                        MessageBoxImage.None,
+                        MessageBoxResult.None,
+                        MessageBoxResult.None,
+                        null,
+                        null,
+                        430.0);
+                    });
                 }
                 finally
                 {
@@ -374,7 +385,6 @@ namespace torveNex.App.ViewModels.Setting.Intelligent
                     // fails, this exact entry is removed, so a wrong password is not offered
                     // again.
                     var WIFIViewModelRemove = LinkWifis.Where(w => w.Ssid == WIFIViewModel.Ssid).FirstOrDefault();
-                    PowerOnCardManage.SelectedPowerOnCard.LinkWifi(wifi_info, WIFIViewModel.Password);
                     bool linkWifi = PowerOnCardManage.SelectedPowerOnCard.LinkWifi(wifi_info, WIFIViewModel.Password);
                     try
                     {
@@ -582,8 +592,19 @@ namespace torveNex.App.ViewModels.Setting.Intelligent
                 catch (OperationCanceledException)
                 {
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Execute.OnUIThreadSync(new Action(() =>
+                    {
+                        WindowManagerEx.ShowMessageBoxEx(windowManager, ex.Message, "",
+                        MessageBoxButton.OK,
+                        MessageBoxImage.None,
+                        MessageBoxResult.None,
+                        MessageBoxResult.None,
+                        null,
+                        null,
+                        430.0);
+                    }));
                 }
                 finally
                 {

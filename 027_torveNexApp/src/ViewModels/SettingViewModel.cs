@@ -78,6 +78,8 @@ namespace torveNex.App.ViewModels
                     catch (Exception error)
                     {
                         _logger.Error(error.ToString());
+                        _isRunWhenStart = !value;
+                        OnPropertyChanged(nameof(IsRunWhenStart));
                         WindowManagerEx.ShowMessageBoxEx(_windowManager, Language.Normal_MS0007, "", MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.None, MessageBoxResult.None);
                         return;
                     }
@@ -335,11 +337,13 @@ namespace torveNex.App.ViewModels
                         _configManager.SaveConfig();
 
                         Thread.Sleep(5000);
+                        bool ownsLCD3 = false;
                         try
                         {
                             if (!isUpdateLCD3)
                             {
                                 isUpdateLCD3 = true;
+                                ownsLCD3 = true;
                                 if (_fWUpdateViewModel.InitUpdate())
                                 {
                                     Execute.OnUIThreadSync(() =>
@@ -355,16 +359,19 @@ namespace torveNex.App.ViewModels
                         }
                         finally
                         {
-                            isUpdateLCD3 = false;
+                            if (ownsLCD3)
+                                isUpdateLCD3 = false;
                         }
 
                         Thread.Sleep(1000);
                         LEDUpdateViewModel ledUpdateViewModel = _viewModelFactory.CreateLEDUpdateViewModel();
+                        bool ownsLED = false;
                         try
                         {
                             if (!isUpdateLED)
                             {
                                 isUpdateLED = true;
+                                ownsLED = true;
                                 ledUpdateViewModel.Load();
                                 if (ledUpdateViewModel.InitUpdate()) 
                                 {
@@ -381,8 +388,11 @@ namespace torveNex.App.ViewModels
                         }
                         finally
                         {
-                            isUpdateLED = false;
-                            ledUpdateViewModel.Unload();
+                            if (ownsLED)
+                            {
+                                isUpdateLED = false;
+                                ledUpdateViewModel.Unload();
+                            }
                         }
                     }
                 });
@@ -413,6 +423,10 @@ namespace torveNex.App.ViewModels
 
                 });
             }
+            catch (Exception error)
+            {
+                _logger.Error(error.ToString());
+            }
             finally
             {
                 isUpdateLCD3 = false;
@@ -440,6 +454,10 @@ namespace torveNex.App.ViewModels
                         _windowManager.ShowDialog(ledUpdateViewModel);
                     });
                     
+                }
+                catch (Exception error)
+                {
+                    _logger.Error(error.ToString());
                 }
                 finally
                 {

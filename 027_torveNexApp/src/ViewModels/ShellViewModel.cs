@@ -275,12 +275,18 @@ public class ShellViewModel : Screen, IHandle<LCDUploadImageEventMessage>, IHand
                             windowManager.ShowMessageBoxEx($"torveNex.Service {Language.Normal_MS0014}", "");
                         });
                         logger.Info(ex.ToString());
+                        mutex.ReleaseMutex();
+                        mutex.Dispose();
                     }
                 }
             });
             lcdserviceApi.Clear();
             ledServiceApi.Clear();
             LoadDevice();
+        }
+        catch (Exception ex)
+        {
+            logger.Error(ex.ToString());
         }
         finally
         {

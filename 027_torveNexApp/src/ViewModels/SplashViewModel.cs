@@ -94,6 +94,8 @@ public class SplashViewModel : Screen
                     catch (AbandonedMutexException abandoned)
                     {
                         logger.Info(abandoned.ToString());
+                        mutex.ReleaseMutex();
+                        mutex.Dispose();
                         if (configManager.Config.IsLoadDRAM)
                         {
                             Execute.OnUIThreadSync(() =>

@@ -317,8 +317,8 @@ namespace torveNex.App.ViewModels {
         public void SystemFanEventHandler(SystemFanInfo systemFanInfo) {
             if (systemFanInfo != null) {
                 Execute.OnUIThread(() => {
-                    var cpu_d = systemFanInfo.CpuFans?.OrderBy(y => y.Key).ToDictionary(xx => "CPU " + xx.Key, yy => yy.Value);
-                    var gpuFans = systemFanInfo.GpuFans?.ToDictionary(xx => "GPU " + xx.Key, yy => yy.Value);
+                    var cpu_d = systemFanInfo.CpuFans?.OrderBy(y => y.Key).ToDictionary(xx => "CPU " + xx.Key, yy => yy.Value) ?? new Dictionary<string, long>();
+                    var gpuFans = systemFanInfo.GpuFans?.ToDictionary(xx => "GPU " + xx.Key, yy => yy.Value) ?? new Dictionary<string, long>();
                     var dic = gpuFans.Concat(cpu_d);
                     SystemFanInfo = dic.ToDictionary(xx => xx.Key.Replace("Fan", Language.Monitor_BS0007), yy => yy.Value);
                 });

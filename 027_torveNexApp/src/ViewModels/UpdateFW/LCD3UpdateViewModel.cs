@@ -10,6 +10,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Timers;
@@ -353,6 +354,10 @@ namespace torveNex.App.ViewModels.UpdateFW
                     String OkCOM = "";
                     foreach (var info in NeedUpdateInfos)
                     {
+                        if (!String.IsNullOrEmpty(OkCOM))
+                        {
+                            OkCOM += ",";
+                        }
                         OkCOM += info.Name;
 
                         if (String.IsNullOrEmpty(info.COMName))
@@ -363,11 +368,11 @@ namespace torveNex.App.ViewModels.UpdateFW
                         {
                             CanUpdate = true;
                         }
-                        checkCOM.TrimEnd(',');
-                        if (!string.IsNullOrEmpty(checkCOM))
-                        {
-                            checkCOM += Language.UpdateFW_MS0003;
-                        }
+                    }
+                    checkCOM = checkCOM.TrimEnd(',');
+                    if (!string.IsNullOrEmpty(checkCOM))
+                    {
+                        checkCOM += Language.UpdateFW_MS0003;
                     }
 
                     UpdateInfo = Language.UpdateFW_MS0004 + "\n" + OkCOM + "\n" + "LCD " + Language.UpdateFW_MS0005 + ":\n" + "   1." + Language.UpdateFW_MS0018 + "\n   2." +
@@ -399,6 +404,13 @@ namespace torveNex.App.ViewModels.UpdateFW
         protected override void OnClose()
         {
             Timer.Stop();
+            // The settings page shows this one view model again; only after an update does it no
+            // longer need the updater, so only then is it released here, once.
+            if (IsUpdated && MSGHandle != IntPtr.Zero)
+            {
+                Unload();
+                GC.SuppressFinalize(this);
+            }
             base.OnClose();
         }
 
@@ -469,7 +481,7 @@ namespace torveNex.App.ViewModels.UpdateFW
                             {
                                 if (!String.IsNullOrEmpty(info.COMName))
                                 {
-                                    var hasCOMPort = LCD3Coms.Where(x => { return info.COMName.Contains(x.ToString()); });
+                                    var hasCOMPort = LCD3Coms.Where(x => { return Regex.IsMatch(info.COMName, @"(?<!\d)" + x.ToString() + @"(?!\d)"); });
                                     if (hasCOMPort.Count() > 0)
                                     {
                                         LCD3Updates.Add(new LCD3Update() { COMPort = hasCOMPort.First(), Name = info.Name });
@@ -500,23 +512,26 @@ namespace torveNex.App.ViewModels.UpdateFW
                             LCD3Updates[CurUpdateIndex].Update(MSGHandle, UpdateMessageDelegate);
                             if (LCD3Updates[CurUpdateIndex].Timeout == true)
                             {
-                                return;
+                                break;
                             }
                             if (LCD3Updates[CurUpdateIndex].UpdateSuccess == false)
                             {
-                                return;
+                                break;
                             }
                             Thread.Sleep(1000);
                             CurUpdateIndex += 1;
                         }
 
-                        logger.Info("更新成功");
-                        UpdateSuccess = true;
+                        if (LCD3Updates.Count > 0 && CurUpdateIndex >= LCD3Updates.Count)
+                        {
+                            logger.Info("更新成功");
+                            UpdateSuccess = true;
+                        }
 
                         //移除掉移除设备掉线之后，还可以看到新的
                         if (LCD3Updates.Count > 0)
                         {
-                            FWUpdateLCD3API.DoDeleteComPort(LCD3Updates.Last().COMPort);
+                            FWUpdateLCD3API.DoDeleteComPort(LCD3Updates[Math.Min(CurUpdateIndex, LCD3Updates.Count - 1)].COMPort);
                             Thread.Sleep(2000);
                         }
                         logger.Info("清理更新插件");

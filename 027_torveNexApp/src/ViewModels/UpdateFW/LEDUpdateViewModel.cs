@@ -98,8 +98,9 @@ namespace torveNex.App.ViewModels.UpdateFW
                 }
                 UpdateDeviceAPI.evreNia_UpdateDevice_Initialize();
             }
-            catch (Exception)
+            catch (Exception err)
             {
+                logger.Error(err.ToString());
             }
             finally
             {
@@ -138,8 +139,9 @@ namespace torveNex.App.ViewModels.UpdateFW
                 if (validNumber > 0)
                 {
                     //获取是否存在可用的固件更新
-                    foreach (IntPtr handle in devices)
+                    for (int i = 0; i < validNumber; i++)
                     {
+                        IntPtr handle = devices[i];
                         evreNia_UpdateInfo inInfo = new evreNia_UpdateInfo();
                         if (UpdateDeviceAPI.evreNia_UpdateDevice_GetUpdateInfo(handle, ref inInfo) == 0)
                         {
@@ -227,7 +229,6 @@ namespace torveNex.App.ViewModels.UpdateFW
                                                 logger.Info(kv.Value.Name + " 升级失败");
                                                 UpdateMessage =kv.Value.Name+" "+ Language.UpdateFW_MS0021;
                                             }
-                                            break;
                                         }
                                     }
                                     Thread.Sleep(2000);

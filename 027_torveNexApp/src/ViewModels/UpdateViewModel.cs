@@ -65,7 +65,14 @@ namespace torveNex.App.ViewModels
 
         private async void DownloadPackage()
         {
+            try
+            {
             var res = await _nordeTiaServerClient.GetDownloadUrl(0);
+            if (res == null || res.Code != 0 || res.Data == null)
+            {
+                Error = true;
+                return;
+            }
             if (res != null)//是否为空
             {
                 if (res.Code == 0)//是否==0
@@ -104,6 +111,11 @@ namespace torveNex.App.ViewModels
                         }
                     }
                 }
+            }
+            }
+            catch (Exception)
+            {
+                Error = true;
             }
 
         }

@@ -38,7 +38,7 @@ namespace torveNex.App.Views.HardwareControl
         private void Control_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             var child= (FrameworkElement)sender;
-            if (IsVisible)
+            if (child.IsVisible)
             {
                 Dispatcher.Invoke(() =>
                 {

@@ -52,8 +52,9 @@ namespace torveNex.App.Views.HardwareControl1.Device.DeviceBase
 
         public void SetOpacity(double Opacity)
         {
-            // After an opacity animation has finished, WPF's default HoldEnd fill keeps the
-            // animated value of 1, which takes precedence over this local value.
+            // Any opacity animation is removed first, since WPF's default HoldEnd fill would
+            // otherwise keep the animated value of 1 over this local value.
+            Thumbnail.BeginAnimation(Image.OpacityProperty, null);
             Thumbnail.Opacity = Opacity;
         }
 

@@ -70,9 +70,14 @@ namespace torveNex.App.Views.HardwareControl1.Device.GlobalLighting.SpaceLight
         {
             var control = (SpaceContainer) d;
 
+            if (e.OldValue is ObservableCollection<EquipmentLighModel> oldModels)
+                oldModels.CollectionChanged -= control.EquipmentLighModels_CollectionChanged;
             if (control.EquipmentLighModels != null)
+            {
                 ((ObservableCollection<EquipmentLighModel>) control.EquipmentLighModels).CollectionChanged +=
                     control.EquipmentLighModels_CollectionChanged;
+                if (control.CanvasBackground != null) control.InkC.PointRGBInfos = control.CanvasBackground;
+            }
         }
 
         public List<PointRGBInfo> CanvasBackground
@@ -126,6 +131,7 @@ namespace torveNex.App.Views.HardwareControl1.Device.GlobalLighting.SpaceLight
                     if (Items == null || Items.Length == 0)
                         return;
                     var EquipmentLighModel = Items.FirstOrDefault();
+                    EquipmentLighModel.PropertyChanged -= EquipmentLighModel_PropertyChanged;
                     var GraphichRectList = GraphichRectLists.Where(eq => eq.Id == EquipmentLighModel.Id)
                         .FirstOrDefault();
                     if (GraphichRectList != null)
@@ -140,6 +146,28 @@ namespace torveNex.App.Views.HardwareControl1.Device.GlobalLighting.SpaceLight
                         if (InkC.Children.Contains(Rectangle)) InkC.Children.Remove(Rectangle);
                         GraphichRectLists.Remove(GraphichRectList);
                     }
+                }
+            }
+            else if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                foreach (var GraphichRect in GraphichRects)
+                    if (InkC.Children.Contains(GraphichRect.Element))
+                        InkC.Children.Remove(GraphichRect.Element);
+                if (InkC.Children.Contains(Rectangle)) InkC.Children.Remove(Rectangle);
+                GraphichRects.Clear();
+                GraphichRectLists.Clear();
+                SelectGraphichRects?.Clear();
+                foreach (var EquipmentLighModel in (IEnumerable<EquipmentLighModel>) sender)
+                {
+                    EquipmentLighModel.PropertyChanged -= EquipmentLighModel_PropertyChanged;
+                    EquipmentLighModel.PropertyChanged += EquipmentLighModel_PropertyChanged;
+                    var NewRectList = new GraphichRectList(InkC, (LEDSort) EquipmentLighModel.LEDSort,
+                        EquipmentLighModel.Id, EquipmentLighModel, Spacing, EquipmentLighModel.StrokeColor,
+                        Color.FromArgb(0x01, 0xFF, 0xFF, 0xFF));
+                    GraphichRectLists.Add(NewRectList);
+                    GraphichRects.AddRange(NewRectList.GraphichRects);
+                    foreach (var GraphichRect in NewRectList.GraphichRects)
+                        InkC.Children.Add(GraphichRect.Draw());
                 }
             }
         }
@@ -228,9 +256,9 @@ namespace torveNex.App.Views.HardwareControl1.Device.GlobalLighting.SpaceLight
 
                                 break;
                             case 3:
-                                // With no LEDs the method returns before re-subscribing, so later
-                                // changes to this model are no longer observed.
-                                if (EquipmentLighModel.LEDMaxCount == 0 || EquipmentLighModel.LEDCount == 0) return;
+                                // With no LEDs the preset is skipped and the handler is re-attached
+                                // below.
+                                if (EquipmentLighModel.LEDMaxCount == 0 || EquipmentLighModel.LEDCount == 0) break;
                                 EquipmentLighModel.LEDSort = (int) LEDSort.DEV_LIGHT;
                                 GraphichRectList.SetGraphichRectList(InkC, GraphichRects,
                                     (LEDSort) EquipmentLighModel.LEDSort,
@@ -342,6 +370,7 @@ namespace torveNex.App.Views.HardwareControl1.Device.GlobalLighting.SpaceLight
                     foreach (var graphichRect in SelectGraphichRects) graphichRect.Selected = false;
                     SelectGraphichRects.Clear();
 
+                    GraphichRect.Selected = true;
                     SelectGraphichRects.Add(GraphichRect);
                     IsNil = true;
 

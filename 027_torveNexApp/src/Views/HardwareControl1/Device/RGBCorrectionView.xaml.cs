@@ -63,7 +63,10 @@ namespace torveNex.App.Views.HardwareControl1.Device
       if (e.Text == "。")
       {
         if (IsProposedInputValid(textBox, input))
+        {
           textBox.SelectedText = ".";
+          textBox.Select(textBox.SelectionStart + 1, 0);
+        }
         e.Handled = true;
         return;
       }

@@ -36,13 +36,12 @@ namespace torveNex.App.Views.HardwareControl1
             }));
         }
         /// <summary>
-        /// Animates the sender element, but chooses show or hide from this control's IsVisible
-        /// rather than the sender's.
+        /// Animates the sender element, choosing show or hide from the sender's own IsVisible.
         /// </summary>
         private void Control_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             var target = (FrameworkElement)sender;
-            if (this.IsVisible) Dispatcher.Invoke(new Action(() =>
+            if (target.IsVisible) Dispatcher.Invoke(new Action(() =>
             {
                 (FindResource("ShowStoryboard") as System.Windows.Media.Animation.Storyboard).Begin(target);
             }));

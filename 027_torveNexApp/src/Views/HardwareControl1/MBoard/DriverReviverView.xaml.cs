@@ -47,7 +47,7 @@ namespace torveNex.App.Views.HardwareControl1.MBoard
     {
       // The cast throws if the handler is wired to something that is not a FrameworkElement.
       FrameworkElement element = (FrameworkElement)sender;
-      if (this.IsVisible == true)
+      if (element.IsVisible == true)
       {
         this.Dispatcher.Invoke(new System.Action(() =>
         {

@@ -23,6 +23,7 @@ namespace torveNex.App.Views.HardwareControl.MBoard
 
     private void UserControl_Loaded(object sender, RoutedEventArgs e)
     {
+      this.lbx_ToolBar1.SelectionChanged -= Lbx_ToolBar1_SelectionChanged;
       this.lbx_ToolBar1.SelectionChanged += Lbx_ToolBar1_SelectionChanged;
     }
 

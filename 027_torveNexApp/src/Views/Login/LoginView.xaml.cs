@@ -28,6 +28,7 @@ namespace torveNex.App.Views.Login
         public LoginView()
         {
             InitializeComponent();
+            this.Closed += (s, args) => { CountDown?.Dispose(); CountDown = null; };
         }
 
 
@@ -70,7 +71,8 @@ namespace torveNex.App.Views.Login
         {
             // Created stopped; GetVerification starts it, so it must not run before this window
             // has loaded.
-            CountDown = new Timer(new TimerCallback(CountDown_Tick), this, Timeout.Infinite, Timeout.Infinite);
+            if (CountDown == null)
+                CountDown = new Timer(new TimerCallback(CountDown_Tick), this, Timeout.Infinite, Timeout.Infinite);
         }
 
         private void CountDown_Tick(Object state)
@@ -86,7 +88,7 @@ namespace torveNex.App.Views.Login
                 {
                     // Stops the timer and resets the count, so the next request starts again from
                     // 60.
-                    CountDown.Change(-1, -1);
+                    CountDown?.Change(-1, -1);
                     CountDownNum = 60;
                     VerificationButton.Content = torveNex.App.Language.Login_BS0018;
                     VerificationButton.IsEnabled = true;
@@ -98,7 +100,7 @@ namespace torveNex.App.Views.Login
         {
             // Ticks immediately, then every 1000 ms; calling again mid-countdown keeps the current
             // count.
-            CountDown.Change(0, 1000);
+            CountDown?.Change(0, 1000);
         }
 
         private void TextInput(object sender, System.Windows.Input.TextCompositionEventArgs e)

@@ -186,6 +186,7 @@ namespace torveNex.App.Views.PlayerClub.Jigsaw
                     {
                         LotteryGif.Visibility = Visibility.Visible;
                         Content.Visibility = Visibility.Visible;
+                        Lottery.Visibility = Visibility.Visible;
                         // Each tier branch sets the Background and LotteryGif sources before
                         // choosing the prize, so these two images always match the current tier.
                         Background.Source = new BitmapImage(new Uri("/Resource/Images/PlayerClub/Jigsaw/SecondaryReward.png", UriKind.Relative));
@@ -213,6 +214,7 @@ namespace torveNex.App.Views.PlayerClub.Jigsaw
                     {
                         LotteryGif.Visibility = Visibility.Visible;
                         Content.Visibility = Visibility.Visible;
+                        Lottery.Visibility = Visibility.Visible;
                         Background.Source = new BitmapImage(new Uri("/Resource/Images/PlayerClub/Jigsaw/ThreeLevelReward.png", UriKind.Relative));
                         LotteryGif.Source = new BitmapImage(new Uri("/Resource/Images/PlayerClub/Jigsaw/ThreeLevelRewardGif.png", UriKind.Relative));
                         // Uses the same award mapping as the tiers above; only the resource file
@@ -238,6 +240,7 @@ namespace torveNex.App.Views.PlayerClub.Jigsaw
                     {
                         LotteryGif.Visibility = Visibility.Visible;
                         Content.Visibility = Visibility.Visible;
+                        Lottery.Visibility = Visibility.Visible;
                         // Each tier spells its file names as separate literals that do not follow
                         // one naming pattern, so adding or renaming a resource means editing the
                         // matching literal here.

@@ -33,6 +33,7 @@ namespace torveNex.App.Views.PlayerClub.Jigsaw
         private bool IsArray;
         private bool IsLottery;
         private int LotteryIndex;
+        private int LoadVersion;
         public LotteryView()
         {
             InitializeComponent();
@@ -63,8 +64,13 @@ namespace torveNex.App.Views.PlayerClub.Jigsaw
             img.Visibility = Visibility.Visible;
             AnimationBehavior.SetAutoStart(this.img, true);
             AnimationBehavior.SetSourceUri(this.img, new Uri("/Resource/Images/PlayerClub/Jigsaw/1.gif", UriKind.Relative));
+            int version = ++LoadVersion;
             // Gives the intro GIF time to play before the cards appear.
             await Task.Delay(1200);
+            if (version != LoadVersion)
+            {
+                return;
+            }
             foreach (JackpotDto wallpaperChip in wallpaperChipDtos)
             {
                 // Grade and Type are cast straight to the enums, so their numeric values must
@@ -429,6 +435,7 @@ namespace torveNex.App.Views.PlayerClub.Jigsaw
             da.To = 180;
 
             int Index = 0;
+            int version = LoadVersion;
 
             foreach (AxisAngleRotation3D axisAngleRotation3D in AxisAngleRotation3Ds)
             {
@@ -438,6 +445,10 @@ namespace torveNex.App.Views.PlayerClub.Jigsaw
                 // length.
                 Cards[Index].LotteryDoubleAnimation();
                 await Task.Delay(100);
+                if (version != LoadVersion)
+                {
+                    return;
+                }
                 Index++;
             }
 

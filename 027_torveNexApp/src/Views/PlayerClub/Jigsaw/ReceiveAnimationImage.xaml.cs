@@ -205,6 +205,7 @@ namespace torveNex.App.Views.PlayerClub.Jigsaw
                     case WallpaperType.GeekArmed3:
                     case WallpaperType.GeekArmed4:
                     case WallpaperType.GeekArmed5:
+                    case WallpaperType.GeekArmed6:
                         imageControl1.Width = 0;
                         break;
                     case WallpaperType.Colorfire:

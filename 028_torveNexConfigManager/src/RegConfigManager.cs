@@ -28,10 +28,9 @@ namespace torveNex.ConfigManager
             RegistryKey LookKey = null;
             try
             {
-                LookKey = lmKey.CreateSubKey(Path);
+                LookKey = lmKey.OpenSubKey(Path);
                 if (LookKey != null)
                 {
-                    IsDefaultConfig = false;
                     foreach (PropertyInfo info in typeof(T).GetProperties())
                     {
                         var rr = LookKey.GetValue(info.Name); //第一自变量为想要查询的键名
@@ -40,6 +39,7 @@ namespace torveNex.ConfigManager
                             if (info.PropertyType == typeof(String) && LookKey.GetValueKind(info.Name) == RegistryValueKind.String)
                             {
                                 info.SetValue(config, rr.ToString());
+                                IsDefaultConfig = false;
                             }
                         }
                     }

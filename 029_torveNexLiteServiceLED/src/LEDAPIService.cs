@@ -249,6 +249,7 @@ namespace torveNex.Lite.Service.LED
                     logger.Info("LED设备初始化完成");
 
 
+                    ConstConfig.EffectEvent -= ConstConfig_EffectEvent;
                     ConstConfig.EffectEvent += ConstConfig_EffectEvent;
                     System.Threading.Thread.Sleep(100);
                     // 查找设备列表
@@ -258,7 +259,7 @@ namespace torveNex.Lite.Service.LED
                     logger.Info("LED计算器初始化");
                     if (IsInited == false)
                     {
-                        evreNia_Result Result = evreNia_Result.Fail;
+                        evreNia_Result Result = evreNia_Result.Success;
 
                         IsLoadDRAM = normalConfigManager.Config.IsLoadDRAM;
                         logger.Info("LED初始化完成：" + Result.ToString());
@@ -389,8 +390,8 @@ namespace torveNex.Lite.Service.LED
                         LightingDeviceInfo.Name = Device.DeviceName.Trim();
 
                         DeviceInfos.Add(LightingDeviceInfo);
-                        DeviceIndex++;
                     }
+                    DeviceIndex++;
                 }
 
                 // 查找主板
@@ -411,8 +412,8 @@ namespace torveNex.Lite.Service.LED
                         LightingDeviceInfo.Name = Device1.DeviceName.Trim();
 
                         DeviceInfos.Add(LightingDeviceInfo);
-                        DeviceIndex++;
                     }
+                    DeviceIndex++;
                 }
 
 
@@ -434,8 +435,8 @@ namespace torveNex.Lite.Service.LED
                             LightingDeviceInfo.Name = Device.DeviceName.Trim();
 
                             DeviceInfos.Add(LightingDeviceInfo);
-                            DeviceIndex++;
                         }
+                        DeviceIndex++;
                     }
                 }
 
@@ -827,13 +828,14 @@ namespace torveNex.Lite.Service.LED
                                         {
                                             // 右
                                             case 0:
+                                                j = 0;
                                                 foreach (var coordinateData in item.CoordinateDatas)
                                                 {
 
                                                     for (int i = 0; i < coordinateData.LEDCount; i++)
                                                     {
                                                         // 取边界值
-                                                        if ((int)coordinateData.StartCol + i >= 0 && (int)coordinateData.StartCol + i <= 100 && ((int)coordinateData.StartRow >= 0) && ((int)coordinateData.StartRow <= 100))
+                                                        if ((int)coordinateData.StartCol + i >= 0 && (int)coordinateData.StartCol + i <= 100 && ((int)coordinateData.StartRow >= 0) && ((int)coordinateData.StartRow <= 100) && j < LEDDataParameter.PointList.Points.Length)
                                                         {
                                                             evreNia.Contracts.LED.nordeTiaSpaceCalc_Point nordeTiaSpaceCalc_Point = new evreNia.Contracts.LED.nordeTiaSpaceCalc_Point
                                                             {
@@ -841,19 +843,21 @@ namespace torveNex.Lite.Service.LED
                                                                 X = (int)coordinateData.StartCol + i - MinRect.X,
                                                                 Y = 100 - (int)coordinateData.StartRow - MinRect.Y
                                                             };
-                                                            LEDDataParameter.PointList.Points[i] = nordeTiaSpaceCalc_Point;
+                                                            LEDDataParameter.PointList.Points[j] = nordeTiaSpaceCalc_Point;
+                                                            j = j + 1;
                                                         }
                                                     }
                                                 }
                                                 break;
                                             case 1://下
+                                                j = 0;
                                                 foreach (var coordinateData in item.CoordinateDatas)
                                                 {
 
                                                     for (int i = 0; i < coordinateData.LEDCount; i++)
                                                     {
                                                         // 取边界值
-                                                        if ((int)coordinateData.StartCol >= 0 && (int)coordinateData.StartCol <= 100 && ((int)coordinateData.StartRow + i >= 0) && ((int)coordinateData.StartRow + i <= 100))
+                                                        if ((int)coordinateData.StartCol >= 0 && (int)coordinateData.StartCol <= 100 && ((int)coordinateData.StartRow + i >= 0) && ((int)coordinateData.StartRow + i <= 100) && j < LEDDataParameter.PointList.Points.Length)
                                                         {
                                                             evreNia.Contracts.LED.nordeTiaSpaceCalc_Point nordeTiaSpaceCalc_Point = new evreNia.Contracts.LED.nordeTiaSpaceCalc_Point
                                                             {
@@ -861,7 +865,8 @@ namespace torveNex.Lite.Service.LED
                                                                 X = (int)(coordinateData.StartCol - MinRect.X),
                                                                 Y = 100 - (int)coordinateData.StartRow - i - MinRect.Y
                                                             };
-                                                            LEDDataParameter.PointList.Points[i] = nordeTiaSpaceCalc_Point;
+                                                            LEDDataParameter.PointList.Points[j] = nordeTiaSpaceCalc_Point;
+                                                            j = j + 1;
 
                                                         }
                                                     }
@@ -1106,7 +1111,7 @@ namespace torveNex.Lite.Service.LED
                         foreach (var coordinateData in item.CoordinateDatas)
                         {
 
-                            for (int i = 0; i < item.LEDCount; i++)
+                            for (int i = 0; i < coordinateData.LEDCount; i++)
                             {
                                 // 取边界值
                                 if ((int)coordinateData.StartCol + i >= 0 && (int)coordinateData.StartCol + i <= 100 && (100 - (int)coordinateData.StartRow >= 0) && (100 - (int)coordinateData.StartRow <= 100))
@@ -1524,6 +1529,7 @@ namespace torveNex.Lite.Service.LED
                                     continue;
                                 }
                                 nordeTiaGCard.Set_DeviceLEDTest(nordeTiaGCard.DeviceList[i], SelectedIndex);
+                                status = true;
                             }
                         }
                         break;
@@ -1557,6 +1563,7 @@ namespace torveNex.Lite.Service.LED
                                             nordeTiaMBoard.Set_DeviceLEDTest(nordeTiaMBoard.DeviceList[i], 53, SelectedIndex);
                                             break;
                                     }
+                                    status = true;
 
                                 }
                             }
@@ -1574,6 +1581,7 @@ namespace torveNex.Lite.Service.LED
                                     continue;
                                 }
                                 nordeTiaDRAM.Set_DeviceLEDTest(nordeTiaDRAM.DeviceList[i], SelectedIndex);
+                                status = true;
                             }
                         }
                         break;

@@ -5,6 +5,7 @@ using torveNex.Utils;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reactive.Subjects;
@@ -59,15 +60,19 @@ namespace torveNex.PresentMonInterface
                     info.ProcessId = curProcess.Id;
                     info.ProcessName = curProcess.ProcessName;
                 }
-                if (framerateTimes.Count < 2)
+                double pass;
+                lock (framerateTimes)
                 {
-                    //if not data, push directly
-                    _FramerateInfoSubject.OnNext(info);
-                    return;
-                }
+                    if (framerateTimes.Count < 2)
+                    {
+                        //if not data, push directly
+                        _FramerateInfoSubject.OnNext(info);
+                        return;
+                    }
 
-                //average frame time
-                var pass = (framerateTimes.Last() - framerateTimes.First()) / (framerateTimes.Count - 1);
+                    //average frame time
+                    pass = (framerateTimes.Last() - framerateTimes.First()) / (framerateTimes.Count - 1);
+                }
                 if (pass != 0)
                 {
                     var rate = Math.Round(1 / pass);
@@ -132,6 +137,12 @@ namespace torveNex.PresentMonInterface
                     }
                 };
 
+                presentMonProvider.Exited += (object sender, EventArgs e) =>
+                {
+                    presentMonProvider.WaitForExit();
+                    presentMonProvider.Dispose();
+                };
+
                 presentMonProvider.Start();
                 presentMonProvider.BeginOutputReadLine();
                 presentMonProvider.BeginErrorReadLine();
@@ -166,14 +177,17 @@ namespace torveNex.PresentMonInterface
                     //same process
                     if (curProcess != null && pid == curProcess.Id)
                     {
-                        //remove oldest framerate time
-                        if (framerateTimes.Count > 128)
+                        lock (framerateTimes)
                         {
-                            framerateTimes.RemoveAt(0);
-                        }
-                        if (double.TryParse(strs.Last(), out double time))
-                        {
-                            framerateTimes.Add(time);
+                            //remove oldest framerate time
+                            if (framerateTimes.Count > 128)
+                            {
+                                framerateTimes.RemoveAt(0);
+                            }
+                            if (double.TryParse(strs.Last(), NumberStyles.Float, CultureInfo.InvariantCulture, out double time))
+                            {
+                                framerateTimes.Add(time);
+                            }
                         }
                     }
                 }
@@ -203,7 +217,10 @@ namespace torveNex.PresentMonInterface
             {
                 if (foregroundWindow != hwnd)
                 {
-                    framerateTimes.Clear();
+                    lock (framerateTimes)
+                    {
+                        framerateTimes.Clear();
+                    }
                     foregroundWindow = hwnd;
                 }
                 var handle = Win32Api.GetProcessHandleFromHwnd(hwnd);
@@ -211,6 +228,7 @@ namespace torveNex.PresentMonInterface
                 {
                     //get pid
                     var pid = Win32Api.GetProcessId(handle);
+                    Win32Api.CloseHandle(handle);
 
                     var process = Process.GetProcessById(pid);
                     if (process != null)
@@ -239,7 +257,7 @@ namespace torveNex.PresentMonInterface
             //kill persentmon
             try
             {
-                Process.Start(
+                using (Process.Start(
                 new ProcessStartInfo()
                 {
                     //terminate cmd
@@ -249,15 +267,20 @@ namespace torveNex.PresentMonInterface
                     //no new seperate window
                     CreateNoWindow = true,
                     Verb = "runas"
-                });
+                }))
+                {
+                }
                 //close old process
                 var preProcess = Process.GetProcessesByName("torveNex.PresentMon");
                 var curDir = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
                 foreach (var item in preProcess)
                 {
-                    if (item.MainModule != null && item.MainModule.FileName.Contains(curDir))
+                    using (item)
                     {
-                        item.Kill();
+                        if (item.MainModule != null && item.MainModule.FileName.Contains(curDir))
+                        {
+                            item.Kill();
+                        }
                     }
                 }
             }

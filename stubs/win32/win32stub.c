@@ -11,3 +11,4 @@ int GetProcessId(void *handle)
     const char *pid = getenv("WIN32STUB_PID");
     return pid ? atoi(pid) : (int)getpid();
 }
+int CloseHandle(void *handle) { return 1; }

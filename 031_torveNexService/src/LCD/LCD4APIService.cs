@@ -100,9 +100,19 @@ namespace torveNex.Service.LCD
             ConstConfig.LCDUploading = true;
             Task.Run(async () =>
             {
-                await LCD4.UploadImage(lcdFileName, uploadFileName);
-                // If the upload throws, this line is skipped and the flag stays true.
-                ConstConfig.LCDUploading = false;
+                try
+                {
+                    await LCD4.UploadImage(lcdFileName, uploadFileName);
+                }
+                catch (System.Exception ex)
+                {
+                    logger.Error("上传图片失败：" + uploadFileName, ex);
+                }
+                finally
+                {
+                    // The flag is cleared whether or not the upload succeeds.
+                    ConstConfig.LCDUploading = false;
+                }
             });
         }
 

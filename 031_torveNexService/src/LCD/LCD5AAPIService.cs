@@ -108,16 +108,26 @@ namespace torveNex.Service.LCD
         }
 
         /// <summary>
-        /// Runs in the background; LCDUploading is reset only when the upload finishes without
-        /// throwing.
+        /// Runs in the background; LCDUploading is reset when the upload finishes, whether or not
+        /// it throws.
         /// </summary>
         public void UploadImage(string lcdFileName, string uploadFileName)
         {
             ConstConfig.LCDUploading = true;
             Task.Run(async () =>
             {
-                await _ilcd5a.UploadImage(lcdFileName, uploadFileName);
-                ConstConfig.LCDUploading = false;
+                try
+                {
+                    await _ilcd5a.UploadImage(lcdFileName, uploadFileName);
+                }
+                catch (System.Exception ex)
+                {
+                    _ilogger.Error("LCD upload failed", ex);
+                }
+                finally
+                {
+                    ConstConfig.LCDUploading = false;
+                }
             });
         }
 

@@ -175,7 +175,8 @@ namespace torveNex.Service.MBFan
 
                 _mbFanConfigManager.LoadConfig();
 
-                // A new controller is created on every load without disposing the previous one.
+                // A new controller is created on every load; the previous one is disposed first.
+                mbFanControl?.Dispose();
                 mbFanControl = new evreNia.MBoard.WinRing0.MBFanControl();
                 // Config must already be loaded because LoadFanInfo picks preset tables from it.
                 var flag = LoadFanInfo();
@@ -341,6 +342,9 @@ namespace torveNex.Service.MBFan
                 _mbFanConfigManager.Config.PresetAIOData = defaultConfig.PresetAIOData;
                 _mbFanConfigManager.Config.UseAppFanControl = defaultConfig.UseAppFanControl;
                 _mbFanConfigManager.Config.ReConfig20231101 = true;
+                configCPUCHA = Is4Point ? this._mbFanConfigManager.Config.PresetData_4P250801 : this._mbFanConfigManager.Config.PresetData;
+                configAIO = Is4Point ? this._mbFanConfigManager.Config.PresetAIOData_4P250801 : this._mbFanConfigManager.Config.PresetAIOData;
+                configVR = Is4Point ? this._mbFanConfigManager.Config.PresetVRData_4P250801 : this._mbFanConfigManager.Config.PresetVRData;
             }
 
             //防止切换笔记本后配置不一致问题

@@ -194,6 +194,11 @@ namespace torveNex.Service.MBFan
             uint pwm = DutyToPwm(duty);
             lock (lockObject)
             {
+                // The fan may have been fixed, stopped or replaced since the snapshot was taken.
+                if (!state.Enabled || !fans.TryGetValue(state.Policy.FanName, out var current) || !ReferenceEquals(current, state))
+                {
+                    return;
+                }
                 state.CurrentTemperature = hasTemperature ? temperature : -1;
                 state.CurrentDuty = duty;
                 // The PWM is written only when it changes, which avoids sending the same value

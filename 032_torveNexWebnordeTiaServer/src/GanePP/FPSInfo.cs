@@ -74,7 +74,8 @@ namespace torveNex.Web.nordeTiaServer.GanePP
         public string sha256(string data)
         {
             byte[] v    = Encoding.UTF8.GetBytes(data);
-            byte[] hash = SHA256.Create().ComputeHash(v);
+            byte[] hash;
+            using (SHA256 hasher = SHA256.Create()) hash = hasher.ComputeHash(v);
             StringBuilder hashBuilder = new StringBuilder();
             for (int i = 0; i < hash.Length; i++)
             {

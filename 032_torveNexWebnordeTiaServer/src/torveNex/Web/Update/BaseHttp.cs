@@ -38,14 +38,15 @@ namespace torveNex.Web.Update
         {
             try
             {
-                var client = GenerateHttpClient();
-                var response = client.GetAsync(url).Result;
+                using (var client = GenerateHttpClient())
+                using (var response = client.GetAsync(url).Result)
+                {
+                    response.EnsureSuccessStatusCode();
 
-                response.EnsureSuccessStatusCode();
+                    var task = response.Content.ReadAsStringAsync().Result;
 
-                var task = response.Content.ReadAsStringAsync().Result;
-
-                return JsonConvert.DeserializeObject<T>(response.Content.ReadAsStringAsync().Result);
+                    return JsonConvert.DeserializeObject<T>(response.Content.ReadAsStringAsync().Result);
+                }
             }
             catch (AggregateException aggregateException)
             {
@@ -56,15 +57,17 @@ namespace torveNex.Web.Update
         {
             try
             {
-                var client = GenerateHttpClient();
+                using (var client = GenerateHttpClient())
+                {
+                    var content = new StringContent(JsonConvert.SerializeObject(obj), Encoding.UTF8, "application/json");
 
-                var content = new StringContent(JsonConvert.SerializeObject(obj), Encoding.UTF8, "application/json");
+                    using (var response = client.PutAsync(url, content).Result)
+                    {
+                        response.EnsureSuccessStatusCode();
 
-                var response = client.PutAsync(url, content).Result;
-
-                response.EnsureSuccessStatusCode();
-
-                return JsonConvert.DeserializeObject<T>(response.Content.ReadAsStringAsync().Result);
+                        return JsonConvert.DeserializeObject<T>(response.Content.ReadAsStringAsync().Result);
+                    }
+                }
             }
             catch (AggregateException aggregateException)
             {
@@ -75,16 +78,18 @@ namespace torveNex.Web.Update
         {
             try
             {
-                var client = GenerateHttpClient();
+                using (var client = GenerateHttpClient())
+                {
+                    var content = new StringContent(JsonConvert.SerializeObject(obj), Encoding.UTF8, "application/json");
 
-                var content = new StringContent(JsonConvert.SerializeObject(obj), Encoding.UTF8, "application/json");
 
+                    using (var response = client.PostAsync(url, content).Result)
+                    {
+                        response.EnsureSuccessStatusCode();
 
-                var response = client.PostAsync(url, content).Result;
-
-                response.EnsureSuccessStatusCode();
-
-                return JsonConvert.DeserializeObject<T>(response.Content.ReadAsStringAsync().Result);
+                        return JsonConvert.DeserializeObject<T>(response.Content.ReadAsStringAsync().Result);
+                    }
+                }
             }
             catch (AggregateException aggregateException)
             {
@@ -95,12 +100,13 @@ namespace torveNex.Web.Update
         {
             try
             {
-                var client = GenerateHttpClient();
-                var response = client.DeleteAsync(url).Result;
+                using (var client = GenerateHttpClient())
+                using (var response = client.DeleteAsync(url).Result)
+                {
+                    response.EnsureSuccessStatusCode();
 
-                response.EnsureSuccessStatusCode();
-
-                return JsonConvert.DeserializeObject<T>(response.Content.ReadAsStringAsync().Result);
+                    return JsonConvert.DeserializeObject<T>(response.Content.ReadAsStringAsync().Result);
+                }
             }
             catch (AggregateException aggregateException)
             {

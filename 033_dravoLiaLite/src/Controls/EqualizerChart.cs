@@ -7,6 +7,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -103,7 +104,7 @@ namespace dravoLia.Lite.Controls
             }
             // The outline starts at the bottom-left corner, offset 5 px. The points after M are
             // read as line segments, and the fill closes the shape back to the start.
-            string pathDataStr = "M5," + Height.ToString() + " ";
+            string pathDataStr = "M5," + Height.ToString(CultureInfo.InvariantCulture) + " ";
             for (int i = 0; i < this.ItemSource.Count; i++)
             {
                 Point point;
@@ -115,7 +116,7 @@ namespace dravoLia.Lite.Controls
             }
             this.AlinePath.Data = null;
             // The outline ends at the bottom-right corner, shifted by the same 5 px as the start.
-            pathDataStr +=(this.Width+5).ToString()+ ","+Height.ToString(); 
+            pathDataStr +=(this.Width+5).ToString(CultureInfo.InvariantCulture)+ ","+Height.ToString(CultureInfo.InvariantCulture); 
             try
             {
                 this.AlinePath.Data = Geometry.Parse(pathDataStr);

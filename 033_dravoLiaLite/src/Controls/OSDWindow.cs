@@ -62,6 +62,8 @@ namespace dravoLia.Lite.Controls
             // WS_EX_TRANSPARENT starts set, so mouse input passes through from the start, matching
             // the false default of IsCaptureMouse.
             SetWindowLong(hwnd, GWL_EXSTYLE, v | WS_EX_TOOLWINDOW | WS_EX_NOACTIVATE | WS_EX_TOPMOST | WS_EX_TRANSPARENT);
+            // A value set before the handle existed is applied now.
+            CaptureMouse(IsCaptureMouse);
             SetWindowPos(hwnd, new IntPtr(-1), 0, 0, 0, 0, 0x0001 | 0x0002);
             // Repeats the same SetWindowPos call every 100 ms so the window regains its z-order
             // place when other windows are raised over it; the do-while makes at least one pass

@@ -58,7 +58,14 @@ namespace dravoLia.Lite
                 if (KillProcessName.Contains(p.ProcessName))
                 {
                     Log.Logger.Info(p.ProcessName + "进程运行中，结束" + p.ProcessName + "进程");
-                    p.Kill();
+                    try
+                    {
+                        p.Kill();
+                    }
+                    catch (Exception ex)
+                    {
+                        Log.Logger.Error(ex);
+                    }
                 }
             }
             // Process.Kill does not wait for the process to exit, so a short pause follows before
@@ -86,9 +93,23 @@ namespace dravoLia.Lite
             }
             else
             {
-                // Passing true makes this thread the initial owner, and the name then marks this
-                // process as the running instance.
-                mutex = new Mutex(true, iGCLiteMutexName);
+                // Passing true makes this thread the initial owner when the name is newly created,
+                // and the name then marks this process as the running instance; if another launch
+                // created it first, this one defers to it and exits.
+                bool createdNew;
+                mutex = new Mutex(true, iGCLiteMutexName, out createdNew);
+                if (!createdNew)
+                {
+                    try
+                    {
+                        pipeLite.SendData("ActiveMainWindow");
+                    }
+                    catch (Exception)
+                    {
+                        MessageBox.Show("Program is already running.");
+                    }
+                    Environment.Exit(1);
+                }
                 try
                 {
                     Task.Run(() =>

@@ -195,10 +195,12 @@ namespace dravoLia.Lite.Service
         public string LoadBaseboardManufacturer()
         {
             var res = "";
-            ManagementObjectSearcher bios = new ManagementObjectSearcher(" SELECT * FROM Win32_baseboard");
-            foreach (ManagementObject mo in bios.Get())
+            using (ManagementObjectSearcher bios = new ManagementObjectSearcher(" SELECT * FROM Win32_baseboard"))
+            using (ManagementObjectCollection moc = bios.Get())
+            foreach (ManagementObject mo in moc)
+            using (mo)
             {
-                var value = mo.Properties["Manufacturer"].Value.ToString();
+                var value = mo.Properties["Manufacturer"].Value?.ToString();
                 if (!string.IsNullOrEmpty(value))
                 {
                     var values = value.Split(' ');

@@ -185,6 +185,8 @@ namespace dravoLia.Lite.Utils
                                 }
                                 catch (Exception ex)
                                 { 
+                                    Trace.WriteLine(ex);
+                                    windowManager.ShowMessageBoxEx(Language.Update_MS0001 + Language.Update_MS0002 + ex.Message);
                                 }
                             }
 

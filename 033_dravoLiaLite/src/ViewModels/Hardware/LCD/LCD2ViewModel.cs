@@ -659,11 +659,12 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
         //计时器回调
         public void PageChangedTimerCallback(object state)
         {
-            // This runs on a thread-pool thread, so the delegate it invokes executes off the UI
-            // thread.
-            if (LaterAction != null)
+            // This runs on a thread-pool thread, so the delegate it invokes is run on the UI
+            // thread, where the list is edited.
+            var action = LaterAction;
+            if (action != null)
             {
-                LaterAction.Invoke();
+                Execute.OnUIThread(action);
             }
         }
 

@@ -79,8 +79,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
         }
 
         /// <summary>
-        /// Screensaver switch. ScreenProtectionChanged acts on it without saving, so its value
-        /// reaches the config only on the next SaveConfig from another handler.
+        /// Screensaver switch. ScreenProtectionChanged saves it to config and then acts on it.
         /// </summary>
         public bool IsOpenScreenProtection
         {
@@ -703,8 +702,9 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
         /// </summary>
         public void PageChangedTimerCallback(object state)
         {
-            if (LaterAction != null)
-                LaterAction();
+            var action = LaterAction;
+            if (action != null)
+                Execute.OnUIThread(action);
         }
         #endregion
 
@@ -1105,6 +1105,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
                 return;
             }
 
+            SaveConfig();
             ExceptionTool.ServiceFuncExcute(windowManager, logger, () =>
             {
                 // Turning on uses the first image the service lists; with no images or an empty
@@ -1138,8 +1139,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
         /// </summary>
         public void LCDSettingChanged()
         {
-            // Reached through the timer for slider changes, so it can run on a thread pool thread
-            // rather than the UI thread.
+            // Reached through the timer for slider changes, which hands it to the UI thread.
             if (!IsInited)
             {
                 return;

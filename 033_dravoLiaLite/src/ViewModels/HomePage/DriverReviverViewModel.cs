@@ -177,6 +177,8 @@ namespace dravoLia.Lite.ViewModels.HomePage
                     DriverInfoModels.AddRange(driverInfoModels);
                 });
 
+                try
+                {
                 await Task.Run(async () =>
                 {
                     DriverInfoModel temDriverModel = await InitNVIDIADriverData();
@@ -195,6 +197,11 @@ namespace dravoLia.Lite.ViewModels.HomePage
                         }
                     }
                 });
+                }
+                catch (Exception ex)
+                {
+                    logger.Error("驱动获取异常" + ex.ToString());
+                }
 
                 for (int i = 0; i < DriverInfoModels.Count; i++)
                 {

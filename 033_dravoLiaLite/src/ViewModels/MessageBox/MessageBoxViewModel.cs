@@ -37,8 +37,8 @@ namespace dravoLia.Lite.ViewModels.MessageBox
         public static IDictionary<MessageBoxButton, MessageBoxResult[]> ButtonToResults { get; set; } = new Dictionary<MessageBoxButton, MessageBoxResult[]>
         {
             { MessageBoxButton.OK, new[] { MessageBoxResult.OK } },
-            { MessageBoxButton.OKCancel, new[] { MessageBoxResult.Cancel, MessageBoxResult.OK } },
-            { MessageBoxButton.YesNo, new[] { MessageBoxResult.No, MessageBoxResult.Yes } },
+            { MessageBoxButton.OKCancel, new[] { MessageBoxResult.OK, MessageBoxResult.Cancel } },
+            { MessageBoxButton.YesNo, new[] { MessageBoxResult.Yes, MessageBoxResult.No } },
             { MessageBoxButton.YesNoCancel, new[] { MessageBoxResult.No, MessageBoxResult.Yes, MessageBoxResult.Cancel } }
         };
 

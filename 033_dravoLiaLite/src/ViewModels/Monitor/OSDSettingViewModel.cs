@@ -216,7 +216,7 @@ namespace dravoLia.Lite.ViewModels.Monitor
         }
         protected override void OnClose()
         {
-            ConstConfig.keyboardHook.Stop();
+            ConstConfig.keyboardHook?.Stop();
         }
 
         /// <summary>

@@ -39,6 +39,7 @@ namespace dravoLia.Lite.ViewModels.Monitor
 		private IDisposable fpsDisposable;
 		private IDisposable cpuInfoDisposable;
 		private IDisposable gpuInfoDisposable;
+		private IDisposable hardwareInfoDisposable;
 		private IConfigManager<OsdSetting> configManager;
 		/// <summary>
 		/// Set after the first view load runs InitConfig. LocationChanged ignores moves until this
@@ -388,7 +389,7 @@ namespace dravoLia.Lite.ViewModels.Monitor
 			// Acts as the refresh tick for the frame-rate entry. The first emission inserts a
 			// blank entry with Id "0fps" at index 0, keeping frame rate first. Later emissions
 			// copy the buffered value into it.
-			hardwareMonitor.HardwareInfoObservable.Subscribe((_) =>
+			this.hardwareInfoDisposable = hardwareMonitor.HardwareInfoObservable.Subscribe((_) =>
 			{
 				lock (this.lockObj)
 				{
@@ -518,6 +519,7 @@ namespace dravoLia.Lite.ViewModels.Monitor
 							// The index appears in the label only when there is more than one
 							// card. Two cards give "GPU 0…" and "GPU 1…", while one card gives
 							// "GPU " followed by the text.
+							GPUMHz = displayname4;
 							GPUMHz.Name = "GPU " + (gpuloadinfos.Count() > 1 ? $"{index}" : "")
 								+ Language.OSD_BS0000;
 							GPUMHz.Value = e.CoreClockValue;
@@ -534,6 +536,7 @@ namespace dravoLia.Lite.ViewModels.Monitor
 						else
 						{
 
+							GPURate = displayname5;
 							GPURate.Name = "GPU " + (gpuloadinfos.Count() > 1 ? $"{index}" : "")
 								+ Language.OSD_BS0002;
 							GPURate.Value = e.Load;
@@ -549,6 +552,7 @@ namespace dravoLia.Lite.ViewModels.Monitor
 						else
 						{
 
+							GPUTem = displayname6;
 							GPUTem.Name = "GPU " + (gpuloadinfos.Count() > 1 ? $"{index}" : "")
 								+ Language.OSD_BS0005;
 							GPUTem.Value = e.CoreTemp;
@@ -571,6 +575,7 @@ namespace dravoLia.Lite.ViewModels.Monitor
 							else 
 							{
 
+								GPUPower = displayname7;
 								GPUPower.Name = "GPU " + (gpuloadinfos.Count() > 1 ? $"{index}" : "")
 									+ Language.OSD_BS0011;
 								GPUPower.Value = e.Power;
@@ -603,13 +608,15 @@ namespace dravoLia.Lite.ViewModels.Monitor
 		}
 
 		/// <summary>
-		/// Stops settings messages, then disposes the frame-rate, processor and graphics
-		/// subscriptions.
+		/// Stops settings messages, then disposes the frame-rate, hardware tick, processor and
+		/// graphics subscriptions and the timer.
 		/// </summary>
 		protected override void OnClose()
 		{
 			this.eventAggregator.Unsubscribe(this);
 			this.fpsDisposable?.Dispose();
+			this.hardwareInfoDisposable?.Dispose();
+			this.Timer?.Dispose();
 			this.cpuInfoDisposable?.Dispose();
 			this.gpuInfoDisposable?.Dispose();
 			base.OnClose();
@@ -660,7 +667,7 @@ namespace dravoLia.Lite.ViewModels.Monitor
 		/// <param name="message"></param>
 		public void LoadConifg(OsdSettingEventMessage message)
 		{
-			// Copies the same fields as Handle, without taking the lock. It also derives
+			// Copies the same fields as Handle, taking the lock only to prune. It also derives
 			// IsPureModel and WindowSize and leaves the three style flags unchanged. Here capture
 			// starts only through UIChange, which runs only in mode 0.
 			if (message?.OsdSetting != null)
@@ -717,6 +724,8 @@ namespace dravoLia.Lite.ViewModels.Monitor
 				// Takes a snapshot so RemoveRange enumerates a copy rather than the collection it
 				// changes. While a group stays hidden in mode 0, its callbacks return early, so
 				// removed entries are not re-added until it is shown again.
+				lock (this.lockObj)
+				{
 				var m = DisplayContents.ToList();
 				if (OsdSetting.OSDModelIndex == 0)
 				{
@@ -734,6 +743,7 @@ namespace dravoLia.Lite.ViewModels.Monitor
 					}
 					UIChange();
 
+				}
 				}
 				// The name and unit sizes scale from the value size. A font size of 21 gives 21 ×
 				// 2 / 3 = 14 for names and 21 × 4 / 7 = 12 for units.

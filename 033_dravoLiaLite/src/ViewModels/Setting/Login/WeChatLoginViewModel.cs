@@ -165,6 +165,7 @@ namespace dravoLia.Lite.ViewModels.Setting.Login
             }
             catch (Exception e)
             {
+                this.logger.Info(e.ToString());
             }
         }
 

@@ -18,6 +18,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Action = System.Action;
@@ -202,7 +203,7 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
 
         /// <summary>
         /// Load runs here so the window exists before the first timer tick; if it fails MSGHandle
-        /// stays zero and InitUpdate returns false on every tick.
+        /// stays zero and InitUpdate tries Load again and returns false while it fails.
         /// </summary>
         public LCD3UpdateViewModel(Castle.Core.Logging.ILoggerFactory logFactory,ILiteService LiteService)
         {
@@ -395,6 +396,11 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
             {
                 return false;
             }
+            // OnClose releases the window; it is made again on the UI thread for the next run.
+            if (MSGHandle == IntPtr.Zero)
+            {
+                Execute.OnUIThreadSync(() => Load());
+            }
             // Shared with the update body in Update, so a timer tick cannot rebuild
             // NeedUpdateInfos while that body is pairing ports.
             lock (this)
@@ -457,11 +463,11 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
                         {
                             this.CanUpdate = true;
                         }
-                        missingComInfo.TrimEnd(',');
-                        if (!string.IsNullOrEmpty(missingComInfo))
-                        {
-                            missingComInfo = missingComInfo + Language.UpdateFW_MS0003;
-                        }
+                    }
+                    missingComInfo = missingComInfo.TrimEnd(',');
+                    if (!string.IsNullOrEmpty(missingComInfo))
+                    {
+                        missingComInfo = missingComInfo + Language.UpdateFW_MS0003;
                     }
                     this.UpdateInfo = Language.UpdateFW_MS0004 + "\n" + foundDevice + "\nLCD " + Language.UpdateFW_MS0005 + ":\n   1." + Language.UpdateFW_MS0018 + "\n   2." + Language.UpdateFW_MS0019 + "\n   3." + Language.UpdateFW_MS0020;
                     if (!String.IsNullOrEmpty(missingComInfo))
@@ -488,6 +494,7 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
         protected override void OnClose()
         {
             Timer.Stop();
+            Unload();
             base.OnClose();
         }
         /// <summary>
@@ -570,10 +577,11 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
                                 if (!string.IsNullOrEmpty(NeedUpdateInfo.COMName))
                                 {
                                     // A port pairs with a device when the port number's text
-                                    // occurs in its COMName, so "COM3" with enumerated ports 3 and
+                                    // occurs in its COMName with no digit adjoining it, so
+                                    // "COM3" with enumerated ports 3 and
                                     // 5 gives port 3; the first match in enumeration order is
                                     // used.
-                                    var Coms = this.LCD3Coms.Where(x => NeedUpdateInfo.COMName.Contains(x.ToString()));
+                                    var Coms = this.LCD3Coms.Where(x => Regex.IsMatch(NeedUpdateInfo.COMName, @"(?<!\d)" + x.ToString() + @"(?!\d)"));
                                     if (Coms.Count() > 0)
                                     {
                                         this.LCD3Updates.Add(new LCD3Update()

@@ -107,8 +107,8 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
 
         /// <summary>
         /// The LED service is uninitialized before the update API is initialized. It is always
-        /// initialized again in finally, whether or not the first part threw, and only the second
-        /// part's errors are logged.
+        /// initialized again in finally, whether or not the first part threw, and errors of both
+        /// parts are logged.
         /// </summary>
         public void Load()
         {
@@ -122,7 +122,7 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
             }
             catch (Exception e)
             {
-
+                this.logger.Error(e.ToString());
             }
             finally
             {
@@ -258,7 +258,6 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
                                     logger.Info(kv.Value.Name + " 升级失败");
                                     this.UpdateMessage = kv.Value.Name + " " + Language.UpdateFW_MS0021;
                                 }
-                                break;
                             }
                         }
                         // A 2 s pause before the services are reloaded.

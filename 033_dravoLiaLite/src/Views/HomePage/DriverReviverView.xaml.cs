@@ -122,7 +122,8 @@ namespace dravoLia.Lite.Views.HomePage
               Thread.Sleep(200);
               this.Dispatcher.Invoke(new System.Action(() =>
               {
-                this.uiMask.Visibility = Visibility.Hidden;
+                if (!(sender as Controls.ProgressRing).IsActive)
+                  this.uiMask.Visibility = Visibility.Hidden;
               }));
             });
         }

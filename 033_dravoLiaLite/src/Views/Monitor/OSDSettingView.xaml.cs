@@ -40,9 +40,9 @@ namespace dravoLia.Lite.Views.Monitor
 
     private void tb_PreviewTextInput(object sender, TextCompositionEventArgs e)
     {
-      // Setting Handled drops the typed text. The pattern matches only a hyphen followed by at
-      // least one non-digit, so "-x" is dropped while "7" or "-5" gets through.
-      System.Text.RegularExpressions.Regex re = new Regex("-[^0-9]+");
+      // Setting Handled drops the typed text. The pattern matches any character other than a
+      // digit, point or hyphen, so "-x" is dropped while "7", "-5" or "1.5" gets through.
+      System.Text.RegularExpressions.Regex re = new Regex("[^0-9.-]+");
 
       e.Handled = re.IsMatch(e.Text);
     }

@@ -81,5 +81,14 @@ namespace dravoLia.Lite.Views.Setting.Login
       // The first tick fires at once, then one every second.
       CountDown.Change(0, 1000);
     }
+
+    protected override void OnClosed(EventArgs e)
+    {
+      if (CountDown != null)
+      {
+        CountDown.Dispose();
+      }
+      base.OnClosed(e);
+    }
   }
 }

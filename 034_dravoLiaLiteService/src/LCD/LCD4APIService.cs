@@ -65,8 +65,18 @@ namespace dravoLia.Lite.Service.LCD
             ConstConfig.LCDUploading = true;
             Task.Run(async () =>
             {
-                await LCD4.UploadImage(lcdFileName, uploadFileName);
-                ConstConfig.LCDUploading = false;
+                try
+                {
+                    await LCD4.UploadImage(lcdFileName, uploadFileName);
+                }
+                catch (Exception ex)
+                {
+                    this.logger.Error("上传图片失败：" + uploadFileName, ex);
+                }
+                finally
+                {
+                    ConstConfig.LCDUploading = false;
+                }
             });
 
         }

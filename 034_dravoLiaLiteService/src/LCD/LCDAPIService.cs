@@ -220,6 +220,10 @@ namespace dravoLia.Lite.Service.LCD
 								if (lcd != null)
 								{
 									var key = card.ID;
+									if (LCDDevices.ContainsKey(key))
+									{
+										key = card.ID + "_LCD4";
+									}
 									logger.Info(card.ID + "设备检测到" + lcd.Version.ToString());
 									LCDDevices.Add(key, lcd);
 									LCD4Ids.Add(key);

@@ -123,6 +123,7 @@ namespace dravoLia.Lite.Service.LED
                     nordeTiaMBoard.Init();
                     logger.Info("LED设备初始化完成");
 
+                    ConstConfig.EffectEvent-=ConstConfig_EffectEvent;
                     ConstConfig.EffectEvent+=ConstConfig_EffectEvent;
 
                     Thread.Sleep(100);
@@ -131,7 +132,7 @@ namespace dravoLia.Lite.Service.LED
                     logger.Info("LED计算器初始化");
                     if (!IsInited)
                     {
-                        var status = evreNia_Result.NG;
+                        var status = evreNia_Result.OK;
                         IsLoadDRAM = normalConfigManager.Config.IsLoadDRAM;
                         logger.Info("LED初始化完成：" + status);
                         if (normalConfigManager.Config.WriteDataTimes != null)
@@ -597,38 +598,42 @@ namespace dravoLia.Lite.Service.LED
                                     {
                                         case 0:
                                             {
+                                                int index = 0;
                                                 foreach (var c in item.CoordinateDatas)
                                                 {
                                                     for (int i = 0; i < c.LEDCount; i++)
                                                     {
-                                                        if (c.StartCol + i >= 0 && c.StartCol + i <= 100 && c.StartRow >= 0 && c.StartRow <= 100)
+                                                        if (c.StartCol + i >= 0 && c.StartCol + i <= 100 && c.StartRow >= 0 && c.StartRow <= 100 && index < nordeTiaSpaceCalc_LEDData.PointList.Points.Length)
                                                         {
                                                             var pont = new nordeTiaSpaceCalc_Point()
                                                             {
                                                                 X = (int)c.StartCol + i - minRect.X,
                                                                 Y = 100 - (int)c.StartRow - minRect.Y
                                                             };
-                                                            nordeTiaSpaceCalc_LEDData.PointList.Points[i] = pont;
+                                                            nordeTiaSpaceCalc_LEDData.PointList.Points[index] = pont;
                                                         }
+                                                        index++;
                                                     }
                                                 }
                                             }
                                             break;
                                         case 1:
                                             {
+                                                int index = 0;
                                                 foreach (var c in item.CoordinateDatas)
                                                 {
                                                     for (int i = 0; i < c.LEDCount; i++)
                                                     {
-                                                        if (c.StartCol >= 0 && c.StartCol <= 100 && c.StartRow + i >= 0 && c.StartRow + i <= 100)
+                                                        if (c.StartCol >= 0 && c.StartCol <= 100 && c.StartRow + i >= 0 && c.StartRow + i <= 100 && index < nordeTiaSpaceCalc_LEDData.PointList.Points.Length)
                                                         {
                                                             var pont = new nordeTiaSpaceCalc_Point()
                                                             {
                                                                 X = (int)(c.StartCol - minRect.X),
                                                                 Y = 100 - (int)c.StartRow - i - minRect.Y
                                                             };
-                                                            nordeTiaSpaceCalc_LEDData.PointList.Points[i] = pont;
+                                                            nordeTiaSpaceCalc_LEDData.PointList.Points[index] = pont;
                                                         }
+                                                        index++;
                                                     }
                                                 }
                                             }
@@ -743,7 +748,7 @@ namespace dravoLia.Lite.Service.LED
                         {
                             foreach (var c in item.CoordinateDatas)
                             {
-                                for (int i = 0; i < item.LEDCount; i++)
+                                for (int i = 0; i < c.LEDCount; i++)
                                 {
                                     if (c.StartCol + i >= 0 && c.StartCol + i <= 100 && 100 - c.StartRow >= 0 && 100 - c.StartRow <= 100)
                                     {
@@ -1107,6 +1112,7 @@ namespace dravoLia.Lite.Service.LED
                                         continue;
                                     }
                                     nordeTiaGCard.Set_DeviceLEDTest(nordeTiaGCard.DeviceList[i], SelectedIndex);
+                                    status = true;
                                 }
                             }
                         }
@@ -1142,6 +1148,7 @@ namespace dravoLia.Lite.Service.LED
                                                 nordeTiaMBoard.Set_DeviceLEDTest(nordeTiaMBoard.DeviceList[i], 53, SelectedIndex);
                                                 break;
                                         }
+                                        status = true;
 
                                     }
                                 }
@@ -1159,6 +1166,7 @@ namespace dravoLia.Lite.Service.LED
                                         continue;
                                     }
                                     nordeTiaDRAM.Set_DeviceLEDTest(nordeTiaDRAM.DeviceList[i], SelectedIndex);
+                                    status = true;
                                 }
                             }
                         }

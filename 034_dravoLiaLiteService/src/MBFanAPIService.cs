@@ -237,6 +237,10 @@ namespace dravoLia.Lite.Service
                                     i++;
                                 }
                             }
+                            else
+                            {
+                                flag = false;
+                            }
                             if (flag)
                             {
                                 SetSMARTFan(info.FanName, info.PointList);
@@ -350,11 +354,15 @@ namespace dravoLia.Lite.Service
             switch (e)
             {
                 // After an automatic resume the config is reread from storage and reapplied.
-                // Unlike Load, the board name is not compared here; only the setters'
-                // UseAppFanControl check and a missing driver stop the writes.
+                // As in Load, the board name must match; the setters' UseAppFanControl check and
+                // a missing driver also stop the writes.
                 case PowerEventCode.ResumeAutomatic://从睡眠状态恢复时，（系统自动）
                     _mbFanConfigManager.LoadConfig();
-                    InitConfig();
+                    lock (lockobject)
+                    {
+                        if (!string.IsNullOrEmpty(_mbFanConfigManager.Config.MBName) && _mbFanConfigManager.Config.MBName == GetSystemInfo("BaseBoardProduct"))
+                            InitConfig();
+                    }
                     break;
                 default:
                     break;

@@ -196,7 +196,7 @@ namespace Tests.Part034
 
             var state = new int[3];
             Assert.True(Until(() => Item(3, state).StartsWith("NET ↓")));
-            Assert.Equal(new[] { "CPU P3.6GHz 61℃ 12%", "GPU 1830MHz 45℃ 50%", "MEM 12.5GB 40%", "NET ↓ 2MB ↑ 0.5KB" }, Enumerable.Range(0, 4).Select(i => Item(i, state)));
+            Assert.Equal(new[] { "CPU P3.6GHz 61℃ 12%", "GPU 1830MHz 45℃ 50%", "MEM 12.5GB 40%", "NET ↓ 2MB ↑ 512KB" }, Enumerable.Range(0, 4).Select(i => Item(i, state)));
             // Memory without a temperature sensor gets the narrow slot; the CPU at 61 °C the heat icon.
             Item(2, state);
             Assert.Equal(new[] { 1, 4, 110 }, state);

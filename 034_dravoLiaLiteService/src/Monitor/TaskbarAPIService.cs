@@ -144,6 +144,7 @@ namespace dravoLia.Lite.Service.Monitor
                             return;
                         }
 
+                        lock (lockObj)
                         try
                         {
                             if (MonitorCPU && p.CPULoadInfo != null)
@@ -258,6 +259,8 @@ namespace dravoLia.Lite.Service.Monitor
         /// </summary>
         public void ItemChanged(Dictionary<string, bool> items, bool open)
         {
+            lock (lockObj)
+            {
             IsEnable = open;
             MonitorCPU = items["CPU"];
             MonitorGPU = items["GPU"];
@@ -266,6 +269,7 @@ namespace dravoLia.Lite.Service.Monitor
 
             ConfigSave();
             Enable();
+            }
         }
 
         /// <summary>
@@ -295,6 +299,8 @@ namespace dravoLia.Lite.Service.Monitor
         /// </summary>
         private void Enable(bool skipCondition = false)
         {
+            lock (lockObj)
+            {
             if (!skipCondition)
             {
                 if (!IsEnable)
@@ -353,6 +359,7 @@ namespace dravoLia.Lite.Service.Monitor
             // Enable calls do not stack timers.
             UpdateTimer.Start();
             SpaceUpdTimer.Start();
+            }
         }
 
         private void UpdateTimer_Elapsed(object sender, ElapsedEventArgs e)
@@ -367,6 +374,7 @@ namespace dravoLia.Lite.Service.Monitor
         /// </summary>
         private bool UpdateTaskbar()
         {
+            lock (lockObj)
             {
                 if (!IsEnable)
                 {
@@ -480,7 +488,7 @@ namespace dravoLia.Lite.Service.Monitor
                 {
                     if (GPUTemp > 75 && CPUTemp > 75 && MonitorGPU && MonitorCPU)
                     {
-                        if (LogoState != 0)
+                        if (LogoState != 2)
                         {
                             TaskbarAPI.TB_SetIcon(StarWarnURI, 20);
                             iconflag = true;
@@ -488,7 +496,7 @@ namespace dravoLia.Lite.Service.Monitor
                     }
                     else if (GPUTemp > 75 && MonitorGPU && !MonitorCPU)
                     {
-                        if (LogoState != 0)
+                        if (LogoState != 2)
                         {
                             TaskbarAPI.TB_SetIcon(StarWarnURI, 20);
                             iconflag = true;
@@ -496,7 +504,7 @@ namespace dravoLia.Lite.Service.Monitor
                     }
                     else if (CPUTemp > 75 && MonitorCPU && !MonitorGPU)
                     {
-                        if (LogoState != 0)
+                        if (LogoState != 2)
                         {
                             TaskbarAPI.TB_SetIcon(StarWarnURI, 20);
                             iconflag = true;
@@ -504,7 +512,7 @@ namespace dravoLia.Lite.Service.Monitor
                     }
                     else
                     {
-                        if (LogoState != 0)
+                        if (LogoState != 2)
                         {
                             TaskbarAPI.TB_SetIcon(StarWarnURI, 20);
                             iconflag = true;
@@ -634,7 +642,7 @@ namespace dravoLia.Lite.Service.Monitor
 
         /// <summary>
         /// A value strictly between 1024 and 1048576 is divided by 1024 and labelled MB, so 2048
-        /// gives 2 MB. A value above 1048576 is divided by 1048576 and labelled GB, so 3145728
+        /// gives 2 MB. A value of 1048576 or above is divided by 1048576 and labelled GB, so 3145728
         /// gives 3 GB. Results are rounded to one place, and anything else falls through to the
         /// last branch.
         /// </summary>
@@ -645,14 +653,14 @@ namespace dravoLia.Lite.Service.Monitor
                 speed = Math.Round(speed / MB, 1);
                 return NetUnit.MB;
             }
-            else if (speed > GB)
+            else if (speed >= GB)
             {
                 speed = Math.Round(speed / GB, 1);
                 return NetUnit.GB;
             }
             else
             {
-                speed = Math.Round(speed / MB, 1);
+                speed = Math.Round(speed, 1);
                 return NetUnit.KB;
             }
         }
@@ -703,7 +711,7 @@ namespace dravoLia.Lite.Service.Monitor
         {
             try	//没有主题时读取为空，此时已经自己设置好了背景但是读取不到主题参数，所以简单处理为默认背景为深色。
             {
-                RegistryKey keyWord = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Themes\\Personalize");
+                using (RegistryKey keyWord = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Themes\\Personalize"))
                 if (keyWord != null)
                 {
                     object value = keyWord.GetValue("SystemUsesLightTheme");

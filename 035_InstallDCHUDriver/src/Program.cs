@@ -19,6 +19,8 @@ namespace InstallDCHUDriver
                     p1.StartInfo.RedirectStandardOutput = true;
                     p1.StartInfo.Arguments = "/add-driver ./AcpiBridge.inf /install";
                     p1.Start();
+                    p1.StandardOutput.ReadToEnd();
+                    p1.WaitForExit();
                     Thread.Sleep(300);
                     Process p2 = new Process();
                     p2.StartInfo.FileName = "pnputil";
@@ -65,6 +67,8 @@ namespace InstallDCHUDriver
                     p3.StartInfo.RedirectStandardOutput = true;
                     p3.StartInfo.Arguments = "/delete-driver " + inf + " /uninstall /force";
                     p3.Start();
+                    p3.StandardOutput.ReadToEnd();
+                    p3.WaitForExit();
                     Thread.Sleep(300);
                     //get the infname using instanceid of devices
                     Process p2 = new Process();

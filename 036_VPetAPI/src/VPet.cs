@@ -25,6 +25,11 @@ namespace VPetAPI
 
         public void Listen()
         {
+            if (sender.Connected)
+            {
+                IsConnect = true;
+                return;
+            }
             IsConnect = false;
             while (true)
             {

@@ -228,6 +228,7 @@ namespace torveNex.App.ViewModels.HardwareControl.SpaceLight
             SelectedLightingEffectModel = LightingEffectModels.Where(L => L.LightingEffect == SpaceLightConfig.Config.SelectEffect).FirstOrDefault();
             SelectedColor = new System.Windows.Media.Color()
             {
+                A = 255,
                 R = SpaceLightConfig.Config.Color.R,
                 G = SpaceLightConfig.Config.Color.G,
                 B = SpaceLightConfig.Config.Color.B
@@ -240,6 +241,7 @@ namespace torveNex.App.ViewModels.HardwareControl.SpaceLight
                     {
                         item.Color = new System.Windows.Media.Color()
                         {
+                            A = 255,
                             R = SpaceLightConfig.Config.SpaceCalcEffect[item.LightingEffect].R,
                             G = SpaceLightConfig.Config.SpaceCalcEffect[item.LightingEffect].G,
                             B = SpaceLightConfig.Config.SpaceCalcEffect[item.LightingEffect].B,

@@ -2,8 +2,8 @@
  * Three-step dialog that finds how an LED bar's wires map to colours. The constructor lists the
  * device's 5V and 12V bars by pin index. Step 1 lights the selected bar pure red and the user
  * picks the colour seen (IsR2/IsG2/IsB2); step 2 lights it pure green and the user picks again
- * (IsR3/IsG3/IsB3). Step 3 sends both answers to CorrectLedBar and closes the dialog with the
- * result. CurrentStep decides which step panel is visible, and every service call locks the shared
+ * (IsR3/IsG3/IsB3). Step 3 sends both answers to CorrectLedBar and closes the dialog once it
+ * succeeds. CurrentStep decides which step panel is visible, and every service call locks the shared
  * service object.
  */
 using Castle.Core.Logging;
@@ -417,9 +417,12 @@ namespace torveNex.App.ViewModels.Devices.MBoard
             }
             else
             {
-                // Every step-3 call closes the dialog, passing Correct's result as the dialog
-                // result, even when correction failed.
-                RequestClose(Correct());
+                // Step 3 closes the dialog only when the correction succeeded; a failure leaves
+                // it open for another try.
+                if (Correct())
+                {
+                    RequestClose(true);
+                }
             }
         }
     }

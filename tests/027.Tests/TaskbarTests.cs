@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using System.Reactive.Subjects;
+using System.Runtime.InteropServices;
+using Castle.Core.Logging;
+using Castle.DynamicProxy;
+using torveNex.App;
+using torveNex.App.ViewModels.MonitorLog;
+using torveNex.ConfigManager;
+using torveNex.Contracts.Hardware;
+using Xunit;
+
+namespace Tests.Part027
+{
+    /// <summary>The taskbar strip's network reading, on the strip's stand-in.</summary>
+    public class TaskbarTests
+    {
+        [DllImport("libTaskbarPlugin.so")] static extern IntPtr TB_Stub_Item(int i, int[] state);
+
+        class Monitor : IInterceptor
+        {
+            public readonly Subject<HardwareInfo> Info = new Subject<HardwareInfo>();
+            public void Intercept(IInvocation call) => call.ReturnValue = call.Method.Name == "get_HardwareInfoObservable" ? Info : null;
+        }
+
+        class English : ILanguageManager
+        {
+            public string CurrentLanguage { get; set; } = "en";
+        }
+
+        // The readings come in KB/s: 500 stays 500 KB, 2048 is 2 MB.
+        [Fact]
+        public void Network_speed_below_one_MB_shows_in_KB()
+        {
+            var monitor = new Monitor();
+            var path = Path.Combine(Path.GetTempPath(), "taskbar027.json");
+            File.Delete(path);
+            var config = new ConfigManagerFactory(new NullLogFactory()).CreateConfigManager<TaskbarMonitorConfig>(path);
+            var strip = new TaskbarViewModel(new ProxyGenerator().CreateInterfaceProxyWithoutTarget<IHardwareMonitor>(monitor), config, new English(), null);
+            strip.IsEnable = true;
+            strip.MonitorNET = true;
+            strip.Enable();
+            monitor.Info.OnNext(new HardwareInfo { NetwrokLoadInfo = new NetworkInfo { DownloadSpeed = 500, UploadSpeed = 2048 } });
+            strip.UpdateTimer_Elapsed(null, null);
+            strip.IsEnable = false;
+            strip.Enable();
+            Assert.EndsWith("↓ 500KB ↑ 2MB", Marshal.PtrToStringUni(TB_Stub_Item(0, new int[3])));
+        }
+    }
+}

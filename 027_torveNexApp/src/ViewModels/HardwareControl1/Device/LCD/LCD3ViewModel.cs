@@ -892,6 +892,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                     // Blocks the worker thread until the conversion finishes, so the output file
                     // exists before it is uploaded.
                     proc.WaitForExit();
+                    proc.Dispose();
                 }
                 else
                 {

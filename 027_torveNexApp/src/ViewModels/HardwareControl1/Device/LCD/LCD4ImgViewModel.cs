@@ -164,8 +164,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             if (!Inited)
             {
                 Inited = true;
-                CusImages.CollectionChanged += CusImages_CollectionChanged;
             }
+            CusImages.CollectionChanged += CusImages_CollectionChanged;
         }
 
         /// <summary>

@@ -430,7 +430,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                     NewAddDisplayMode = item.DisplayContent;
                 }
             }
-            LaterAction = LCDSetDisplayModes;
+            LaterAction -= LCDSetDisplayModes;
+            LaterAction += LCDSetDisplayModes;
             Timer.Change(200, -1);
         }
 
@@ -761,14 +762,16 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             {
                 return;
             }
-            LaterAction = LCDSettingChanged;
+            LaterAction -= LCDSettingChanged;
+            LaterAction += LCDSettingChanged;
             Timer.Change(500, -1);
         }
 
         public void PageChangedTimerCallback(object state)
         {
-            if (LaterAction != null)
-                LaterAction();
+            Action action = Interlocked.Exchange(ref LaterAction, null);
+            if (action != null)
+                action();
         }
 
         /// <summary>

@@ -471,8 +471,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         private Castle.Core.Logging.ILogger logger;
         private IConfigManager<LCD3Config> configManager;
         /// <summary>
-        /// Only the most recent pending action is kept. A later change overwrites an earlier one
-        /// before the timer fires, so only the last one runs.
+        /// Each pending action is kept once, so every kind of change requested before the timer
+        /// fires runs.
         /// </summary>
         private Action LaterAction;
         private System.Threading.Timer Timer;
@@ -629,7 +629,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             {
                 return;
             }
-            LaterAction = LCDSetDisplayModes;
+            LaterAction -= LCDSetDisplayModes;
+            LaterAction += LCDSetDisplayModes;
             Timer.Change(300, Timeout.Infinite);
         }
         /// <summary>
@@ -776,7 +777,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                 return;
             }
 
-            LaterAction = LCDCusTextInfoChanged;
+            LaterAction -= LCDCusTextInfoChanged;
+            LaterAction += LCDCusTextInfoChanged;
             Timer.Change(500, Timeout.Infinite);
         }
         public void ColorChanged(object sender, torveNex.App.Controls.ColorEventArgs eventArgs)
@@ -786,7 +788,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                 return;
             }
 
-            LaterAction = LCDCusTextInfoChanged;
+            LaterAction -= LCDCusTextInfoChanged;
+            LaterAction += LCDCusTextInfoChanged;
             Timer.Change(500, Timeout.Infinite);
         }
         /// <summary>
@@ -800,7 +803,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                 return;
             }
 
-            LaterAction = LCDSettingChanged;
+            LaterAction -= LCDSettingChanged;
+            LaterAction += LCDSettingChanged;
             Timer.Change(800, Timeout.Infinite);
         }
         public void BrightnessChanged()
@@ -810,7 +814,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                 return;
             }
 
-            LaterAction = LCDSettingChanged;
+            LaterAction -= LCDSettingChanged;
+            LaterAction += LCDSettingChanged;
             Timer.Change(800, Timeout.Infinite);
         }
         /// <summary>
@@ -1207,9 +1212,10 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         /// </summary>
         public void PageChangedTimerCallback(object state)
         {
-            if (LaterAction != null)
+            Action action = Interlocked.Exchange(ref LaterAction, null);
+            if (action != null)
             {
-                LaterAction();
+                action();
             }
         }
 

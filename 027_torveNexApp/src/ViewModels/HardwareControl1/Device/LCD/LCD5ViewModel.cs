@@ -1347,6 +1347,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             {
                 return;
             }
+            SaveConfig();
             // Turning startup-image mode on picks the first image known to the image dialog. If
             // that dialog has never been opened, the first file the service lists is used instead.
             ExceptionTool.ServiceFuncExcute(_windowManager, _logger,

@@ -31,6 +31,7 @@ namespace torveNex.App.Views.Login
         public RegisterEmailView()
         {
             InitializeComponent();
+            this.Closed += (s, args) => { CountDown?.Dispose(); CountDown = null; };
         }
 
         private void CWindow_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -54,8 +55,9 @@ namespace torveNex.App.Views.Login
         private void CWindow_Loaded(object sender, RoutedEventArgs e)
         {
             // Created stopped (infinite due time and period); GetVerification starts it, so
-            // calling GetVerification before Loaded would hit a null timer.
-            CountDown = new Timer(new TimerCallback(CountDown_Tick), this, Timeout.Infinite, Timeout.Infinite);
+            // calling GetVerification before Loaded does nothing.
+            if (CountDown == null)
+                CountDown = new Timer(new TimerCallback(CountDown_Tick), this, Timeout.Infinite, Timeout.Infinite);
         }
         private void CountDown_Tick(Object state)
         {
@@ -70,7 +72,7 @@ namespace torveNex.App.Views.Login
                 {
                     // Stops the timer and restores the button, leaving the state ready for the
                     // next GetVerification.
-                    CountDown.Change(-1, -1);
+                    CountDown?.Change(-1, -1);
                     CountDownNum = 180;
                     VerificationButton.Content = torveNex.App.Language.Login_BS0018;
                     VerificationButton.IsEnabled = true;
@@ -82,7 +84,7 @@ namespace torveNex.App.Views.Login
         {
             // The first tick fires immediately and then once per second; calling it again during a
             // countdown restarts the schedule without resetting the count.
-            CountDown.Change(0, 1000);
+            CountDown?.Change(0, 1000);
         }
     }
 }

@@ -1402,13 +1402,13 @@ namespace torveNex.App.ViewModels.PlayerClub
                 SkipIndex = 0;
             }
 
+            if (SkipIndex > PageCount)
+            {
+                SkipIndex = PageCount;
+            }
             if (SkipIndex < 1)
             {
                 SkipIndex = 1;
-            }
-            else if (SkipIndex > PageCount)
-            {
-                SkipIndex = PageCount;
             }
 
             Page = SkipIndex;

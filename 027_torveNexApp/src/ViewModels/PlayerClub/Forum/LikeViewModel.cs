@@ -392,30 +392,30 @@ namespace torveNex.App.ViewModels.PlayerClub.Forum
             {
                 SkipIndex = 0;
             }
-            // Clamps the typed page into 1..PageCount for the active tab. When PageCount is 0 the
-            // first test fails and the second sets SkipIndex to 0, so Page becomes 0.
+            // Clamps the typed page into 1..PageCount for the active tab. With PageCount 0 it ends
+            // at 1.
             var a = UserRecReplyIndex;
             switch (a)
             {
                 case 0:
+                    if (SkipIndex > UserRecPostLikePage.PageCount)
+                    {
+                        SkipIndex = UserRecPostLikePage.PageCount;
+                    }
                     if (SkipIndex < 1)
                     {
                         SkipIndex = 1;
-                    }
-                    else if (SkipIndex > UserRecPostLikePage.PageCount)
-                    {
-                        SkipIndex = UserRecPostLikePage.PageCount;
                     }
                     UserRecPostLikePage.Page = SkipIndex;
                     break;
                 case 1:
+                    if (SkipIndex > UserRecReplyLikePage.PageCount)
+                    {
+                        SkipIndex = UserRecReplyLikePage.PageCount;
+                    }
                     if (SkipIndex < 1)
                     {
                         SkipIndex = 1;
-                    }
-                    else if (SkipIndex > UserRecReplyLikePage.PageCount)
-                    {
-                        SkipIndex = UserRecReplyLikePage.PageCount;
                     }
                     UserRecReplyLikePage.Page = SkipIndex;
                     break;

@@ -1,4 +1,14 @@
+using System.Collections.Generic;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+using Stylet;
+using torveNex.App;
 using torveNex.App.BindingModels;
+using torveNex.App.ViewModels.PlayerClub;
+using torveNex.Web;
+using torveNex.Web.nordeTiaServer;
+using torveNex.Web.nordeTiaServer.User;
+using WebServer;
 using Xunit;
 
 namespace Tests.Part027
@@ -11,6 +21,42 @@ namespace Tests.Part027
         {
             var badges = AchievementInfo.LoadAllGPU("GeForce RTX4070");
             Assert.Equal("4070", Assert.Single(badges).Detail);
+        }
+
+        // A favourite task the server sends without a trade name does not stop the card's own
+        // task from being claimed.
+        [Fact]
+        public void Task_without_trade_name_leaves_the_card_claimed()
+        {
+            using (var server = new StandInServer())
+            {
+                ConstConfig.UserDto = new UserDto { UserId = "u1" };
+                try
+                {
+                    var collection = new MyCollectionViewModel(new nordeTiaServerClient(new WebConfig { BaseUrl = server.Url }), null, new EventAggregator(), null);
+                    collection.UserFavoriteAchievementDtos = new List<UserFavoriteAchievementDto>
+                    {
+                        new UserFavoriteAchievementDto
+                        {
+                            ClassNo = 1,
+                            UserFavoriteTask = new List<UserFavoriteTaskDto>
+                            {
+                                new UserFavoriteTaskDto { FavoriteTaskId = "t1", Type = "GPU", Detail = "4070" },
+                                new UserFavoriteTaskDto { FavoriteTaskId = "t2", Type = "GPU", TradeName = "GeForce", Detail = "4070" },
+                            }
+                        }
+                    };
+
+                    collection.LoadEquipment(new AchievementInfo { ClassNo = 1, Type = "GPU", TradeName = "GeForce", Detail = "4070", SNCode = "SN1" });
+
+                    Assert.True(SpinWait.SpinUntil(() => ((JArray)server.Store["achievement@1/exchange"]).Count > 0, 5000));
+                    Assert.Equal("t2", (string)Assert.Single((JArray)server.Store["achievement@1/exchange"])["favoriteTaskId"]);
+                }
+                finally
+                {
+                    ConstConfig.UserDto = null;
+                }
+            }
         }
     }
 }

@@ -106,5 +106,18 @@ namespace Tests.Part027
                 Directory.Delete(folder);
             }
         }
+
+        // With the web services out of reach, the update page shows its error instead of waiting.
+        [Fact]
+        public void Update_page_reports_an_unreachable_server()
+        {
+            string url;
+            using (var server = new StandInServer())
+            {
+                url = server.Url;
+            }
+            var page = new torveNex.App.ViewModels.UpdateViewModel(new torveNex.Web.nordeTiaServer.nordeTiaServerClient(new WebConfig { BaseUrl = url }));
+            Assert.True(SpinWait.SpinUntil(() => page.Error, 10000));
+        }
     }
 }

@@ -64,7 +64,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
             logger = loggerFactory.Create(GetType());
             ID = id;
             LCD3APIService = lcd3APIService;
-            Timer = new Timer(state => LaterAction?.Invoke());
+            Timer = new Timer(state => { var action = LaterAction; if (action != null) Execute.OnUIThread(action); });
             configManager = configManagerFactory.CreateConfigManager<LCD3Config>(SpecialPath.GetConfigPath<LCD3Config>(id));
             SingleDisplay.CollectionChanged += (s, e) => DisplayModesChanged();
             DoubleDisplayLeft.CollectionChanged += (s, e) => DisplayModesChanged();

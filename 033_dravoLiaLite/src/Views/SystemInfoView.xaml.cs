@@ -87,7 +87,8 @@ namespace dravoLia.Lite.Views
                         Thread.Sleep(200);
                         Dispatcher.Invoke(() =>
                         {
-                            uiMask.Visibility = Visibility.Collapsed;
+                            if (!progressRing.IsActive)
+                                uiMask.Visibility = Visibility.Collapsed;
                         });
                     });
                 }

@@ -45,5 +45,14 @@ namespace dravoLia.Lite.Views.Setting.Login
     {
       CountDown.Change(0, 1000);
     }
+
+    protected override void OnClosed(EventArgs e)
+    {
+      if (CountDown != null)
+      {
+        CountDown.Dispose();
+      }
+      base.OnClosed(e);
+    }
   }
 }

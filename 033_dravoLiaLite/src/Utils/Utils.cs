@@ -146,7 +146,7 @@ namespace dravoLia.Lite.Utils
             using (TaskService ts = new TaskService())
             {
                 //删除所有该标题下的计划任务
-                foreach (Task t in ts.RootFolder.GetTasks(new Regex(takTitle)))
+                foreach (Task t in ts.RootFolder.GetTasks(new Regex("^" + Regex.Escape(takTitle) + "$")))
                 {
                     ts.RootFolder.DeleteTask(t.Name);
                 }
@@ -179,7 +179,7 @@ namespace dravoLia.Lite.Utils
             using (TaskService ts = new TaskService())
             {
                 //查找已经存在的计划任务
-                TaskCollection ht = ts.RootFolder.GetTasks(new Regex(takTitle));
+                TaskCollection ht = ts.RootFolder.GetTasks(new Regex("^" + Regex.Escape(takTitle) + "$"));
                 return ht.Count > 0;
             }
         }
@@ -199,7 +199,7 @@ namespace dravoLia.Lite.Utils
             using (TaskService ts = new TaskService())
             {
                 //撤消已经存在的应用程序开机自动运行 
-                foreach (Task t in ts.RootFolder.GetTasks(new Regex(takTitle)))
+                foreach (Task t in ts.RootFolder.GetTasks(new Regex("^" + Regex.Escape(takTitle) + "$")))
                 {
                     ts.RootFolder.DeleteTask(t.Name);
                 }

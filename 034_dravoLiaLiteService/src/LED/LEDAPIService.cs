@@ -250,9 +250,8 @@ namespace dravoLia.Lite.Service.LED
                             device.ID = gcard.DeviceID;
                             device.Name = gcard.DeviceName.Trim();
                             devices.Add(device);
-
-                            dindex++;
                         }
+                        dindex++;
                     }
                 }
 
@@ -273,9 +272,8 @@ namespace dravoLia.Lite.Service.LED
                             device.ID = mboard.DeviceID;
                             device.Name = mboard.DeviceName.Trim();
                             devices.Add(device);
-
-                            dindex++;
                         }
+                        dindex++;
                     }
                 }
 
@@ -296,9 +294,8 @@ namespace dravoLia.Lite.Service.LED
                                 device.ID = dram.DeviceID;
                                 device.Name = dram.DeviceName.Trim();
                                 devices.Add(device);
-
-                                dindex++;
                             }
+                            dindex++;
                         }
                     }
                 }

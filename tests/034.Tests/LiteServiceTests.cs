@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reactive.Subjects;
 using System.Runtime.InteropServices;
 using System.Threading;
+using System.Threading.Tasks;
 using Castle.Core.Logging;
 using Castle.DynamicProxy;
 using HarmonyLib;
@@ -131,6 +132,19 @@ namespace Tests.Part034
             lcd.Unload();
             // Chinese (the saved language), 61 °C, 3600 MHz, 12 %.
             Assert.Equal(new byte[] { 1, 61, 0x0E, 0x10, 12 }, cpu.Skip(8).Take(5));
+        }
+
+        class Unplugged : IInterceptor
+        {
+            // The panel is unplugged during the upload: its port write fails.
+            public void Intercept(IInvocation call) => call.ReturnValue = Task.FromException<bool>(new IOException("The port is closed."));
+        }
+
+        [Fact]
+        public void Lcd4_upload_that_fails_clears_the_uploading_flag()
+        {
+            new LCD4APIService(new ProxyGenerator().CreateInterfaceProxyWithoutTarget<ILCD4>(new Unplugged()), Log).UploadImage("a.mov", "a.png");
+            Assert.True(Until(() => !ConstConfig.LCDUploading));
         }
 
         [Fact]

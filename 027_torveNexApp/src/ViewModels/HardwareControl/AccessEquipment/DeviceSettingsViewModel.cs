@@ -84,6 +84,7 @@ namespace torveNex.App.ViewModels.HardwareControl.AccessEquipment
                 if (EarPhone != null)
                 {
                     EarPhone.SetEnable_SpeakerShifterControl(ModelSelectedIndex == 1);
+                    EarPhone.SetEnable_VirtualSurroundEffectControl(ModelSelectedIndex == 1);
                 }
             }
             Receive108BTemp = Receive[2];

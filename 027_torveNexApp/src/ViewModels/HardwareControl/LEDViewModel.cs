@@ -878,7 +878,7 @@ namespace torveNex.App.ViewModels.HardwareControl
             if (SelectedDevice != null && SelectedDevice.DeviceType == DeviceType.DRAM)
             {
                 DRAMViewModel dRAMViewModel = SelectedDevice as DRAMViewModel;
-                if (dRAMViewModel.LEDContainerViewModel.LEDViewModels.Count > SelectedDramIndex)
+                if (SelectedDramIndex >= 0 && dRAMViewModel.LEDContainerViewModel.LEDViewModels.Count > SelectedDramIndex)
                 {
                     dRAMViewModel.LEDContainerViewModel.LEDViewModels[SelectedDramIndex].Loaded();
                     dRAMViewModel.LEDContainerViewModel.LEDViewModels[SelectedDramIndex].LoadEffect -= HardwareControlViewModel.LoadEffect;

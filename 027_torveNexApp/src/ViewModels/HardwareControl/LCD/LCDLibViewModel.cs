@@ -417,10 +417,10 @@ namespace torveNex.App.ViewModels.HardwareControl.LCD
             if (string.IsNullOrEmpty(SkipIndex.ToString()))
                 SkipIndex = 0;
 
+            if (SkipIndex > PageCount)
+                SkipIndex = PageCount;
             if (SkipIndex < 1)
                 SkipIndex = 1;
-            else if (SkipIndex > PageCount)
-                SkipIndex = PageCount;
             InitData(SkipIndex);
         }
 

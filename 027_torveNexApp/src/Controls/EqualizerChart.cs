@@ -6,6 +6,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
@@ -99,7 +100,7 @@ namespace torveNex.App.Controls
             }           
             // Starts at the bottom-left corner. The coordinates that follow, with no command
             // letter, are read as line segments.
-            string pathStr = "M5," + Height + " ";
+            string pathStr = "M5," + Height.ToString(CultureInfo.InvariantCulture) + " ";
             for (int i = 0; i < ItemSource.Count; i++)
             {
                 // Values are shifted by 12, so with YMax 24 the range -12 to 12 spans the full
@@ -112,7 +113,7 @@ namespace torveNex.App.Controls
 
             // Ends at the bottom-right corner so the fill closes along the baseline. All x values
             // carry the same 5-pixel offset.
-            pathStr += (Width + 5) + "," + Height;
+            pathStr += (Width + 5).ToString(CultureInfo.InvariantCulture) + "," + Height.ToString(CultureInfo.InvariantCulture);
             try
             {
                 // Data was cleared first, so if parsing fails the chart shows nothing instead of

@@ -303,6 +303,7 @@ namespace torveNex.App.ViewModels
         {
             eventAggregator.Unsubscribe(this);
             fpsDisposable?.Dispose();
+            Timer?.Dispose();
             cpuInfoDisposable?.Dispose();
             gpuInfoDisposable?.Dispose();
             

@@ -185,10 +185,9 @@ namespace torveNex.App.Utils
             {
                 throw new ArgumentNullException();
             }
-            // The task name is used as a regular expression, so every root-folder task whose name
-            // the pattern matches is deleted before the new task is registered. Characters such as
-            // '.' or '(' act as pattern syntax.
-            Regex reg = new Regex(taskName);
+            // A root-folder task with exactly this name is deleted before the new task is
+            // registered.
+            Regex reg = new Regex("^" + Regex.Escape(taskName) + "$");
             string userid = WindowsIdentity.GetCurrent().Name;
             using (TaskService taskService = new TaskService())
             {
@@ -222,12 +221,11 @@ namespace torveNex.App.Utils
             {
                 throw new ArgumentNullException();
             }
-            Regex reg = new Regex(taskName);
+            Regex reg = new Regex("^" + Regex.Escape(taskName) + "$");
             bool IsExist = false;
             using (TaskService taskService = new TaskService())
             {
-                // Uses the same regex matching as AutoStartTaskScheduler, so any task whose name
-                // the pattern matches counts as existing.
+                // Uses the same exact-name matching as AutoStartTaskScheduler.
                 IsExist = taskService.RootFolder.GetTasks(reg).Count > 0;
             }
             return IsExist;
@@ -243,7 +241,7 @@ namespace torveNex.App.Utils
             {
                 throw new ArgumentNullException();
             }
-            Regex reg = new Regex(taskName);
+            Regex reg = new Regex("^" + Regex.Escape(taskName) + "$");
             using (TaskService taskService = new TaskService())
             {
                 foreach (Task task in taskService.RootFolder.GetTasks(reg))

@@ -273,6 +273,7 @@ namespace torveNex.App.ViewModels.MonitorLog
                         return;
                     }
 
+                    lock (lockObj)
                     try
                     {
                         // The CPU clock is divided by 1000 and shown with a P prefix in GHz, so
@@ -352,8 +353,8 @@ namespace torveNex.App.ViewModels.MonitorLog
         public const double GB = 1048576.0;
         /// <summary>
         /// Speeds are taken as KB/s and scaled down to a unit with one decimal. For example, 500
-        /// stays 500 KB, 2048 becomes 2 MB and 3145728 becomes 3 GB. Exactly 1024 or exactly
-        /// 1048576 matches neither range, so it falls through to KB as 1024 or 1048576. The down flag is
+        /// stays 500 KB, 2048 becomes 2 MB and 1048576 or above becomes GB, so 3145728 becomes 3 GB.
+        /// Exactly 1024 matches neither range, so it falls through to KB as 1024. The down flag is
         /// not read.
         /// </summary>
         private NetUnit GetNetSpeed(ref double speed,bool down)
@@ -363,7 +364,7 @@ namespace torveNex.App.ViewModels.MonitorLog
                 speed = Math.Round(speed / 1024, 1);
                 return NetUnit.MB;
             }
-            else if (speed > 1048576)
+            else if (speed >= 1048576)
             {
                 speed = Math.Round(speed / 1048576, 1);
                 return NetUnit.GB;
@@ -435,6 +436,8 @@ namespace torveNex.App.ViewModels.MonitorLog
         /// </summary>
         public async void Enable(bool skipCondition = false)
         {
+            lock (lockObj)
+            {
             if (!skipCondition)
             {
                 if (!IsEnable)
@@ -487,7 +490,7 @@ namespace torveNex.App.ViewModels.MonitorLog
             if (IsCloseTaskBar) { torveNex.Hardware.Taskbar.TaskbarAPI.TB_OpenTaskbarWindow();IsCloseTaskBar = false; }
             UpdateTimer.Start();
             SpaceUpdTimer.Start();
-
+            }
         }
 
         public void UpdateTimer_Elapsed(object sender, ElapsedEventArgs e)
@@ -501,6 +504,8 @@ namespace torveNex.App.ViewModels.MonitorLog
         /// </summary>
         private bool UpdateTaskbar()
         {
+            lock (lockObj)
+            {
             if (!IsEnable)
             {
                 return false;
@@ -740,6 +745,7 @@ namespace torveNex.App.ViewModels.MonitorLog
 
             if (SetIconFlag){ return true; }
             return false;
+            }
         }
 
         public void InitUIEffet()
@@ -786,7 +792,7 @@ namespace torveNex.App.ViewModels.MonitorLog
             {
                 // The Windows personalisation key, where SystemUsesLightTheme is 1 for light and 0
                 // for dark. Any other value, a missing key or an exception gives 0.
-                RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Themes\Personalize");
+                using (RegistryKey registryKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Themes\Personalize"))
                 if (registryKey != null)
                 {
                     object value = registryKey.GetValue("SystemUsesLightTheme");

@@ -94,7 +94,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.MBoard
                 this.DisplayName = mboardInfo.Product;
                 // Appends the board version unless the product name already contains it, e.g. "X"
                 // with version "1.0" becomes "X 1.0".
-                if (!string.IsNullOrEmpty(mboardInfo.BaseBoardVersion) && !this.DisplayName.Contains(mboardInfo.BaseBoardVersion))
+                if (!string.IsNullOrEmpty(this.DisplayName) && !string.IsNullOrEmpty(mboardInfo.BaseBoardVersion) && !this.DisplayName.Contains(mboardInfo.BaseBoardVersion))
                     this.DisplayName = this.DisplayName + " " + mboardInfo.BaseBoardVersion;
                 // Falls back to the lighting device's name when the board query yields no product
                 // name.
@@ -215,7 +215,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.MBoard
             if (string.IsNullOrEmpty(message.FileUri) || !File.Exists(message.FileUri))
                 return;
             this.Thumbnail = message.FileUri;
-            this.LEDViewModel.DeviceImage = message.FileUri;
+            if (this.LEDViewModel != null)
+                this.LEDViewModel.DeviceImage = message.FileUri;
         }
 
         /// <summary>

@@ -638,9 +638,11 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
                     nordeTiaSpaceCalc_LEDDataParameter.Index = item.Index;
                     nordeTiaSpaceCalc_LEDDataParameter.PointList = new nordeTiaSpaceCalc_PointList();
                     nordeTiaSpaceCalc_LEDDataParameter.PointList.Length = item.LEDCount;
-                    // There are always 100 slots. A channel with more than 100 points indexes past
-                    // the end. The exception is logged below and passed on to the caller.
+                    // There are always 100 slots. Horizontal and vertical points past them are
+                    // dropped; a custom channel with more than 100 points indexes past the end. The
+                    // exception is logged below and passed on to the caller.
                     nordeTiaSpaceCalc_LEDDataParameter.PointList.Points = new nordeTiaSpaceCalc_Point[100];
+                    int pointIndex = 0;
 
                     switch ((LEDSort)item.LEDSort)
                     {
@@ -651,16 +653,15 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
                                 {
                                     // Grid rows run downward and Y runs upward, so Y = 100 -
                                     // StartRow. For example, row 14 becomes Y 86. LEDs outside
-                                    // columns 0 to 100 are skipped, but their slot index still
-                                    // advances.
-                                    if ((int)CoordinateData.StartCol + i >= 0 && (int)CoordinateData.StartCol + i <= 100 && 100 - (int)CoordinateData.StartRow >= 0 && 100 - (int)CoordinateData.StartRow <= 100)
+                                    // columns 0 to 100 are skipped and take no slot.
+                                    if (pointIndex < nordeTiaSpaceCalc_LEDDataParameter.PointList.Points.Length && (int)CoordinateData.StartCol + i >= 0 && (int)CoordinateData.StartCol + i <= 100 && 100 - (int)CoordinateData.StartRow >= 0 && 100 - (int)CoordinateData.StartRow <= 100)
                                     {
                                         nordeTiaSpaceCalc_Point nordeTiaSpaceCalc_Point = new nordeTiaSpaceCalc_Point
                                         {
                                             X = (int)CoordinateData.StartCol + i - minRect.X,
                                             Y = 100 - (int)CoordinateData.StartRow - minRect.Y
                                         };
-                                        nordeTiaSpaceCalc_LEDDataParameter.PointList.Points[i] = nordeTiaSpaceCalc_Point;
+                                        nordeTiaSpaceCalc_LEDDataParameter.PointList.Points[pointIndex++] = nordeTiaSpaceCalc_Point;
                                         LEDRGBDatas.Add(nordeTiaSpaceCalc_Point);
                                     }
                                 }
@@ -674,14 +675,14 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
                                     // A vertical strip covers Y from 100 - (StartRow + LEDCount)
                                     // upward. For example, StartRow 56 with 10 LEDs gives Y 34 to
                                     // 43.
-                                    if ((int)CoordinateData.StartCol >= 0 && (int)CoordinateData.StartCol <= 100 && 100 - (int)(CoordinateData.StartRow + CoordinateData.LEDCount) + i >= 0 && 100 - (int)(CoordinateData.StartRow + CoordinateData.LEDCount) + i <= 100)
+                                    if (pointIndex < nordeTiaSpaceCalc_LEDDataParameter.PointList.Points.Length && (int)CoordinateData.StartCol >= 0 && (int)CoordinateData.StartCol <= 100 && 100 - (int)(CoordinateData.StartRow + CoordinateData.LEDCount) + i >= 0 && 100 - (int)(CoordinateData.StartRow + CoordinateData.LEDCount) + i <= 100)
                                     {
                                         nordeTiaSpaceCalc_Point nordeTiaSpaceCalc_Point = new nordeTiaSpaceCalc_Point
                                         {
                                             X = (int)(CoordinateData.StartCol - minRect.X),
                                             Y = 100 - (int)(CoordinateData.StartRow + CoordinateData.LEDCount) + i - minRect.Y
                                         };
-                                        nordeTiaSpaceCalc_LEDDataParameter.PointList.Points[i] = nordeTiaSpaceCalc_Point;
+                                        nordeTiaSpaceCalc_LEDDataParameter.PointList.Points[pointIndex++] = nordeTiaSpaceCalc_Point;
                                         LEDRGBDatas.Add(nordeTiaSpaceCalc_Point);
                                     }
                                 }

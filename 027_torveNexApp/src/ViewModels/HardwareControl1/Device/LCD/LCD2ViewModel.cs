@@ -771,7 +771,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         {
             Action action = Interlocked.Exchange(ref LaterAction, null);
             if (action != null)
-                action();
+                Execute.OnUIThread(action);
         }
 
         /// <summary>

@@ -1207,15 +1207,15 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             });
         }
         /// <summary>
-        /// Runs on a thread-pool thread. The actions called from here must tolerate being off the
-        /// UI thread.
+        /// Runs on a thread-pool thread and hands the actions to the UI thread, where the lists
+        /// are edited.
         /// </summary>
         public void PageChangedTimerCallback(object state)
         {
             Action action = Interlocked.Exchange(ref LaterAction, null);
             if (action != null)
             {
-                action();
+                Execute.OnUIThread(action);
             }
         }
 

@@ -835,7 +835,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             Action action = Interlocked.Exchange(ref LaterAction, null);
             if (action != null)
             {
-                action.Invoke();
+                Execute.OnUIThread(action);
             }
         }
 
@@ -1610,7 +1610,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         /// One-shot debounce timer shared by every delayed change. Each Timer.Change(800,
         /// Timeout.Infinite) restarts the 800 ms wait, so a burst of changes fires the callback
         /// once. Each distinct action stored in LaterAction since the last callback runs once. The callback runs on a
-        /// thread-pool thread, not the UI thread.
+        /// thread-pool thread and hands the actions to the UI thread.
         /// </summary>
         Timer Timer;/// <summary>
                     /// Client

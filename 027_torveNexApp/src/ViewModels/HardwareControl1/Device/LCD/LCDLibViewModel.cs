@@ -663,13 +663,13 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             {
                 SkipIndex = 0;
             }
+            if (SkipIndex > PageCount)
+            {
+                SkipIndex = PageCount;
+            }
             if (SkipIndex < 1)
             {
                 SkipIndex = 1;
-            }
-            else if (SkipIndex > PageCount)
-            {
-                SkipIndex = PageCount;
             }
             InitData(SkipIndex);
         }

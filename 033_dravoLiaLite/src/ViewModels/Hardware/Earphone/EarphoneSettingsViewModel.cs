@@ -85,7 +85,10 @@ namespace dravoLia.Lite.ViewModels.Hardware.Earphone
             {
                 ModelSelectedIndex = ModelSelectedIndex == 0 ? 1 : 0;
                 if (EarPhone != null)
+                {
                     EarPhone.SetEnable_SpeakerShifterControl(ModelSelectedIndex == 1);
+                    EarPhone.SetEnable_VirtualSurroundEffectControl(ModelSelectedIndex == 1);
+                }
             }
             Receive108BTemp = Receive[2];
             return 0;

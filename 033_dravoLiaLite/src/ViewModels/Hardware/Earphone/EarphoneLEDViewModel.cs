@@ -257,9 +257,12 @@ namespace dravoLia.Lite.ViewModels.Hardware.Earphone
 
         public void PageChangedTimerCallback(object state)
         {
-            USBHIDDevice?.SendMSG((EarphoneLEDType)SelectEffectIndex, Speed * 3, SelectedColor.R, SelectedColor.G, SelectedColor.B);
-            Loading = false;
-            SaveConfig();
+            Execute.OnUIThread(() =>
+            {
+                USBHIDDevice?.SendMSG((EarphoneLEDType)SelectEffectIndex, Speed * 3, SelectedColor.R, SelectedColor.G, SelectedColor.B);
+                Loading = false;
+                SaveConfig();
+            });
         }
     }
 }

@@ -279,6 +279,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.GraphicsCard
             IsLockCoreFre = gpuLockable && gpuLock.limitMax && gpuLock.limitMin;
             Set(MemFre, memLimit.defaultFreq + memLimit.minOverFreq, memLimit.defaultFreq + memLimit.maxOverFreq, memLimit.defaultFreq, memLimit.isSupported, (int)clock.memoryClock);
             Set(LockMemFre, 0, memLimit.defaultFreq + memLimit.maxOverFreq, 0, memLockable, (int)memLock.freqMHzMax);
+            IsLockMemFre = memLockable && memLock.limitMax && memLock.limitMin;
             Set(VolPercentage, 0, 100, 0, true, NvCard.VolPercentageDelta);
             var vol = NvCard.VolInfo;
             Set(Vol, (int)vol.minVol, (int)vol.maxVol, (int)vol.defaultVol, vol.isSupport, (int)vol.targetVol);

@@ -569,7 +569,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
         }
 
         /// <summary>
-        /// Debounces list edits. Each event points LaterAction at LCDSetDisplayModes and restarts a
+        /// Debounces list edits. Each event adds LCDSetDisplayModes to LaterAction once and restarts a
         /// 200 ms one-shot countdown. A burst, such as DisplayContentChanged removing three rows,
         /// therefore sends one SetDisplayModes call, 200 ms after the last edit.
         /// </summary>
@@ -584,7 +584,8 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
                 // previous NewAddDisplayMode is kept.
                 NewAddDisplayMode = startPulseMode == null ? NewAddDisplayMode : startPulseMode.DisplayContent;
             }
-            LaterAction = LCDSetDisplayModes;
+            LaterAction -= LCDSetDisplayModes;
+            LaterAction += LCDSetDisplayModes;
             Timer.Change(200, Timeout.Infinite);
         }
         /// <summary>
@@ -647,13 +648,14 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
         }
         #region Method
         /// <summary>
-        /// Debounced with a longer 500 ms delay. LaterAction holds only one action, so a list edit
-        /// inside that window replaces the pending brightness update, and the reverse also holds.
+        /// Debounced with a longer 500 ms delay. LaterAction keeps each pending action once, so a
+        /// list edit inside that window runs alongside the pending brightness update.
         /// </summary>
         public void BrightnessChanged()
         {
             if (!IsInited) return;
-            LaterAction = LCDSettingChanged;
+            LaterAction -= LCDSettingChanged;
+            LaterAction += LCDSettingChanged;
             Timer.Change(500, Timeout.Infinite);
         }
         //计时器回调
@@ -661,7 +663,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
         {
             // This runs on a thread-pool thread, so the delegate it invokes is run on the UI
             // thread, where the list is edited.
-            var action = LaterAction;
+            var action = Interlocked.Exchange(ref LaterAction, null);
             if (action != null)
             {
                 Execute.OnUIThread(action);

@@ -343,8 +343,8 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
 
         #region 构造
         /// <summary>
-        /// Single debounce timer shared by every delayed action; whichever method last set
-        /// LaterAction decides what runs when it fires.
+        /// Single debounce timer shared by every delayed action; each action added to
+        /// LaterAction since it last fired runs once when it fires.
         /// </summary>
         private System.Threading.Timer Timer;
         private readonly ILCD4APIService LCD4APIService;
@@ -466,8 +466,8 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
         /// </summary>
         private bool IsChange = false;
         /// <summary>
-        /// Action the timer callback will run. Each debounced handler overwrites it, so only the
-        /// most recent request survives the 800 ms wait.
+        /// Actions the timer callback will run. Each debounced handler adds its action once, so
+        /// every kind of request survives the 800 ms wait.
         /// </summary>
         private Action LaterAction;
         /// <summary>
@@ -702,7 +702,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
         /// </summary>
         public void PageChangedTimerCallback(object state)
         {
-            var action = LaterAction;
+            var action = System.Threading.Interlocked.Exchange(ref LaterAction, null);
             if (action != null)
                 Execute.OnUIThread(action);
         }
@@ -1057,9 +1057,10 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
                 return;
             }
 
-            LaterAction = LCDSettingChanged;
-            // Re-arms the one-shot timer, pushing back any pending run; this replaces a pending
-            // display-mode push if one was queued.
+            LaterAction -= LCDSettingChanged;
+            LaterAction += LCDSettingChanged;
+            // Re-arms the one-shot timer, pushing back any pending run; a pending display-mode
+            // push is kept.
             Timer.Change(800, System.Threading.Timeout.Infinite);
         }
 
@@ -1073,7 +1074,8 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
                 return;
             }
 
-            LaterAction = LCDSettingChanged;
+            LaterAction -= LCDSettingChanged;
+            LaterAction += LCDSettingChanged;
             // Same debounce as opacity, since both values go to the device in one SetSetting call.
             Timer.Change(800, System.Threading.Timeout.Infinite);
         }
@@ -1156,7 +1158,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
 
         /// <summary>
         /// Schedules DisplayModesChanged 800 ms out; a later call within that window restarts the
-        /// wait and may replace another pending action.
+        /// wait, and other pending actions are kept.
         /// </summary>
         public void SetDisplayModes()
         {
@@ -1165,7 +1167,8 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
                 return;
             }
 
-            LaterAction = DisplayModesChanged;
+            LaterAction -= DisplayModesChanged;
+            LaterAction += DisplayModesChanged;
             Timer.Change(800, System.Threading.Timeout.Infinite);
         }
 

@@ -69,7 +69,10 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
             }
             File.Copy(gif, input, true);
             File.Delete(output);
-            Process.Start(new ProcessStartInfo { FileName = SAVIConverter + script, WorkingDirectory = SAVIConverter, UseShellExecute = false, CreateNoWindow = true }).WaitForExit();
+            using (var converter = Process.Start(new ProcessStartInfo { FileName = SAVIConverter + script, WorkingDirectory = SAVIConverter, UseShellExecute = false, CreateNoWindow = true }))
+            {
+                converter.WaitForExit();
+            }
             return File.Exists(output) ? output : null;
         }
 

@@ -453,6 +453,10 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
                     String foundDevice = "";
                     foreach (var UpdateInfo in NeedUpdateInfos)
                     {
+                        if (!string.IsNullOrEmpty(foundDevice))
+                        {
+                            foundDevice += ",";
+                        }
                         foundDevice += UpdateInfo.Name;
 
                         if (string.IsNullOrEmpty(UpdateInfo.COMName))
@@ -620,30 +624,31 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
                                 Thread.Sleep(3000);
                             }
                             LCD3Updates[this.CurUpdateIndex].Update(this.MSGHandle,this.UpdateMessageDelegate);
-                            // A timeout or a failed flash ends the whole run here, so later
-                            // devices are not flashed and the steps after the loop are skipped;
-                            // they run only when every device succeeded. The finally block still
-                            // re-enables closing.
+                            // A timeout or a failed flash ends the loop here, so later devices are
+                            // not flashed; the port cleanup and the service reload below still run.
                             if (LCD3Updates[this.CurUpdateIndex].Timeout)
                             {
                                 //LCD3也许没有正常升级
-                                return;
+                                break;
                             }
                             if (!LCD3Updates[this.CurUpdateIndex].UpdateSuccess)
                             {
-                                return;
+                                break;
                             }
                             Thread.Sleep(1000);
                             CurUpdateIndex++;
                         }
-                        this.logger.Info("更新成功");
-                        UpdateSuccess = true;
+                        if (this.LCD3Updates.Count > 0 && this.CurUpdateIndex >= this.LCD3Updates.Count)
+                        {
+                            this.logger.Info("更新成功");
+                            UpdateSuccess = true;
+                        }
                         //升级完成之后几秒炸刷新COM口，然后把找到的LCD3都删除掉
                         if (this.LCD3Updates.Count > 0)
                         {
                             // The loop removes only the port of the device before the current one,
-                            // so the last device's port is removed here.
-                            FWUpdateLCD3API.DoDeleteComPort(this.LCD3Updates.Last().COMPort);
+                            // so the port of the last device flashed or tried is removed here.
+                            FWUpdateLCD3API.DoDeleteComPort(this.LCD3Updates[Math.Min(this.CurUpdateIndex, this.LCD3Updates.Count - 1)].COMPort);
                             Thread.Sleep(2000);
                         }
                         this.logger.Info("清理更新插件");
@@ -670,8 +675,8 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
             }
             finally
             {
-                // Runs after the worker ends by any path, including an early return or an
-                // exception, so the busy state is cleared and closing is allowed again.
+                // Runs after the worker ends by any path, including an exception, so the busy
+                // state is cleared and closing is allowed again.
                 IsUpdating = false;
                 EnableClose = true;
             }

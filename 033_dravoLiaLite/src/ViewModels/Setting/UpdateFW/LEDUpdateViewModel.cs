@@ -161,8 +161,9 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
                 UpdateDeviceAPI.evreNia_UpdateDevice_Enumerate(deviceIDs, ref length);
                 if (length > 0)
                 {
-                    foreach (var deviceid in deviceIDs)
+                    for (int i = 0; i < length; i++)
                     {
+                        var deviceid = deviceIDs[i];
                         var info = new evreNia_UpdateInfo();
                         var result = UpdateDeviceAPI.evreNia_UpdateDevice_GetUpdateInfo(deviceid, ref info);
                         // Only devices whose info query returned OK and whose mode is Normal or

@@ -303,6 +303,8 @@ public class GeneralSettingViewModel : Screen
             catch (Exception ex)
             {
                 logger.Error(ex.ToString());
+                isRunWhenStart = !value;
+                OnPropertyChanged("IsRunWhenStart");
                 windowManager.ShowMessageBoxEx(Language.Normal_MS0007);
             }
 
@@ -570,6 +572,10 @@ public class GeneralSettingViewModel : Screen
                     windowManager.ShowDialog(updateViewModel);
                 });
             }
+            catch (Exception ex)
+            {
+                logger.Error(ex.ToString());
+            }
             finally
             {
                 isUpdateLED = false;
@@ -608,6 +614,10 @@ public class GeneralSettingViewModel : Screen
                     windowManager.ShowDialog(fWUpdateViewModel);
                 });
             });
+        }
+        catch (Exception ex)
+        {
+            logger.Error(ex.ToString());
         }
         finally
         {
@@ -752,7 +762,14 @@ public partial class UpdateViewModel : Screen
 
     private async void DownloadPackage()
     {
+        try
+        {
         ResponseInfo<DownloadDto> ret = await _nordeTiaServerClient.GetDownloadUrl(1);
+        if (ret == null || ret.Code != nordeTiaServerErrorCode.Success || ret.Data == null)
+        {
+            Error = true;
+            return;
+        }
         if (ret != null && ret.Code == nordeTiaServerErrorCode.Success)
         {
             if (ret.Data == null)
@@ -792,6 +809,11 @@ public partial class UpdateViewModel : Screen
                 return;
             }
             Launch();
+        }
+        }
+        catch (Exception)
+        {
+            Error = true;
         }
 
     }

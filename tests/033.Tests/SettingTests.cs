@@ -6,6 +6,9 @@ using dravoLia.Lite.Utils;
 using dravoLia.Lite.ViewModels.Setting;
 using Stylet;
 using torveNex.ConfigManager;
+using torveNex.Web;
+using torveNex.Web.nordeTiaServer;
+using WebServer;
 using Xunit;
 
 namespace Tests.Part033
@@ -35,6 +38,19 @@ namespace Tests.Part033
             setting.LanguageChanged();
             Assert.Equal("zh-CN", reg.Language);
             Assert.Equal(new[] { "zh-CN" }, panel.Languages);
+        }
+
+        // With the web services out of reach, the update page shows its error instead of waiting.
+        [Fact]
+        public void Update_page_reports_an_unreachable_server()
+        {
+            string url;
+            using (var server = new StandInServer())
+            {
+                url = server.Url;
+            }
+            var page = new UpdateViewModel(new nordeTiaServerClient(new WebConfig { BaseUrl = url }));
+            Assert.True(Lite.Until(() => page.Error));
         }
     }
 }

@@ -118,7 +118,12 @@ namespace dravoLia.Lite.ViewModels.Setting.Login
                     string code = "";
                     if (url.Contains("code"))
                     {
-                        int start = url.IndexOf("=");
+                        int start = url.IndexOf("code=");
+                        if (start < 0)
+                        {
+                            return;
+                        }
+                        start += "code".Length;
                         int end = url.IndexOf('&', start);
                         if (end < 0)
                         {

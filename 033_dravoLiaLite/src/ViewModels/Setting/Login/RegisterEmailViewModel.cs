@@ -318,8 +318,8 @@ namespace dravoLia.Lite.ViewModels.Setting.Login
                 //发送验证码
                 var result=await this.iiGameServerClient.SendEmailVerifyCode(this.Email);
                 // Only a non-null result with Success and Code 0 starts the view's verification
-                // handling, which requires View to be a RegisterEmailView. Failures show no
-                // message.
+                // handling, which requires View to be a RegisterEmailView. A failed reply shows
+                // no message; an exception shows its own.
                 if (result!=null)
                 {
                     if (result.Success && result.Code == 0)
@@ -331,6 +331,7 @@ namespace dravoLia.Lite.ViewModels.Setting.Login
             }
             catch (Exception ex)
             {
+                this.windowManager.ShowMessageBoxEx(ex.Message);
             }
         }
 

@@ -64,7 +64,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
             logger = loggerFactory.Create(GetType());
             ID = id;
             LCD3APIService = lcd3APIService;
-            Timer = new Timer(state => { var action = LaterAction; if (action != null) Execute.OnUIThread(action); });
+            Timer = new Timer(state => { var action = Interlocked.Exchange(ref LaterAction, null); if (action != null) Execute.OnUIThread(action); });
             configManager = configManagerFactory.CreateConfigManager<LCD3Config>(SpecialPath.GetConfigPath<LCD3Config>(id));
             SingleDisplay.CollectionChanged += (s, e) => DisplayModesChanged();
             DoubleDisplayLeft.CollectionChanged += (s, e) => DisplayModesChanged();
@@ -402,7 +402,8 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
         private void Later(int milliseconds, Action action)
         {
             if (!IsInited) return;
-            LaterAction = action;
+            LaterAction -= action;
+            LaterAction += action;
             Timer.Change(milliseconds, Timeout.Infinite);
         }
 

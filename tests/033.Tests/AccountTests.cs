@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Threading.Tasks;
 using dravoLia.Lite;
+using dravoLia.Lite.EventMessages;
 using dravoLia.Lite.ViewModels.Setting;
 using dravoLia.Lite.ViewModels.Setting.Login;
 using Newtonsoft.Json.Linq;
@@ -52,14 +53,24 @@ namespace Tests.Part033
 
                 Assert.True(Lite.Until(() => page.PageIndex == 1));
                 Assert.Equal("13800000000", page.NickName);
+                var heard = new LogOutHeard();
+                events.Subscribe(heard);
                 page.LogOut();
 
-                Assert.True(Lite.Until(() => page.PageIndex == 0));
+                // the log-out is announced last, after the login dialog has saved the empty token
+                Assert.True(heard.Heard.Wait(5000));
+                Assert.Equal(0, page.PageIndex);
                 Assert.Null(ConstConfig.UserDto);
                 login.LoadConfig();
                 Assert.Equal("", login.Config.Token);
                 Assert.Equal(10006, (await client.GetUserInfo()).Code);
             }
+        }
+
+        class LogOutHeard : IHandle<LoginOutEventMessage>
+        {
+            public readonly System.Threading.ManualResetEventSlim Heard = new System.Threading.ManualResetEventSlim();
+            public void Handle(LoginOutEventMessage message) => Heard.Set();
         }
     }
 }

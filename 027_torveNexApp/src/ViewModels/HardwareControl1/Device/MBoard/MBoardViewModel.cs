@@ -103,7 +103,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.MBoard
                 this.LEDViewModel = new LEDViewModel(windowManager, logFactory, configManagerFactory, ledServiceApi, deviceInfo);
                 this.LEDOrderViewModel = new LEDOrderViewModel(windowManager, eventAggregator, logFactory, configManagerFactory, ledServiceApi, this.DeviceType, deviceInfo.ID);
                 List<evreNia_LEDCalc_LightingDeviceInfo> rgbDevices = new List<evreNia_LEDCalc_LightingDeviceInfo>();
-                rgbDevices.AddRange(rgbDevices);
+                rgbDevices.Add(deviceInfo);
                 // ProductIdentifyId and DisplayName are passed as they stand at this point, so
                 // DisplayName must be final before this call.
                 this.RGBCorrectionViewModel = new RGBCorrectionViewModel(windowManager, logFactory, configManagerFactory, ledServiceApi, rgbDevices, iiGameServerClient, evreNia_DeviceType.MotherBoard, this.ProductIdentifyId, this.DisplayName);

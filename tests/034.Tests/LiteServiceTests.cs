@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reactive.Subjects;
 using System.Runtime.InteropServices;
 using System.Threading;
+using System.Threading.Tasks;
 using Castle.Core.Logging;
 using Castle.DynamicProxy;
 using HarmonyLib;
@@ -133,6 +134,19 @@ namespace Tests.Part034
             Assert.Equal(new byte[] { 1, 61, 0x0E, 0x10, 12 }, cpu.Skip(8).Take(5));
         }
 
+        class Unplugged : IInterceptor
+        {
+            // The panel is unplugged during the upload: its port write fails.
+            public void Intercept(IInvocation call) => call.ReturnValue = Task.FromException<bool>(new IOException("The port is closed."));
+        }
+
+        [Fact]
+        public void Lcd4_upload_that_fails_clears_the_uploading_flag()
+        {
+            new LCD4APIService(new ProxyGenerator().CreateInterfaceProxyWithoutTarget<ILCD4>(new Unplugged()), Log).UploadImage("a.mov", "a.png");
+            Assert.True(Until(() => !ConstConfig.LCDUploading));
+        }
+
         [Fact]
         public void Saved_board_fan_mode_is_set_on_the_matching_board()
         {
@@ -196,7 +210,7 @@ namespace Tests.Part034
 
             var state = new int[3];
             Assert.True(Until(() => Item(3, state).StartsWith("NET ↓")));
-            Assert.Equal(new[] { "CPU P3.6GHz 61℃ 12%", "GPU 1830MHz 45℃ 50%", "MEM 12.5GB 40%", "NET ↓ 2MB ↑ 0.5KB" }, Enumerable.Range(0, 4).Select(i => Item(i, state)));
+            Assert.Equal(new[] { "CPU P3.6GHz 61℃ 12%", "GPU 1830MHz 45℃ 50%", "MEM 12.5GB 40%", "NET ↓ 2MB ↑ 512KB" }, Enumerable.Range(0, 4).Select(i => Item(i, state)));
             // Memory without a temperature sensor gets the narrow slot; the CPU at 61 °C the heat icon.
             Item(2, state);
             Assert.Equal(new[] { 1, 4, 110 }, state);

@@ -332,10 +332,10 @@ namespace torveNex.App.ViewModels.HardwareControl.LCD
                     string fileUrl = item.DownloadUrl;
                     string fileUri = GetFileUri(item.LocalName);
                     string fileID = item.Name.Replace(" ", "").Trim();
-                    downloadInfos.Add(new DownloadInfo()
+                    Execute.OnUIThread(() => downloadInfos.Add(new DownloadInfo()
                     {
                         Name = fileID
-                    });
+                    }));
                     downloadQueue.AddTaskAndRuning(new TaskData()
                     {
                         Name = fileID,
@@ -417,10 +417,10 @@ namespace torveNex.App.ViewModels.HardwareControl.LCD
             if (string.IsNullOrEmpty(SkipIndex.ToString()))
                 SkipIndex = 0;
 
+            if (SkipIndex > PageCount)
+                SkipIndex = PageCount;
             if (SkipIndex < 1)
                 SkipIndex = 1;
-            else if (SkipIndex > PageCount)
-                SkipIndex = PageCount;
             InitData(SkipIndex);
         }
 

@@ -228,6 +228,7 @@ namespace torveNex.App.ViewModels.HardwareControl.SpaceLight
             SelectedLightingEffectModel = LightingEffectModels.Where(L => L.LightingEffect == SpaceLightConfig.Config.SelectEffect).FirstOrDefault();
             SelectedColor = new System.Windows.Media.Color()
             {
+                A = 255,
                 R = SpaceLightConfig.Config.Color.R,
                 G = SpaceLightConfig.Config.Color.G,
                 B = SpaceLightConfig.Config.Color.B
@@ -240,6 +241,7 @@ namespace torveNex.App.ViewModels.HardwareControl.SpaceLight
                     {
                         item.Color = new System.Windows.Media.Color()
                         {
+                            A = 255,
                             R = SpaceLightConfig.Config.SpaceCalcEffect[item.LightingEffect].R,
                             G = SpaceLightConfig.Config.SpaceCalcEffect[item.LightingEffect].G,
                             B = SpaceLightConfig.Config.SpaceCalcEffect[item.LightingEffect].B,
@@ -735,6 +737,7 @@ namespace torveNex.App.ViewModels.HardwareControl.SpaceLight
             {
                 lighting = SelectedLightingEffectModel.LightingEffect;
             }
+            var colors = LightingEffectModels.ToDictionary(l => l.LightingEffect, l => l.Color);
             LightingEffectModels.Clear();
             LightingEffectModels = new BindableCollection<LightingEffectModel>()
             {
@@ -746,6 +749,11 @@ namespace torveNex.App.ViewModels.HardwareControl.SpaceLight
                 new LightingEffectModel(){Lighting="Music2", LightingName=Language.SpaceLight_BS0033, LightingEffect= nordeTiaSpaceCalc_LEDType.Music2},
                 new LightingEffectModel(){Lighting="Ocean", LightingName=Language.SpaceLight_BS0050, LightingEffect= nordeTiaSpaceCalc_LEDType.Ocean},
             };
+            foreach (var item in LightingEffectModels)
+            {
+                System.Windows.Media.Color color;
+                if (colors.TryGetValue(item.LightingEffect, out color)) item.Color = color;
+            }
             if (lighting != nordeTiaSpaceCalc_LEDType.Off)
             {
                 SelectedLightingEffectModel = LightingEffectModels.ToList().Where(l => l.LightingEffect == lighting).FirstOrDefault();

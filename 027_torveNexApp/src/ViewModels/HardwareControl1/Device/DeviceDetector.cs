@@ -471,7 +471,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device
                 }
                 // This handles every other IC version directly from the dictionary, whether or not
                 // a graphics card is present.
-                foreach (var LCD_Info in LCDInfos)
+                foreach (var LCD_Info in LCDInfos ?? new Dictionary<string, LCDInfo>())
                 {
                     if (LCD_Info.Value.LCD_IC_VERSION != LCD_IC_VERSION.GC9305 && LCD_Info.Value.LCD_IC_VERSION != LCD_IC_VERSION.GC9307 && LCD_Info.Value.LCD_IC_VERSION != LCD_IC_VERSION.GC9503)
                     {
@@ -673,9 +673,16 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device
                                             usbled = usbs != null && usbs.Length != 0 ? usbs.First() : null;
                                         }
 
-                                        var earphone = new EarphoneViewModel(_configManager1, _eventAggregator, device, micphone, usbled);
-                                        Devices.Add(earphone);
-                                        USBDevices.Add(earphone);
+                                        try
+                                        {
+                                            var earphone = new EarphoneViewModel(_configManager1, _eventAggregator, device, micphone, usbled);
+                                            Devices.Add(earphone);
+                                            USBDevices.Add(earphone);
+                                        }
+                                        catch (Exception ex)
+                                        {
+                                            _logger.Error("DeviceDetector - 耳机 - ex:" + ex.ToString());
+                                        }
                                     }
                                 }
                                 SaverEarphoneConfig(true);

@@ -18,6 +18,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Action = System.Action;
@@ -202,7 +203,7 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
 
         /// <summary>
         /// Load runs here so the window exists before the first timer tick; if it fails MSGHandle
-        /// stays zero and InitUpdate returns false on every tick.
+        /// stays zero and InitUpdate tries Load again and returns false while it fails.
         /// </summary>
         public LCD3UpdateViewModel(Castle.Core.Logging.ILoggerFactory logFactory,ILiteService LiteService)
         {
@@ -395,6 +396,11 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
             {
                 return false;
             }
+            // OnClose releases the window; it is made again on the UI thread for the next run.
+            if (MSGHandle == IntPtr.Zero)
+            {
+                Execute.OnUIThreadSync(() => Load());
+            }
             // Shared with the update body in Update, so a timer tick cannot rebuild
             // NeedUpdateInfos while that body is pairing ports.
             lock (this)
@@ -447,6 +453,10 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
                     String foundDevice = "";
                     foreach (var UpdateInfo in NeedUpdateInfos)
                     {
+                        if (!string.IsNullOrEmpty(foundDevice))
+                        {
+                            foundDevice += ",";
+                        }
                         foundDevice += UpdateInfo.Name;
 
                         if (string.IsNullOrEmpty(UpdateInfo.COMName))
@@ -457,11 +467,11 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
                         {
                             this.CanUpdate = true;
                         }
-                        missingComInfo.TrimEnd(',');
-                        if (!string.IsNullOrEmpty(missingComInfo))
-                        {
-                            missingComInfo = missingComInfo + Language.UpdateFW_MS0003;
-                        }
+                    }
+                    missingComInfo = missingComInfo.TrimEnd(',');
+                    if (!string.IsNullOrEmpty(missingComInfo))
+                    {
+                        missingComInfo = missingComInfo + Language.UpdateFW_MS0003;
                     }
                     this.UpdateInfo = Language.UpdateFW_MS0004 + "\n" + foundDevice + "\nLCD " + Language.UpdateFW_MS0005 + ":\n   1." + Language.UpdateFW_MS0018 + "\n   2." + Language.UpdateFW_MS0019 + "\n   3." + Language.UpdateFW_MS0020;
                     if (!String.IsNullOrEmpty(missingComInfo))
@@ -488,6 +498,7 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
         protected override void OnClose()
         {
             Timer.Stop();
+            Unload();
             base.OnClose();
         }
         /// <summary>
@@ -570,10 +581,11 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
                                 if (!string.IsNullOrEmpty(NeedUpdateInfo.COMName))
                                 {
                                     // A port pairs with a device when the port number's text
-                                    // occurs in its COMName, so "COM3" with enumerated ports 3 and
+                                    // occurs in its COMName with no digit adjoining it, so
+                                    // "COM3" with enumerated ports 3 and
                                     // 5 gives port 3; the first match in enumeration order is
                                     // used.
-                                    var Coms = this.LCD3Coms.Where(x => NeedUpdateInfo.COMName.Contains(x.ToString()));
+                                    var Coms = this.LCD3Coms.Where(x => Regex.IsMatch(NeedUpdateInfo.COMName, @"(?<!\d)" + x.ToString() + @"(?!\d)"));
                                     if (Coms.Count() > 0)
                                     {
                                         this.LCD3Updates.Add(new LCD3Update()
@@ -612,30 +624,31 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
                                 Thread.Sleep(3000);
                             }
                             LCD3Updates[this.CurUpdateIndex].Update(this.MSGHandle,this.UpdateMessageDelegate);
-                            // A timeout or a failed flash ends the whole run here, so later
-                            // devices are not flashed and the steps after the loop are skipped;
-                            // they run only when every device succeeded. The finally block still
-                            // re-enables closing.
+                            // A timeout or a failed flash ends the loop here, so later devices are
+                            // not flashed; the port cleanup and the service reload below still run.
                             if (LCD3Updates[this.CurUpdateIndex].Timeout)
                             {
                                 //LCD3也许没有正常升级
-                                return;
+                                break;
                             }
                             if (!LCD3Updates[this.CurUpdateIndex].UpdateSuccess)
                             {
-                                return;
+                                break;
                             }
                             Thread.Sleep(1000);
                             CurUpdateIndex++;
                         }
-                        this.logger.Info("更新成功");
-                        UpdateSuccess = true;
+                        if (this.LCD3Updates.Count > 0 && this.CurUpdateIndex >= this.LCD3Updates.Count)
+                        {
+                            this.logger.Info("更新成功");
+                            UpdateSuccess = true;
+                        }
                         //升级完成之后几秒炸刷新COM口，然后把找到的LCD3都删除掉
                         if (this.LCD3Updates.Count > 0)
                         {
                             // The loop removes only the port of the device before the current one,
-                            // so the last device's port is removed here.
-                            FWUpdateLCD3API.DoDeleteComPort(this.LCD3Updates.Last().COMPort);
+                            // so the port of the last device flashed or tried is removed here.
+                            FWUpdateLCD3API.DoDeleteComPort(this.LCD3Updates[Math.Min(this.CurUpdateIndex, this.LCD3Updates.Count - 1)].COMPort);
                             Thread.Sleep(2000);
                         }
                         this.logger.Info("清理更新插件");
@@ -662,8 +675,8 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
             }
             finally
             {
-                // Runs after the worker ends by any path, including an early return or an
-                // exception, so the busy state is cleared and closing is allowed again.
+                // Runs after the worker ends by any path, including an exception, so the busy
+                // state is cleared and closing is allowed again.
                 IsUpdating = false;
                 EnableClose = true;
             }

@@ -430,7 +430,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                     NewAddDisplayMode = item.DisplayContent;
                 }
             }
-            LaterAction = LCDSetDisplayModes;
+            LaterAction -= LCDSetDisplayModes;
+            LaterAction += LCDSetDisplayModes;
             Timer.Change(200, -1);
         }
 
@@ -535,13 +536,17 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                         UseShellExecute = false,
                         CreateNoWindow = true
                     };
-                    System.Diagnostics.Process myprocess = System.Diagnostics.Process.Start(startInfo);
-                    myprocess.WaitForExit();
+                    using (System.Diagnostics.Process myprocess = System.Diagnostics.Process.Start(startInfo))
+                    {
+                        myprocess.WaitForExit();
+                    }
                 }
                 else
                 {
-                    var uploadImage = System.Drawing.Image.FromFile(filePath);
-                    ImageHelper.ToBMP565(uploadImage, UploadImagePath);
+                    using (var uploadImage = System.Drawing.Image.FromFile(filePath))
+                    {
+                        ImageHelper.ToBMP565(uploadImage, UploadImagePath);
+                    }
                 }
 
                 return true;
@@ -582,7 +587,6 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                     {
                         Directory.CreateDirectory(SpecialPath.TempDir);
                     }
-                    Utils.Utils.DeleteDirFiles(dec);
                     dec += fileName;
 
                     isAnimation = ImageHelper.IsGif(SelectImageName);
@@ -703,6 +707,18 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
 
                         return;
                     }
+                    foreach (var oldThumbnail in Directory.GetFiles(Path.GetDirectoryName(dec)))
+                    {
+                        if (string.Equals(oldThumbnail, dec, StringComparison.OrdinalIgnoreCase))
+                            continue;
+                        try
+                        {
+                            File.Delete(oldThumbnail);
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    }
                     SelectedCusImage = new CusImage
                     {
                         IsAnimation = isAnimation,
@@ -746,14 +762,16 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             {
                 return;
             }
-            LaterAction = LCDSettingChanged;
+            LaterAction -= LCDSettingChanged;
+            LaterAction += LCDSettingChanged;
             Timer.Change(500, -1);
         }
 
         public void PageChangedTimerCallback(object state)
         {
-            if (LaterAction != null)
-                LaterAction();
+            Action action = Interlocked.Exchange(ref LaterAction, null);
+            if (action != null)
+                Execute.OnUIThread(action);
         }
 
         /// <summary>

@@ -471,8 +471,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         private Castle.Core.Logging.ILogger logger;
         private IConfigManager<LCD3Config> configManager;
         /// <summary>
-        /// Only the most recent pending action is kept. A later change overwrites an earlier one
-        /// before the timer fires, so only the last one runs.
+        /// Each pending action is kept once, so every kind of change requested before the timer
+        /// fires runs.
         /// </summary>
         private Action LaterAction;
         private System.Threading.Timer Timer;
@@ -629,7 +629,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             {
                 return;
             }
-            LaterAction = LCDSetDisplayModes;
+            LaterAction -= LCDSetDisplayModes;
+            LaterAction += LCDSetDisplayModes;
             Timer.Change(300, Timeout.Infinite);
         }
         /// <summary>
@@ -776,7 +777,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                 return;
             }
 
-            LaterAction = LCDCusTextInfoChanged;
+            LaterAction -= LCDCusTextInfoChanged;
+            LaterAction += LCDCusTextInfoChanged;
             Timer.Change(500, Timeout.Infinite);
         }
         public void ColorChanged(object sender, torveNex.App.Controls.ColorEventArgs eventArgs)
@@ -786,7 +788,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                 return;
             }
 
-            LaterAction = LCDCusTextInfoChanged;
+            LaterAction -= LCDCusTextInfoChanged;
+            LaterAction += LCDCusTextInfoChanged;
             Timer.Change(500, Timeout.Infinite);
         }
         /// <summary>
@@ -800,7 +803,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                 return;
             }
 
-            LaterAction = LCDSettingChanged;
+            LaterAction -= LCDSettingChanged;
+            LaterAction += LCDSettingChanged;
             Timer.Change(800, Timeout.Infinite);
         }
         public void BrightnessChanged()
@@ -810,7 +814,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                 return;
             }
 
-            LaterAction = LCDSettingChanged;
+            LaterAction -= LCDSettingChanged;
+            LaterAction += LCDSettingChanged;
             Timer.Change(800, Timeout.Infinite);
         }
         /// <summary>
@@ -892,10 +897,14 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                     // Blocks the worker thread until the conversion finishes, so the output file
                     // exists before it is uploaded.
                     proc.WaitForExit();
+                    proc.Dispose();
                 }
                 else
                 {
-                    ImageHelper.ToBMP565(Image.FromFile(filePath), UploadImagePath);
+                    using (var srcImage = Image.FromFile(filePath))
+                    {
+                        ImageHelper.ToBMP565(srcImage, UploadImagePath);
+                    }
                 }
                 return true;
             }
@@ -952,9 +961,10 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                     {
                         Directory.CreateDirectory(SpecialPath.TempDir);
                     }
-                    // Old previews for this device are deleted before a new one is written. A
-                    // fresh GUID name prevents the image control from showing a cached old file.
-                    Utils.Utils.DeleteDirFiles(thumnPath);
+                    // Previews no longer used by any image of this device are deleted before a
+                    // new one is written. A fresh GUID name prevents the image control from
+                    // showing a cached old file.
+                    DeleteUnusedThumbnails(thumnPath);
                     thumnPath = thumnPath + Guid.NewGuid().ToString().ToUpper();
                     isAnime = ImageHelper.IsGif(SelectImageName);
                     // The device-side name ends in .savi for animations and .bmp for stills. The
@@ -1114,6 +1124,22 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                 }
             });
         }
+        private void DeleteUnusedThumbnails(string dir)
+        {
+            foreach (var file in Directory.GetFiles(dir))
+            {
+                if (!CusImages.Any(x => x != null && string.Equals(x.ThumbnailPath, file, StringComparison.OrdinalIgnoreCase)))
+                {
+                    try
+                    {
+                        File.Delete(file);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+            }
+        }
         /// <summary>
         /// Removes the image locally and keeps a trailing null "add" tile. If the deleted image was
         /// the background, or the list now starts with the tile, the background is cleared on the
@@ -1181,14 +1207,15 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             });
         }
         /// <summary>
-        /// Runs on a thread-pool thread. The actions called from here must tolerate being off the
-        /// UI thread.
+        /// Runs on a thread-pool thread and hands the actions to the UI thread, where the lists
+        /// are edited.
         /// </summary>
         public void PageChangedTimerCallback(object state)
         {
-            if (LaterAction != null)
+            Action action = Interlocked.Exchange(ref LaterAction, null);
+            if (action != null)
             {
-                LaterAction();
+                Execute.OnUIThread(action);
             }
         }
 
@@ -1359,9 +1386,9 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                 {
                     this.CusImages.Add(null);
                 }
-                foreach (var a in configManager.Config.CusImages)
+                foreach (var a in CusImages)
                 {
-                    if (a.Name == configManager.Config.SelectedCusImage?.Name)
+                    if (a != null && a.Name == configManager.Config.SelectedCusImage?.Name)
                     {
                         SelectedCusImage = a;
                     }
@@ -1540,7 +1567,14 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         /// </summary>
         public void GetFWVersion()
         {
-            FWVersion = "Ver:" + LCD3APIService.GetFWVersion();
+            try
+            {
+                FWVersion = "Ver:" + LCD3APIService.GetFWVersion();
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex.ToString());
+            }
         }
 
         /// <summary>

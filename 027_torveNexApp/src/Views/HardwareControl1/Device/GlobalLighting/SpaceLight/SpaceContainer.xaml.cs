@@ -109,17 +109,9 @@ namespace torveNex.App.Views.HardwareControl1.Device.GlobalLighting.SpaceLight
                     var EquipmentLighModel = Items.FirstOrDefault();
                     EquipmentLighModel.PropertyChanged += EquipmentLighModel_PropertyChanged;
                     if (Items == null) return;
-                    var GraphichRectList = GraphichRectLists.Where(G => G.Id == EquipmentLighModel.Id)
-                        .FirstOrDefault();
-                    // The lookup result is discarded; a new cell list is always created and added,
-                    // even if one with the same Id exists.
-                    GraphichRectList = new GraphichRectList(InkC, (LEDSort) EquipmentLighModel.LEDSort,
-                        EquipmentLighModel.Id, EquipmentLighModel, Spacing, EquipmentLighModel.StrokeColor,
-                        Color.FromArgb(0x01, 0xFF, 0xFF, 0xFF));
-                    GraphichRectLists.Add(GraphichRectList);
-                    GraphichRects.AddRange(GraphichRectList.GraphichRects);
-                    foreach (var GraphichRect in GraphichRectList.GraphichRects)
-                        InkC.Children.Add(GraphichRect.Draw());
+                    // A new cell list is always created and added, even if one with the same Id
+                    // exists.
+                    AddGraphichRectList(EquipmentLighModel);
                 }
             }
             else if (e.Action == NotifyCollectionChangedAction.Remove)
@@ -161,15 +153,23 @@ namespace torveNex.App.Views.HardwareControl1.Device.GlobalLighting.SpaceLight
                 {
                     EquipmentLighModel.PropertyChanged -= EquipmentLighModel_PropertyChanged;
                     EquipmentLighModel.PropertyChanged += EquipmentLighModel_PropertyChanged;
-                    var NewRectList = new GraphichRectList(InkC, (LEDSort) EquipmentLighModel.LEDSort,
-                        EquipmentLighModel.Id, EquipmentLighModel, Spacing, EquipmentLighModel.StrokeColor,
-                        Color.FromArgb(0x01, 0xFF, 0xFF, 0xFF));
-                    GraphichRectLists.Add(NewRectList);
-                    GraphichRects.AddRange(NewRectList.GraphichRects);
-                    foreach (var GraphichRect in NewRectList.GraphichRects)
-                        InkC.Children.Add(GraphichRect.Draw());
+                    AddGraphichRectList(EquipmentLighModel);
                 }
             }
+        }
+
+        /// <summary>
+        /// Creates the cell list of a device, keeps it and its cells, and draws the cells.
+        /// </summary>
+        private void AddGraphichRectList(EquipmentLighModel EquipmentLighModel)
+        {
+            var NewRectList = new GraphichRectList(InkC, (LEDSort) EquipmentLighModel.LEDSort,
+                EquipmentLighModel.Id, EquipmentLighModel, Spacing, EquipmentLighModel.StrokeColor,
+                Color.FromArgb(0x01, 0xFF, 0xFF, 0xFF));
+            GraphichRectLists.Add(NewRectList);
+            GraphichRects.AddRange(NewRectList.GraphichRects);
+            foreach (var GraphichRect in NewRectList.GraphichRects)
+                InkC.Children.Add(GraphichRect.Draw());
         }
 
         private void EquipmentLighModel_PropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -447,9 +447,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
 
             foreach (var item in AllDisplayContent)
             {
-                bool flag = item.Value.IsChecked;
                 var Key = item.Key;
-                if (!flag)
+                if (!item.Value.IsChecked)
                 {
                     var deletedItems = SingleDisplay.Where(x => x.DisplayContent == Key).ToList();
                     if (deletedItems.Count() > 0)

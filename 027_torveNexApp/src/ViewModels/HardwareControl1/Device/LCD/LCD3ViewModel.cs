@@ -652,30 +652,30 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                 {
                     // The matches are copied with ToList before removal, because removing items
                     // from a collection while enumerating it would throw.
-                    var tmp = SingleDisplay.Where(x => x.DisplayContent == item.Key).ToList();
-                    if (tmp.Count() > 0)
+                    var deletedItems = SingleDisplay.Where(x => x.DisplayContent == item.Key).ToList();
+                    if (deletedItems.Count() > 0)
                     {
-                        foreach (var a in tmp)
+                        foreach (var del in deletedItems)
                         {
-                            SingleDisplay.Remove(a);
+                            SingleDisplay.Remove(del);
                         }
                     }
 
-                    var tmp1 = DoubleDisplayLeft.Where(x => x.DisplayContent == item.Key).ToList();
-                    if (tmp1.Count() > 0)
+                    var deletedLeftItems = DoubleDisplayLeft.Where(x => x.DisplayContent == item.Key).ToList();
+                    if (deletedLeftItems.Count() > 0)
                     {
-                        foreach (var a in tmp1)
+                        foreach (var del in deletedLeftItems)
                         {
-                            DoubleDisplayLeft.Remove(a);
+                            DoubleDisplayLeft.Remove(del);
                         }
                     }
 
-                    var tmp2 = DoubleDisplayRight.Where(x => x.DisplayContent == item.Key).ToList();
-                    if (tmp2.Count() > 0)
+                    var deletedRightItems = DoubleDisplayRight.Where(x => x.DisplayContent == item.Key).ToList();
+                    if (deletedRightItems.Count() > 0)
                     {
-                        foreach (var a in tmp2)
+                        foreach (var del in deletedRightItems)
                         {
-                            DoubleDisplayRight.Remove(a);
+                            DoubleDisplayRight.Remove(del);
                         }
                     }
                 }
@@ -693,9 +693,9 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
 
                         SingleDisplay.Add(model);
                     }
-                    var tmp = DoubleDisplayLeft.Where(x => x.DisplayContent == item.Key).ToList();
-                    tmp.AddRange(DoubleDisplayRight.Where(x => x.DisplayContent == item.Key).ToList());
-                    if (tmp.Count() <= 0)
+                    var doubleItems = DoubleDisplayLeft.Where(x => x.DisplayContent == item.Key).ToList();
+                    doubleItems.AddRange(DoubleDisplayRight.Where(x => x.DisplayContent == item.Key).ToList());
+                    if (doubleItems.Count() <= 0)
                     {
                         var model = new ListBox_DisplayContentModel(item.Key);
                         if (item.Key == LCD3DisplayMode.ImageSequencePlayback)
@@ -730,27 +730,27 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                     AllDisplayContent[LCD3DisplayMode.ImageSequencePlayback].IsChecked = true;
                     DisplayContentChanged();
                 }
-                foreach (var a in SingleDisplay)
+                foreach (var item in SingleDisplay)
                 {
-                    if (a.DisplayContent == LCD3DisplayMode.ImageSequencePlayback)
+                    if (item.DisplayContent == LCD3DisplayMode.ImageSequencePlayback)
                     {
-                        a.ImagePath = SelectedCusImage.ThumbnailPath;
+                        item.ImagePath = SelectedCusImage.ThumbnailPath;
                     }
                 }
 
-                foreach (var a in DoubleDisplayLeft)
+                foreach (var item in DoubleDisplayLeft)
                 {
-                    if (a.DisplayContent == LCD3DisplayMode.ImageSequencePlayback)
+                    if (item.DisplayContent == LCD3DisplayMode.ImageSequencePlayback)
                     {
-                        a.ImagePath = SelectedCusImage.ThumbnailPath;
+                        item.ImagePath = SelectedCusImage.ThumbnailPath;
                     }
                 }
 
-                foreach (var a in DoubleDisplayRight)
+                foreach (var item in DoubleDisplayRight)
                 {
-                    if (a.DisplayContent == LCD3DisplayMode.ImageSequencePlayback)
+                    if (item.DisplayContent == LCD3DisplayMode.ImageSequencePlayback)
                     {
-                        a.ImagePath = SelectedCusImage.ThumbnailPath;
+                        item.ImagePath = SelectedCusImage.ThumbnailPath;
                     }
                 }
             }
@@ -1386,11 +1386,11 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                 {
                     this.CusImages.Add(null);
                 }
-                foreach (var a in CusImages)
+                foreach (var cusImage in CusImages)
                 {
-                    if (a != null && a.Name == configManager.Config.SelectedCusImage?.Name)
+                    if (cusImage != null && cusImage.Name == configManager.Config.SelectedCusImage?.Name)
                     {
-                        SelectedCusImage = a;
+                        SelectedCusImage = cusImage;
                     }
                 }
 
@@ -1408,12 +1408,12 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                         {
                             AllDisplayContent[item].IsChecked = true;
                         }
-                        var tmp = new ListBox_DisplayContentModel(item);
-                        if (tmp.IsImage)
+                        var model = new ListBox_DisplayContentModel(item);
+                        if (model.IsImage)
                         {
-                            tmp.ImagePath = SelectedCusImage?.ThumbnailPath;
+                            model.ImagePath = SelectedCusImage?.ThumbnailPath;
                         }
-                        SingleDisplay.Add(tmp);
+                        SingleDisplay.Add(model);
                     }
                 }
                 if (configManager.Config.DoubleDisplayLeft != null)
@@ -1421,12 +1421,12 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                     DoubleDisplayLeft.Clear();
                     foreach (var item in configManager.Config.DoubleDisplayLeft)
                     {
-                        var tmp = new ListBox_DisplayContentModel(item);
-                        if (tmp.IsImage)
+                        var model = new ListBox_DisplayContentModel(item);
+                        if (model.IsImage)
                         {
-                            tmp.ImagePath = SelectedCusImage?.ThumbnailPath;
+                            model.ImagePath = SelectedCusImage?.ThumbnailPath;
                         }
-                        DoubleDisplayLeft.Add(tmp);
+                        DoubleDisplayLeft.Add(model);
                     }
                 }
                 if (configManager.Config.DoubleDisplayRight != null)
@@ -1434,12 +1434,12 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                     DoubleDisplayRight.Clear();
                     foreach (var item in configManager.Config.DoubleDisplayRight)
                     {
-                        var tmp = new ListBox_DisplayContentModel(item);
-                        if (tmp.IsImage)
+                        var model = new ListBox_DisplayContentModel(item);
+                        if (model.IsImage)
                         {
-                            tmp.ImagePath = SelectedCusImage?.ThumbnailPath;
+                            model.ImagePath = SelectedCusImage?.ThumbnailPath;
                         }
-                        DoubleDisplayRight.Add(tmp);
+                        DoubleDisplayRight.Add(model);
                     }
                 }
             }
@@ -1589,15 +1589,15 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
             IsInited = false;
             try
             {
-                var a = SingleDisplay;
-                var b = DoubleDisplayLeft;
-                var c = DoubleDisplayRight;
+                var singleDisplay = SingleDisplay;
+                var doubleDisplayLeft = DoubleDisplayLeft;
+                var doubleDisplayRight = DoubleDisplayRight;
                 SingleDisplay = null;
                 DoubleDisplayLeft = null;
                 DoubleDisplayRight = null;
-                SingleDisplay = a;
-                DoubleDisplayLeft = b;
-                DoubleDisplayRight = c;
+                SingleDisplay = singleDisplay;
+                DoubleDisplayLeft = doubleDisplayLeft;
+                DoubleDisplayRight = doubleDisplayRight;
                 if (message.CurrentLanguage == "zh-CN")
                 {
                     LCDLanguage = 1;

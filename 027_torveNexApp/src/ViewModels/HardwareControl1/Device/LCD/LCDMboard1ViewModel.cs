@@ -1458,11 +1458,11 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD {
                     return;
                 }
             }
-            var i1 = ImageList.IndexOf(model);
+            var index = ImageList.IndexOf(model);
             // The slot keeps its name so later uploads and deletes still map to the same device
             // file.
             var item = new CusImage() { Name = model.Name, };
-            ImageList[i1] = item;
+            ImageList[index] = item;
 
             ShowImg = false;
             EditImg = false;

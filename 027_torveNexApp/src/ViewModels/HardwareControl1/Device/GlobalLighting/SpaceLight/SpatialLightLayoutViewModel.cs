@@ -161,7 +161,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
                                     EquipmentLighModel.DeviceType = evreNia_DeviceType.GPU;
                                     EquipmentLighModel.LEDMaxCount = nordeTiaLEDChannel.MaxLength;
                                     EquipmentLighModel.LEDCount = nordeTiaLEDChannel.Length;
-                                    EquipmentLighModel.LEDSort = 0;
+                                    EquipmentLighModel.LEDSort = (int)LEDSort.Horizontal;
                                     EquipmentLighModel.StrokeColor = System.Windows.Media.Colors.Red;
                                     EquipmentLighModels.Add(EquipmentLighModel);
                                     i++;
@@ -200,7 +200,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
                                     EquipmentLighModel.DeviceType = evreNia_DeviceType.MBoardLED;
                                     EquipmentLighModel.LEDMaxCount = nordeTiaLEDChannel.MaxLength;
                                     EquipmentLighModel.LEDCount = nordeTiaLEDChannel.Length;
-                                    EquipmentLighModel.LEDSort = 0;
+                                    EquipmentLighModel.LEDSort = (int)LEDSort.Horizontal;
                                     EquipmentLighModel.StrokeColor = System.Windows.Media.Colors.Yellow;
                                     EquipmentLighModels.Add(EquipmentLighModel);
                                     i++;
@@ -237,7 +237,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
                                     EquipmentLighModel.DeviceType = evreNia_DeviceType.DRAM;
                                     EquipmentLighModel.LEDMaxCount = nordeTiaLEDChannel.MaxLength;
                                     EquipmentLighModel.LEDCount = nordeTiaLEDChannel.Length;
-                                    EquipmentLighModel.LEDSort = 0;
+                                    EquipmentLighModel.LEDSort = (int)LEDSort.Horizontal;
                                     EquipmentLighModel.StrokeColor = System.Windows.Media.Colors.Blue;
                                     EquipmentLighModels.Add(EquipmentLighModel);
                                     i++;
@@ -278,7 +278,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
                                     EquipmentLighModel.DeviceType = evreNia_DeviceType.ControlBox;
                                     EquipmentLighModel.LEDMaxCount = nordeTiaLEDChannel.MaxLength;
                                     EquipmentLighModel.LEDCount = nordeTiaLEDChannel.Length;
-                                    EquipmentLighModel.LEDSort = 0;
+                                    EquipmentLighModel.LEDSort = (int)LEDSort.Horizontal;
                                     EquipmentLighModel.StrokeColor = System.Windows.Media.Colors.Cornsilk;
 
                                     EquipmentLighModels.Add(EquipmentLighModel);
@@ -315,7 +315,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
                                     EquipmentLighModel.DeviceType = evreNia_DeviceType.KeyboardLED;
                                     EquipmentLighModel.LEDMaxCount = nordeTiaLEDChannel.MaxLength;
                                     EquipmentLighModel.LEDCount = nordeTiaLEDChannel.Length;
-                                    EquipmentLighModel.LEDSort = 0;
+                                    EquipmentLighModel.LEDSort = (int)LEDSort.Horizontal;
                                     EquipmentLighModel.StrokeColor = System.Windows.Media.Colors.LightSeaGreen;
 
                                     EquipmentLighModels.Add(EquipmentLighModel);
@@ -359,7 +359,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
                                     EquipmentLighModel.DeviceType = evreNia_DeviceType.USBLED;
                                     EquipmentLighModel.LEDMaxCount = nordeTiaLEDChannel.MaxLength;
                                     EquipmentLighModel.LEDCount = nordeTiaLEDChannel.Length;
-                                    EquipmentLighModel.LEDSort = 0;
+                                    EquipmentLighModel.LEDSort = (int)LEDSort.Horizontal;
                                     EquipmentLighModel.StrokeColor = System.Windows.Media.Colors.Yellow;
                                     EquipmentLighModels.Add(EquipmentLighModel);
                                     i++;
@@ -393,7 +393,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
                                 // layout.
                                 if (EquipmentLighModel.LEDSort < 0)
                                 {
-                                    EquipmentLighModel.LEDSort = 0;
+                                    EquipmentLighModel.LEDSort = (int)LEDSort.Horizontal;
                                 }
                                 EquipmentLighModel.CoordinateDatas = item.CoordinateDatas;
                                 // A saved count of 0 keeps the count reported by the device.
@@ -423,7 +423,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
                         switch (item.DeviceType)
                         {
                             case evreNia_DeviceType.GPU:
-                                item.LEDSort = 0;
+                                item.LEDSort = (int)LEDSort.Horizontal;
                                 item.CoordinateDatas.Clear();
                                 // GPU default: strips under 70 LEDs start at column 30. Longer
                                 // strips start at 100 - LEDCount so they end at column 99. For
@@ -438,7 +438,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
                                 switch (count)
                                 {
                                     case 0:
-                                        item.LEDSort = 1;
+                                        item.LEDSort = (int)LEDSort.Vertical;
                                         item.CoordinateDatas.Clear();
                                         // Index 0 is vertical in column 55. Strips under 44 LEDs
                                         // start at row 56, and longer ones start at 100 -
@@ -447,13 +447,13 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
                                         item.CoordinateDatas.Add(new CoordinateData { Index = 1, LEDCount = item.LEDCount, StartCol = 55, StartRow = MBoardLED0 });
                                         break;
                                     case 1:
-                                        item.LEDSort = 0;
+                                        item.LEDSort = (int)LEDSort.Horizontal;
                                         item.CoordinateDatas.Clear();
                                         int MBoardLED1 = 80 > item.LEDCount ? 20 : (100 - item.LEDCount);
                                         item.CoordinateDatas.Add(new CoordinateData { Index = 1, LEDCount = item.LEDCount, StartCol = MBoardLED1, StartRow = 14 });
                                         break;
                                     case 2:
-                                        item.LEDSort = 1;
+                                        item.LEDSort = (int)LEDSort.Vertical;
                                         item.CoordinateDatas.Clear();
                                         int MBoardLED2 = 86 > item.LEDCount ? 14 : (100 - item.LEDCount);
                                         item.CoordinateDatas.Add(new CoordinateData { Index = 1, LEDCount = item.LEDCount, StartCol = 62, StartRow = MBoardLED2 });
@@ -466,13 +466,13 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
                                         item.CoordinateDatas.Add(new CoordinateData { Index = 1, LEDCount = item.LEDCount, StartCol = MBoardLED3, StartRow = 16 });
                                         break;
                                     case 4:
-                                        item.LEDSort = 1;
+                                        item.LEDSort = (int)LEDSort.Vertical;
                                         item.CoordinateDatas.Clear();
                                         int MBoardLED4 = 86 > item.LEDCount ? 14 : (100 - item.LEDCount);
                                         item.CoordinateDatas.Add(new CoordinateData { Index = 1, LEDCount = item.LEDCount, StartCol = 64, StartRow = MBoardLED4 });
                                         break;
                                     case 5:
-                                        item.LEDSort = 1;
+                                        item.LEDSort = (int)LEDSort.Vertical;
                                         item.CoordinateDatas.Clear();
                                         int MBoardLED5 = 86 > item.LEDCount ? 14 : (100 - item.LEDCount);
                                         item.CoordinateDatas.Add(new CoordinateData { Index = 1, LEDCount = item.LEDCount, StartCol = 18, StartRow = MBoardLED5 });
@@ -480,7 +480,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GlobalLighting.SpaceLi
                                 }
                                 break;
                             case evreNia_DeviceType.DRAM:
-                                item.LEDSort = 1;
+                                item.LEDSort = (int)LEDSort.Vertical;
                                 item.CoordinateDatas.Clear();
                                 // Each DRAM channel starts two columns to the right of the
                                 // previous one. For example, index 2 gives 49 + 4 = 53.

@@ -1272,7 +1272,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
                     // Only slots with a real page type go to the screen; NoSignal slots and slots
                     // whose type value is 0 are left out, so the list sent can hold fewer than
                     // eight entries.
-                    List<LCD5DisplayMode> lCD5DisplayModes = CopyToLCD5DisplayMode(LCDBindingModels.Where(l => l.LCDModelType != LCD5ModeType.NoSignal && (int)l.LCDModelType != 0).ToList());
+                    List<LCD5DisplayMode> lCD5DisplayModes = CopyToLCD5DisplayMode(LCDBindingModels.Where(l => l.LCDModelType != LCD5ModeType.NoSignal && l.LCDModelType != LCD5ModeType.Null).ToList());
                     if (lCD5DisplayModes != null)
                     {
                         _lcd5AAPIService.SetDisplayModes(lCD5DisplayModes);

@@ -20,7 +20,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.GCard
             LEDViewModel = new LEDViewModel(windowManager, logFactory, configManagerFactory,ledApiService, deviceInfo);
             // The fan effect tab is offered only when both checks pass.
             if (nvCard.CardInfo.cardMainType == evreNia_CardMainType.SWORDMAN &&
-                (int)deviceInfo.LightingVersion == 4129)
+                deviceInfo.LightingVersion == evreNia_LightingVersion.GCard_2020_AD)
             {
                 IsAD = true;
                 LED3ADViewModel = new LED3ADViewModel(windowManager, logFactory, configManagerFactory,

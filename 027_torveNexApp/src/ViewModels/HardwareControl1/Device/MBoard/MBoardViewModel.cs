@@ -147,7 +147,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.MBoard
         {
             // The caller returns at once; loading, waiting and view creation all happen on a
             // thread-pool task, so onSuccess runs off the UI thread.
-            Task.Run((Action)(() =>
+            Task.Run(() =>
             {
                 this.logger.Info(platform + "超频检测，主板名称：" + this.DisplayName);
                 if (!loadFunc())
@@ -158,7 +158,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.MBoard
                 this.logger.Info(platform + "超频 SDK 已加载，开始执行初始化...");
                 // Init runs on its own thread rather than in this task so a hanging vendor call
                 // can be abandoned or aborted without blocking the readiness poll.
-                Thread thread = new Thread((ThreadStart)(() => initAction()));
+                Thread thread = new Thread(() => initAction());
                 // Background, so a stuck init thread does not keep the process alive at exit.
                 thread.IsBackground = true;
                 thread.Start();
@@ -192,7 +192,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.MBoard
                     return;
                 }
                 this.logger.Warn(platform + "超频初始化线程已结束，但状态未显示 Ready（可能 SDK 拒绝了此设备）");
-            }));
+            });
         }
         private void InitDeviceImage()
         {

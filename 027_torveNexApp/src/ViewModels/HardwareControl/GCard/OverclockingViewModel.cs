@@ -960,43 +960,43 @@ namespace torveNex.App.ViewModels.HardwareControl.GCard
 
             if (FansMode[0] == FanMode.DEFAULT)
             {
-                if (NvCard.FanInfoEx1.fanType == 0)
+                if (NvCard.FanInfoEx1.fanType == evreNia_FanType.Single)
                 {
                     NvCard.SetFanLevel((int)Fans[0].Value, 0);
                 }
-                else if (NvCard.FanInfoEx1.fanType == (evreNia_FanType)1ul)
+                else if (NvCard.FanInfoEx1.fanType == evreNia_FanType.Multi)
                 {
-                    NvCard.SetFanLevel1(Fans[0].Value, 0, (NV_GPU_CLIENT_FAN_COOLERS_COOLER_ID)1);
+                    NvCard.SetFanLevel1(Fans[0].Value, 0, NV_GPU_CLIENT_FAN_COOLERS_COOLER_ID.NV_GPU_COOLER_ID_1);
                 }
             }
             else if (FansMode[0] == FanMode.MANUAL)
             {
-                if (NvCard.FanInfoEx1.fanType == 0)
+                if (NvCard.FanInfoEx1.fanType == evreNia_FanType.Single)
                 {
                     NvCard.SetFanLevel((int)Fans[0].Value, 1);
                 }
-                else if (NvCard.FanInfoEx1.fanType == (evreNia_FanType)1ul)
+                else if (NvCard.FanInfoEx1.fanType == evreNia_FanType.Multi)
                 {
-                    NvCard.SetFanLevel1(Fans[0].Value, 1, (NV_GPU_CLIENT_FAN_COOLERS_COOLER_ID)1);
+                    NvCard.SetFanLevel1(Fans[0].Value, 1, NV_GPU_CLIENT_FAN_COOLERS_COOLER_ID.NV_GPU_COOLER_ID_1);
                 }
             }
 
-            if (NvCard.FanInfoEx1.fanType == (evreNia_FanType)1ul && ShowMutilFan)
+            if (NvCard.FanInfoEx1.fanType == evreNia_FanType.Multi && ShowMutilFan)
             {
                 if (FansMode[1] == FanMode.DEFAULT)
                 {
-                    NvCard.SetFanLevel1(Fans[1].Value, 0, (NV_GPU_CLIENT_FAN_COOLERS_COOLER_ID)2);
+                    NvCard.SetFanLevel1(Fans[1].Value, 0, NV_GPU_CLIENT_FAN_COOLERS_COOLER_ID.NV_GPU_CLIENT_FAN_COOLERS_COOLER_ID_2);
                 }
                 else if (FansMode[1] == FanMode.MANUAL)
                 {
-                    NvCard.SetFanLevel1(Fans[1].Value, 1, (NV_GPU_CLIENT_FAN_COOLERS_COOLER_ID)2);
+                    NvCard.SetFanLevel1(Fans[1].Value, 1, NV_GPU_CLIENT_FAN_COOLERS_COOLER_ID.NV_GPU_CLIENT_FAN_COOLERS_COOLER_ID_2);
                 }
             }
         }
 
         private void ApplyFan1()
         {
-            if (NvCard.FanInfoEx1.fanType == 0)
+            if (NvCard.FanInfoEx1.fanType == evreNia_FanType.Single)
             {
                 ExceptionTool.ServiceFuncExcute(windowManager, logger, () =>
                 {
@@ -1017,7 +1017,7 @@ namespace torveNex.App.ViewModels.HardwareControl.GCard
                 }
             }
             
-            if (NvCard.FanInfoEx1.fanType == (evreNia_FanType)1ul)
+            if (NvCard.FanInfoEx1.fanType == evreNia_FanType.Multi)
             {
                 for (int i = 0; i < FanCount; i++)
                 {

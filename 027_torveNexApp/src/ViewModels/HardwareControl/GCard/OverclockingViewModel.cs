@@ -575,18 +575,18 @@ namespace torveNex.App.ViewModels.HardwareControl.GCard
 
             currentGpufreLimit = NvCard.GPUFrequencyLimit;
 
-            evreNia_FrequencyLockInfo LockinfoMin;
-            evreNia_FrequencyLockInfo LockinfoMax;
+            evreNia_FrequencyLockInfo memoryFrequencyLockInfo;
+            evreNia_FrequencyLockInfo gpuFrequencyLockInfo;
 
             evreNia_FrequenceLimit currentMemfreLimit;
 
             currentMemfreLimit = NvCard.MemoryFrequencyyLimit;
 
-            LockinfoMax = new evreNia_FrequencyLockInfo();
-            var b = NvCard.GetGPUFrequencyLockInfo(ref LockinfoMax);
+            gpuFrequencyLockInfo = new evreNia_FrequencyLockInfo();
+            var gpuFrequencyLock = NvCard.GetGPUFrequencyLockInfo(ref gpuFrequencyLockInfo);
 
-            LockinfoMin = new evreNia_FrequencyLockInfo();
-            var d = NvCard.GetMemFrequencyLockInfo(ref LockinfoMin);
+            memoryFrequencyLockInfo = new evreNia_FrequencyLockInfo();
+            var memoryFrequencyLock = NvCard.GetMemFrequencyLockInfo(ref memoryFrequencyLockInfo);
 
             CoreFre.Maximum = currentGpufreLimit.defaultFreq + currentGpufreLimit.maxOverFreq;
             CoreFre.Default = currentGpufreLimit.defaultFreq;
@@ -597,9 +597,9 @@ namespace torveNex.App.ViewModels.HardwareControl.GCard
             LockCoreFre.Maximum = currentGpufreLimit.defaultFreq + currentGpufreLimit.maxOverFreq;
             LockCoreFre.Default = 0;
             LockCoreFre.Minimum =0;
-            LockCoreFre.IsSupported = b;
-            LockCoreFre.Value = LockinfoMax.freqMHzMax;
-            if (b&& LockinfoMax.limitMax&& LockinfoMax.limitMin)
+            LockCoreFre.IsSupported = gpuFrequencyLock;
+            LockCoreFre.Value = gpuFrequencyLockInfo.freqMHzMax;
+            if (gpuFrequencyLock&& gpuFrequencyLockInfo.limitMax&& gpuFrequencyLockInfo.limitMin)
             {
                 IsLockCoreFre = true;
             }
@@ -613,9 +613,9 @@ namespace torveNex.App.ViewModels.HardwareControl.GCard
             LockMemFre.Maximum = currentMemfreLimit.defaultFreq + currentMemfreLimit.maxOverFreq;
             LockMemFre.Default = 0;
             LockMemFre.Minimum = 0;
-            LockMemFre.IsSupported = d;
-            LockMemFre.Value = LockinfoMin.freqMHzMax;
-            if (d && LockinfoMin.limitMax && LockinfoMin.limitMin)
+            LockMemFre.IsSupported = memoryFrequencyLock;
+            LockMemFre.Value = memoryFrequencyLockInfo.freqMHzMax;
+            if (memoryFrequencyLock && memoryFrequencyLockInfo.limitMax && memoryFrequencyLockInfo.limitMin)
             {
                 IsLockMemFre = true;
             }

@@ -104,7 +104,7 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
             get => this.uploadPercentage;
             set
             {
-                if ((double)this.uploadPercentage == (double)value)
+                if (this.uploadPercentage == value)
                     return;
                 this.uploadPercentage = value;
                 this.OnPropertyChanged(nameof(UploadPercentage));

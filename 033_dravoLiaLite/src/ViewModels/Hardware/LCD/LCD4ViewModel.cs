@@ -580,7 +580,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
             Bri = lcd4ADataMode.Bri;
             BackgroundOpacity = lcd4ADataMode.Opt;
             // Any OPType other than 0 turns the boot animation property off.
-            IsVulcanAnimation = lcd4ADataMode.OPType == (byte)0;
+            IsVulcanAnimation = lcd4ADataMode.OPType == 0;
             //判断是否启用了屏幕保护是通过设置屏保图片获取
             IsOpenScreenProtection = lcd4ADataMode.StartIMG.ToUpper().Contains("pak".ToUpper()) ? true : false;
         }

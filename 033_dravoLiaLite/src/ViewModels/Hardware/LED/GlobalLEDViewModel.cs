@@ -164,7 +164,7 @@ namespace dravoLia.Lite.ViewModels.Hardware.LED
             Speed.Value = param.Speed;
             Sensitivity.Value = param.Sensitivity;
             IsReverse = param.Dir != 0;
-            SelectedColor = Color.FromRgb((byte)param.Color.R, (byte)param.Color.G, (byte)param.Color.B);
+            SelectedColor = Color.FromRgb(param.Color.R, param.Color.G, param.Color.B);
         }
 
         public void EnableChanged()

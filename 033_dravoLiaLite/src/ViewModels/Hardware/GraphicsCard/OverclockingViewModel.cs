@@ -274,11 +274,11 @@ namespace dravoLia.Lite.ViewModels.Hardware.GraphicsCard
             bool gpuLockable = NvCard.GetGPUFrequencyLockInfo(ref gpuLock);
             var memLock = new evreNia_FrequencyLockInfo();
             bool memLockable = NvCard.GetMemFrequencyLockInfo(ref memLock);
-            Set(CoreFre, gpuLimit.defaultFreq + gpuLimit.minOverFreq, gpuLimit.defaultFreq + gpuLimit.maxOverFreq, gpuLimit.defaultFreq, gpuLimit.isSupported, (int)clock.gpuClock);
-            Set(LockCoreFre, 0, gpuLimit.defaultFreq + gpuLimit.maxOverFreq, 0, gpuLockable, (int)gpuLock.freqMHzMax);
+            Set(CoreFre, gpuLimit.defaultFreq + gpuLimit.minOverFreq, gpuLimit.defaultFreq + gpuLimit.maxOverFreq, gpuLimit.defaultFreq, gpuLimit.isSupported, clock.gpuClock);
+            Set(LockCoreFre, 0, gpuLimit.defaultFreq + gpuLimit.maxOverFreq, 0, gpuLockable, gpuLock.freqMHzMax);
             IsLockCoreFre = gpuLockable && gpuLock.limitMax && gpuLock.limitMin;
-            Set(MemFre, memLimit.defaultFreq + memLimit.minOverFreq, memLimit.defaultFreq + memLimit.maxOverFreq, memLimit.defaultFreq, memLimit.isSupported, (int)clock.memoryClock);
-            Set(LockMemFre, 0, memLimit.defaultFreq + memLimit.maxOverFreq, 0, memLockable, (int)memLock.freqMHzMax);
+            Set(MemFre, memLimit.defaultFreq + memLimit.minOverFreq, memLimit.defaultFreq + memLimit.maxOverFreq, memLimit.defaultFreq, memLimit.isSupported, clock.memoryClock);
+            Set(LockMemFre, 0, memLimit.defaultFreq + memLimit.maxOverFreq, 0, memLockable, memLock.freqMHzMax);
             IsLockMemFre = memLockable && memLock.limitMax && memLock.limitMin;
             Set(VolPercentage, 0, 100, 0, true, NvCard.VolPercentageDelta);
             var vol = NvCard.VolInfo;

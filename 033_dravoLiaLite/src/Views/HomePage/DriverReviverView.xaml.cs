@@ -103,14 +103,14 @@ namespace dravoLia.Lite.Views.HomePage
           this.uiMask.Visibility = Visibility.Visible;
           this.Dispatcher.Invoke(() =>
           {
-            (this.FindResource("ShowStoryboard") as Storyboard).Begin((FrameworkElement)this.uiMask);
+            (this.FindResource("ShowStoryboard") as Storyboard).Begin(this.uiMask);
           });
         }
         else
         {
           this.Dispatcher.Invoke(() =>
           {
-            (this.FindResource("HiddenStoryboard") as Storyboard).Begin((FrameworkElement)this.uiMask);
+            (this.FindResource("HiddenStoryboard") as Storyboard).Begin(this.uiMask);
 
           });
 

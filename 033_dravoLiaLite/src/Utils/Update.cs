@@ -165,8 +165,7 @@ namespace dravoLia.Lite.Utils
                                 string setupPath = @"\Driver\DRAM\AacSetup_DRAM_AIO_CTI_1.0.4.16.exe";
                                 string updateAppPath = System.Environment.CurrentDirectory + "\\iGC.Lite.Update.exe";
                                 string currLanguage = languageManager.CurrentLanguage;
-                                bool r = System.IO.File.Exists(updateAppPath);
-                                if (!r)
+                                if (!System.IO.File.Exists(updateAppPath))
                                 {
                                     windowManager.ShowMessageBoxEx(Language.UpdateFW_MS0012);
                                     return;

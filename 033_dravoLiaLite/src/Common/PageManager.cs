@@ -28,7 +28,7 @@ namespace dravoLia.Lite.Common
         {
             // The field starts at 2, but every instance, the shared one included, ends up at 0
             // because this setter runs.
-            this.SystemInfoPage = 0;
+            this.SystemInfoPage = (int)SystemInfoPagEnum.SystemInfo;
         }
 
         public static PageManager pgm { get; set; } = new PageManager();

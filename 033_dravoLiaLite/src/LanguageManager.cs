@@ -70,7 +70,7 @@ namespace dravoLia.Lite
                 languageTag = currentLanguage;
             }
 
-            MUI.SetProcessPreferredUILanguages(MUI_LANGUAGE_NAME, new string[] { languageTag }, out int num3);
+            MUI.SetProcessPreferredUILanguages(MUI_LANGUAGE_NAME, new string[] { languageTag }, out int numLanguages);
 
             bool isExist = false;
             ResourceDictionary newLanguage = new ResourceDictionary()

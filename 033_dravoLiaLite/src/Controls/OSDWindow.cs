@@ -122,12 +122,12 @@ namespace dravoLia.Lite.Controls
         /// CaptureMouse; two-way bindings write back to their source without Mode=TwoWay.
         /// </summary>
         public static readonly DependencyProperty IsCaptureMouseProperty =
-            DependencyProperty.Register("IsCaptureMouse", typeof(bool), typeof(OSDWindow), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (x, y) =>
+            DependencyProperty.Register("IsCaptureMouse", typeof(bool), typeof(OSDWindow), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) =>
             {
-                var t = x as OSDWindow;
-                if(t!= null)
+                var window = d as OSDWindow;
+                if(window!= null)
                 {
-                    t.CaptureMouse((bool)y.NewValue);
+                    window.CaptureMouse((bool)e.NewValue);
                 }
             }));
         public bool IsCaptureMouse

@@ -32,12 +32,12 @@ namespace dravoLia.Lite
                 {
                     // FindResource throws when the key is absent from all application resources,
                     // and the empty catch below turns that into a silent skip.
-                    object obj = Application.Current.FindResource(pi.Name);
-                    if (obj != null)
+                    object resource = Application.Current.FindResource(pi.Name);
+                    if (resource != null)
                     {
                         // The target is null because the properties are static. A resource that is
                         // not a string makes SetValue throw, and the same catch absorbs that.
-                        pi.SetValue(null, obj);
+                        pi.SetValue(null, resource);
                     }
                 }
                 catch (System.Exception)

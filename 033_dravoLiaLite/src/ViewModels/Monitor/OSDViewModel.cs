@@ -726,20 +726,20 @@ namespace dravoLia.Lite.ViewModels.Monitor
 				// removed entries are not re-added until it is shown again.
 				lock (this.lockObj)
 				{
-				var m = DisplayContents.ToList();
+				var contents = DisplayContents.ToList();
 				if (OsdSetting.OSDModelIndex == 0)
 				{
 					if (!OsdSetting.IsShowGameInfo)
 					{
-						DisplayContents.RemoveRange(m.Where(x => x.Id.Contains("fps")));
+						DisplayContents.RemoveRange(contents.Where(x => x.Id.Contains("fps")));
 					}
 					if (!OsdSetting.IsShowCpuInfo)
 					{
-						DisplayContents.RemoveRange(m.Where(x => x.Id.Contains("CPU")));
+						DisplayContents.RemoveRange(contents.Where(x => x.Id.Contains("CPU")));
 					}
 					if (!OsdSetting.IsShowGpuInfo)
 					{
-						DisplayContents.RemoveRange(m.Where(x => x.Id.Contains("GPU")));
+						DisplayContents.RemoveRange(contents.Where(x => x.Id.Contains("GPU")));
 					}
 					UIChange();
 
@@ -837,20 +837,20 @@ namespace dravoLia.Lite.ViewModels.Monitor
 					StyleVer = OsdSetting.PureModeSelectedIndex == 1 ? true : false;
 					StyleHor = OsdSetting.PureModeSelectedIndex == 2 ? true : false;
 
-					var m = DisplayContents.ToList();
+					var contents = DisplayContents.ToList();
 					if (OsdSetting.OSDModelIndex == 0)
 					{
 						if (!OsdSetting.IsShowGameInfo)
 						{
-							DisplayContents.RemoveRange(m.Where(x => x.Id.Contains("fps")));
+							DisplayContents.RemoveRange(contents.Where(x => x.Id.Contains("fps")));
 						}
 						if (!OsdSetting.IsShowCpuInfo)
 						{
-							DisplayContents.RemoveRange(m.Where(x => x.Id.Contains("CPU")));
+							DisplayContents.RemoveRange(contents.Where(x => x.Id.Contains("CPU")));
 						}
 						if (!OsdSetting.IsShowGpuInfo)
 						{
-							DisplayContents.RemoveRange(m.Where(x => x.Id.Contains("GPU")));
+							DisplayContents.RemoveRange(contents.Where(x => x.Id.Contains("GPU")));
 						}
 						UIChange();
 					}

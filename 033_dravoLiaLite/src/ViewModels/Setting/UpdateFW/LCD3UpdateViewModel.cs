@@ -308,8 +308,7 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
                         // wParam carries a UTF-16 string from the library.
                         String msg = Marshal.PtrToStringUni(wParam);
                         this.logger.Info(msg);
-                        var Count2 = this.LCD3Updates.Count();
-                        if (Count2 > this.CurUpdateIndex)
+                        if (this.LCD3Updates.Count() > this.CurUpdateIndex)
                         {
                             // Any message resets Tick, which keeps the device's Update from timing
                             // out while the library is still reporting.
@@ -339,8 +338,7 @@ namespace dravoLia.Lite.ViewModels.Setting.UpdateFW
                     {
                         String msg = Marshal.PtrToStringUni(wParam);
                         this.logger.Info(msg);
-                        var Count2 = this.LCD3Updates.Count();
-                        if (Count2 > this.CurUpdateIndex)
+                        if (this.LCD3Updates.Count() > this.CurUpdateIndex)
                         {
                             this.LCD3Updates[this.CurUpdateIndex].Tick = 0;
                             // Erase messages count only before erase has succeeded. The last token

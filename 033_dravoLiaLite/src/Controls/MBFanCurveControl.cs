@@ -249,8 +249,7 @@ namespace dravoLia.Lite.Controls {
             }
             m_lCoorNodes.Clear();
             for (int i = 0; i < m_lRealNodes.Count; i++) {
-                Point tempPoint = transRealPointToCoorPoint(m_lRealNodes[i]);
-                m_lCoorNodes.Add(tempPoint);
+                m_lCoorNodes.Add(transRealPointToCoorPoint(m_lRealNodes[i]));
             }
             this.InvalidateVisual();
         }
@@ -295,8 +294,7 @@ namespace dravoLia.Lite.Controls {
         void NotifyCollectionChangedEventHandler(object sender, NotifyCollectionChangedEventArgs e) {
             m_lCoorNodes.Clear();
             for (int i = 0; i < m_lRealNodes.Count; i++) {
-                Point tempPoint = transRealPointToCoorPoint(m_lRealNodes[i]);
-                m_lCoorNodes.Add(tempPoint);
+                m_lCoorNodes.Add(transRealPointToCoorPoint(m_lRealNodes[i]));
             }
             this.InvalidateVisual();
         }
@@ -578,8 +576,7 @@ namespace dravoLia.Lite.Controls {
             // values.
             m_lCoorNodes.Clear();
             for (int i = 0; i < m_lRealNodes.Count; i++) {
-                Point tempPoint = transRealPointToCoorPoint(m_lRealNodes[i]);
-                m_lCoorNodes.Add(tempPoint);
+                m_lCoorNodes.Add(transRealPointToCoorPoint(m_lRealNodes[i]));
             }
             #endregion
 

@@ -179,8 +179,8 @@ namespace dravoLia.Lite.Utils
             using (TaskService ts = new TaskService())
             {
                 //查找已经存在的计划任务
-                TaskCollection ht = ts.RootFolder.GetTasks(new Regex("^" + Regex.Escape(takTitle) + "$"));
-                return ht.Count > 0;
+                TaskCollection tasks = ts.RootFolder.GetTasks(new Regex("^" + Regex.Escape(takTitle) + "$"));
+                return tasks.Count > 0;
             }
         }
 

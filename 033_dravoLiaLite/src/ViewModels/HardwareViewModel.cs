@@ -25,7 +25,7 @@ namespace dravoLia.Lite.ViewModels
 {
     public class HardwareViewModel : Screen, IHandle<LanguageChangedEventMessage>
     {
-        private IConfigManager<EarphoneConfig> configManager1;
+        private IConfigManager<EarphoneConfig> earphoneConfigManager;
         private IEventAggregator eventAggregator;
         private IWindowManager windowManager;
         private ILoggerFactory logFactory;
@@ -38,10 +38,10 @@ namespace dravoLia.Lite.ViewModels
 
         private LEDViewModel _LEDViewModel;
 
-        public HardwareViewModel(IWindowManager windowManager, IEventAggregator eventAggregator, ILoggerFactory logFactory, IConfigManagerFactory configManagerFactory, ILiteService LiteService,IConfigManager<EarphoneConfig> configManager1,IHardwareMonitor hardwareMonitor, IViewModelFactory viewModelFactory)
+        public HardwareViewModel(IWindowManager windowManager, IEventAggregator eventAggregator, ILoggerFactory logFactory, IConfigManagerFactory configManagerFactory, ILiteService LiteService,IConfigManager<EarphoneConfig> earphoneConfigManager,IHardwareMonitor hardwareMonitor, IViewModelFactory viewModelFactory)
         {
             eventAggregator.Subscribe(this);
-            this.configManager1 = configManager1;
+            this.earphoneConfigManager = earphoneConfigManager;
             this.eventAggregator = eventAggregator;
             this.windowManager = windowManager;
             this.logFactory = logFactory;
@@ -197,7 +197,7 @@ namespace dravoLia.Lite.ViewModels
                             USBHIDDevice = hidMatches != null && hidMatches.Length > 0 ? hidMatches.First() : null;
                         }
 
-                        EarphoneViewModel earphoneViewModel = new EarphoneViewModel(configManager1, eventAggregator, item, matchNordeTiaAudioDevice, USBHIDDevice);
+                        EarphoneViewModel earphoneViewModel = new EarphoneViewModel(earphoneConfigManager, eventAggregator, item, matchNordeTiaAudioDevice, USBHIDDevice);
                         BaseDevice EarphoneData = new BaseDevice() { DeviceType = DeviceType.Earphone, Name = Language.Hardware_BS0003, Screen = earphoneViewModel };
                         Devices.Add(EarphoneData);
                     }

@@ -214,9 +214,9 @@ namespace dravoLia.Lite.Controls
             // 76. 0 gives 0 and 100 gives 700, the track ends.
             int from = ToTrackUnits(MinValue);
             int to = ToTrackUnits(MaxValue);
-            var flagFrom = from % 2 == 0;
+            var fromIsEven = from % 2 == 0;
             double FromDouble = 0;
-            if (flagFrom&&from>0 && from!=100)
+            if (fromIsEven&&from>0 && from!=100)
             {
                 FromDouble = from / 2 * 2 - 1;
             }
@@ -226,9 +226,9 @@ namespace dravoLia.Lite.Controls
             }
             _offsetFrom = from * 6 + FromDouble;
 
-            var flagTo = to % 2 == 0;
+            var toIsEven = to % 2 == 0;
             double ToDouble = 0;
-            if (flagTo&&to>0 && to!=100)
+            if (toIsEven&&to>0 && to!=100)
             {
                 ToDouble = to / 2 * 2 - 1;
             }
@@ -276,9 +276,9 @@ namespace dravoLia.Lite.Controls
 
             int from = ToTrackUnits(MinValue);
             int to = ToTrackUnits(MaxValue);
-            var flagFrom = from % 2 == 0;
+            var fromIsEven = from % 2 == 0;
             double FromDouble = 0;
-            if (flagFrom &&from>0 && from!=100)
+            if (fromIsEven &&from>0 && from!=100)
             {
                 FromDouble = from / 2 * 2 - 1;
             }
@@ -288,9 +288,9 @@ namespace dravoLia.Lite.Controls
             }
             _offsetFrom = from * 6 + FromDouble;
 
-            var flagTo = to % 2 == 0;
+            var toIsEven = to % 2 == 0;
             double ToDouble = 0; ;
-            if (flagTo&&to>0 && to!=100)
+            if (toIsEven&&to>0 && to!=100)
             {
                 ToDouble = to / 2 * 2 - 1;
             }

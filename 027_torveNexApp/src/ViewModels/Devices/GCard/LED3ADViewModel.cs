@@ -22,20 +22,20 @@ namespace torveNex.App.ViewModels.Devices.GCard {
     using torveNex.Contracts.LED;
 
     public class LED3ADViewModel : Screen {
-        private bool qr;
-        private string qs;
+        private bool active;
+        private string deviceImage;
 
         /// <summary>
         /// Red and a brightness of 10 are only the values before InitConfig runs; once the view
         /// loads, the stored config replaces them.
         /// </summary>
-        private Color qt = System.Windows.Media.Colors.Red;
-        private int qu;
-        private int qv;
-        private int qw = 10;
-        private int qx;
-        private bool qy;
-        private bool qz;
+        private Color curColor = System.Windows.Media.Colors.Red;
+        private int speed;
+        private int dir;
+        private int bri = 10;
+        private int fanBladeCount;
+        private bool isInited;
+        private bool loading;
 
         /// <summary>
         /// One-shot debounce timer: handlers call Change(delay, -1), which replaces any pending due
@@ -51,13 +51,13 @@ namespace torveNex.App.ViewModels.Devices.GCard {
         /// </summary>
         public bool Active {
             get {
-                return this.qr;
+                return this.active;
             }
             set {
-                if (this.qr == value)
+                if (this.active == value)
                     return;
 
-                this.qr = value;
+                this.active = value;
                 OnPropertyChanged(nameof(this.Active));
             }
         }
@@ -66,105 +66,105 @@ namespace torveNex.App.ViewModels.Devices.GCard {
         {
             get
             {
-                return this.qs;
+                return this.deviceImage;
             }
             set
             {
-                if (string.Equals(this.qs, value, System.StringComparison.Ordinal))
+                if (string.Equals(this.deviceImage, value, System.StringComparison.Ordinal))
                 {
                     return;
                 }
 
-                this.qs = value;
+                this.deviceImage = value;
                 OnPropertyChanged(nameof(this.DeviceImage));
             }
         }
         public Color CurColor {
             get {
-                return this.qt;
+                return this.curColor;
             }
             set {
-                if (Color.Equals(this.qt, value))
+                if (Color.Equals(this.curColor, value))
                     return;
 
-                this.qt = value;
+                this.curColor = value;
                 OnPropertyChanged(nameof(this.CurColor));
             }
         }
 
         public int Speed {
             get {
-                return this.qu;
+                return this.speed;
             }
             set {
-                if (this.qu == value)
+                if (this.speed == value)
                     return;
 
-                this.qu = value;
+                this.speed = value;
                 OnPropertyChanged(nameof(this.Speed));
             }
         }
 
         public int Dir {
             get {
-                return this.qv;
+                return this.dir;
             }
             set {
-                if (this.qv == value)
+                if (this.dir == value)
                     return;
 
-                this.qv = value;
+                this.dir = value;
                 OnPropertyChanged(nameof(this.Dir));
             }
         }
 
         public int Bri {
             get {
-                return this.qw;
+                return this.bri;
             }
             set {
-                if (this.qw == value)
+                if (this.bri == value)
                     return;
 
-                this.qw = value;
+                this.bri = value;
                 OnPropertyChanged(nameof(this.Bri));
             }
         }
 
         public int FanBladeCount {
             get {
-                return this.qx;
+                return this.fanBladeCount;
             }
             set {
-                if (this.qx == value)
+                if (this.fanBladeCount == value)
                     return;
 
-                this.qx = value;
+                this.fanBladeCount = value;
                 OnPropertyChanged(nameof(this.FanBladeCount));
             }
         }
 
         public bool IsInited {
             get {
-                return this.qy;
+                return this.isInited;
             }
             protected set {
-                if (this.qy == value)
+                if (this.isInited == value)
                     return;
 
-                this.qy = value;
+                this.isInited = value;
                 OnPropertyChanged(nameof(this.IsInited));
             }
         }
         public bool Loading {
             get {
-                return this.qz;
+                return this.loading;
             }
             set {
-                if (this.qz == value)
+                if (this.loading == value)
                     return;
 
-                this.qz = value;
+                this.loading = value;
                 OnPropertyChanged(nameof(this.Loading));
             }
         }

@@ -36,15 +36,15 @@ namespace torveNex.App.ViewModels.Devices.GCard
         private IServiceApi<ILEDAPIService> ledServiceApi;
         private IServiceApi<ILCDAPIService> lcdServiceApi;
 
-        private NvCard rh;
-        private int ri;
-        private OverclockingViewModel rj;
-        private Screen rk;
-        private LEDContainerViewModel rl;
-        private NVIllumZoneViewModel rm;
-        private int rn;
+        private NvCard nvCard;
+        private int _deviceColor;
+        private OverclockingViewModel overclockingViewModel;
+        private Screen lcdViewModel;
+        private LEDContainerViewModel ledContainerViewModel;
+        private NVIllumZoneViewModel nvIllumZoneViewModel;
+        private int selectedPageIndex;
         private IEventAggregator eventAggregator;
-        private bool ro;
+        private bool isInited;
 
         /// <summary>
         /// The setter is private, so the card is fixed at construction; every lookup below uses its
@@ -54,16 +54,16 @@ namespace torveNex.App.ViewModels.Devices.GCard
         {
             get
             {
-                return this.rh;
+                return this.nvCard;
             }
 
             private set
             {
-                if (object.Equals(this.rh, value))
+                if (object.Equals(this.nvCard, value))
                 {
                     return;
                 }
-                this.rh = value;
+                this.nvCard = value;
                 OnPropertyChanged(nameof(this.NvCard));
             }
         }
@@ -185,14 +185,14 @@ namespace torveNex.App.ViewModels.Devices.GCard
         {
             get
             {
-                return this.ri;
+                return this._deviceColor;
             }
             set
             {
-                if (this.ri == value)
+                if (this._deviceColor == value)
                     return;
 
-                this.ri = value;
+                this._deviceColor = value;
                 OnPropertyChanged(nameof(this.DeviceColor));
             }
         }
@@ -359,16 +359,16 @@ namespace torveNex.App.ViewModels.Devices.GCard
         {
             get
             {
-                return this.rj;
+                return this.overclockingViewModel;
             }
 
             set
             {
-                if (object.Equals(this.rj, value))
+                if (object.Equals(this.overclockingViewModel, value))
                 {
                     return;
                 }
-                this.rj = value;
+                this.overclockingViewModel = value;
                 OnPropertyChanged(nameof(this.OverclockingViewModel));
             }
         }
@@ -381,16 +381,16 @@ namespace torveNex.App.ViewModels.Devices.GCard
         {
             get
             {
-                return this.rk;
+                return this.lcdViewModel;
             }
 
             set
             {
-                if (object.Equals(this.rk, value))
+                if (object.Equals(this.lcdViewModel, value))
                 {
                     return;
                 }
-                this.rk = value;
+                this.lcdViewModel = value;
                 OnPropertyChanged(nameof(this.LCDViewModel));
             }
         }
@@ -399,16 +399,16 @@ namespace torveNex.App.ViewModels.Devices.GCard
         {
             get
             {
-                return this.rl;
+                return this.ledContainerViewModel;
             }
 
             set
             {
-                if (object.Equals(this.rl, value))
+                if (object.Equals(this.ledContainerViewModel, value))
                 {
                     return;
                 }
-                this.rl = value;
+                this.ledContainerViewModel = value;
                 OnPropertyChanged(nameof(this.LEDContainerViewModel));
             }
         }
@@ -417,16 +417,16 @@ namespace torveNex.App.ViewModels.Devices.GCard
         {
             get
             {
-                return this.rm;
+                return this.nvIllumZoneViewModel;
             }
 
             set
             {
-                if (object.Equals(this.rm, value))
+                if (object.Equals(this.nvIllumZoneViewModel, value))
                 {
                     return;
                 }
-                this.rm = value;
+                this.nvIllumZoneViewModel = value;
                 OnPropertyChanged(nameof(this.NVIllumZoneViewModel));
             }
         }
@@ -437,13 +437,13 @@ namespace torveNex.App.ViewModels.Devices.GCard
         /// </summary>
         public int SelectedPageIndex {
             get {
-                return this.rn;
+                return this.selectedPageIndex;
             }
             set {
-                if (this.rn == value)
+                if (this.selectedPageIndex == value)
                     return;
 
-                this.rn = value;
+                this.selectedPageIndex = value;
                 OnPropertyChanged(nameof(this.SelectedPageIndex));
             }
         }
@@ -456,14 +456,14 @@ namespace torveNex.App.ViewModels.Devices.GCard
         {
             get
             {
-                return this.ro;
+                return this.isInited;
             }
             set
             {
-                if (this.ro == value)
+                if (this.isInited == value)
                     return;
 
-                this.ro = value;
+                this.isInited = value;
                 OnPropertyChanged(nameof(this.IsInited));
             }
         }

@@ -20,7 +20,7 @@ namespace torveNex.App.ViewModels.Devices.GCard {
     using torveNex.Contracts.LED;
 
     public class LEDContainerViewModel : Screen {
-        private int rg;
+        private int selectedPageIndex;
 
         public LEDViewModel LEDViewModel {
             get;
@@ -41,14 +41,14 @@ namespace torveNex.App.ViewModels.Devices.GCard {
         {
             get
             {
-                return this.rg;
+                return this.selectedPageIndex;
             }
             set
             {
-                if (this.rg == value)
+                if (this.selectedPageIndex == value)
                     return;
 
-                this.rg = value;
+                this.selectedPageIndex = value;
                 OnPropertyChanged(nameof(this.SelectedPageIndex));
             }
         }

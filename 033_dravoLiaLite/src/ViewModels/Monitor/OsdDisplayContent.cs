@@ -12,106 +12,106 @@ namespace dravoLia.Lite.ViewModels.Monitor
     /// </summary>
     public class OsdDisplayContent : PropertyChangedBase
     {
-        private string tx;
+        private string id;
 
         /// <summary>
         /// 参数的标识
         /// </summary>
         public string Id
         {
-            get => tx;
+            get => id;
             set
             {
                 // The comparison is ordinal, so values that differ only in case still count as a
                 // change and notify.
-                if (string.Equals(tx, value, StringComparison.Ordinal))
+                if (string.Equals(id, value, StringComparison.Ordinal))
                 {
                     return;
                 }
 
-                tx = value;
+                id = value;
                 NotifyOfPropertyChange("Id");
             }
         }
         /// <summary>
         /// Starts as "--", so a row shows a placeholder until a name is assigned.
         /// </summary>
-        private string ty = "--";
+        private string name = "--";
 
         /// <summary>
         /// 参数的名称
         /// </summary>
         public string Name
         {
-            get => ty;
+            get => name;
             set
             {
-                if (string.Equals(ty, value, StringComparison.Ordinal))
+                if (string.Equals(name, value, StringComparison.Ordinal))
                 {
                     return;
                 }
 
-                ty = value;
+                name = value;
                 NotifyOfPropertyChange("Name");
             }
         }
-        private double tz;
+        private double value;
 
         /// <summary>
         /// 参数展示的值
         /// </summary>
         public double Value
         {
-            get => tz;
+            get => value;
             set
             {
                 // Plain == comparison: NaN never equals itself, so assigning NaN notifies every
                 // time, while 0.0 and -0.0 are equal and do not notify.
-                if (tz == value)
+                if (this.value == value)
                 {
                     return;
                 }
 
-                tz = value;
+                this.value = value;
                 NotifyOfPropertyChange("Value");
             }
         }
-        private string ua;
+        private string unit;
 
         /// <summary>
         /// 参数的单位
         /// </summary>
         public string Unit
         {
-            get => ua;
+            get => unit;
             set
             {
-                if (string.Equals(ua, value, StringComparison.Ordinal))
+                if (string.Equals(unit, value, StringComparison.Ordinal))
                 {
                     return;
                 }
 
-                ua = value;
+                unit = value;
                 NotifyOfPropertyChange("Unit");
             }
         }
-        private double ub;
+        private double maxValue;
 
         /// <summary>
         /// 参数的最大值
         /// </summary>
         public double MaxValue
         {
-            get => ub;
+            get => maxValue;
             set
             {
                 // MaxValue is stored separately from Value, and nothing here limits Value to it.
-                if (ub == value)
+                if (maxValue == value)
                 {
                     return;
                 }
 
-                ub = value;
+                maxValue = value;
                 NotifyOfPropertyChange("MaxValue");
             }
         }

@@ -66,18 +66,18 @@ namespace dravoLia.Lite.ViewModels.Monitor
         IEventAggregator eventAggregator;
         IPresentMonCaptureService presentMonCaptureService;
 
-        private bool tt;
+        private bool isFocusable;
         public bool IsFocusable
         {
-            get => tt;
+            get => isFocusable;
             set
             {
-                if (tt == value)
+                if (isFocusable == value)
                 {
                     return;
                 }
 
-                tt = value;
+                isFocusable = value;
                 OnPropertyChanged(nameof(IsFocusable));
             }
         }
@@ -86,18 +86,18 @@ namespace dravoLia.Lite.ViewModels.Monitor
         /// Toggle key compared in Info, default F10. Modifier names must use the "Ctrl" spelling,
         /// because Info rewrites "Control" to "Ctrl" before comparing.
         /// </summary>
-        string tu = "F10";
+        string keyValue = "F10";
         public string KeyValue
         {
-            get => tu;
+            get => keyValue;
             set
             {
-                if (string.Equals(tu, value, StringComparison.Ordinal))
+                if (string.Equals(keyValue, value, StringComparison.Ordinal))
                 {
                     return;
                 }
 
-                tu = value;
+                keyValue = value;
                 OnPropertyChanged(nameof(KeyValue));
             }
         }
@@ -365,18 +365,18 @@ namespace dravoLia.Lite.ViewModels.Monitor
             SaveConfig();
         }
 
-        private int tv;
+        private int scaleSelectedIndex;
         public int ScaleSelectedIndex
         {
-            get => tv;
+            get => scaleSelectedIndex;
             set
             {
-                if (tv == value)
+                if (scaleSelectedIndex == value)
                 {
                     return;
                 }
 
-                tv = value;
+                scaleSelectedIndex = value;
                 OnPropertyChanged(nameof(ScaleSelectedIndex));
             }
         }
@@ -424,18 +424,18 @@ namespace dravoLia.Lite.ViewModels.Monitor
         /// Starts at 100. BackgroundColorAction sets it to 0, and nothing in this class sets it
         /// back.
         /// </summary>
-        private int tw = 100;
+        private int skip = 100;
         public int Skip
         {
-            get => tw;
+            get => skip;
             set
             {
-                if (tw == value)
+                if (skip == value)
                 {
                     return;
                 }
 
-                tw = value;
+                skip = value;
                 OnPropertyChanged(nameof(Skip));
             }
         }

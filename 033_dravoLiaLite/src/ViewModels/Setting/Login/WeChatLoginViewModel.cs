@@ -41,18 +41,18 @@ namespace dravoLia.Lite.ViewModels.Setting.Login
         private IConfigManager<LoginConfig> configManager;
         private IViewModelFactory viewModelFactory;
 
-        private string th;
+        private string _title;
         public string Title
         {
-            get => th;
+            get => _title;
             set
             {
-                if (string.Equals(th, value, StringComparison.Ordinal))
+                if (string.Equals(_title, value, StringComparison.Ordinal))
                 {
                     return;
                 }
 
-                th = value;
+                _title = value;
                 OnPropertyChanged(nameof(Title));
             }
         }

@@ -1684,7 +1684,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
         stringBuilder.Append(",0,0");
         stringBuilder.Append("$" + GetKBType().ToString() + "%");
         stringBuilder.Append("&0|" + segment + ",{Index:" + KeyIndex.ToString() + ",Priority:" + R.ToString());
-        DebugLog.gj(stringBuilder.ToString());
+        DebugLog.Debug(stringBuilder.ToString());
         System.Threading.Thread.Sleep(30);
     }
 
@@ -1700,7 +1700,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
         stringBuilder.Append("$" + GetKBType().ToString() + "%");
         stringBuilder.Append("&0|" + segment + ",{Index:" + fetchMadeColorName(colorSet1) +
                                                                 ",Priority:" + fetchMadeColorName(colorSet2));
-        DebugLog.gj(stringBuilder.ToString());
+        DebugLog.Debug(stringBuilder.ToString());
         System.Threading.Thread.Sleep(30);
     }
 
@@ -1717,7 +1717,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
         setDataStatus.Append("$" + GetKBType().ToString() + "%");
 
-        DebugLog.gj(setDataStatus.ToString());
+        DebugLog.Debug(setDataStatus.ToString());
 
         System.Threading.Thread.Sleep(30);
     }
@@ -1727,7 +1727,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
     {
         StringBuilder Seg50 = new StringBuilder(StringCache.cn(1642248698));
         Seg50.Append(StringCache.cn(1642248661) + currentSegment.ToString());
-        DebugLog.gj(Seg50.ToString());
+        DebugLog.Debug(Seg50.ToString());
         Console.WriteLine("Update sharing memo=" + currentSegment.ToString());
         System.Threading.Thread.Sleep(30);
     }

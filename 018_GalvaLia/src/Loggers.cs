@@ -7,11 +7,6 @@ static class DebugLog
     {
         System.Diagnostics.Trace.WriteLine(text);
     }
-
-    public static void gj(string text)
-    {
-        System.Diagnostics.Trace.WriteLine(text);
-    }
 }
 
 /// <summary>

@@ -25,23 +25,23 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
     public class LCD5ViewModel : Screen, IHandle<SystemInfoEventMessage>, IHandle<LanguageChangedEventMessage>
     {
 
-        private ObservableCollection<LCD5BindingModel> dok;
+        private ObservableCollection<LCD5BindingModel> lcdBindingModels;
 
-        private bool dol;
+        private bool isSelected;
 
         private LCD5BindingModel selectedLCDBindingModel;
 
-        private LCD5ScreenViewModel dom;
+        private LCD5ScreenViewModel lcd5ScreenViewModel;
 
 
 
-        private bool dor;
+        private bool isOpenScreenProtection;
 
-        private bool dos;
+        private bool isKudanAnimation;
 
-        private BitmapImage dou;
+        private BitmapImage imageSource;
 
-        private bool dov;
+        private bool isShowImg;
         //LCD5 选择展示类型
 
         #region CPU页面
@@ -50,145 +50,145 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         {
             get
             {
-                return doe;
+                return display_CPU1;
             }
 
             set
             {
-                if (Equals(doe, value))
+                if (Equals(display_CPU1, value))
                 {
                     return;
                 }
 
-                doe = value;
+                display_CPU1 = value;
                 this.OnPropertyChanged(nameof(Display_CPU1));
             }
         }
 
-        private CheckModel_CPU1 doe = new CheckModel_CPU1();
+        private CheckModel_CPU1 display_CPU1 = new CheckModel_CPU1();
 
         public CheckModel_GPU1 Display_GPU1
         {
             get
             {
-                return dof;
+                return display_GPU1;
             }
 
             set
             {
-                if (Equals(dof, value))
+                if (Equals(display_GPU1, value))
                 {
                     return;
                 }
 
-                dof = value;
+                display_GPU1 = value;
                 this.OnPropertyChanged(nameof(Display_GPU1));
             }
         }
 
-        private CheckModel_GPU1 dof = new CheckModel_GPU1();
+        private CheckModel_GPU1 display_GPU1 = new CheckModel_GPU1();
 
         public CheckModel_GPU3 Display_GPU3
         {
             get
             {
-                return dog;
+                return display_GPU3;
             }
 
             set
             {
-                if (Equals(dog, value))
+                if (Equals(display_GPU3, value))
                 {
                     return;
                 }
 
-                dog = value;
+                display_GPU3 = value;
                 this.OnPropertyChanged(nameof(Display_GPU3));
             }
         }
 
-        private CheckModel_GPU3 dog = new CheckModel_GPU3();
+        private CheckModel_GPU3 display_GPU3 = new CheckModel_GPU3();
 
         public CheckModel_General Display_General1
         {
             get
             {
-                return doh;
+                return display_General1;
             }
 
             set
             {
-                if (Equals(doh, value))
+                if (Equals(display_General1, value))
                 {
                     return;
                 }
 
-                doh = value;
+                display_General1 = value;
                 this.OnPropertyChanged(nameof(Display_General1));
             }
         }
 
-        private CheckModel_General doh = new CheckModel_General(1);
+        private CheckModel_General display_General1 = new CheckModel_General(1);
 
         public CheckModel_General Display_General2
         {
             get
             {
-                return doi;
+                return display_General2;
             }
 
             set
             {
-                if (Equals(doi, value))
+                if (Equals(display_General2, value))
                 {
                     return;
                 }
 
-                doi = value;
+                display_General2 = value;
                 this.OnPropertyChanged(nameof(Display_General2));
             }
         }
 
-        private CheckModel_General doi = new CheckModel_General(2);
+        private CheckModel_General display_General2 = new CheckModel_General(2);
 
         public CheckModel_Time Display_Time
         {
             get
             {
-                return doj;
+                return display_Time;
             }
 
             set
             {
-                if (Equals(doj, value))
+                if (Equals(display_Time, value))
                 {
                     return;
                 }
 
-                doj = value;
+                display_Time = value;
                 this.OnPropertyChanged(nameof(Display_Time));
             }
         }
 
-        private CheckModel_Time doj = new CheckModel_Time();
+        private CheckModel_Time display_Time = new CheckModel_Time();
 
-        private bool don = true;
+        private bool isIntel = true;
 
         public ObservableCollection<LCD5BindingModel> LCDBindingModels
         {
             get
             {
-                return dok;
+                return lcdBindingModels;
             }
 
             set
             {
-                if (Equals(dok, value))
+                if (Equals(lcdBindingModels, value))
                 {
                     return;
                 }
 
-                dok = value;
+                lcdBindingModels = value;
                 this.OnPropertyChanged(nameof(LCDBindingModels));
             }
         }
@@ -197,17 +197,17 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         {
             get
             {
-                return dol;
+                return isSelected;
             }
 
             set
             {
-                if (dol == value)
+                if (isSelected == value)
                 {
                     return;
                 }
 
-                dol = value;
+                isSelected = value;
                 this.OnPropertyChanged(nameof(IsSelected));
             }
         }
@@ -240,17 +240,17 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         {
             get
             {
-                return dom;
+                return lcd5ScreenViewModel;
             }
 
             set
             {
-                if (Equals(dom, value))
+                if (Equals(lcd5ScreenViewModel, value))
                 {
                     return;
                 }
 
-                dom = value;
+                lcd5ScreenViewModel = value;
                 this.OnPropertyChanged(nameof(LCD5ScreenViewModel));
             }
         }
@@ -259,74 +259,74 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         {
             get
             {
-                return don;
+                return isIntel;
             }
             set
             {
-                if (don == value)
+                if (isIntel == value)
                 {
                     return;
                 }
 
-                don = value;
+                isIntel = value;
                 NotifyOfPropertyChange(nameof(IsIntel));
             }
         }
 
-        private int doo = 10;
+        private int bri = 10;
 
         public int Bri
         {
             get
             {
-                return doo;
+                return bri;
             }
             set
             {
-                if (doo == value)
+                if (bri == value)
                 {
                     return;
                 }
 
-                doo = value;
+                bri = value;
                 NotifyOfPropertyChange(nameof(Bri));
             }
         }
 
-        private int dop = 9;
+        private int switchTime = 9;
         public int SwitchTime
         {
             get
             {
-                return dop;
+                return switchTime;
             }
             set
             {
-                if (dop == value)
+                if (switchTime == value)
                 {
                     return;
                 }
 
-                dop = value;
+                switchTime = value;
                 NotifyOfPropertyChange(nameof(SwitchTime));
             }
         }
 
-        private bool doq = true;
+        private bool isEnableLCD = true;
         public bool IsEnableLCD
         {
             get
             {
-                return doq;
+                return isEnableLCD;
             }
             set
             {
-                if (doq == value)
+                if (isEnableLCD == value)
                 {
                     return;
                 }
 
-                doq = value;
+                isEnableLCD = value;
                 NotifyOfPropertyChange(nameof(IsEnableLCD));
             }
         }
@@ -335,17 +335,17 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         {
             get
             {
-                return dor;
+                return isOpenScreenProtection;
             }
 
             set
             {
-                if (dor == value)
+                if (isOpenScreenProtection == value)
                 {
                     return;
                 }
 
-                dor = value;
+                isOpenScreenProtection = value;
                 this.OnPropertyChanged(nameof(IsOpenScreenProtection));
             }
         }
@@ -354,37 +354,37 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         {
             get
             {
-                return dos;
+                return isKudanAnimation;
             }
 
             set
             {
-                if (dos == value)
+                if (isKudanAnimation == value)
                 {
                     return;
                 }
 
-                dos = value;
+                isKudanAnimation = value;
                 this.OnPropertyChanged(nameof(IsKudanAnimation));
             }
         }
 
 
-        private bool dot = true;
+        private bool isVulcanAnimation = true;
         public bool IsVulcanAnimation
         {
             get
             {
-                return dot;
+                return isVulcanAnimation;
             }
             set
             {
-                if (dot == value)
+                if (isVulcanAnimation == value)
                 {
                     return;
                 }
 
-                dot = value;
+                isVulcanAnimation = value;
                 NotifyOfPropertyChange(nameof(IsVulcanAnimation));
             }
         }
@@ -392,17 +392,17 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         {
             get
             {
-                return dou;
+                return imageSource;
             }
 
             set
             {
-                if (Equals(dou, value))
+                if (Equals(imageSource, value))
                 {
                     return;
                 }
 
-                dou = value;
+                imageSource = value;
                 this.OnPropertyChanged(nameof(ImageSource));
             }
         }
@@ -410,17 +410,17 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         {
             get
             {
-                return dov;
+                return isShowImg;
             }
 
             set
             {
-                if (dov == value)
+                if (isShowImg == value)
                 {
                     return;
                 }
 
-                dov = value;
+                isShowImg = value;
                 this.OnPropertyChanged(nameof(IsShowImg));
             }
         }
@@ -428,32 +428,32 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
 
         public class CheckModel : PropertyChangedBase
         {
-            private bool dpd;
-            private LCD5DataType dpe;
+            private bool isChecked;
+            private LCD5DataType lcd5DataType;
             public bool IsChecked
             {
-                get { return dpd; }
+                get { return isChecked; }
                 set
                 {
-                    if (dpd == value)
+                    if (isChecked == value)
                     {
                         return;
                     }
 
-                    dpd = value;
+                    isChecked = value;
                     NotifyOfPropertyChange(nameof(IsChecked));
                 }
             }
             public LCD5DataType LCD5DataType
             {
-                get { return dpe; }
+                get { return lcd5DataType; }
                 set
                 {
-                    if (dpe == value)
+                    if (lcd5DataType == value)
                     {
                         return;
                     }
-                    dpe = value;
+                    lcd5DataType = value;
                     NotifyOfPropertyChange(nameof(LCD5DataType));
                 }
             }
@@ -469,21 +469,21 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         {
             public ObservableCollection<CheckModel> Model
             {
-                get { return dpf; }
+                get { return model; }
 
                 set
                 {
-                    if (Equals(dpf, value))
+                    if (Equals(model, value))
                     {
                         return;
                     }
 
-                    dpf = value;
+                    model = value;
                     NotifyOfPropertyChange(nameof(Model));
                 }
             }
 
-            private ObservableCollection<CheckModel> dpf = new ObservableCollection<CheckModel>
+            private ObservableCollection<CheckModel> model = new ObservableCollection<CheckModel>
             {
                 new CheckModel{LCD5DataType =LCD5DataType.CPU_Temp},
                 new CheckModel{LCD5DataType =LCD5DataType.CPU_Load},
@@ -507,37 +507,37 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         {
             public bool IsVulcan
             {
-                get { return dpg; }
+                get { return isVulcan; }
                 set
                 {
-                    if (dpg == value)
+                    if (isVulcan == value)
                     {
                         return;
                     }
 
-                    dpg = value;
+                    isVulcan = value;
                     NotifyOfPropertyChange(nameof(IsVulcan));
                 }
             }
-            private bool dpg = true;
+            private bool isVulcan = true;
 
             public ObservableCollection<CheckModel> Model
             {
-                get { return dph; }
+                get { return model; }
 
                 set
                 {
-                    if (Equals(dph, value))
+                    if (Equals(model, value))
                     {
                         return;
                     }
 
-                    dph = value;
+                    model = value;
                     NotifyOfPropertyChange(nameof(Model));
                 }
             }
 
-            private ObservableCollection<CheckModel> dph = new ObservableCollection<CheckModel>
+            private ObservableCollection<CheckModel> model = new ObservableCollection<CheckModel>
             {
                 new CheckModel{LCD5DataType =LCD5DataType.GPU_Temp},
                 new CheckModel{LCD5DataType =LCD5DataType.GPU_Load,IsChecked=true},
@@ -561,35 +561,35 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         {
             public bool IsVulcan
             {
-                get { return dpi; }
+                get { return isVulcan; }
                 set
                 {
-                    if (dpi == value)
+                    if (isVulcan == value)
                     {
                         return;
                     }
 
-                    dpi = value;
+                    isVulcan = value;
                     NotifyOfPropertyChange(nameof(IsVulcan));
                 }
             }
-            private bool dpi = true;
+            private bool isVulcan = true;
 
             public bool IsCore
             {
-                get { return dpj; }
+                get { return isCore; }
                 set
                 {
-                    if (dpj == value)
+                    if (isCore == value)
                     {
                         return;
                     }
 
-                    dpj = value;
+                    isCore = value;
                     NotifyOfPropertyChange(nameof(IsCore));
                 }
             }
-            private bool dpj = true;
+            private bool isCore = true;
 
             public void Default()
             {
@@ -606,51 +606,51 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         {
             public bool General
             {
-                get { return dpk; }
+                get { return general; }
                 set
                 {
-                    if (dpk == value)
+                    if (general == value)
                     {
                         return;
                     }
 
-                    dpk = value;
+                    general = value;
                     NotifyOfPropertyChange(nameof(General));
                 }
             }
-            private bool dpk = true;
+            private bool general = true;
 
             public bool Vulcan
             {
-                get { return dpl; }
+                get { return vulcan; }
                 set
                 {
-                    if (dpl == value)
+                    if (vulcan == value)
                     {
                         return;
                     }
 
-                    dpl = value;
+                    vulcan = value;
                     NotifyOfPropertyChange(nameof(Vulcan));
                 }
             }
-            private bool dpl;
+            private bool vulcan;
 
             public bool Kudan
             {
-                get { return dpm; }
+                get { return kudan; }
                 set
                 {
-                    if (dpm == value)
+                    if (kudan == value)
                     {
                         return;
                     }
 
-                    dpm = value;
+                    kudan = value;
                     NotifyOfPropertyChange(nameof(Kudan));
                 }
             }
-            private bool dpm;
+            private bool kudan;
 
             public void Default()
             {
@@ -665,69 +665,69 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         {
             public bool Fan1
             {
-                get { return dpn; }
+                get { return fan1; }
                 set
                 {
-                    if (dpn == value)
+                    if (fan1 == value)
                     {
                         return;
                     }
 
-                    dpn = value;
+                    fan1 = value;
                     NotifyOfPropertyChange(nameof(Fan1));
                 }
             }
-            private bool dpn = true;
+            private bool fan1 = true;
 
             public bool Fan2
             {
-                get { return dpp; }
+                get { return fan2; }
                 set
                 {
-                    if (dpp == value)
+                    if (fan2 == value)
                     {
                         return;
                     }
 
-                    dpp = value;
+                    fan2 = value;
                     NotifyOfPropertyChange(nameof(Fan2));
                 }
             }
-            private bool dpp;
+            private bool fan2;
 
             public bool Fan3
             {
-                get { return dpq; }
+                get { return fan3; }
                 set
                 {
-                    if (dpq == value)
+                    if (fan3 == value)
                     {
                         return;
                     }
 
-                    dpq = value;
+                    fan3 = value;
                     NotifyOfPropertyChange(nameof(Fan3));
                 }
             }
-            private bool dpq;
+            private bool fan3;
             private int _type = 1;
 
             public ObservableCollection<CheckModel> ModelGpu
             {
-                get { return dpr; }
+                get { return modelGpu; }
 
                 set
                 {
-                    if (Equals(dpr, value))
+                    if (Equals(modelGpu, value))
                     {
                         return;
                     }
 
-                    dpr = value;
+                    modelGpu = value;
                     NotifyOfPropertyChange(nameof(ModelGpu));
                 }
             }
-            private ObservableCollection<CheckModel> dpr = new ObservableCollection<CheckModel>
+            private ObservableCollection<CheckModel> modelGpu = new ObservableCollection<CheckModel>
             {
                 new CheckModel{LCD5DataType =LCD5DataType.GPU_Temp},
                 new CheckModel{LCD5DataType =LCD5DataType.GPU_Load},
@@ -740,20 +740,20 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
 
             public ObservableCollection<CheckModel> ModelCpu
             {
-                get { return dps; }
+                get { return modelCpu; }
 
                 set
                 {
-                    if (Equals(dps, value))
+                    if (Equals(modelCpu, value))
                     {
                         return;
                     }
 
-                    dps = value;
+                    modelCpu = value;
                     NotifyOfPropertyChange(nameof(ModelCpu));
                 }
             }
-            private ObservableCollection<CheckModel> dps = new ObservableCollection<CheckModel>
+            private ObservableCollection<CheckModel> modelCpu = new ObservableCollection<CheckModel>
             {
                 new CheckModel{LCD5DataType =LCD5DataType.CPU_Temp},
                 new CheckModel{LCD5DataType =LCD5DataType.CPU_Load},

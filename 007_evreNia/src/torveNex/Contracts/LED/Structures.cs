@@ -31,7 +31,7 @@ namespace torveNex.Contracts.LED
         /// <summary>
         /// Device Index
         /// </summary>
-        private int k;
+        private int deviceIndex;
         /// <summary>
         /// Device's only ID
         /// </summary>
@@ -44,11 +44,11 @@ namespace torveNex.Contracts.LED
         /// </summary>
         public int DeviceIndex
         {
-            // Reads and writes the private field k that holds the device index.
-            get { return k; }
+            // Reads and writes the private field deviceIndex that holds the device index.
+            get { return deviceIndex; }
             set
             {
-                k = value;
+                deviceIndex = value;
             }
         }
 

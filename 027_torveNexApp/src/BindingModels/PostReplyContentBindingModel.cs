@@ -67,7 +67,7 @@ namespace torveNex.App.BindingModels
             // A null time stays null so the view can hide it; otherwise it uses a fixed 24-hour
             // pattern, e.g. 2021-03-05 14:07 for five past two in the afternoon (exact characters
             // follow the current culture's separators).
-            this.CreatedTime = createdTime == null ? (string)null : ((DateTime)createdTime).ToString("yyyy-MM-dd HH:mm");
+            this.CreatedTime = createdTime == null ? null : ((DateTime)createdTime).ToString("yyyy-MM-dd HH:mm");
             this.IsDefaultReply = isDefaultReply;
             this.IsView = isView;
             this.IsBan = isBan;
@@ -117,7 +117,7 @@ namespace torveNex.App.BindingModels
             this.IsLike = IsLike;
             this.IsSpeech = IsSpeech;
             // Same null-preserving format as CreatedTime, applied to the like time.
-            this.LikeDateTime = LikeDateTime == null ? (string)null : ((DateTime)LikeDateTime).ToString("yyyy-MM-dd HH:mm");
+            this.LikeDateTime = LikeDateTime == null ? null : ((DateTime)LikeDateTime).ToString("yyyy-MM-dd HH:mm");
         }
 
         /// <summary>

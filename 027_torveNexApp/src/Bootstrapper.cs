@@ -117,7 +117,7 @@ namespace torveNex.App
 
         protected override void Configure()
         {
-            RegConfig regConfig = (RegConfig)base.Container.Get<IConfigManager<RegConfig>>().Config;
+            RegConfig regConfig = base.Container.Get<IConfigManager<RegConfig>>().Config;
             base.Container.Get<ILanguageManager>().CurrentLanguage = regConfig.Language;
         }
     }

@@ -65,7 +65,7 @@ namespace torveNex.App.ViewModels.Login
             //防止再次产生改变通知事件
             passwordBox.PasswordChanged -= PasswordChanged;
 
-            if (!(bool) GetIsUpdating(passwordBox))
+            if (!GetIsUpdating(passwordBox))
             {
                 passwordBox.Password = (string) e.NewValue;
             }

@@ -59,7 +59,7 @@ namespace torveNex.App.Controls
             {
                 case BindingModels.LEDSort.Horizontal:
                     StartRow = 50;
-                    StartCol = StartCol = (Col - (int)EquipmentLighModel.LEDCount) / 2;
+                    StartCol = StartCol = (Col - EquipmentLighModel.LEDCount) / 2;
                     if (EquipmentLighModel.CoordinateDatas != null && EquipmentLighModel.CoordinateDatas.Count > 0)
                     {
                         StartRow = (int)EquipmentLighModel.CoordinateDatas.FirstOrDefault().StartRow;
@@ -78,7 +78,7 @@ namespace torveNex.App.Controls
                     GraphichRects.Add(graphichRect);
                     break;
                 case BindingModels.LEDSort.Vertical:
-                    StartRow = (Row - (int)EquipmentLighModel.LEDCount) / 2;
+                    StartRow = (Row - EquipmentLighModel.LEDCount) / 2;
                     StartCol = 50;
                     if (EquipmentLighModel.CoordinateDatas != null && EquipmentLighModel.CoordinateDatas.Count > 0)
                     {
@@ -111,7 +111,7 @@ namespace torveNex.App.Controls
                     {
                         EquipmentLighModel.CoordinateDatas = new List<CoordinateData>();
                         StartRow = 50;
-                        StartCol = StartCol = (Col - (int)EquipmentLighModel.LEDCount) / 2;
+                        StartCol = StartCol = (Col - EquipmentLighModel.LEDCount) / 2;
                         for (int i = 0; i < EquipmentLighModel.LEDCount; i++)
                         {
                             EquipmentLighModel.CoordinateDatas.Add(new CoordinateData() { Index = i + 1, StartCol = StartCol, StartRow = StartRow, LEDCount = 1 });
@@ -181,7 +181,7 @@ namespace torveNex.App.Controls
             {
                 case BindingModels.LEDSort.Horizontal:
                     StartRow = 50;
-                    StartCol = StartCol = (Col - (int)EquipmentLighModel.LEDCount) / 2;
+                    StartCol = StartCol = (Col - EquipmentLighModel.LEDCount) / 2;
                     if (EquipmentLighModel.CoordinateDatas != null && EquipmentLighModel.CoordinateDatas.Count > 0)
                     {
                         StartRow = (int)EquipmentLighModel.CoordinateDatas.FirstOrDefault().StartRow;
@@ -197,7 +197,7 @@ namespace torveNex.App.Controls
                     GraphichRects.Add(graphichRect);
                     break;
                 case BindingModels.LEDSort.Vertical:
-                    StartRow = (Row - (int)EquipmentLighModel.LEDCount) / 2;
+                    StartRow = (Row - EquipmentLighModel.LEDCount) / 2;
                     StartCol = 50;
                     if (EquipmentLighModel.CoordinateDatas != null && EquipmentLighModel.CoordinateDatas.Count > 0)
                     {
@@ -216,7 +216,7 @@ namespace torveNex.App.Controls
                     break;
                 case BindingModels.LEDSort.Custom:
                     StartRow = 50;
-                    StartCol = StartCol = (Col - (int)EquipmentLighModel.LEDCount) / 2;
+                    StartCol = StartCol = (Col - EquipmentLighModel.LEDCount) / 2;
                     if (EquipmentLighModel.CoordinateDatas != null && EquipmentLighModel.CoordinateDatas.Count > 0)
                     {
                         StartRow = (int)EquipmentLighModel.CoordinateDatas.FirstOrDefault().StartRow;
@@ -275,7 +275,7 @@ namespace torveNex.App.Controls
             int StartCol = 0;
 
             StartRow = 50;
-            StartCol = StartCol = (Col - (int)EquipmentLighModel.LEDCount) / 2;
+            StartCol = StartCol = (Col - EquipmentLighModel.LEDCount) / 2;
             if (EquipmentLighModel.CoordinateDatas != null && EquipmentLighModel.CoordinateDatas.Count > 0)
             {
                 StartRow = (int)EquipmentLighModel.CoordinateDatas.FirstOrDefault().StartRow;
@@ -383,7 +383,7 @@ namespace torveNex.App.Controls
             int StartCol = 0;
 
             StartRow = 50;
-            StartCol = StartCol = (Col - (int)EquipmentLighModel.LEDCount) / 2;
+            StartCol = StartCol = (Col - EquipmentLighModel.LEDCount) / 2;
             if (EquipmentLighModel.CoordinateDatas != null && EquipmentLighModel.CoordinateDatas.Count > 0)
             {
                 StartRow = (int)EquipmentLighModel.CoordinateDatas.FirstOrDefault().StartRow;
@@ -472,7 +472,7 @@ namespace torveNex.App.Controls
             int StartCol = 0;
 
             StartRow = 50;
-            StartCol = StartCol = (Col - (int)EquipmentLighModel.LEDCount) / 2;
+            StartCol = StartCol = (Col - EquipmentLighModel.LEDCount) / 2;
             if (EquipmentLighModel.CoordinateDatas != null && EquipmentLighModel.CoordinateDatas.Count > 0)
             {
                 StartRow = (int)EquipmentLighModel.CoordinateDatas.FirstOrDefault().StartRow;

@@ -249,7 +249,7 @@ namespace torveNex.App.ViewModels
 
                 if (hardware.HardwareType == HardwareEntryType.Mainboard)
                 {
-                    var mainboard = hardware as IHardwareEntry;
+                    var mainboard = hardware;
                     var sensors = new List<ISensorEntry>();
                     foreach (var subHardware in mainboard.SubHardware)
                     {

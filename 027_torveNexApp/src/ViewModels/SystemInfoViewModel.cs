@@ -345,31 +345,31 @@ namespace torveNex.App.ViewModels {
                 long up = networkAdapter.UploadSpeed;
                 long down = networkAdapter.DownloadSpeed;
 
-                if (up < (double)KB) {
+                if (up < KB) {
                     NetInfo.UploadSpeed = up.ToString("F1");
                     NetInfo.UploadUnit = "B/s";
-                } else if (up >= (double)KB && up < (double)MB) {
-                    NetInfo.UploadSpeed = (up / (double)KB).ToString("F1");
+                } else if (up >= KB && up < MB) {
+                    NetInfo.UploadSpeed = (up / KB).ToString("F1");
                     NetInfo.UploadUnit = "KB/s";
-                } else if (up >= (double)MB && up < (double)GB) {
-                    NetInfo.UploadSpeed = (up / (double)MB).ToString("F1");
+                } else if (up >= MB && up < GB) {
+                    NetInfo.UploadSpeed = (up / MB).ToString("F1");
                     NetInfo.UploadUnit = "MB/s";
                 } else {
-                    NetInfo.UploadSpeed = (up / (double)GB).ToString("F1");
+                    NetInfo.UploadSpeed = (up / GB).ToString("F1");
                     NetInfo.UploadUnit = "GB/s";
                 }
 
-                if (down < (double)KB) {
+                if (down < KB) {
                     NetInfo.DownloadSpeed = down.ToString("F1");
                     NetInfo.DownloadUnit = "B/s";
-                } else if (down >= (double)KB && down < (double)MB) {
-                    NetInfo.DownloadSpeed = (down / (double)KB).ToString("F1");
+                } else if (down >= KB && down < MB) {
+                    NetInfo.DownloadSpeed = (down / KB).ToString("F1");
                     NetInfo.DownloadUnit = "KB/s";
-                } else if (down >= (double)MB && down < (double)GB) {
-                    NetInfo.DownloadSpeed = (down / (double)MB).ToString("F1");
+                } else if (down >= MB && down < GB) {
+                    NetInfo.DownloadSpeed = (down / MB).ToString("F1");
                     NetInfo.DownloadUnit = "MB/s";
                 } else {
-                    NetInfo.DownloadSpeed = (down / (double)GB).ToString("F1");
+                    NetInfo.DownloadSpeed = (down / GB).ToString("F1");
                     NetInfo.DownloadUnit = "GB/s";
                 }
             }

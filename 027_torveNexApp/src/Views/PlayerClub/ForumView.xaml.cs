@@ -232,7 +232,7 @@ namespace torveNex.App.Views.PlayerClub
                 ContentPresenter attachedToElement = CheckBox?.TemplatedParent as ContentPresenter;
 
                 ListBoxItem ListBoxItem1 = attachedToElement?.TemplatedParent as ListBoxItem;
-                ContentPresenter attachedToElement1 = (FindVisualParent<ListBox>(ListBoxItem1) as ListBox)?.TemplatedParent as ContentPresenter;
+                ContentPresenter attachedToElement1 = FindVisualParent<ListBox>(ListBoxItem1)?.TemplatedParent as ContentPresenter;
 
                 ListBoxItem ListBoxItem2 = attachedToElement1?.TemplatedParent as ListBoxItem;
                 var ListBox1 = FindVisualParent<ListBox>(ListBoxItem2);

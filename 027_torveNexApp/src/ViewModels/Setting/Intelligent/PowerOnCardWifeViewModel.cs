@@ -197,7 +197,7 @@ namespace torveNex.App.ViewModels.Setting.Intelligent
                                         Rssi = item.rssi,
                                         Mac = item.mac,
                                         Ssid = item.ssid,
-                                        IsLook = item.ecn != (ENCRYPTION)0,
+                                        IsLook = item.ecn != ENCRYPTION.OPEN,
                                         Password = wIFIViewModel.Password
                                     });
                                 }
@@ -209,7 +209,7 @@ namespace torveNex.App.ViewModels.Setting.Intelligent
                                     Rssi = item.rssi,
                                     Mac = item.mac,
                                     Ssid = item.ssid,
-                                    IsLook = item.ecn != (ENCRYPTION)0,
+                                    IsLook = item.ecn != ENCRYPTION.OPEN,
                                 });
                             }
                         }
@@ -545,7 +545,7 @@ namespace torveNex.App.ViewModels.Setting.Intelligent
                                     Rssi = item.rssi,
                                     Ssid = item.ssid,
                                     Mac = item.mac,
-                                    IsLook = item.ecn != (ENCRYPTION)0,
+                                    IsLook = item.ecn != ENCRYPTION.OPEN,
                                     Password = WIFIViewModel.Password
                                 });
                             }
@@ -556,7 +556,7 @@ namespace torveNex.App.ViewModels.Setting.Intelligent
                                     Rssi = item.rssi,
                                     Ssid = item.ssid,
                                     Mac = item.mac,
-                                    IsLook = item.ecn != (ENCRYPTION)0,
+                                    IsLook = item.ecn != ENCRYPTION.OPEN,
                                 });
                             }
                         }

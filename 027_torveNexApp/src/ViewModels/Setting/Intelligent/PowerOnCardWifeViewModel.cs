@@ -169,9 +169,9 @@ namespace torveNex.App.ViewModels.Setting.Intelligent
                     // The short delay lets a cancelled request from a quick second call stop here
                     // before the scan starts.
                     await Task.Delay(100, cancellationToken);
-                    bool flag = PowerOnCardManage.SelectedPowerOnCard.ScanWiFi();
+                    bool scanned = PowerOnCardManage.SelectedPowerOnCard.ScanWiFi();
                     cancellationToken.ThrowIfCancellationRequested();
-                    if (flag && PowerOnCardManage.SelectedPowerOnCard.WIFIList != null)
+                    if (scanned && PowerOnCardManage.SelectedPowerOnCard.WIFIList != null)
                     {
                         foreach (WIFI_Info item in PowerOnCardManage.SelectedPowerOnCard.WIFIList)
                         {
@@ -525,9 +525,9 @@ namespace torveNex.App.ViewModels.Setting.Intelligent
                     {
                         WifiName = PowerOnCardManage.SelectedPowerOnCard.WIFILinked.Replace("\"", "");
                     }
-                    bool flag = PowerOnCardManage.SelectedPowerOnCard.ScanWiFi();
+                    bool scanned = PowerOnCardManage.SelectedPowerOnCard.ScanWiFi();
                     if (cancellationToken.IsCancellationRequested) return;
-                    if (flag && PowerOnCardManage.SelectedPowerOnCard.WIFIList != null)
+                    if (scanned && PowerOnCardManage.SelectedPowerOnCard.WIFIList != null)
                     {
 
                         List<WIFIViewModel> CopyWifi = new List<WIFIViewModel>();

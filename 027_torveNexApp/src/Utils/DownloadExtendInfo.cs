@@ -180,8 +180,7 @@ namespace torveNex.App.Utils
         }
         private async Task<ResponseInfo<List<DownloadExtendDto>>> GetDownloadExtendInfo()
         {
-            var resultExtend = await nordeTiaServerClient.GetDownloadExtend("0", ExtendType);
-            return resultExtend;
+            return await nordeTiaServerClient.GetDownloadExtend("0", ExtendType);
         }
         double countNumber = 0;
         private async Task GetDownloadExtend()

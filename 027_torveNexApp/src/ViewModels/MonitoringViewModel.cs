@@ -193,7 +193,7 @@ namespace torveNex.App.ViewModels
                         {
                             // Gaps of more than one day are blocked, e.g. records on 3 and 6 block
                             // 4 to 5; consecutive days add nothing.
-                            if ((dateTimes[i] - dateTimes[i - 1]).TotalDays > (double)1)
+                            if ((dateTimes[i] - dateTimes[i - 1]).TotalDays > 1)
                             {
                                 dataPicker.BlackoutDates.Add(new System.Windows.Controls.CalendarDateRange()
                                 {

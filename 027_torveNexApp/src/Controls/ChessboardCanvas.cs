@@ -117,7 +117,7 @@ namespace torveNex.App.Controls
             // An alpha of 1 out of 255 leaves this white fill almost invisible, but it gives the
             // whole surface rendered content, so mouse hit testing also reaches empty cells. It is
             // drawn after the lines and so lies over them.
-            dc.DrawRectangle(new SolidColorBrush(System.Windows.Media.Color.FromArgb((byte)0b_1, (byte)0b_1111_1111, (byte)0b_1111_1111, (byte)0b_1111_1111)), null, 
+            dc.DrawRectangle(new SolidColorBrush(System.Windows.Media.Color.FromArgb(0b_1, 0b_1111_1111, 0b_1111_1111, 0b_1111_1111)), null, 
                 new Rect(0,0, ActualWidth, ActualHeight));
             if (PointRGBInfos != null)
             {

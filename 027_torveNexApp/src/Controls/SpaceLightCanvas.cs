@@ -68,7 +68,7 @@ namespace torveNex.App.Controls
 
         protected override void OnRender(DrawingContext dc)
         {
-            dc.DrawRectangle(new SolidColorBrush(System.Windows.Media.Color.FromArgb((byte)0b_1111_1111, (byte)0b_0000_0000, (byte)0b_0000_0000, (byte)0b_0000_0000)), borderPen,
+            dc.DrawRectangle(new SolidColorBrush(System.Windows.Media.Color.FromArgb(0b_1111_1111, 0b_0000_0000, 0b_0000_0000, 0b_0000_0000)), borderPen,
                 new Rect(0, 0, ActualWidth, ActualHeight));
 
             if (PointRGBInfos != null)

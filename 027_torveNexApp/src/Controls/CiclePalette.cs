@@ -75,7 +75,7 @@ namespace torveNex.App.Controls
                     R = (byte)rgb.R,
                     G = (byte)rgb.G,
                     B = (byte)rgb.B,
-                    A = (byte)255
+                    A = 255
                 };
 
                 p.CenterRectBrush.Color = color;

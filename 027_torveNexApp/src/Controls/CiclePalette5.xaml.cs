@@ -38,7 +38,7 @@ namespace torveNex.App.Controls
             _this.square_picker.Color.RGB_B = b;
             // Alpha is forced to 255 only on the stored copy, after the channels were read, so the
             // swatch is always opaque whatever alpha the bound color carried.
-            _this.Color.A = (byte)255;
+            _this.Color.A = 255;
             _this.tbk_r.Text = r.ToString();
             _this.tbk_g.Text = g.ToString();
             _this.tbk_b.Text = b.ToString();

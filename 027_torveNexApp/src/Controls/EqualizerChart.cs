@@ -88,7 +88,7 @@ namespace torveNex.App.Controls
 
                 var gradientStop1 = new GradientStop();
                 gradientStop1.Offset = 0;
-                gradientStop1.Color =System.Windows.Media.Color.FromArgb((byte)100, 255, 255, 255);
+                gradientStop1.Color =System.Windows.Media.Color.FromArgb(100, 255, 255, 255);
                 brush.GradientStops.Add(gradientStop1);
                 var gradientStop2 = new GradientStop();
                 gradientStop2.Offset = 1;

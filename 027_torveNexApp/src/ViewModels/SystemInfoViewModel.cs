@@ -236,16 +236,16 @@ namespace torveNex.App.ViewModels {
                     }
 
                     if (!string.IsNullOrEmpty(tag)) {
-                        if (tag?.Last() == (char)48) {
+                        if (tag?.Last() == '0') {
                             DIMMs[0] = item.Speed.ToString() + "MHz";
                         }
-                        if (tag?.Last() == (char)49) {
+                        if (tag?.Last() == '1') {
                             DIMMs[1] = item.Speed.ToString() + "MHz";
                         }
-                        if (tag?.Last() == (char)50) {
+                        if (tag?.Last() == '2') {
                             DIMMs[2] = item.Speed.ToString() + "MHz";
                         }
-                        if (tag?.Last() == (char)51) {
+                        if (tag?.Last() == '3') {
                             DIMMs[3] = item.Speed.ToString() + "MHz";
                         }
                     }

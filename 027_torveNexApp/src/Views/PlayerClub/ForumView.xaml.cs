@@ -228,8 +228,8 @@ namespace torveNex.App.Views.PlayerClub
                 // The sender is a Button. Its ContentPresenter leads to an inner ListBoxItem,
                 // whose ListBox is templated by an outer ContentPresenter and ListBoxItem; that
                 // outer item is the entry ListBox1 holds.
-                Button CheckBox = sender as Button;
-                ContentPresenter attachedToElement = CheckBox?.TemplatedParent as ContentPresenter;
+                Button button = sender as Button;
+                ContentPresenter attachedToElement = button?.TemplatedParent as ContentPresenter;
 
                 ListBoxItem ListBoxItem1 = attachedToElement?.TemplatedParent as ListBoxItem;
                 ContentPresenter attachedToElement1 = FindVisualParent<ListBox>(ListBoxItem1)?.TemplatedParent as ContentPresenter;

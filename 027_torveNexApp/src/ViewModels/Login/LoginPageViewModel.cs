@@ -1239,7 +1239,7 @@ namespace torveNex.App.ViewModels.Login
 
         public void ShowAIHeadPortraits()
         {
-            PageManager.pgm.SettingChildPageIndex = 1;
+            PageManager.pgm.SettingChildPageIndex = (int)SettingChildPagEnum.AI;
         }
 
         private ProvinceDto[]? provinceDtos;

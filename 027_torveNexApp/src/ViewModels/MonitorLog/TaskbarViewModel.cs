@@ -471,12 +471,12 @@ namespace torveNex.App.ViewModels.MonitorLog
             torveNex.Hardware.Taskbar.TaskbarAPI.TB_SetItemNum(ItemCount);
 
             // An unreadable or missing theme value gives 0, the same as the dark theme.
-            int Thame = ReadTheme();
-            if (Thame == 0)
+            int theme = ReadTheme();
+            if (theme == 0)
             {
                 torveNex.Hardware.Taskbar.TaskbarAPI.TB_SetLightColorMode(0);
             }
-            else if (Thame == 1)
+            else if (theme == 1)
             {
                 torveNex.Hardware.Taskbar.TaskbarAPI.TB_SetLightColorMode(1);
             }

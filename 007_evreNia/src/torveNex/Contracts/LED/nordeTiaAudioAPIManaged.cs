@@ -49,11 +49,11 @@ namespace torveNex.Contracts.LED
         /// </summary>
         public bool GetEnable_EQ()
         {
-            bool flag = false;
-            // The native call writes into flag, so false comes back when it leaves the value
+            bool isOn = false;
+            // The native call writes into isOn, so false comes back when it leaves the value
             // untouched.
-            nordeTiaAudioAPI.nordeTiaAudio_GetEnable_EQ(Chip_Type, Device_Index, ref flag);
-            return flag;
+            nordeTiaAudioAPI.nordeTiaAudio_GetEnable_EQ(Chip_Type, Device_Index, ref isOn);
+            return isOn;
         }
 
 
@@ -105,9 +105,9 @@ namespace torveNex.Contracts.LED
         /// </summary>
         public bool GetEnable_SS_LFX()
         {
-            bool flag = false;
-            nordeTiaAudioAPI.nordeTiaAudio_GetEnable_SS_LFX(Chip_Type, Device_Index, ref flag);
-            return flag;
+            bool isOn = false;
+            nordeTiaAudioAPI.nordeTiaAudio_GetEnable_SS_LFX(Chip_Type, Device_Index, ref isOn);
+            return isOn;
         }
         /// <summary>
         /// 开关SS_LFX
@@ -124,9 +124,9 @@ namespace torveNex.Contracts.LED
         /// </summary>
         public bool GetEnable_CONLAB_HPSPK_LFX()
         {
-            bool flag = false;
-            nordeTiaAudioAPI.nordeTiaAudio_GetEnable_CONLAB_HPSPK_LFX(Chip_Type, Device_Index, ref flag);
-            return flag;
+            bool isOn = false;
+            nordeTiaAudioAPI.nordeTiaAudio_GetEnable_CONLAB_HPSPK_LFX(Chip_Type, Device_Index, ref isOn);
+            return isOn;
         }
         /// <summary>
         /// 开关CONLAB_HPSPK_LFX
@@ -143,9 +143,9 @@ namespace torveNex.Contracts.LED
         /// </summary>
         public bool GetEnable_SpeakerShifterControl()
         {
-            bool flag = false;
-            nordeTiaAudioAPI.nordeTiaAudio_GetEnable_SpeakerShifterControl(Chip_Type, Device_Index, ref flag);
-            return flag;
+            bool isOn = false;
+            nordeTiaAudioAPI.nordeTiaAudio_GetEnable_SpeakerShifterControl(Chip_Type, Device_Index, ref isOn);
+            return isOn;
         }
         /// <summary>
         /// 开关SpeakerShifterControl
@@ -162,9 +162,9 @@ namespace torveNex.Contracts.LED
         /// </summary>
         public bool GetEnable_VirtualSurroundEffectControl()
         {
-            bool flag = false;
-            nordeTiaAudioAPI.nordeTiaAudio_GetEnable_VirtualSurroundEffectControl(Chip_Type, Device_Index, ref flag);
-            return flag;
+            bool isOn = false;
+            nordeTiaAudioAPI.nordeTiaAudio_GetEnable_VirtualSurroundEffectControl(Chip_Type, Device_Index, ref isOn);
+            return isOn;
         }
         /// <summary>
         /// 开关VirtualSurroundEffectControl
@@ -180,9 +180,9 @@ namespace torveNex.Contracts.LED
         /// </summary>
         public bool GetEnable_ENC_LFX()
         {
-            bool flag = false;
-            nordeTiaAudioAPI.nordeTiaAudio_GetEnable_ENC_LFX(Chip_Type, Device_Index, ref flag);
-            return flag;
+            bool isOn = false;
+            nordeTiaAudioAPI.nordeTiaAudio_GetEnable_ENC_LFX(Chip_Type, Device_Index, ref isOn);
+            return isOn;
         }
         /// <summary>
         /// 开关ENC

@@ -60,9 +60,9 @@ namespace torveNex.Contracts.LED
         /// <summary>
         /// 开关EQ
         /// </summary>
-        public void SetEnable_EQ(bool Volume)
+        public void SetEnable_EQ(bool isOn)
         {
-            nordeTiaAudioAPI.nordeTiaAudio_SetEnable_EQ(Chip_Type, Device_Index, Volume);
+            nordeTiaAudioAPI.nordeTiaAudio_SetEnable_EQ(Chip_Type, Device_Index, isOn);
         }
 
 
@@ -112,9 +112,9 @@ namespace torveNex.Contracts.LED
         /// <summary>
         /// 开关SS_LFX
         /// </summary>
-        public void SetEnable_SS_LFX(bool Volume)
+        public void SetEnable_SS_LFX(bool isOn)
         {
-            nordeTiaAudioAPI.nordeTiaAudio_SetEnable_SS_LFX(Chip_Type, Device_Index, Volume);
+            nordeTiaAudioAPI.nordeTiaAudio_SetEnable_SS_LFX(Chip_Type, Device_Index, isOn);
         }
 
 
@@ -131,9 +131,9 @@ namespace torveNex.Contracts.LED
         /// <summary>
         /// 开关CONLAB_HPSPK_LFX
         /// </summary>
-        public void SetEnable_CONLAB_HPSPK_LFX(bool Volume)
+        public void SetEnable_CONLAB_HPSPK_LFX(bool isOn)
         {
-            nordeTiaAudioAPI.nordeTiaAudio_SetEnable_CONLAB_HPSPK_LFX(Chip_Type, Device_Index, Volume);
+            nordeTiaAudioAPI.nordeTiaAudio_SetEnable_CONLAB_HPSPK_LFX(Chip_Type, Device_Index, isOn);
         }
 
 
@@ -150,9 +150,9 @@ namespace torveNex.Contracts.LED
         /// <summary>
         /// 开关SpeakerShifterControl
         /// </summary>
-        public void SetEnable_SpeakerShifterControl(bool Volume)
+        public void SetEnable_SpeakerShifterControl(bool isOn)
         {
-            nordeTiaAudioAPI.nordeTiaAudio_SetEnable_SpeakerShifterControl(Chip_Type, Device_Index, Volume);
+            nordeTiaAudioAPI.nordeTiaAudio_SetEnable_SpeakerShifterControl(Chip_Type, Device_Index, isOn);
         }
 
 
@@ -169,9 +169,9 @@ namespace torveNex.Contracts.LED
         /// <summary>
         /// 开关VirtualSurroundEffectControl
         /// </summary>
-        public void SetEnable_VirtualSurroundEffectControl(bool Volume)
+        public void SetEnable_VirtualSurroundEffectControl(bool isOn)
         {
-            nordeTiaAudioAPI.nordeTiaAudio_SetEnable_VirtualSurroundEffectControl(Chip_Type, Device_Index, Volume);
+            nordeTiaAudioAPI.nordeTiaAudio_SetEnable_VirtualSurroundEffectControl(Chip_Type, Device_Index, isOn);
         }
 
 
@@ -187,9 +187,9 @@ namespace torveNex.Contracts.LED
         /// <summary>
         /// 开关ENC
         /// </summary>
-        public void SetEnable_ENC_LFX(bool Volume)
+        public void SetEnable_ENC_LFX(bool isOn)
         {
-            nordeTiaAudioAPI.nordeTiaAudio_SetEnable_ENC_LFX(Chip_Type, Device_Index, Volume);
+            nordeTiaAudioAPI.nordeTiaAudio_SetEnable_ENC_LFX(Chip_Type, Device_Index, isOn);
         }
     }
 

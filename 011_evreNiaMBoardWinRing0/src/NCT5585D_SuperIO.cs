@@ -83,31 +83,31 @@ namespace evreNia.MBoard.WinRing0
             }
             if (superIOFanType == "CPUFan")
             {
-                int tmp2 = 0x02;
+                int bank = 0x02;
                 Colorful_SuperIO.ols.WriteIoPortByte(HWM_INDEX_PORT, (byte)Colorful_SuperIO.RegisterPort);
-                Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)((Colorful_SuperIO.ols.ReadIoPortByte(HWM_INDEX_PORT) & 0xF0) | tmp2));
+                Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)((Colorful_SuperIO.ols.ReadIoPortByte(HWM_INDEX_PORT) & 0xF0) | bank));
             }
             else if (superIOFanType == "SYSFan")
             {
 
-                int tmp2 = 0x01;
+                int bank = 0x01;
                 Colorful_SuperIO.ols.WriteIoPortByte(HWM_INDEX_PORT, (byte)Colorful_SuperIO.RegisterPort);
-                Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)((Colorful_SuperIO.ols.ReadIoPortByte(HWM_INDEX_PORT) & 0xF0) | tmp2));
+                Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)((Colorful_SuperIO.ols.ReadIoPortByte(HWM_INDEX_PORT) & 0xF0) | bank));
             }
             else if (superIOFanType == "AUXFan3")
             {
 
-                int tmp2 = 0x0a;
+                int bank = 0x0a;
                 Colorful_SuperIO.ols.WriteIoPortByte(HWM_INDEX_PORT, (byte)Colorful_SuperIO.RegisterPort);
-                Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)((Colorful_SuperIO.ols.ReadIoPortByte(HWM_INDEX_PORT) & 0xF0) | tmp2));
+                Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)((Colorful_SuperIO.ols.ReadIoPortByte(HWM_INDEX_PORT) & 0xF0) | bank));
             }
             else if (superIOFanType == "AUXFan4")
             {
 
 
-                int tmp2 = 0x0b;
+                int bank = 0x0b;
                 Colorful_SuperIO.ols.WriteIoPortByte(HWM_INDEX_PORT, (byte)Colorful_SuperIO.RegisterPort);
-                Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)((Colorful_SuperIO.ols.ReadIoPortByte(HWM_INDEX_PORT) & 0xF0) | tmp2));
+                Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)((Colorful_SuperIO.ols.ReadIoPortByte(HWM_INDEX_PORT) & 0xF0) | bank));
             }
 
             Colorful_SuperIO.ols.WriteIoPortByte(HWM_INDEX_PORT, 0x02);
@@ -132,34 +132,34 @@ namespace evreNia.MBoard.WinRing0
             bool haveFan = false;
             if (superIOFanType == "CPUFan")
             {
-                int tmp2 = 0x02;
+                int bank = 0x02;
                 Colorful_SuperIO.ols.WriteIoPortByte(HWM_INDEX_PORT, (byte)Colorful_SuperIO.RegisterPort);
-                Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)((Colorful_SuperIO.ols.ReadIoPortByte(HWM_INDEX_PORT) & 0xF0) | tmp2));
+                Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)((Colorful_SuperIO.ols.ReadIoPortByte(HWM_INDEX_PORT) & 0xF0) | bank));
                 haveFan = true;
             }
             else if (superIOFanType == SuperIOFanType.SYSFan.ToString())
             {
 
-                int tmp2 = 0x01;
+                int bank = 0x01;
                 Colorful_SuperIO.ols.WriteIoPortByte(HWM_INDEX_PORT, (byte)Colorful_SuperIO.RegisterPort);
-                Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)((Colorful_SuperIO.ols.ReadIoPortByte(HWM_INDEX_PORT) & 0xF0) | tmp2));
+                Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)((Colorful_SuperIO.ols.ReadIoPortByte(HWM_INDEX_PORT) & 0xF0) | bank));
                 haveFan = true;
             }
             else if (superIOFanType == SuperIOFanType.AUXFan3.ToString())
             {
 
-                int tmp2 = 0x0a;
+                int bank = 0x0a;
                 Colorful_SuperIO.ols.WriteIoPortByte(HWM_INDEX_PORT, (byte)Colorful_SuperIO.RegisterPort);
-                Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)((Colorful_SuperIO.ols.ReadIoPortByte(HWM_INDEX_PORT) & 0xF0) | tmp2));
+                Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)((Colorful_SuperIO.ols.ReadIoPortByte(HWM_INDEX_PORT) & 0xF0) | bank));
                 haveFan = true;
             }
             else if (superIOFanType == SuperIOFanType.AUXFan4.ToString())
             {
 
 
-                int tmp2 = 0x0b;
+                int bank = 0x0b;
                 Colorful_SuperIO.ols.WriteIoPortByte(HWM_INDEX_PORT, (byte)Colorful_SuperIO.RegisterPort);
-                Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)((Colorful_SuperIO.ols.ReadIoPortByte(HWM_INDEX_PORT) & 0xF0) | tmp2));
+                Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)((Colorful_SuperIO.ols.ReadIoPortByte(HWM_INDEX_PORT) & 0xF0) | bank));
                 haveFan = true;
             }
 

@@ -36,8 +36,7 @@ namespace torveNex
         /// </summary>
         public static string GetRegConfigPath<T>(string parentDirName = "") where T : IRegConfig
         {
-            string path = RegConfigPathBase;            
-            return path;
+            return RegConfigPathBase;
         }
     }
 }

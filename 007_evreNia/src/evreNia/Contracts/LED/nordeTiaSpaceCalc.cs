@@ -159,8 +159,8 @@ namespace evreNia.Contracts.LED
                     }
                     // Only byte 0 and byte 4 are read, so each length is a single byte in the
                     // range 0 to 255.
-                    Buffer.X_length = (int)RGB_Data[0];
-                    Buffer.Y_length = (int)RGB_Data[4];
+                    Buffer.X_length = RGB_Data[0];
+                    Buffer.Y_length = RGB_Data[4];
                     int x = 0;
                     for (int Y = 0; Y < 100; Y++)
                     {

@@ -109,7 +109,7 @@ namespace evreNia.Notebook.Common.ViewModel
             _supportedModes = supportedModes;
             // A capability value with no flags set counts as unsupported, and no Modes list is
             // built.
-            IsSupported = (int)supportedModes != 0;
+            IsSupported = supportedModes != EnumSysMode.UnSupported;
             if (IsSupported)
             {
                 var modes = new List<SysModeItem>();

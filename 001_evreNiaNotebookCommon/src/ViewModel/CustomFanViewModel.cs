@@ -175,7 +175,7 @@ namespace evreNia.Notebook.Common.ViewModel
             foreach (var opt in Configs) opt.Refresh();
             // Region0 is compared as the enum's zero value. Any other region, including Region1,
             // reads the GPU id.
-            Guid currentId = region == 0 ? _currentCpuId : _currentGpuId;
+            Guid currentId = region == EnumFanControlRegion.Region0 ? _currentCpuId : _currentGpuId;
 
             // Replacing Configs first makes the previous SelectedConfig stale, so a new selection
             // is set here. That fires OnConfigChanged, which loads the curve from either the dirty

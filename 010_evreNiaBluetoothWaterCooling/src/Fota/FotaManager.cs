@@ -174,8 +174,7 @@ namespace evreNia.Bluetooth.WaterCooling.Fota
             object result = await _protocol.GetDeviceStatusAsync(EnumNotifyType.FirmwareChecksum).ConfigureAwait(false);
             // Any non-uint reply, including null, is treated as a mismatch rather than an error.
             if (!(result is uint deviceChecksum)) return false;
-            bool isSame = FirmwareChecksumHelper.IsSameChecksum(deviceChecksum, _firmwareData);
-            return isSame;
+            return FirmwareChecksumHelper.IsSameChecksum(deviceChecksum, _firmwareData);
         }
 
         /// <summary>

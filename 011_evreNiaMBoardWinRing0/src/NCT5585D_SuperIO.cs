@@ -12,8 +12,7 @@ namespace evreNia.MBoard.WinRing0
 
         public override List<MBoardDataModel> GetTemp()
         {
-            var result = Colorful_SuperIO.WaitIsaBusMutex(10);
-            if (result == false)
+            if (Colorful_SuperIO.WaitIsaBusMutex(10) == false)
             {
                 return null;
             }
@@ -40,8 +39,7 @@ namespace evreNia.MBoard.WinRing0
         }
         public override List<MBoardDataModel> GetFan()
         {
-            var result = Colorful_SuperIO.WaitIsaBusMutex(10);
-            if (result == false)
+            if (Colorful_SuperIO.WaitIsaBusMutex(10) == false)
             {
                 return null;
             }
@@ -76,8 +74,7 @@ namespace evreNia.MBoard.WinRing0
         public override void SetFanSpeed(string superIOFanType, uint num)
         {
             Thread.Sleep(1);
-            var result = Colorful_SuperIO.WaitIsaBusMutex(10);
-            if (result == false)//探测是否被别的锁占用
+            if (Colorful_SuperIO.WaitIsaBusMutex(10) == false)//探测是否被别的锁占用
             {
                 return;
             }
@@ -124,8 +121,7 @@ namespace evreNia.MBoard.WinRing0
         public override void SetSMARTFan(string superIOFanType, List<Point> list = null)
         {
             Thread.Sleep(1);
-            var result = Colorful_SuperIO.WaitIsaBusMutex(10);
-            if (result == false)//探测是否被别的锁占用
+            if (Colorful_SuperIO.WaitIsaBusMutex(10) == false)//探测是否被别的锁占用
             {
                 return;
             }
@@ -201,8 +197,7 @@ namespace evreNia.MBoard.WinRing0
         }
         public override List<Point> GetSMARTFanPointList(string superIOFanType)
         {
-            var result = Colorful_SuperIO.WaitIsaBusMutex(10);
-            if (result == false)//探测是否被别的锁占用
+            if (Colorful_SuperIO.WaitIsaBusMutex(10) == false)//探测是否被别的锁占用
             {
                 return null;
             }
@@ -280,8 +275,7 @@ namespace evreNia.MBoard.WinRing0
         }
         public override Point GetSMARTFanPointCurrent(string superIOFanType)
         {
-            var result = Colorful_SuperIO.WaitIsaBusMutex(10);
-            if (result == false)//探测是否被别的锁占用
+            if (Colorful_SuperIO.WaitIsaBusMutex(10) == false)//探测是否被别的锁占用
             {
                 return new Point(0, 0);
             }
@@ -322,8 +316,7 @@ namespace evreNia.MBoard.WinRing0
 
         public override List<MBoardDataModel> GetFanRPM()
         {
-            var result = Colorful_SuperIO.WaitIsaBusMutex(10);
-            if (result == false)//探测是否被别的锁占用
+            if (Colorful_SuperIO.WaitIsaBusMutex(10) == false)//探测是否被别的锁占用
             {
                 return null;
             }
@@ -369,8 +362,7 @@ namespace evreNia.MBoard.WinRing0
 
         public override List<MBoardDataModel> GetFanMode()
         {
-            var result = Colorful_SuperIO.WaitIsaBusMutex(10);
-            if (result == false)//探测是否被别的锁占用
+            if (Colorful_SuperIO.WaitIsaBusMutex(10) == false)//探测是否被别的锁占用
             {
                 return null;
             }

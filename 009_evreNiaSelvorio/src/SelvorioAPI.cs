@@ -233,9 +233,9 @@ namespace evreNia.Selvorio
                 EnumAura aura = config.KeyboardAuraMode ?? EnumAura.StaticMode;
                 // Brightness is sent before the effect, even when the aura is Off. The Off case
                 // returns right after this, so only the brightness write reaches the hardware.
-                int bb = (int)(config.KeyboardBrightness ?? 0u);
+                int brightness = (int)(config.KeyboardBrightness ?? 0u);
 
-                GARNELIA.Instance.SetMultiZoneKeyboardBrightness(bb);
+                GARNELIA.Instance.SetMultiZoneKeyboardBrightness(brightness);
 
                 // Speed is sent only for animated effects. Off and StaticMode leave the hardware
                 // speed unchanged.

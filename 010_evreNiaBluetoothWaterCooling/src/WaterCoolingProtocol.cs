@@ -547,13 +547,13 @@ namespace evreNia.Bluetooth.WaterCooling
                             // Each preset is one mode byte followed by BandCount gains; a
                             // truncated preset ends the loop and keeps the presets already read.
                             if (offset + 1 + response.BandCount > rawValue.Length) break;
-                            byte m = rawValue[offset];
-                            byte[] g = new byte[response.BandCount];
-                            Array.Copy(rawValue, offset + 1, g, 0, response.BandCount);
+                            byte mode = rawValue[offset];
+                            byte[] gains = new byte[response.BandCount];
+                            Array.Copy(rawValue, offset + 1, gains, 0, response.BandCount);
                             response.ModePresets.Add(new EqSettings
                             {
-                                Mode = (EnumEQModeCommand)m,
-                                Gains = g
+                                Mode = (EnumEQModeCommand)mode,
+                                Gains = gains
                             });
                             offset += 1 + response.BandCount;
                         }

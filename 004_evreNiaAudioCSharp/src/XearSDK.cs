@@ -527,7 +527,7 @@ namespace evreNia.Audio.CSharp
             cmErr = CmErr.CE_UnknownError;
             int inArrLen;
             IntPtr inArrDat = default;
-            bool res1 = false;
+            bool inputFailed = false;
             switch (inDatType)
             {
                 case CmDataType.CDT_ArrayedInt32:
@@ -535,20 +535,20 @@ namespace evreNia.Audio.CSharp
                     // matches the element type at runtime: int[] goes to the Marshal.Copy path,
                     // struct arrays go to the generic path.
                     inArrLen = (int)((dynamic)inDat).Length;
-                    res1 = !ToIntPtr((dynamic)inDat, out inArrDat);
+                    inputFailed = !ToIntPtr((dynamic)inDat, out inArrDat);
                     break;
                 case CmDataType.CDT_ArrayedCmDataWString:
                 case CmDataType.CDT_ArrayedCmDataAudioFormat:
                 case CmDataType.CDT_ArrayedCmDataChannelVolume:
                     inArrLen = (int)((dynamic)inDat).Length;
-                    res1 = !ToIntPtr((dynamic)inDat, out inArrDat);
+                    inputFailed = !ToIntPtr((dynamic)inDat, out inArrDat);
                     break;
                 default:
                     inArrLen = 0;
                     inArrDat = IntPtr.Zero;
                     break;
             }
-            if (!res1)
+            if (!inputFailed)
             {
                 CmDataType outDatType = CmDataType.CDT_None;
                 int outArrLen = 0;

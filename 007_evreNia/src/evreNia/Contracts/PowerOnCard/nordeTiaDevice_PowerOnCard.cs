@@ -727,10 +727,10 @@ namespace evreNia.Contracts.PowerOnCard
                 // The MAC is taken as the first six colon separated hex pairs anywhere in the
                 // second reply line, so quotes or a prefix around it are ignored.
                 var macPattern = new Regex(@"([0-9a-fA-F]{2}:){5}[0-9a-fA-F]{2}");
-                var match1 = macPattern.Match(strings[1]);
-                if (match1.Success)
+                var macMatch = macPattern.Match(strings[1]);
+                if (macMatch.Success)
                 {
-                    DeviceMAC = match1.Value;
+                    DeviceMAC = macMatch.Value;
                     SetLog("本机 MAC 地址为: " + DeviceMAC);
                 }
                 else

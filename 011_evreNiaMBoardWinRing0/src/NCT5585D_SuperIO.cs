@@ -167,29 +167,29 @@ namespace evreNia.MBoard.WinRing0
 
                 Colorful_SuperIO.ols.WriteIoPortByte(HWM_INDEX_PORT, 0x02);
                 Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, 0x40);
-                var thisl = list.ToList<Point>();
-                if (thisl.Count == 4)
+                var points = list.ToList<Point>();
+                if (points.Count == 4)
                 {
                     Colorful_SuperIO.ols.WriteIoPortByte(HWM_INDEX_PORT, 0x21);
-                    Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)(thisl[0]).X);
+                    Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)(points[0]).X);
 
                     Colorful_SuperIO.ols.WriteIoPortByte(HWM_INDEX_PORT, 0x22);
-                    Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)(thisl[1]).X);
+                    Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)(points[1]).X);
 
                     Colorful_SuperIO.ols.WriteIoPortByte(HWM_INDEX_PORT, 0x23);
-                    Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)(thisl[2]).X);
+                    Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)(points[2]).X);
 
                     Colorful_SuperIO.ols.WriteIoPortByte(HWM_INDEX_PORT, 0x24);
-                    Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)(thisl[3]).X);
+                    Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)(points[3]).X);
 
                     Colorful_SuperIO.ols.WriteIoPortByte(HWM_INDEX_PORT, 0x27);
-                    Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)Math.Ceiling(thisl[0].Y * 2.55));
+                    Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)Math.Ceiling(points[0].Y * 2.55));
                     Colorful_SuperIO.ols.WriteIoPortByte(HWM_INDEX_PORT, 0x28);
-                    Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)Math.Ceiling(thisl[1].Y * 2.55));
+                    Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)Math.Ceiling(points[1].Y * 2.55));
                     Colorful_SuperIO.ols.WriteIoPortByte(HWM_INDEX_PORT, 0x29);
-                    Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)Math.Ceiling(thisl[2].Y * 2.55));
+                    Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)Math.Ceiling(points[2].Y * 2.55));
                     Colorful_SuperIO.ols.WriteIoPortByte(HWM_INDEX_PORT, 0x2a);
-                    Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)Math.Ceiling(thisl[3].Y * 2.55));
+                    Colorful_SuperIO.ols.WriteIoPortByte(HWM_DATA_PORT, (byte)Math.Ceiling(points[3].Y * 2.55));
 
                 }
             }

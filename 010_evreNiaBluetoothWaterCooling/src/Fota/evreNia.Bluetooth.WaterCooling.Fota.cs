@@ -14,7 +14,7 @@ namespace evreNia.Bluetooth.WaterCooling.Fota
         public static bool TryReadChecksum(byte[] firmware, out uint checksum)
         {
             checksum = 0;
-            const int checksumOffset = 0x38;
+            const int checksumOffset = OtaCommandCode.FirmwareChecksumOffset;
             // The checksum is 4 bytes at 0x38, so the image needs at least 0x3C (60) bytes.
             if (firmware == null || firmware.Length < checksumOffset + 4)
             {

@@ -41,7 +41,7 @@ namespace evreNia.Bluetooth.WaterCooling.Fota
         /// All 0xFF bytes read as int give -1, which FotaManager treats as sending the rest of the
         /// file in one block.
         /// </summary>
-        public bool IsUndefinedBlock => BlockSize == unchecked((int)0xFFFFFFFF);
+        public bool IsUndefinedBlock => BlockSize == unchecked((int)OtaCommandCode.UndefinedBlockSize);
 
         public override string ToString() =>
             $"OtaInfo {{ StartAddress=0x{StartAddress:X}, BlockSize={(IsUndefinedBlock ? "UNDEFINED" : BlockSize.ToString())}, AllowUpdate={AllowUpdate} }}";

@@ -29,9 +29,7 @@ namespace evreNia.AMDX3DCCD
                 
                 // 返回值: 成功返回非零，失败返回零
                 UIntPtr affinityMask = new UIntPtr((ulong)ccd.AffinityMask);
-                bool result = Win32ApiHelper.SetProcessAffinityMask(hProcess, affinityMask);
-                
-                return result;
+                return Win32ApiHelper.SetProcessAffinityMask(hProcess, affinityMask);
             }
             catch (Exception)
             {

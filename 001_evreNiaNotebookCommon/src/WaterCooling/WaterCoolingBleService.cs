@@ -1160,8 +1160,8 @@ namespace evreNia.Notebook.Common.WaterCooling
             }
 
             // Each row of speeds is one channel: column 0 is an EnumControlRegion value and column
-            // 1 its duty; i holds the row count so GetLength runs once.
-            for (int i = speeds.GetLength(0), n = 0; n < i; n++)
+            // 1 its duty; rowCount holds the row count so GetLength runs once.
+            for (int rowCount = speeds.GetLength(0), n = 0; n < rowCount; n++)
             {
                 EnumControlRegion region = (EnumControlRegion)speeds[n, 0];
                 // Duty is clamped to 0..100 before the byte cast, so 130 becomes 100 and -5

@@ -506,7 +506,7 @@ namespace evreNia.Selvorio
             }
             catch (Exception)
             {
-                return (EnumSysMode)0;
+                return EnumSysMode.UnSupported;
             }
         }
 

@@ -40,7 +40,7 @@ namespace torveNex.App.ViewModels.HardwareControl
         private IServiceApi<ILCDAPIService> lcdServiceApi;
         private ILoggerFactory logFactory;
         private IHardwareMonitor hardwareMonitor;
-        private IConfigManager<EarphoneConfig> configManager1;
+        private IConfigManager<EarphoneConfig> earphoneConfigManager;
         /// <summary>
         /// 内存条显示的个数
         /// </summary>
@@ -107,7 +107,7 @@ namespace torveNex.App.ViewModels.HardwareControl
             }
         }
 
-        public DeviceViewModel(IWindowManager windowManager,IEventAggregator eventAggregator, ILoggerFactory logFactory, IHardwareMonitor hardwareMonitor,IConfigManagerFactory configManagerFactory, IConfigManager<GlobalLightingConfig> configManager,IConfigManager<EarphoneConfig> configManager1, IServiceApi<ILEDAPIService> ledServiceApi, IServiceApi<ILCDAPIService> lcdServiceApi)
+        public DeviceViewModel(IWindowManager windowManager,IEventAggregator eventAggregator, ILoggerFactory logFactory, IHardwareMonitor hardwareMonitor,IConfigManagerFactory configManagerFactory, IConfigManager<GlobalLightingConfig> configManager,IConfigManager<EarphoneConfig> earphoneConfigManager, IServiceApi<ILEDAPIService> ledServiceApi, IServiceApi<ILCDAPIService> lcdServiceApi)
         {  
             this.hardwareMonitor = hardwareMonitor;
             this.ledServiceApi = ledServiceApi;
@@ -117,7 +117,7 @@ namespace torveNex.App.ViewModels.HardwareControl
             this.eventAggregator = eventAggregator;
             this.lcdServiceApi = lcdServiceApi;
             this.logFactory = logFactory;
-            this.configManager1 = configManager1;
+            this.earphoneConfigManager = earphoneConfigManager;
             this.DeviceSmallViewModel = new DeviceSmallViewModel();
             this.Devices = new BindableCollection<BaseDevice>();
             this.logger = logFactory.Create(this.GetType());
@@ -336,7 +336,7 @@ namespace torveNex.App.ViewModels.HardwareControl
                                     if (_usb != null && _usb.ToArray().Length > 0)
                                         usb = _usb.First();
                                 }                                
-                                this.Devices.Add(new EarphoneViewModel( configManager1, eventAggregator, el,  micphone,usb));
+                                this.Devices.Add(new EarphoneViewModel( earphoneConfigManager, eventAggregator, el,  micphone,usb));
                             }
                             
                         }

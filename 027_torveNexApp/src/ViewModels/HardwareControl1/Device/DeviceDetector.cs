@@ -52,7 +52,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device
         private ILoggerFactory _logFactory;
         private IHardwareMonitor _hardwareMonitor;
         private NotebookManagerWrapper _notebook;
-        private IConfigManager<EarphoneConfig> _configManager1;
+        private IConfigManager<EarphoneConfig> _earphoneConfigManager;
         private PowerEventMessage _powerEvent;
         private readonly IViewModelFactory viewModelFactory;
         private ILanguageManager _languageManager;
@@ -119,7 +119,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device
 
         public BindableCollection<BaseDevice> Devices = new BindableCollection<BaseDevice>();
 
-        public DeviceDetector(IWindowManager windowManager, IEventAggregator eventAggregator, ILoggerFactory logFactory, IHardwareMonitor hardwareMonitor, IConfigManagerFactory configManagerFactory, IConfigManager<GlobalLightingConfig> configManager, IConfigManager<EarphoneConfig> configManager1, IServiceApi<ILEDAPIService> ledServiceApi, IServiceApi<ILCDAPIService> lcdServiceApi, NotebookManagerWrapper notebookManager, ILanguageManager languageManager, IiGameServerClient iiGameServerClient, PowerEventMessage powerEvent ,IViewModelFactory viewModelFactory)
+        public DeviceDetector(IWindowManager windowManager, IEventAggregator eventAggregator, ILoggerFactory logFactory, IHardwareMonitor hardwareMonitor, IConfigManagerFactory configManagerFactory, IConfigManager<GlobalLightingConfig> configManager, IConfigManager<EarphoneConfig> earphoneConfigManager, IServiceApi<ILEDAPIService> ledServiceApi, IServiceApi<ILCDAPIService> lcdServiceApi, NotebookManagerWrapper notebookManager, ILanguageManager languageManager, IiGameServerClient iiGameServerClient, PowerEventMessage powerEvent ,IViewModelFactory viewModelFactory)
         {
             _hardwareMonitor = hardwareMonitor;
             _ledServiceApi = ledServiceApi;
@@ -129,7 +129,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device
             _eventAggregator = eventAggregator;
             _lcdServiceApi = lcdServiceApi;
             _logFactory = logFactory;
-            _configManager1 = configManager1;
+            _earphoneConfigManager = earphoneConfigManager;
             _notebook = notebookManager;
             _languageManager = languageManager;
             _powerEvent = powerEvent;
@@ -642,7 +642,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device
                                 USBDevices.RemoveRange(earphones);
                             }
 
-                            if (_configManager1.Config.IsLoadDNA)
+                            if (_earphoneConfigManager.Config.IsLoadDNA)
                             {
                                 // IsLoadDNA is saved as false before enumeration and set back to
                                 // true only after it completes. If enumeration throws, the saved
@@ -675,7 +675,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device
 
                                         try
                                         {
-                                            var earphone = new EarphoneViewModel(_configManager1, _eventAggregator, device, micphone, usbled);
+                                            var earphone = new EarphoneViewModel(_earphoneConfigManager, _eventAggregator, device, micphone, usbled);
                                             Devices.Add(earphone);
                                             USBDevices.Add(earphone);
                                         }
@@ -733,8 +733,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device
         private void SaverEarphoneConfig(bool IsLoadDNA)
         {
             // Changes the earphone config in memory and writes it to storage right away.
-            _configManager1.Config.IsLoadDNA = IsLoadDNA;
-            _configManager1.SaveConfig();
+            _earphoneConfigManager.Config.IsLoadDNA = IsLoadDNA;
+            _earphoneConfigManager.SaveConfig();
         }
 
 

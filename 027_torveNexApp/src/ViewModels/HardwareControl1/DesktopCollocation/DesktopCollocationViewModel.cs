@@ -17,7 +17,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.DesktopCollocation
     public class DesktopCollocationViewModel : Screen, IHandle<UserInfoEventMessage>, IHandle<LoginOutEventMessage>
     {
         private IConfigManager<GameLogConfig> configManager;
-        private IConfigManager<DesktopCollocationConfig> configManager1;
+        private IConfigManager<DesktopCollocationConfig> desktopCollocationConfigManager;
         private bool _isVisibilityToHelmet;
         private bool _isUploadGameData;
         private bool _isEarphone;
@@ -38,7 +38,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.DesktopCollocation
         {
             eventAggregator.Subscribe(this);
             this.configManager = configManager;
-            this.configManager1 = configManagerFactory.CreateConfigManager<DesktopCollocationConfig>(SpecialPath.GetConfigPath<DesktopCollocationConfig>());
+            this.desktopCollocationConfigManager = configManagerFactory.CreateConfigManager<DesktopCollocationConfig>(SpecialPath.GetConfigPath<DesktopCollocationConfig>());
         }
 
         protected override void OnViewLoaded()
@@ -90,8 +90,8 @@ namespace torveNex.App.ViewModels.HardwareControl1.DesktopCollocation
         /// </summary>
         private int InitConfig1()
         {
-            int index = configManager1.Config.Index;
-            DateTime dateTime = configManager1.Config.CreateTime;
+            int index = desktopCollocationConfigManager.Config.Index;
+            DateTime dateTime = desktopCollocationConfigManager.Config.CreateTime;
             if (index == -1)
             {
                 // A new Random is seeded from the clock, so two calls in quick succession may
@@ -109,10 +109,10 @@ namespace torveNex.App.ViewModels.HardwareControl1.DesktopCollocation
 
         private void SaveConfig(int Index)
         {
-            configManager1.Config.Index = Index;
+            desktopCollocationConfigManager.Config.Index = Index;
             // Saving the current time restarts the one-day window for the next redraw.
-            configManager1.Config.CreateTime = DateTime.Now;
-            configManager1.SaveConfig();
+            desktopCollocationConfigManager.Config.CreateTime = DateTime.Now;
+            desktopCollocationConfigManager.SaveConfig();
         }
 
         public bool IsEarphone

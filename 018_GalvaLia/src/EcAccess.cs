@@ -297,8 +297,7 @@ sealed class EcAccess
         int itemp = (1 + 2);
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x25, itemp, ref base64Buffer[0]);
-        int ret = (base64Buffer[0] * 60 * 60) + (base64Buffer[1] * 60) + base64Buffer[2];
-        return ret;
+        return (base64Buffer[0] * 60 * 60) + (base64Buffer[1] * 60) + base64Buffer[2];
 
     }
 
@@ -1128,8 +1127,7 @@ sealed class EcAccess
         int iSize = 0x3;
         byte[] base64Buffer = new byte[iSize];
         EcAccess.InvokeIntIntByteRef(h, l, iSize, ref base64Buffer[0]);
-        Color c = Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
-        return c;
+        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
 
     }
 

@@ -719,8 +719,7 @@ namespace GalvaLia
             byte[] responseData = new byte[1];
             requestData[0] = 0x15;
             InsydeDriver.RW_WMIPackage((int)InsydeDriver.CMD.CMD_READ_WMI, requestData, ref responseData);
-            int result = responseData[0];
-            return result;
+            return responseData[0];
         }
 
         public static bool IsSupportGPUStatus(GPUStatusType type)
@@ -852,22 +851,19 @@ namespace GalvaLia
 
         public static int GetCPUTemperature()
         {
-            int result = GetTemperature("CPU", WMIData13[18]);
-            return result;
+            return GetTemperature("CPU", WMIData13[18]);
         }
 
         public static int GetGPU1Temperature()
         {
             // These GPU temperatures are returned raw, without the conversion GetTemperature
             // applies to the CPU.
-            int result = WMIData13[21];
-            return result;
+            return WMIData13[21];
         }
 
         public static int GetGPU2Temperature()
         {
-            int result = WMIData13[24];
-            return result;
+            return WMIData13[24];
         }
 
         #endregion
@@ -905,8 +901,7 @@ namespace GalvaLia
         public static int GetGPU2FanSpeed()
         {
             // GPU2 returns the raw big-endian count, not RPM like the CPU and GPU1 fans.
-            int result = (int)(WMIData13[7]) + (int)(WMIData13[6] * 256);
-            return result;
+            return (int)(WMIData13[7]) + (int)(WMIData13[6] * 256);
         }
 
         public static int GetCPUFanDuty()
@@ -1000,8 +995,7 @@ namespace GalvaLia
 
         public static int GetGPU2FanDuty()
         {
-            int result = WMIData13[22];
-            return result;
+            return WMIData13[22];
         }
 
         public static void SetFanMode(FanMode mode)
@@ -1758,8 +1752,7 @@ namespace GalvaLia
         public static bool GetNumLockStatus()
         {
             // Bit 0 of GetKeyState is the toggle state, not whether the key is held down.
-            bool keyDown = Convert.ToBoolean(GetKeyState(VK_NUMLOCK) & 1);
-            return keyDown;
+            return Convert.ToBoolean(GetKeyState(VK_NUMLOCK) & 1);
         }
 
         public static void SetNumLockStatus()
@@ -1773,8 +1766,7 @@ namespace GalvaLia
 
         public static bool GetCapsLockStatus()
         {
-            bool keyDown = Convert.ToBoolean(GetKeyState(VK_CAPITAL) & 1);
-            return keyDown;
+            return Convert.ToBoolean(GetKeyState(VK_CAPITAL) & 1);
         }
 
         public static void SetCapsLockStatus()
@@ -1786,8 +1778,7 @@ namespace GalvaLia
 
         public static bool GetScrollLockStatus()
         {
-            bool keyDown = Convert.ToBoolean(GetKeyState(VK_SCROLL) & 1);
-            return keyDown;
+            return Convert.ToBoolean(GetKeyState(VK_SCROLL) & 1);
         }
 
         public static void SetScrollLockStatus()
@@ -1839,16 +1830,14 @@ namespace GalvaLia
         #region BIOS Version
         public static string GetBIOSVersion()
         {
-            string ret = (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\HARDWARE\DESCRIPTION\System\BIOS", @"BIOSVersion", @"NULL");
-            return ret;
+            return (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\HARDWARE\DESCRIPTION\System\BIOS", @"BIOSVersion", @"NULL");
         }
         #endregion
 
         #region EC version
         public static string GetECVersion()
         {
-            string ret = InsydeDriver.GetECVersion();
-            return ret;
+            return InsydeDriver.GetECVersion();
         }
 
         #endregion

@@ -83,8 +83,7 @@ namespace GalvaLia
 
         public bool CheckUseGalvaLia()
         {
-            bool test = Features.IsSupportGalvaLia();
-            return test;
+            return Features.IsSupportGalvaLia();
 
         }
 
@@ -381,8 +380,7 @@ namespace GalvaLia
         public String CurrentTime()
         {
             DateTimeOffset time = DateTimeOffset.Now;
-            string current = time.ToString();
-            return current;
+            return time.ToString();
         }
 
         /// <summary>

@@ -273,8 +273,7 @@ namespace GalvaLia
 
         public string GetCurrentAppVersion()
         {
-            string bufferString = EcAccess.ReadFirmwareVersion();
-            return bufferString;
+            return EcAccess.ReadFirmwareVersion();
         }
 
         // 1
@@ -877,38 +876,32 @@ namespace GalvaLia
 
         public Color GetRGBAllColor()
         {
-            Color result = RGB.ZoneOneColor;
-            return result;
+            return RGB.ZoneOneColor;
         }
 
         public Color GetRGBLeftColor()
         {
-            Color result = RGB.ZoneTwoColor;
-            return result;
+            return RGB.ZoneTwoColor;
         }
 
         public Color GetRGBMidColor()
         {
-            Color result = RGB.ZoneThreeColor;
-            return result;
+            return RGB.ZoneThreeColor;
         }
 
         public Color GetRGBRightColor()
         {
-            Color result = RGB.ZoneFourColor;
-            return result;
+            return RGB.ZoneFourColor;
         }
 
         public Color GetRGBLogoColor()
         {
-            Color result = RGB.ZoneSixColor;
-            return result;
+            return RGB.ZoneSixColor;
         }
 
         public Color GetRGBLightBarColor()
         {
-            Color result = RGB.ZoneSevenColor;
-            return result;
+            return RGB.ZoneSevenColor;
         }
 
 
@@ -962,32 +955,27 @@ namespace GalvaLia
 
         public Color GetZoneLeftColor()
         {
-            Color result = Zone.GetLeftColor();
-            return result;
+            return Zone.GetLeftColor();
         }
 
         public Color GetZoneMidColor()
         {
-            Color result = Zone.GetMidColor();
-            return result;
+            return Zone.GetMidColor();
         }
 
         public Color GetZoneRightColor()
         {
-            Color result = Zone.GetRightColor();
-            return result;
+            return Zone.GetRightColor();
         }
 
         public Color GetZone4Color()
         {
-            Color result = Zone.GetZ4Color();
-            return result;
+            return Zone.GetZ4Color();
         }
 
         public Color GetZone5Color()
         {
-            Color result = Zone.GetZ5Color();
-            return result;
+            return Zone.GetZ5Color();
         }
                                           
         public void SetZoneLeftColor(Color color)
@@ -1058,74 +1046,62 @@ namespace GalvaLia
 
         public int GetPerkeyWaveStatus()
         {
-            int bufferByte = Perkey.GetPattern();
-            return bufferByte;
+            return Perkey.GetPattern();
         }
 
         public int GetPerkeyBreathStatus()
         {
-            int bufferByte = Perkey.GetAngle();
-            return bufferByte;
+            return Perkey.GetAngle();
         }
 
         public int GetPerkeyScanStatus()
         {
-            int bufferByte = Perkey.GetIntensity();
-            return bufferByte;
+            return Perkey.GetIntensity();
         }
 
         public int GetPerkeyBlinkStatus()
         {
-            int bufferByte = Perkey.GetOffset();
-            return bufferByte;
+            return Perkey.GetOffset();
         }
 
         public int GetPerkeyRandomStatus()
         {
-            int bufferByte = Perkey.GetPhase();
-            return bufferByte;
+            return Perkey.GetPhase();
         }
 
         public int GetPerkeyRippleStatus()
         {
-            int bufferByte = Perkey.GetRatio();
-            return bufferByte;
+            return Perkey.GetRatio();
         }
 
         public int GetPerkeySnakeStatus()
         {
-            int bufferByte = Perkey.GetSensitivity();
-            return bufferByte;
+            return Perkey.GetSensitivity();
         }
 
         public int GetPerkeyFadeStatus()
         {
-            int bufferByte = Perkey.GetLayer();
-            return bufferByte;
+            return Perkey.GetLayer();
         }
 
         public Color GetPerkeyWaveColor()
         {
-            Color result = Perkey.GetEffectColor();
-            return result;
+            return Perkey.GetEffectColor();
         }
 
         public Color GetPerkeyBreathColor()
         {
-            Color result = Perkey.GetPrimaryColor();
-            return result;
+            return Perkey.GetPrimaryColor();
         }
 
         public Color GetPerkeyScanColor1()
         {
-            Color result = Perkey.GetSecondaryColor();
-            return result;
+            return Perkey.GetSecondaryColor();
         }
 
         public Color GetPerkeyScanColor2()
         {
-            Color result = Perkey.GetTertiaryColor();
-            return result;
+            return Perkey.GetTertiaryColor();
         }
 
         /// <summary>
@@ -1134,38 +1110,32 @@ namespace GalvaLia
         public Color GetPerkeyBlinkColor()
         {
             Console.WriteLine("Color=" + Perkey.GetReactColor().ToString());
-            Color result = Perkey.GetReactColor();
-            return result;
+            return Perkey.GetReactColor();
         }
 
         public Color GetPerkeyRandomColor()
         {
-            Color result = Perkey.GetAccentColor();
-            return result;
+            return Perkey.GetAccentColor();
         }
 
         public Color GetPerkeyRippleColor()
         {
-            Color result = Perkey.GetHighlightColor();
-            return result;
+            return Perkey.GetHighlightColor();
         }
 
         public Color GetPerkeySnakeColor()
         {
-            Color result = Perkey.GetBackColor();
-            return result;
+            return Perkey.GetBackColor();
         }
 
         public Color GetPerkeyFnColor()
         {
-            Color result = Perkey.GetWaveColor();
-            return result;
+            return Perkey.GetWaveColor();
         }
 
         public Color GetPerkeyFadeColor()
         {
-            Color result = Perkey.GetShiftColor();
-            return result;
+            return Perkey.GetShiftColor();
         }
 
         public void UpdatePerkeyRippleStatus()
@@ -1330,8 +1300,7 @@ namespace GalvaLia
 
         public Color GetPerkeyStaticColor(int row, int col)
         {
-            Color result = EcAccess.ReadColorAt(row, col);
-            return result;
+            return EcAccess.ReadColorAt(row, col);
         }
 
         public void SetPerkeyStaticColor(byte key, Color color)
@@ -1347,14 +1316,12 @@ namespace GalvaLia
 
         public bool SupportPerkeyCustomStatic()
         {
-            bool result = Perkey.hasWmi13Support;
-            return result;
+            return Perkey.hasWmi13Support;
         }
 
         public Color PerkeyCustomDefaultStaticColor()
         {
-            Color result = Perkey.Wmi13Color;
-            return result;
+            return Perkey.Wmi13Color;
         }
 
         /// <summary>
@@ -1371,8 +1338,7 @@ namespace GalvaLia
 
         public bool SupportPerkeyNewEffect()
         {
-            bool bufferBool = Perkey.hasExtendedMode;
-            return bufferBool;
+            return Perkey.hasExtendedMode;
         }
 
         public void ReadPerkeyAllStaticColor(ref byte buffer)

@@ -36,8 +36,7 @@ namespace GalvaLia
         {
             get
             {
-                int r = brightness;
-                return r;
+                return brightness;
             }
             set
             {
@@ -230,8 +229,7 @@ namespace GalvaLia
         public int SyncBrightness()
         {
             SendLightingPacket();
-            int r = this.Brightness;
-            return r;
+            return this.Brightness;
         }
 
         /// <summary>

@@ -62,8 +62,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public int GetEffectMode()
     {
-        int result = effectMode;
-        return result;
+        return effectMode;
     }
 
     public void SetEffectMode(int status)
@@ -90,8 +89,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public int GetBrightness()
     {
-        int result = brightness;
-        return result;
+        return brightness;
     }
 
     public void SetBrightness(int status)
@@ -122,8 +120,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public int GetDirection()
     {
-        int result = direction;
-        return result;
+        return direction;
     }
 
     public void SetDirection(int status)
@@ -152,8 +149,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public int GetSpeed()
     {
-        int result = speed;
-        return result;
+        return speed;
     }
 
     public void SetSpeed(int status)
@@ -182,8 +178,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public Color GetEffectColor()
     {
-        Color result = effectColor;
-        return result;
+        return effectColor;
     }
 
     public void SetEffectColor(Color val)
@@ -212,8 +207,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public int GetPattern()
     {
-        int result = pattern;
-        return result;
+        return pattern;
     }
 
     public void SetPattern(int status)
@@ -242,8 +236,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public int GetDensity()
     {
-        int result = density;
-        return result;
+        return density;
     }
 
     public void SetDensity(int status)
@@ -273,8 +266,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
     public Color GetPrimaryColor()
     {
         Console.WriteLine(StringCache.cn(1642250024) + primaryColor.ToString());
-        Color result = primaryColor;
-        return result;
+        return primaryColor;
     }
 
     public void SetPrimaryColor(Color val)
@@ -304,8 +296,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public int GetAngle()
     {
-        int result = angle;
-        return result;
+        return angle;
     }
 
     public void SetAngle(int status)
@@ -334,8 +325,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public Color GetSecondaryColor()
     {
-        Color result = secondaryColor;
-        return result;
+        return secondaryColor;
     }
 
     public void SetSecondaryColor(Color val)
@@ -364,8 +354,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public Color GetTertiaryColor()
     {
-        Color result = tertiaryColor;
-        return result;
+        return tertiaryColor;
     }
 
     public void SetTertiaryColor(Color val)
@@ -394,8 +383,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public int GetIntensity()
     {
-        int result = intensity;
-        return result;
+        return intensity;
     }
 
     public void SetIntensity(int status)
@@ -425,8 +413,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
     public Color GetReactColor()
     {
         Console.WriteLine(StringCache.cn(1642250169) + reactColor.ToString());
-        Color result = reactColor;
-        return result;
+        return reactColor;
     }
 
     public void SetReactColor(Color val)
@@ -458,8 +445,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public int GetOffset()
     {
-        int result = offset;
-        return result;
+        return offset;
     }
 
     public void SetOffset(int status)
@@ -488,8 +474,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public Color GetAccentColor()
     {
-        Color result = accentColor;
-        return result;
+        return accentColor;
     }
 
     public void SetAccentColor(Color val)
@@ -518,8 +503,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public int GetPhase()
     {
-        int result = phase;
-        return result;
+        return phase;
     }
 
     public void SetPhase(int status)
@@ -548,8 +532,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public Color GetHighlightColor()
     {
-        Color result = highlightColor;
-        return result;
+        return highlightColor;
     }
 
     public void SetHighlightColor(Color val)
@@ -578,8 +561,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public int GetRatio()
     {
-        int result = ratio;
-        return result;
+        return ratio;
     }
 
     public void SetRatio(int status)
@@ -608,8 +590,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public Color GetShiftColor()
     {
-        Color result = shiftColor;
-        return result;
+        return shiftColor;
     }
 
     public void SetShiftColor(Color val)
@@ -638,8 +619,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public int GetLayer()
     {
-        int result = layer;
-        return result;
+        return layer;
     }
 
     public void SetLayer(int status)
@@ -668,8 +648,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public Color GetBackColor()
     {
-        Color result = backColor;
-        return result;
+        return backColor;
     }
 
     public void SetBackColor(Color val)
@@ -698,8 +677,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public int GetSensitivity()
     {
-        int result = sensitivity;
-        return result;
+        return sensitivity;
     }
 
     public void SetSensitivity(int status)
@@ -728,8 +706,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public Color GetWaveColor()
     {
-        Color result = waveColor;
-        return result;
+        return waveColor;
     }
 
     public void SetWaveColor(Color val)
@@ -758,8 +735,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
 
     public int GetProfileIndex()
     {
-        int result = profileIndex;
-        return result;
+        return profileIndex;
     }
 
     public void SetProfileIndex(int status)
@@ -860,8 +836,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
         byte[] data = new byte[256];
         CopyWmi13(ref data);
         // Bytes 2, 3 and 4 of the copied block hold R, G and B.
-        Color result = Color.FromRgb(data[2], data[3], data[4]);
-        return result;
+        return Color.FromRgb(data[2], data[3], data[4]);
     }
 
     // Load settings stored on the device
@@ -1668,8 +1643,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
     private string fetchMadeColorName(Color colorSet)
     {
         // Produces "R,G,B" in decimal, for example "255,0,0".
-        string strReturn = colorSet.R.ToString() + "," + colorSet.G.ToString() + "," + colorSet.B.ToString();
-        return strReturn;
+        return colorSet.R.ToString() + "," + colorSet.G.ToString() + "," + colorSet.B.ToString();
     }
 
     //Record setting change

@@ -460,8 +460,7 @@ namespace evreNia.LCD.CSharp
 
         static byte[] IntToBytes(int value)
         {
-            var result = new byte[] { (byte)((value & 0xFF000000) >> 24), (byte)((value & 0x00FF0000) >> 16), (byte)((value & 0x0000FF00) >> 8), (byte)(value & 0x000000FF) };
-            return result;
+            return new byte[] { (byte)((value & 0xFF000000) >> 24), (byte)((value & 0x00FF0000) >> 16), (byte)((value & 0x0000FF00) >> 8), (byte)(value & 0x000000FF) };
         }
 
         static byte HighByte(int value)

@@ -241,8 +241,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
         public bool IsLCD4IIC(NvCard nvCard)
         {
             byte[] testComData = CreateOtherData((int)LCD4ACmdID.WriteSetting, null);
-            bool result = WriteDataByI2C(nvCard, testComData);
-            return result;
+            return WriteDataByI2C(nvCard, testComData);
         }
 
         /// <summary>
@@ -897,8 +896,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
             lock (this)
             {
                 byte[] setSettingData = CreateOtherData((int)LCD4ACmdID.WriteSetting, CreateSettingData(setting));
-                var result = WriteData(setSettingData);
-                return result;
+                return WriteData(setSettingData);
             }
         }
 
@@ -1223,9 +1221,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
                     if (uploadModeResult)
                     {
                         Thread.Sleep(100);
-                        var uploadFileResult = LCD4A_UploadFile(fileData, func);
-
-                        return uploadFileResult;
+                        return LCD4A_UploadFile(fileData, func);
                     }
                     return (int)LCD4AUploadMsg.APIError;
                 }
@@ -1271,8 +1267,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
                     var uploadModeResult = LCD4A_UploadMode(LCD4AUploadType.FW, Path.GetFileName(FWUri), fileData);
                     if (uploadModeResult)
                     {
-                        var uploadFileResult = LCD4A_UploadFile(fileData, func);
-                        return uploadFileResult;
+                        return LCD4A_UploadFile(fileData, func);
                     }
                     return (int)LCD4AUploadMsg.APIError;
                 }
@@ -1569,8 +1564,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
         {
             if (nvCard != null)
             {
-                bool wfiiio = nvCard.WriteToi2c(0x67, 0, 0, data, (uint)data.Count(), evreNia_NV_I2C_SPEED.NVAPI_I2C_SPEED_200KHZ);
-                return wfiiio;
+                return nvCard.WriteToi2c(0x67, 0, 0, data, (uint)data.Count(), evreNia_NV_I2C_SPEED.NVAPI_I2C_SPEED_200KHZ);
             }
             return false;
         }

@@ -971,8 +971,7 @@ namespace evreNia.LCD.CSharp
             // 显卡/CPU名称
             names.CopyTo(package, index);
 
-            var package1 = CreateCommand(LCD5ACmdID.One, package);
-            return package1;
+            return CreateCommand(LCD5ACmdID.One, package);
         }
 
         /// <summary>

@@ -793,8 +793,7 @@ namespace evreNia.LCD.CSharp.LCDMBoard.LCDMBoard1.Core
                     total[i] = data[7 + i];
                     usesize[i] = data[11 + i];
                 }
-                double t = BytesToInt(total);
-                return t;
+                return BytesToInt(total);
             }
         }
         public bool SetStartIMG(string name)

@@ -94,8 +94,7 @@ namespace torveNex.Service.MBFan
             if (mbFanControl == null) { logger.Info("MBFanControl对象为空"); return string.Empty; }
             if (!IsLoadable) { logger.Info("MBFanControl对象为空"); return string.Empty; }
 
-            var tmp = mbFanControl.Init(name, MBoardName);
-            return tmp;
+            return mbFanControl.Init(name, MBoardName);
         }
 
         public List<evreNia.Contracts.MBFan.MBoardDataModel> GetFan()

@@ -57,77 +57,77 @@ namespace GalvaLia
         /// <summary>
         /// The color of zone one
         /// </summary>
-        public Color ZoneOneColor { get { Color r = this.zoneOneColor; return r; } set { if (this.zoneOneColor.Equals(value)) { } else { if (this.getStatus) { this.zoneOneColor = value; } else { EcAccess.WriteColor81(value); this.WriteToReg(this.zoneOneColor, value, Resource.ST1Color); this.zoneOneColor = value; } } } }
+        public Color ZoneOneColor { get { return this.zoneOneColor; } set { if (this.zoneOneColor.Equals(value)) { } else { if (this.getStatus) { this.zoneOneColor = value; } else { EcAccess.WriteColor81(value); this.WriteToReg(this.zoneOneColor, value, Resource.ST1Color); this.zoneOneColor = value; } } } }
 
         /// <summary>
         /// The color of zone two
         /// </summary>
-        public Color ZoneTwoColor { get { Color r = this.zoneTwoColor; return r; } set { if (this.zoneTwoColor.Equals(value)) { } else { if (this.getStatus) { this.zoneTwoColor = value; } else { EcAccess.WriteColor85(value); this.WriteToReg(this.zoneTwoColor, value, Resource.ST2Color); this.zoneTwoColor = value; } } } }
+        public Color ZoneTwoColor { get { return this.zoneTwoColor; } set { if (this.zoneTwoColor.Equals(value)) { } else { if (this.getStatus) { this.zoneTwoColor = value; } else { EcAccess.WriteColor85(value); this.WriteToReg(this.zoneTwoColor, value, Resource.ST2Color); this.zoneTwoColor = value; } } } }
 
         /// <summary>
         /// The effect speed
         /// </summary>
-        public int Speed { get { int r = this.speed; return r; } set { if (this.speed.Equals(value)) { } else { if (this.getStatus) { this.speed = value; } else { EcAccess.WriteCommand84(value); this.WriteToReg(this.speed, value, Resource.Red1); this.speed = value; } } } }
+        public int Speed { get { return this.speed; } set { if (this.speed.Equals(value)) { } else { if (this.getStatus) { this.speed = value; } else { EcAccess.WriteCommand84(value); this.WriteToReg(this.speed, value, Resource.Red1); this.speed = value; } } } }
 
         /// <summary>
         /// The color of zone three
         /// </summary>
-        public Color ZoneThreeColor { get { Color r = this.zoneThreeColor; return r; } set { if (this.zoneThreeColor.Equals(value)) { } else { if (this.getStatus) { this.zoneThreeColor = value; } else { EcAccess.WriteColor89(value); this.WriteToReg(this.zoneThreeColor, value, Resource.Red1Color); this.zoneThreeColor = value; } } } }
+        public Color ZoneThreeColor { get { return this.zoneThreeColor; } set { if (this.zoneThreeColor.Equals(value)) { } else { if (this.getStatus) { this.zoneThreeColor = value; } else { EcAccess.WriteColor89(value); this.WriteToReg(this.zoneThreeColor, value, Resource.Red1Color); this.zoneThreeColor = value; } } } }
 
         /// <summary>
         /// The effect mode
         /// </summary>
-        public int Mode { get { int r = this.mode; return r; } set { if (this.mode.Equals(value)) { } else { if (this.getStatus) { this.mode = value; } else { EcAccess.WriteCommand88(value); this.WriteToReg(this.mode, value, Resource.Red2); this.mode = value; } } } }
+        public int Mode { get { return this.mode; } set { if (this.mode.Equals(value)) { } else { if (this.getStatus) { this.mode = value; } else { EcAccess.WriteCommand88(value); this.WriteToReg(this.mode, value, Resource.Red2); this.mode = value; } } } }
 
         /// <summary>
         /// The color of zone four
         /// </summary>
-        public Color ZoneFourColor { get { Color r = this.zoneFourColor; return r; } set { if (this.zoneFourColor.Equals(value)) { } else { if (this.getStatus) { this.zoneFourColor = value; } else { EcAccess.WriteColor93(value); this.WriteToReg(this.zoneFourColor, value, Resource.Red2Color); this.zoneFourColor = value; } } } }
+        public Color ZoneFourColor { get { return this.zoneFourColor; } set { if (this.zoneFourColor.Equals(value)) { } else { if (this.getStatus) { this.zoneFourColor = value; } else { EcAccess.WriteColor93(value); this.WriteToReg(this.zoneFourColor, value, Resource.Red2Color); this.zoneFourColor = value; } } } }
 
         /// <summary>
         /// The effect direction
         /// </summary>
-        public int Direction { get { int r = this.direction; return r; } set { if (this.direction.Equals(value)) { } else { if (this.getStatus) { this.direction = value; } else { EcAccess.WriteCommand92(value); this.WriteToReg(this.direction, value, Resource.Red3); this.direction = value; } } } }
+        public int Direction { get { return this.direction; } set { if (this.direction.Equals(value)) { } else { if (this.getStatus) { this.direction = value; } else { EcAccess.WriteCommand92(value); this.WriteToReg(this.direction, value, Resource.Red3); this.direction = value; } } } }
 
         /// <summary>
         /// The color of zone five
         /// </summary>
-        public Color ZoneFiveColor { get { Color r = this.zoneFiveColor; return r; } set { if (this.zoneFiveColor.Equals(value)) { } else { if (this.getStatus) { this.zoneFiveColor = value; } else { EcAccess.WriteColor97(value); this.WriteToReg(this.zoneFiveColor, value, Resource.Red3Color); this.zoneFiveColor = value; } } } }
+        public Color ZoneFiveColor { get { return this.zoneFiveColor; } set { if (this.zoneFiveColor.Equals(value)) { } else { if (this.getStatus) { this.zoneFiveColor = value; } else { EcAccess.WriteColor97(value); this.WriteToReg(this.zoneFiveColor, value, Resource.Red3Color); this.zoneFiveColor = value; } } } }
 
         /// <summary>
         /// The pulse setting
         /// </summary>
-        public int Pulse { get { int r = this.pulse; return r; } set { if (this.pulse.Equals(value)) { } else { if (this.getStatus) { this.pulse = value; } else { EcAccess.WriteCommand96(value); this.WriteToReg(this.pulse, value, Resource.RedWave); this.pulse = value; } } } }
+        public int Pulse { get { return this.pulse; } set { if (this.pulse.Equals(value)) { } else { if (this.getStatus) { this.pulse = value; } else { EcAccess.WriteCommand96(value); this.WriteToReg(this.pulse, value, Resource.RedWave); this.pulse = value; } } } }
 
         /// <summary>
         /// The color of zone six
         /// </summary>
-        public Color ZoneSixColor { get { Color r = this.zoneSixColor; return r; } set { if (this.zoneSixColor.Equals(value)) { } else { if (this.getStatus) { this.zoneSixColor = value; } else { EcAccess.WriteColor101(value); this.WriteToReg(this.zoneSixColor, value, Resource.RedWaveColor); this.zoneSixColor = value; } } } }
+        public Color ZoneSixColor { get { return this.zoneSixColor; } set { if (this.zoneSixColor.Equals(value)) { } else { if (this.getStatus) { this.zoneSixColor = value; } else { EcAccess.WriteColor101(value); this.WriteToReg(this.zoneSixColor, value, Resource.RedWaveColor); this.zoneSixColor = value; } } } }
 
         /// <summary>
         /// The blink setting
         /// </summary>
-        public int Blink { get { int r = this.blink; return r; } set { if (this.blink.Equals(value)) { } else { if (this.getStatus) { this.blink = value; } else { EcAccess.WriteCommand100(value); this.WriteToReg(this.blink, value, Resource.RedState); this.blink = value; } } } }
+        public int Blink { get { return this.blink; } set { if (this.blink.Equals(value)) { } else { if (this.getStatus) { this.blink = value; } else { EcAccess.WriteCommand100(value); this.WriteToReg(this.blink, value, Resource.RedState); this.blink = value; } } } }
 
         /// <summary>
         /// The color of zone seven
         /// </summary>
-        public Color ZoneSevenColor { get { Color r = this.zoneSevenColor; return r; } set { if (this.zoneSevenColor.Equals(value)) { } else { if (this.getStatus) { this.zoneSevenColor = value; } else { EcAccess.WriteColor105(value); this.WriteToReg(this.zoneSevenColor, value, Resource.RedStateColor); this.zoneSevenColor = value; } } } }
+        public Color ZoneSevenColor { get { return this.zoneSevenColor; } set { if (this.zoneSevenColor.Equals(value)) { } else { if (this.getStatus) { this.zoneSevenColor = value; } else { EcAccess.WriteColor105(value); this.WriteToReg(this.zoneSevenColor, value, Resource.RedStateColor); this.zoneSevenColor = value; } } } }
 
         /// <summary>
         /// The wave setting
         /// </summary>
-        public int Wave { get { int r = this.wave; return r; } set { if (this.wave.Equals(value)) { } else { if (this.getStatus) { this.wave = value; } else { EcAccess.WriteCommand104(value); this.WriteToReg(this.wave, value, Resource.TapFX); this.wave = value; } } } }
+        public int Wave { get { return this.wave; } set { if (this.wave.Equals(value)) { } else { if (this.getStatus) { this.wave = value; } else { EcAccess.WriteCommand104(value); this.WriteToReg(this.wave, value, Resource.TapFX); this.wave = value; } } } }
 
         /// <summary>
         /// The effect level
         /// </summary>
-        public int Effect { get { int r = this.effect; return r; } set { if (this.effect.Equals(value)) { } else { if (this.getStatus) { this.effect = value; } else { EcAccess.WriteCommand35(value); this.WriteToReg(this.effect, value, Resource.BreatheFX); this.effect = value; } } } }
+        public int Effect { get { return this.effect; } set { if (this.effect.Equals(value)) { } else { if (this.getStatus) { this.effect = value; } else { EcAccess.WriteCommand35(value); this.WriteToReg(this.effect, value, Resource.BreatheFX); this.effect = value; } } } }
 
         /// <summary>
         /// The lighting profile
         /// </summary>
-        public int Profile { get { int r = this.profile; return r; } set { if (this.profile.Equals(value)) { } else { if (this.getStatus) { this.profile = value; } else { EcAccess.WriteCommand32(value); this.WriteToReg(this.profile, value, Resource.RandomColorFX); this.profile = value; } } } }
+        public int Profile { get { return this.profile; } set { if (this.profile.Equals(value)) { } else { if (this.getStatus) { this.profile = value; } else { EcAccess.WriteCommand32(value); this.WriteToReg(this.profile, value, Resource.RandomColorFX); this.profile = value; } } } }
 
         /// <summary>
         /// Restores the default colors and settings, takes the current colors from the controller and saves them.
@@ -358,11 +358,9 @@ namespace GalvaLia
             // Brightness is forced to 1 so that SendLightingPacket builds the enabled packet.
             this.Brightness = 1;
             // The effect stops at 1 and is never decreased below it.
-            bool when = !(this.Effect == 1);
-            if (when)
+            if (!(this.Effect == 1))
             {
-                int switch_on_switch = this.Effect;
-                this.Effect = switch_on_switch - 1;
+                this.Effect = this.Effect - 1;
             }
             this.SendLightingPacket();
             this.SendEffectLevel();
@@ -375,11 +373,9 @@ namespace GalvaLia
             this.Effect = EcAccess.ReadCommand35();
             this.Brightness = 1;
             // The effect stops at 4 and is never increased above it.
-            bool when = !(this.Effect == 4);
-            if (when)
+            if (!(this.Effect == 4))
             {
-                int switch_on_switch = this.Effect;
-                this.Effect = switch_on_switch + 1;
+                this.Effect = this.Effect + 1;
             }
             this.SendLightingPacket();
             this.SendEffectLevel();
@@ -400,14 +396,12 @@ namespace GalvaLia
         public void ApplyMode()
         {
             // The effect level is sent only when Brightness is 1.
-            bool when = this.Brightness.Equals(1);
-            if (when)
+            if (this.Brightness.Equals(1))
             {
                 this.SetEffectLevel(this.Effect);
             }
-            int switch_on_switch_24 = this.Profile;
             // A profile outside 0-8 sends nothing here.
-            switch (switch_on_switch_24)
+            switch (this.Profile)
             {
                 case 1:
                     {
@@ -602,14 +596,12 @@ namespace GalvaLia
                         break;
                     }
             }
-            bool when = this.kbType == 6 || this.kbType == 22;
-            if (when)
+            if (this.kbType == 6 || this.kbType == 22)
             {
                 // On keyboard types 6 and 22 the word packs blue into bits 16-23, red into bits
                 // 8-15 and green into bits 0-7. The colour is sent at full scale.
                 command = (uint) color.B << 16 | (uint) color.R << 8 | color.G;
-                bool when_15 = color.R == 0 && color.G == 255 && color.B == 127;
-                if (when_15)
+                if (color.R == 0 && color.G == 255 && color.B == 127)
                 {
                     // This exact colour (0,255,127) is sent with 4587520 (0x460000) in place of
                     // its blue bits, so blue goes out as 70 and not 127.
@@ -640,14 +632,12 @@ namespace GalvaLia
             uint enabled = 0u;
             uint reserved = 0u;
             byte[] command;
-            bool power_check = this.Brightness.Equals(1);
-            if (power_check)
+            if (this.Brightness.Equals(1))
             {
                 enabled = 1u;
                 // When zone five is black or Pulse is 0, the packet uses colour mode 7, and
                 // otherwise it uses 1.
-                bool black = this.ZoneFiveColor == Color.FromRgb(0, 0, 0) || this.Pulse.Equals(0);
-                if (black)
+                if (this.ZoneFiveColor == Color.FromRgb(0, 0, 0) || this.Pulse.Equals(0))
                 {
                     colorMode = 7u;
                 }
@@ -655,8 +645,7 @@ namespace GalvaLia
                 {
                     colorMode = 1u;
                 }
-                bool when_4 = this.SupportLightbar();
-                if (when_4)
+                if (this.SupportLightbar())
                 {
                     // With a lightbar, bit 15 carries Wave. Without one, bit 15 carries Pulse. The
                     // fields are added, not ORed, so a value above 1 spills into the next field.

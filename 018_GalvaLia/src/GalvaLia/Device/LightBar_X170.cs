@@ -57,8 +57,7 @@ namespace GalvaLia.Device
 		public bool Init()
 		{
 
-			bool InitResutl = InitLineLEDIo();
-			if (InitResutl)
+			if (InitLineLEDIo())
 			{
 
 				ReadX170LightBarData();

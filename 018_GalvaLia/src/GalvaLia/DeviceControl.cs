@@ -186,8 +186,7 @@ namespace GalvaLia.HID
 						// A nonzero result means the node has no live status, so devices that are
 						// not present are skipped.
 						int ret = CM_Get_DevNode_Status(ref cr_status, ref cr_dnDevInst, DeviceInfoData.DevInst, 0);
-						bool cr = ret != 0;
-						if (cr) continue;
+						if (ret != 0) continue;
 						if (hardwareId == null)continue;
 						if (hardwareId.Contains("cvhid")) return true;
 					}
@@ -246,8 +245,7 @@ namespace GalvaLia.HID
 							int cr_dnDevInst = 0;
 							int cr_status = 0;
 							int ret = CM_Get_DevNode_Status(ref cr_status, ref cr_dnDevInst, DeviceInfoData.DevInst, 0);
-							bool cr = ret != 0;
-							if (cr) continue;
+							if (ret != 0) continue;
 							return true;
 						}
 					}
@@ -302,8 +300,7 @@ namespace GalvaLia.HID
 							int cr_dnDevInst = 0;
 							int cr_status = 0;
 							int ret = CM_Get_DevNode_Status(ref cr_status, ref cr_dnDevInst, DeviceInfoData.DevInst, 0);
-							bool cr = ret != 0;
-							if (cr) continue;
+							if (ret != 0) continue;
 							if (!SetupDiRemoveDevice(hDevInfo, ref DeviceInfoData))
 								checkError("SetupDiRemoveDevice", -1);
 							return 999;
@@ -430,8 +427,7 @@ namespace GalvaLia.HID
 					hardwareId = GetDeviceProperty(hDevInfo, DeviceInfoData, ((uint)SPDRP.SPDRP_HARDWAREID));
 					if (hardwareId != null)
 					{
-						bool isId = hardwareId.Contains(VID);
-						if (isId)
+						if (hardwareId.Contains(VID))
 						{
 							ClassInstallHeader header = new ClassInstallHeader();
 							header.CbSize = (UInt32)Marshal.SizeOf(header);

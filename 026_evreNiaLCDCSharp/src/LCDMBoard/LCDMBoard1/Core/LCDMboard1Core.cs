@@ -751,8 +751,7 @@ namespace evreNia.LCD.CSharp.LCDMBoard.LCDMBoard1.Core
                         return 3;
                     }
                     Thread.Sleep(100);
-                    var mode = ModeUpload(fileData, pakName);
-                    if (mode)
+                    if (ModeUpload(fileData, pakName))
                     {
                         Thread.Sleep(100);
                         return UploadFile(fileData, func);

@@ -144,7 +144,7 @@ namespace torveNex.Hardware.ComputerInfo
                         string Manufacturer = "";
                         uint SSID = 0;
                         string Series = "";
-                        bool flag = false;
+                        bool isKnownProduct = false;
 
                         // This is a plain substring test, so "7377" anywhere in the hardware ID,
                         // not only in the vendor field, selects this branch.
@@ -189,7 +189,7 @@ namespace torveNex.Hardware.ComputerInfo
                                 {
                                     case evreNia_CardMainType.evreNia_Det:
                                         Manufacturer = "nordeTia";
-                                        flag = true;
+                                        isKnownProduct = true;
                                         if (cardProducts.cardSubType == evreNia_CardSubType.evreNia_DetV_W)
                                         {
                                             Series = "Vulcan W";
@@ -204,17 +204,17 @@ namespace torveNex.Hardware.ComputerInfo
                                         }
                                         break;
                                     case evreNia_CardMainType.evreNia_Det2:
-                                        flag = true;
+                                        isKnownProduct = true;
                                         Manufacturer = "nordeTia";
                                         Series = "Neptune";
                                         break;
                                     case evreNia_CardMainType.evreNia_Det3:
-                                        flag = true;
+                                        isKnownProduct = true;
                                         Manufacturer = "nordeTia";
                                         Series = "Kudan";
                                         break;
                                     case evreNia_CardMainType.evreNia_Det4:
-                                        flag = true;
+                                        isKnownProduct = true;
                                         Manufacturer = "nordeTia";
                                         if (cardProducts.cardSubType == evreNia_CardSubType.evreNia_DetL)
                                         {
@@ -228,7 +228,7 @@ namespace torveNex.Hardware.ComputerInfo
                                         }                                       
                                         break;
                                     case evreNia_CardMainType.evreNia_Det5:
-                                        flag = true;
+                                        isKnownProduct = true;
                                         Manufacturer = "nordeTia";
                                         Series = "Advanced";
                                         if (cardProducts.cardSubType == evreNia_CardSubType.evreNia_DetA_BlackMyth_Wukong)
@@ -249,7 +249,7 @@ namespace torveNex.Hardware.ComputerInfo
                                         }
                                         break;
                                     case evreNia_CardMainType.evreNia_Det6:
-                                        flag = true;
+                                        isKnownProduct = true;
                                         Manufacturer = "nordeTia";
                                         if (cardProducts.cardSubType == evreNia_CardSubType.evreNia_DetU_W)
                                         {
@@ -281,7 +281,7 @@ namespace torveNex.Hardware.ComputerInfo
                                         }
                                         break;
                                     case evreNia_CardMainType.evreNia_Det0:
-                                        flag = true;
+                                        isKnownProduct = true;
                                         Manufacturer = "nordeTia";
                                         if (cardProducts.cardSubType == evreNia_CardSubType.evreNia_DetM)
                                         {
@@ -299,7 +299,7 @@ namespace torveNex.Hardware.ComputerInfo
                                 // whatever Manufacturer was set before.
                                 if (cardProducts.cardBrandType == evreNia_CardBrandType.Colorful_DLC)
                                 {
-                                    flag = true;
+                                    isKnownProduct = true;
                                     Manufacturer = "ZALVOTO";
                                     if (gpuGen == 40)
                                     {
@@ -312,13 +312,13 @@ namespace torveNex.Hardware.ComputerInfo
                                 }
                                 else if(cardProducts.cardBrandType == evreNia_CardBrandType.BattleAX)
                                 {
-                                    flag = true;
+                                    isKnownProduct = true;
                                     Series = "BattleAX";
                                 }
 
                                 // The overclock suffix is added only when a known product type
                                 // matched, so an unrecognized card never gets a bare " OC" series.
-                                if (flag)
+                                if (isKnownProduct)
                                 {
                                     if (cardProducts.cardFreClockingType == evreNia_CardFreClockingType.Oc)
                                     {

@@ -114,38 +114,38 @@ namespace evreNia.LCD.CSharp
                 return false;
             }
 
-            bool flag = false;
+            bool shown = false;
             switch (mode)
             {
                 case LCD2DisplayMode.Freq:
-                    flag = LCDInterface.LCD2_DisplayFreq(GPUHandle);
+                    shown = LCDInterface.LCD2_DisplayFreq(GPUHandle);
                     break;
                 case LCD2DisplayMode.FanSpeed:
-                    flag = LCDInterface.LCD2_DisplayFanSpeed(GPUHandle);
+                    shown = LCDInterface.LCD2_DisplayFanSpeed(GPUHandle);
                     break;
                 case LCD2DisplayMode.GameMode:
-                    flag = LCDInterface.LCD2_DisplayGameMode(GPUHandle, GameFPS, Language);
+                    shown = LCDInterface.LCD2_DisplayGameMode(GPUHandle, GameFPS, Language);
                     break;
                 case LCD2DisplayMode.GPULoad:
-                    flag = LCDInterface.LCD2_DisplayGPULoad(GPUHandle);
+                    shown = LCDInterface.LCD2_DisplayGPULoad(GPUHandle);
                     break;
                 case LCD2DisplayMode.RamUsage:
-                    flag = LCDInterface.LCD2_DisplayRamUsage(GPUHandle);
+                    shown = LCDInterface.LCD2_DisplayRamUsage(GPUHandle);
                     break;
                 case LCD2DisplayMode.SystemInfo:
-                    flag = LCDInterface.LCD2_DisplaySystemInfo(GPUHandle, Language, IsOneKeyOverClock);
+                    shown = LCDInterface.LCD2_DisplaySystemInfo(GPUHandle, Language, IsOneKeyOverClock);
                     break;
                 case LCD2DisplayMode.Temperature:
-                    flag = LCDInterface.LCD2_DisplayTemp(GPUHandle);
+                    shown = LCDInterface.LCD2_DisplayTemp(GPUHandle);
                     break;
                 case LCD2DisplayMode.Movie:
-                    flag = LCDInterface.LCD2_DisplayMovie(GPUHandle, 4, 255);
+                    shown = LCDInterface.LCD2_DisplayMovie(GPUHandle, 4, 255);
                     break;
                 default:
-                    flag = LCDInterface.LCD2_DisplayFreq(GPUHandle);
+                    shown = LCDInterface.LCD2_DisplayFreq(GPUHandle);
                     break;
             }
-            return flag;
+            return shown;
         }
 
         /// <summary>

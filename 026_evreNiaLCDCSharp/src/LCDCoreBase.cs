@@ -50,24 +50,24 @@ namespace evreNia.LCD.CSharp
             if ((nvCard.CardInfo.subSystemId & 0xFFFF) == 0x7377)
             {
                 var count = 5;
-                bool flag = false;
+                bool found = false;
                 do
                 {
                     count--;
                     var buffer = new byte[8];
-                    flag = nvCard.ReadFromi2c(0x79, 0x00, 0, buffer, (uint)buffer.Count(), evreNia_NV_I2C_SPEED.NV_I2C_SPEED_100);
-                    if (flag)
+                    found = nvCard.ReadFromi2c(0x79, 0x00, 0, buffer, (uint)buffer.Count(), evreNia_NV_I2C_SPEED.NV_I2C_SPEED_100);
+                    if (found)
                         break;
-                    flag = nvCard.ReadFromi2c(0x79, 0x00, 0, buffer, (uint)buffer.Count(), evreNia_NV_I2C_SPEED.NV_I2C_SPEED_64);
-                    if (flag)
+                    found = nvCard.ReadFromi2c(0x79, 0x00, 0, buffer, (uint)buffer.Count(), evreNia_NV_I2C_SPEED.NV_I2C_SPEED_64);
+                    if (found)
                         break;
-                    flag = nvCard.ReadFromi2c(0x79, 0x00, 0, buffer, (uint)buffer.Count(), evreNia_NV_I2C_SPEED.NV_I2C_SPEED_33);
-                    if (flag)
+                    found = nvCard.ReadFromi2c(0x79, 0x00, 0, buffer, (uint)buffer.Count(), evreNia_NV_I2C_SPEED.NV_I2C_SPEED_33);
+                    if (found)
                         break;
-                    flag = nvCard.ReadFromi2c(0x79, 0x00, 0, buffer, (uint)buffer.Count(), evreNia_NV_I2C_SPEED.NV_I2C_SPEED_10);
+                    found = nvCard.ReadFromi2c(0x79, 0x00, 0, buffer, (uint)buffer.Count(), evreNia_NV_I2C_SPEED.NV_I2C_SPEED_10);
                     Thread.Sleep(100);
                 } while (count > 0);
-                return flag;
+                return found;
             }
             return false;
         }
@@ -280,17 +280,17 @@ namespace evreNia.LCD.CSharp
 
         protected static bool IsCOMCondition(string portName)
         {
-            var flag = false;
+            var isUsbPort = false;
             foreach (var deviceId in PortDeviceIds(portName))
             {
                 // Accepts only USB devices and skips Bluetooth serial ports.
                 if (!deviceId.Contains("BTHENUM") && deviceId.Contains("USB\\VID"))
                 {
-                    flag = true;
+                    isUsbPort = true;
                     break;
                 }
             }
-            return flag;
+            return isUsbPort;
         }
         #endregion
 

@@ -521,7 +521,7 @@ namespace dravoLia.Lite.Service.Monitor
                     LogoState = 2;
                 }
 
-                bool flag = false;
+                bool widthsSet = false;
                 // With all four selected, the slots are fixed: 0 CPU, 1 GPU, 2 MEM, 3 NET.
                 if (ItemCount == 4)
                 {
@@ -530,13 +530,13 @@ namespace dravoLia.Lite.Service.Monitor
                     TaskbarAPI.TB_SetItemText(2, MEMData);
                     TaskbarAPI.TB_SetItemText(3, NETData);
 
-                    if (!flag)
+                    if (!widthsSet)
                     {
                         TaskbarAPI.TB_SetItemWidth(0, CPUWidth);
                         TaskbarAPI.TB_SetItemWidth(1, GPUWidth);
                         TaskbarAPI.TB_SetItemWidth(2, MemWidth);
                         TaskbarAPI.TB_SetItemWidth(3, NetWidth);
-                        flag = true;
+                        widthsSet = true;
                     }
                 }
                 else if (ItemCount == 1)
@@ -560,7 +560,7 @@ namespace dravoLia.Lite.Service.Monitor
                         TaskbarAPI.TB_SetItemText(0, NETData);
                     }
 
-                    if (!flag)
+                    if (!widthsSet)
                     {
                         if (MonitorCPU)
                         {
@@ -578,7 +578,7 @@ namespace dravoLia.Lite.Service.Monitor
                         {
                             TaskbarAPI.TB_SetItemWidth(0, NetWidth);
                         }
-                        flag = true;
+                        widthsSet = true;
                     }
                 }
                 else if (ItemCount < 4 && ItemCount > 1)

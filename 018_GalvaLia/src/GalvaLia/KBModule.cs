@@ -1394,17 +1394,17 @@ namespace GalvaLia
                 UpdateWhiteLEDStatus?.Invoke(null, null);
             }
 
-            string[] array = text.Split('^');
-            if (array.Length != 1)
+            string[] parts = text.Split('^');
+            if (parts.Length != 1)
             {
-                if (array[0] == "WriteMultipleLine")
+                if (parts[0] == "WriteMultipleLine")
                 {
                     if (Arg001_GetEvent != null)
                     {
                         // The low 8 bits of N are the event code and the remaining bits the data.
                         // Example: N 0x0305 gives event 5 and data 3.
-                        int arg = Convert.ToInt32(array[1]) & 0xFF;
-                        int e_Data = Convert.ToInt32(array[1]) >> 8;
+                        int arg = Convert.ToInt32(parts[1]) & 0xFF;
+                        int e_Data = Convert.ToInt32(parts[1]) >> 8;
                         Arg001_GetEvent(this, arg, e_Data);
                     }
                 }

@@ -21,17 +21,17 @@ namespace evreNia.S1Pro
 
         protected override KeyBriArgs CreateEvent(object obj)
         {
-            uint num = 0u;
+            uint level = 0u;
             // A value that cannot convert, including null, leaves the level at 0 instead of
             // failing.
             try
             {
-                num = Convert.ToUInt32(obj);
+                level = Convert.ToUInt32(obj);
             }
             catch (Exception)
             {
             }
-            return new KeyBriArgs(num);
+            return new KeyBriArgs(level);
         }
     }
 }

@@ -897,12 +897,12 @@ namespace evreNia.LCD.CSharp.LCDMBoard.LCDMBoard1.Core
         private int UploadFile(byte[] file, LCDMboard1_UploadImgProgressFunc func = null)
         {
             int Package_size = PackageSizeUSB;
-            int num = file.Length / Package_size;
+            int packetCount = file.Length / Package_size;
             if (file.Length % Package_size != 0)
             {
-                num++;
+                packetCount++;
             }
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < packetCount; i++)
             {
                 if (i < 0)
                 {
@@ -912,7 +912,7 @@ namespace evreNia.LCD.CSharp.LCDMBoard.LCDMBoard1.Core
                 byte[] bytes;
                 // The last packet carries only the remainder. A file that is an exact multiple of
                 // the packet size ends with a full packet instead.
-                if (i == num - 1 && file.Length % Package_size > 0)
+                if (i == packetCount - 1 && file.Length % Package_size > 0)
                 {
                     bytes = new byte[file.Length % Package_size + 2];
                     for (int j = 0; j < file.Length % Package_size; j++)
@@ -955,7 +955,7 @@ namespace evreNia.LCD.CSharp.LCDMBoard.LCDMBoard1.Core
                         {
                             // Progress is the percentage of packets acknowledged. For example,
                             // after packet 2 of 4 it reports 50. func may be null.
-                            func?.Invoke((i + 1) / (double)num * 100.0);
+                            func?.Invoke((i + 1) / (double)packetCount * 100.0);
                             w = true;
                             break;
                         }

@@ -24,14 +24,14 @@ namespace dravoLia.Lite.Service
         /// </summary>
         public static string GetConfigPath<T>(string parentDirName = "") where T : IConfig
         {
-            string text = ConfigPathBase;
+            string path = ConfigPathBase;
             if (!string.IsNullOrEmpty(parentDirName))
             {
-                text = text + parentDirName + "\\";
+                path = path + parentDirName + "\\";
             }
 
-            text = text + typeof(T).Name + ".json";
-            return text;
+            path = path + typeof(T).Name + ".json";
+            return path;
         }
 
         /// <summary>

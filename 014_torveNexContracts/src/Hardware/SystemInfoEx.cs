@@ -289,8 +289,8 @@ namespace torveNex.Contracts.Hardware
                 if (drive.IsReady)
                 {
                    
-                    double TotalSize = (double)drive.TotalSize;
-                    double FreeSpace = (double)drive.TotalFreeSpace;
+                    double TotalSize = drive.TotalSize;
+                    double FreeSpace = drive.TotalFreeSpace;
 
                     double DiskSpace = TotalSize / 1024 / 1024;
                     double DiskFreeSpace = FreeSpace / 1024 / 1024;
@@ -720,14 +720,14 @@ public static bool HttpDownload(string url, string path)
 
         long totalDownloadedByte = 0;
         byte[] by = new byte[1024];
-        int osize = ns.Read(by, 0, (int)by.Length);
+        int osize = ns.Read(by, 0, by.Length);
         //通过FileStream向临时文件中写入字节数据  
         while (osize > 0)
         {
 
             fs.Write(by, 0, osize);
 
-            osize = ns.Read(by, 0, (int)by.Length);
+            osize = ns.Read(by, 0, by.Length);
 
             totalDownloadedByte += osize;
 

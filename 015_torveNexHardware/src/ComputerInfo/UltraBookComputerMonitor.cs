@@ -223,7 +223,7 @@ namespace torveNex.Hardware.ComputerInfo
                             // Size is in bytes and converted to GiB. For example, 512110190592
                             // bytes is about 476.9 GB, shown as 477 after rounding. A missing size
                             // gives 0.
-                            double diskSize = (ulong)(diskDrive["Size"] != null ? Convert.ToUInt64(diskDrive["Size"]) : 0) / (1024.0 * 1024 * 1024); // 转换为GB
+                            double diskSize = (diskDrive["Size"] != null ? Convert.ToUInt64(diskDrive["Size"]) : 0) / (1024.0 * 1024 * 1024); // 转换为GB
                             diskInfo.DiskSpaces = diskSize;
                             // The list is replaced, not appended, so only the last drive found is
                             // kept.

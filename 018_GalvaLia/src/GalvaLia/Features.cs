@@ -526,12 +526,12 @@ namespace GalvaLia
             // This presses and releases Ctrl+Win+F24, which toggles the touchpad.
             // SetTouchPadStatus therefore checks the current state first, so the toggle happens
             // only when needed.
-            keybd_event((byte)0x11, 0, 0, 0); //VK_CONTROL
-            keybd_event((byte)0x5B, 0, 0, 0); //VK_LWIN
-            keybd_event((byte)0x87, 0, 0, 0); //VK_F24
-            keybd_event((byte)0x11, 0, 0x2, 0); //VK_CONTROL
-            keybd_event((byte)0x5B, 0, 0x2, 0); //VK_LWIN
-            keybd_event((byte)0x87, 0, 0x2, 0); //VK_F24
+            keybd_event(0x11, 0, 0, 0); //VK_CONTROL
+            keybd_event(0x5B, 0, 0, 0); //VK_LWIN
+            keybd_event(0x87, 0, 0, 0); //VK_F24
+            keybd_event(0x11, 0, 0x2, 0); //VK_CONTROL
+            keybd_event(0x5B, 0, 0x2, 0); //VK_LWIN
+            keybd_event(0x87, 0, 0x2, 0); //VK_F24
         }
 
         #endregion
@@ -901,7 +901,7 @@ namespace GalvaLia
         public static int GetGPU2FanSpeed()
         {
             // GPU2 returns the raw big-endian count, not RPM like the CPU and GPU1 fans.
-            return (int)(WMIData13[7]) + (int)(WMIData13[6] * 256);
+            return WMIData13[7] + WMIData13[6] * 256;
         }
 
         public static int GetCPUFanDuty()
@@ -1079,8 +1079,8 @@ namespace GalvaLia
                 // block at 0x80..0xEF. Each block is 112 (0x70) bytes.
                 for (byte j = 0; j < 112; j++)
                 {
-                    requestData29[0x10 + (int)j] = Fan1Init_Cmd[j];
-                    requestData29[0x80 + (int)j] = Fan2Init_Cmd[j];
+                    requestData29[0x10 + j] = Fan1Init_Cmd[j];
+                    requestData29[0x80 + j] = Fan2Init_Cmd[j];
                 }
                 #endregion
             }
@@ -1120,8 +1120,8 @@ namespace GalvaLia
 
                 for (byte j = 0; j < 112; j++)
                 {
-                    requestData29[0x10 + (int)j] = Fan1Init_Cmd[j];
-                    requestData29[0x80 + (int)j] = Fan2Init_Cmd[j];
+                    requestData29[0x10 + j] = Fan1Init_Cmd[j];
+                    requestData29[0x80 + j] = Fan2Init_Cmd[j];
                 }
                 #endregion
             }
@@ -1161,8 +1161,8 @@ namespace GalvaLia
 
                 for (byte j = 0; j < 112; j++)
                 {
-                    requestData2B[0x10 + (int)j] = Fan3Init_Cmd[j];
-                    requestData2B[0x80 + (int)j] = Fan4Init_Cmd[j];
+                    requestData2B[0x10 + j] = Fan3Init_Cmd[j];
+                    requestData2B[0x80 + j] = Fan4Init_Cmd[j];
                 }
                 #endregion
             }
@@ -1202,8 +1202,8 @@ namespace GalvaLia
 
                 for (byte j = 0; j < 112; j++)
                 {
-                    requestData2B[0x10 + (int)j] = Fan3Init_Cmd[j];
-                    requestData2B[0x80 + (int)j] = Fan4Init_Cmd[j];
+                    requestData2B[0x10 + j] = Fan3Init_Cmd[j];
+                    requestData2B[0x80 + j] = Fan4Init_Cmd[j];
                 }
                 #endregion
             }
@@ -2058,12 +2058,12 @@ namespace GalvaLia
                                     // returns before they finish. devInst is boxed as a uint and
                                     // must be unboxed as a uint.
                                     Thread td = new Thread(check_and_Enable);
-                                    td.Start((object)RequiredSize.devInst);
+                                    td.Start(RequiredSize.devInst);
                                 }
                                 else
                                 {
                                     Thread td = new Thread(check_and_Disable);
-                                    td.Start((object)RequiredSize.devInst);
+                                    td.Start(RequiredSize.devInst);
                                 }
                             }
                         }

@@ -662,7 +662,7 @@ namespace evreNia.LCD.CSharp
                 case LCD3CommandID_SingleDisplay.VRAMFrequency:
                     {
                         evreNia_GpuAndMemoryClock gpuAndMemClock = NvCard.GpuAndMemoryClock;
-                        data = CreateFreOrFanSpeedData((int)gpuAndMemClock.memoryClock, 8000);
+                        data = CreateFreOrFanSpeedData(gpuAndMemClock.memoryClock, 8000);
                     }
                     break;
                 case LCD3CommandID_SingleDisplay.GpuFanSpeed:
@@ -937,9 +937,9 @@ namespace evreNia.LCD.CSharp
             byteArry[1] = (byte)customTextModel.ColorTimePeriod;
 
             byteArry[2] = (byte)customTextModel.Font;
-            byteArry[3] = (byte)customTextModel.FontColor.R;
-            byteArry[4] = (byte)customTextModel.FontColor.G;
-            byteArry[5] = (byte)customTextModel.FontColor.B;
+            byteArry[3] = customTextModel.FontColor.R;
+            byteArry[4] = customTextModel.FontColor.G;
+            byteArry[5] = customTextModel.FontColor.B;
 
             byteArry[6] = (byte)customTextModel.MotionMode;
 

@@ -415,7 +415,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
             }
             // The frame length is the header's length field plus the 5 header bytes. For example,
             // a length field of 12 gives a 17-byte frame, which is the GetSDSpace read size.
-            var count = ((int)data[3] << 8) + (int)data[4] + 5;
+            var count = (data[3] << 8) + data[4] + 5;
             if (data.Length < count)
             {
                 return false;
@@ -424,7 +424,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
             ushort correctsum = 0;
             for (int i = 0; i < count - 2; i++)
             {
-                correctsum += (ushort)data[i];
+                correctsum += data[i];
             }
             if (data[count - 2] == HighByte(correctsum) && data[count - 1] == LowByte(correctsum) &&
                 data[0] == HighByte(LCD4AFlag) && data[1] == LowByte(LCD4AFlag) && data[2] == (byte)LCD4AHeaderID.Display &&
@@ -461,7 +461,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
 
 
 
-            var count = (int)data[4] + 5;
+            var count = data[4] + 5;
             if (data.Length < count || data.Length < lastIndex)
             {
                 return false;
@@ -469,7 +469,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
             ushort correctsum = 0;
             for (int i = 0; i < count - 2; i++)
             {
-                correctsum += (ushort)data[i];
+                correctsum += data[i];
             }
             if (data[lastIndex - 1] == HighByte(correctsum) && data[lastIndex] == LowByte(correctsum) &&
                 data[0] == HighByte(LCD4AFlag) && data[1] == LowByte(LCD4AFlag) && data[2] == (byte)LCD4AHeaderID.Display &&
@@ -847,8 +847,8 @@ namespace evreNia.LCD.CSharp.LCD4.Core
                     // The length field counts the command (2 bytes), the payload and the checksum
                     // (2 bytes). So the payload is bytes 7 through size + 2, which is size - 4
                     // bytes.
-                    var size = (int)comData[3] << 8;
-                    size += (int)comData[4];
+                    var size = comData[3] << 8;
+                    size += comData[4];
                     if (CheckDataEx((int)LCD4ACmdID.ReadSetting, comData, size + 4))
                     {
                         List<byte> list = new List<byte>();
@@ -1107,7 +1107,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
                                 comData = comData.Skip(1).ToArray();
                             }
                         }
-                        var size = ((int)comData[3] << 8) + (int)comData[4];
+                        var size = (comData[3] << 8) + comData[4];
                         if (CheckDataEx((int)LCD4ACmdID.ReadFileList, comData, size + 4))
                         {
                             List<byte> list = new List<byte>();

@@ -1808,11 +1808,11 @@ namespace evreNia.LCD.CSharp
                     List<byte> tempE;
                     tempE = (resultE.Skip(7)).ToList();
 
-                    Lcd5Setting.Bri = (int)tempE[0];
-                    Lcd5Setting.Major = (int)tempE[2];
-                    Lcd5Setting.Minor = (int)tempE[3];
-                    Lcd5Setting.OPType = (int)tempE[5];
-                    Lcd5Setting.Id = (int)tempE[6];
+                    Lcd5Setting.Bri = tempE[0];
+                    Lcd5Setting.Major = tempE[2];
+                    Lcd5Setting.Minor = tempE[3];
+                    Lcd5Setting.OPType = tempE[5];
+                    Lcd5Setting.Id = tempE[6];
                     // End index of the start-image name: the length field plus 4 marks the
                     // checksum's low byte, and minus 2 gives the last byte before the checksum.
                     int fileIndex = resultE[4] + (resultE[3] << 8) + 4 - 2;

@@ -78,7 +78,7 @@ namespace dravoLia.Lite.Service.LCD
 			{
 				list.Add(device.Key, new LCDInfo
 				{
-					LCD_IC_VERSION = (LCD_IC_VERSION)device.Value.Version
+					LCD_IC_VERSION = device.Value.Version
 				});
 			}
 			return list;
@@ -103,7 +103,7 @@ namespace dravoLia.Lite.Service.LCD
 						{
 							Name = device.Name,
 							FWType = device.FWType,
-							LCD_IC_VERSION = (LCD_IC_VERSION)device.Version,
+							LCD_IC_VERSION = device.Version,
 							COMName = device.COMName,
 							FWVersion = device.FWVersion,
 						};

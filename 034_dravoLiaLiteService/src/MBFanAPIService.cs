@@ -209,7 +209,7 @@ namespace dravoLia.Lite.Service
                                 logger.Info(string.Format("应用{0}风扇配置:{1}非法定速 \"{2}\" ，已使用默认50", _mbFanConfigManager.Config.MBName, item.Name, info.FixedSpeed));
                                 // 127 is roughly half of 255, matching the 50 named in the log
                                 // message.
-                                SetFanSpeed(info.FanName, (uint)127);
+                                SetFanSpeed(info.FanName, 127u);
                             }
                         }
                         else

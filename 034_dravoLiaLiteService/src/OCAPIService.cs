@@ -280,7 +280,7 @@ namespace dravoLia.Lite.Service
                         if (i < FansMode.Count())
                         {
                             // Each saved value is cast straight to FanMode without a range check.
-                            FansMode[i] = (FanMode)fansMode[i];
+                            FansMode[i] = fansMode[i];
                         }
                     }
                 }

@@ -251,10 +251,9 @@ namespace GalvaLia
         public void SendEffectLevel()
         {
             int level = 0;
-            int switch_on_effect = this.Effect;
             // Effect 1-4 maps to levels 47, 95, 143 and 191, which is 48 times the effect minus 1.
             // Any other effect sends level 0.
-            switch (switch_on_effect)
+            switch (this.Effect)
             {
                 case 1:
                     {
@@ -296,39 +295,38 @@ namespace GalvaLia
             {
                 this.Effect = level;
             }
-            int D_6 = 0;
-            int switch_on_level = level;
-            switch (switch_on_level)
+            int brightnessLevel = 0;
+            switch (level)
             {
                 case 1:
                     {
-                        D_6 = 47;
+                        brightnessLevel = 47;
                         break;
                     }
                 case 2:
                     {
-                        D_6 = 95;
+                        brightnessLevel = 95;
                         break;
                     }
                 case 3:
                     {
-                        D_6 = 143;
+                        brightnessLevel = 143;
                         break;
                     }
                 case 4:
                     {
-                        D_6 = 191;
+                        brightnessLevel = 191;
                         break;
                     }
                 default:
                     {
                         // Unlike SendEffectLevel, an unknown level here falls back to 47, the
                         // level for effect 1.
-                        D_6 = 47;
+                        brightnessLevel = 47;
                         break;
                     }
             }
-            this.SetBrightnessOnLeft(D_6);
+            this.SetBrightnessOnLeft(brightnessLevel);
         }
         /// <summary>
         /// Sends the brightness level.
@@ -567,8 +565,7 @@ namespace GalvaLia
         {
             uint command = 0u;
             int zone = 0;
-            int switch_on_area = area;
-            switch (switch_on_area)
+            switch (area)
             {
                 case 1:
                     {

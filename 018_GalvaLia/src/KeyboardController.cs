@@ -1050,8 +1050,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
         // one.
         if (GetBrightness() != 1)
         {
-            int tmp = GetBrightness();
-            SetBrightness(tmp - 1);
+            SetBrightness(GetBrightness() - 1);
         }
         ApplyBrightnessLevel();
     }
@@ -1063,8 +1062,7 @@ internal sealed class PerKeyController : GalvaLia.BaseKB
         // The step stops at exactly 4, the highest level that has a time in ApplyBrightnessLevel.
         if (GetBrightness() != 4)
         {
-            int tmp = GetBrightness();
-            SetBrightness(tmp + 1);
+            SetBrightness(GetBrightness() + 1);
         }
         ApplyBrightnessLevel();
     }

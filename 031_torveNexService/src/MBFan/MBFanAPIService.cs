@@ -105,9 +105,7 @@ namespace torveNex.Service.MBFan
             }
             if (!IsLoadable) { return new List<evreNia.Contracts.MBFan.MBoardDataModel>(); }
 
-            var tmp = mbFanControl.GetFan();
-
-            return tmp;
+            return mbFanControl.GetFan();
         }
 
         public List<evreNia.Contracts.MBFan.MBoardDataModel> GetFanMode()

@@ -201,9 +201,7 @@ sealed class EcAccess
         // address 0x223), and the third is the byte count. If the driver cannot be loaded, the
         // buffer stays zeroed and 0 is returned.
         EcAccess.InvokeIntIntByteRef(0x02, 0x23, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand35(int iEnabled)
@@ -246,9 +244,7 @@ sealed class EcAccess
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x00, 0x10, itemp, ref base64Buffer[0]);
         StringBuilder tempStringBuilder = new StringBuilder(base64Buffer[0].ToString() + "." + base64Buffer[1].ToString() + "." + base64Buffer[2].ToString() + "." + base64Buffer[3].ToString());
-        string ret = tempStringBuilder.ToString();
-
-        return ret;
+        return tempStringBuilder.ToString();
     }
 
     public static int ReadCommand7()
@@ -257,9 +253,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x7, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand7(int iValue)
@@ -275,9 +269,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x24, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand36(int iValue)
@@ -321,9 +313,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x50, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand80(int iValue)
@@ -342,9 +332,7 @@ sealed class EcAccess
         int itemp = 3;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x51, itemp, ref base64Buffer[0]);
-        Color ret = Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
-
-        return ret;
+        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
     }
 
     /// <summary>
@@ -366,9 +354,7 @@ sealed class EcAccess
         int itemp = 3;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x55, itemp, ref base64Buffer[0]);
-        Color ret = Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
-
-        return ret;
+        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
     }
 
     public static void WriteColor85(Color gColor)
@@ -388,9 +374,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x54, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand84(int iMinute)
@@ -405,9 +389,7 @@ sealed class EcAccess
         int itemp = 3;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x59, itemp, ref base64Buffer[0]);
-        Color ret = Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
-
-        return ret;
+        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
     }
 
     public static void WriteColor89(Color gColor)
@@ -427,9 +409,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x58, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand88(int iMinute)
@@ -444,9 +424,7 @@ sealed class EcAccess
         int itemp = 3;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x5d, itemp, ref base64Buffer[0]);
-        Color ret = Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
-
-        return ret;
+        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
     }
 
     public static void WriteColor93(Color gColor)
@@ -466,9 +444,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x5c, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand92(int iMinute)
@@ -483,9 +459,7 @@ sealed class EcAccess
         int itemp = 3;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x0a, itemp, ref base64Buffer[0]);
-        Color ret = Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
-
-        return ret;
+        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
     }
 
     public static void WriteColor10(Color cColor)
@@ -505,9 +479,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x09, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand9(int iValue)
@@ -522,9 +494,7 @@ sealed class EcAccess
         int itemp = 3;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x1b, itemp, ref base64Buffer[0]);
-        Color ret = Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
-
-        return ret;
+        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
     }
 
     public static void WriteColor27(Color cColor)
@@ -544,9 +514,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x1a, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand26(int iValue)
@@ -561,9 +529,7 @@ sealed class EcAccess
         int itemp = 3;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x61, itemp, ref base64Buffer[0]);
-        Color ret = Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
-
-        return ret;
+        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
     }
 
     public static void WriteColor97(Color cColor)
@@ -583,9 +549,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x60, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand96(int iValue)
@@ -600,9 +564,7 @@ sealed class EcAccess
         int itemp = 3;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x65, itemp, ref base64Buffer[0]);
-        Color ret = Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
-
-        return ret;
+        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
     }
 
     public static void WriteColor101(Color cColor)
@@ -622,9 +584,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x64, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand100(int iValue)
@@ -639,9 +599,7 @@ sealed class EcAccess
         int itemp = 3;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x69, itemp, ref base64Buffer[0]);
-        Color ret = Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
-
-        return ret;
+        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
     }
 
     public static void WriteColor105(Color cColor)
@@ -661,9 +619,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x68, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand104(int iValue)
@@ -679,9 +635,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x20, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand32(int iValue)
@@ -697,9 +651,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x22, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand34(int iValue)
@@ -714,9 +666,7 @@ sealed class EcAccess
         int itemp = 3;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x42, itemp, ref base64Buffer[0]);
-        Color ret = Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
-
-        return ret;
+        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
     }
 
     public static void WriteColor66(Color sColor)
@@ -736,9 +686,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x40, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand64(int iValue)
@@ -754,9 +702,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x41, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand65(int iSpeed)
@@ -771,9 +717,7 @@ sealed class EcAccess
         int itemp = 3;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x35, itemp, ref base64Buffer[0]);
-        Color ret = Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
-
-        return ret;
+        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
     }
 
     public static void WriteColor53(Color cColor)
@@ -793,9 +737,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x34, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand52(int iEnabled)
@@ -810,9 +752,7 @@ sealed class EcAccess
         int itemp = 3;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x46, itemp, ref base64Buffer[0]);
-        Color ret = Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
-
-        return ret;
+        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
     }
 
     public static void WriteColor70(Color cColor)
@@ -831,9 +771,7 @@ sealed class EcAccess
         int itemp = 3;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x49, itemp, ref base64Buffer[0]);
-        Color ret = Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
-
-        return ret;
+        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
     }
 
     public static void WriteColor73(Color cColor)
@@ -853,9 +791,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x45, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand69(int iValue)
@@ -872,9 +808,7 @@ sealed class EcAccess
         EcAccess.InvokeIntIntByteRef(0x02, 0x39, itemp, ref base64Buffer[0]);
         // Builds the same colour twice, once for console output and once as the return value.
         Console.WriteLine("PowerOIW Get color:" + Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]).ToString());
-        Color ret = Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
-
-        return ret;
+        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
     }
 
     public static void WriteColor57(Color oTColor)
@@ -895,9 +829,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x38, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand56(int oTemp)
@@ -912,9 +844,7 @@ sealed class EcAccess
         int itemp = 3;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x4d, itemp, ref base64Buffer[0]);
-        Color ret = Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
-
-        return ret;
+        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
     }
 
     public static void WriteColor77(Color oIColor)
@@ -934,9 +864,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x4c, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand76(int oTemp)
@@ -951,9 +879,7 @@ sealed class EcAccess
         int itemp = 3;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x31, itemp, ref base64Buffer[0]);
-        Color ret = Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
-
-        return ret;
+        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
     }
 
     public static void WriteColor49(Color wTColor)
@@ -973,9 +899,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x30, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand48(int iEnabled)
@@ -990,9 +914,7 @@ sealed class EcAccess
         int itemp = 3;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x2a, itemp, ref base64Buffer[0]);
-        Color ret = Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
-
-        return ret;
+        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
     }
 
     public static void WriteColor42(Color gColor)
@@ -1012,9 +934,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x29, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand41(int iEnabled)
@@ -1029,9 +949,7 @@ sealed class EcAccess
         int itemp = 3;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x3d, itemp, ref base64Buffer[0]);
-        Color ret = Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
-
-        return ret;
+        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
     }
 
     public static void WriteColor61(Color sColor)
@@ -1051,9 +969,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x3c, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand60(int iSpeed)
@@ -1068,9 +984,7 @@ sealed class EcAccess
         int itemp = 3;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x2d, itemp, ref base64Buffer[0]);
-        Color ret = Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
-
-        return ret;
+        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
     }
 
     public static void WriteColor45(Color cTColor)
@@ -1090,9 +1004,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x02, 0x21, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-        return ret;
+        return base64Buffer[0];
     }
 
     public static void WriteCommand33(int iEnabled)
@@ -1185,10 +1097,7 @@ sealed class EcAccess
         int itemp = 1;
         byte[] base64Buffer = new byte[itemp];
         EcAccess.InvokeIntIntByteRef(0x01, 0x02, itemp, ref base64Buffer[0]);
-        int ret = base64Buffer[0];
-
-
-        return ret;
+        return base64Buffer[0];
     }
 
     /// <summary>

@@ -844,9 +844,7 @@ namespace GalvaLia
             }
             // Math.Round uses banker's rounding here, so halves go to the even number. For
             // example, Fan3 raw 33 gives 32.5, which becomes 32.
-            int Int = (int)Math.Round(realTemp, 0);
-
-            return Int;
+            return (int)Math.Round(realTemp, 0);
         }
 
         public static int GetCPUTemperature()

@@ -908,9 +908,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
                     return false;
                 byte[] singleData = CreateSingleDisplayData(param, mode);
                 byte[] singleDisplay = CreateOtherData((int)LCD4ACmdID.ModeSingle, singleData);
-                var result = WriteData(singleDisplay);
-
-                return result;
+                return WriteData(singleDisplay);
             }
         }
 
@@ -922,9 +920,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
                     return false;
                 byte[] doubleData = CreateDoubleDisplayData(param, param1, CpuFirst);
                 byte[] doubleDisplay = CreateOtherData((int)LCD4ACmdID.ModeDouble, doubleData);
-                var result = WriteData(doubleDisplay);
-
-                return result;
+                return WriteData(doubleDisplay);
             }
         }
 
@@ -936,9 +932,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
                     return false;
                 byte[] gpuData = CreateGPUDisplayData(mode);
                 byte[] gpuDisplay = CreateOtherData((int)LCD4ACmdID.ModeGPU, gpuData);
-                var result = WriteData(gpuDisplay);
-
-                return result;
+                return WriteData(gpuDisplay);
             }
         }
 
@@ -951,9 +945,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
 
                 byte[] cpuData = CreateCPUDisplayData(mode);
                 byte[] cpuDisplay = CreateOtherData((int)LCD4ACmdID.ModeCPU, cpuData);
-                var result = WriteData(cpuDisplay);
-
-                return result;
+                return WriteData(cpuDisplay);
             }
         }
 
@@ -966,9 +958,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
                 byte[] timeData = CreateTimeData();
 
                 byte[] timeDisplay = CreateOtherData((int)LCD4ACmdID.ModeTime, timeData);
-                var result = WriteData(timeDisplay);
-
-                return result;
+                return WriteData(timeDisplay);
             }
         }
 
@@ -983,9 +973,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
                 {
                 Convert.ToByte(id),
                 });
-                var result = WriteData(setIDData);
-
-                return result;
+                return WriteData(setIDData);
             }
         }
 
@@ -1042,9 +1030,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
                 data[0] = (byte)type;
                 data[1] = (byte)state;
                 byte[] playOpData = CreateOtherData((int)LCD4ACmdID.PlayOP, data);
-                var result = WriteData(playOpData);
-
-                return result;
+                return WriteData(playOpData);
             }
         }
 
@@ -1058,9 +1044,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
                 {
                 Convert.ToByte(type),
                 });
-                var result = WriteData(startOpData);
-
-                return result;
+                return WriteData(startOpData);
             }
         }
 
@@ -1076,9 +1060,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
                 byte[] data1 = new byte[data.Length + 1];
                 data.CopyTo(data1, 0);
                 byte[] startImgData = CreateOtherData((int)LCD4ACmdID.StartIMG, data1);
-                var result = WriteData(startImgData);
-
-                return result;
+                return WriteData(startImgData);
             }
         }
 
@@ -1170,9 +1152,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
                 byte[] data1 = new byte[data.Length + 2];
                 data.CopyTo(data1, 1);
                 byte[] deleteImgData = CreateOtherData((int)LCD4ACmdID.DeleteFile, data1);
-                var result = WriteData(deleteImgData);
-
-                return result;
+                return WriteData(deleteImgData);
             }
         }
 
@@ -1187,10 +1167,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
                 data.CopyTo(data1, 0);
                 byte[] playImgData = CreateOtherData((int)LCD4ACmdID.PlayFile, data1);
 
-                var result = WriteData(playImgData);
-
-
-                return result;
+                return WriteData(playImgData);
             }
         }
 

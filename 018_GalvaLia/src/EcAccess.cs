@@ -25,18 +25,18 @@ sealed class EcAccess
     /// These delegate signatures must match the driver exports exactly. A wrong parameter count or
     /// type here corrupts the native call rather than failing cleanly.
     /// </summary>
-    private delegate int IntRefDelegate(int iCmd, ref int base64Buffer);
-    private delegate int BufferDelegate(int iCmd, byte[] base64Buffer, int BufferSize);
-    private delegate int ByteRefDelegate(int iCmd, ref byte base64Buffer);
-    private delegate int CommandByteRefDelegate(int iCmd, int input, int BufferSize, ref byte base64Buffer);
-    private delegate int IntIntByteRefDelegate(int iCmd, int input, int BufferSize, ref byte base64Buffer);
-    private delegate int BufferByteRefDelegate(int iCmd, byte[] base64Buffer, int BufferSize, ref byte base64Buffer2);
+    private delegate int IntRefDelegate(int iCmd, ref int buffer);
+    private delegate int BufferDelegate(int iCmd, byte[] buffer, int BufferSize);
+    private delegate int ByteRefDelegate(int iCmd, ref byte buffer);
+    private delegate int CommandByteRefDelegate(int iCmd, int input, int BufferSize, ref byte buffer);
+    private delegate int IntIntByteRefDelegate(int iCmd, int input, int BufferSize, ref byte buffer);
+    private delegate int BufferByteRefDelegate(int iCmd, byte[] buffer, int BufferSize, ref byte buffer2);
 
     /// <summary>
     /// Returns 1 once the export has been called and 0 if the library or the export cannot be
     /// found. The driver's own return value is discarded, so 1 does not mean the command succeeded.
     /// </summary>
-    public static int InvokeIntRef(int iCmd, ref int base64Outbuffer)
+    public static int InvokeIntRef(int iCmd, ref int outBuffer)
     {
         IntPtr lib = IntPtr.Zero;
 
@@ -55,12 +55,12 @@ sealed class EcAccess
         // Marshalling or native exceptions raised from here on are not caught in this method and
         // reach the caller.
         IntRefDelegate func = (IntRefDelegate)Marshal.GetDelegateForFunctionPointer(temp, typeof(IntRefDelegate));
-        func(iCmd, ref base64Outbuffer);
+        func(iCmd, ref outBuffer);
         FreeLibrary(lib);
         return 1;
     }
 
-    public static int InvokeBuffer(int iCmd, byte[] base64Buffer, int BufferSize)
+    public static int InvokeBuffer(int iCmd, byte[] buffer, int BufferSize)
     {
         IntPtr lib = IntPtr.Zero;
 
@@ -77,12 +77,12 @@ sealed class EcAccess
             return 0;
         }
         BufferDelegate func = (BufferDelegate)Marshal.GetDelegateForFunctionPointer(temp, typeof(BufferDelegate));
-        func(iCmd, base64Buffer, BufferSize);
+        func(iCmd, buffer, BufferSize);
         FreeLibrary(lib);
         return 1;
     }
 
-    public static int InvokeBufferByteRef(int iCmd, byte[] base64Buffer, int BufferSize, ref byte base64Outbuffer)
+    public static int InvokeBufferByteRef(int iCmd, byte[] buffer, int BufferSize, ref byte outBuffer)
     {
         IntPtr lib = IntPtr.Zero;
 
@@ -99,12 +99,12 @@ sealed class EcAccess
             return 0;
         }
         BufferByteRefDelegate func = (BufferByteRefDelegate)Marshal.GetDelegateForFunctionPointer(temp, typeof(BufferByteRefDelegate));
-        func(iCmd, base64Buffer, BufferSize, ref base64Outbuffer);
+        func(iCmd, buffer, BufferSize, ref outBuffer);
         FreeLibrary(lib);
         return 1;
     }
 
-    public static int InvokeByteRef(int iCmd, ref byte base64Outbuffer)
+    public static int InvokeByteRef(int iCmd, ref byte outBuffer)
     {
         IntPtr lib = IntPtr.Zero;
 
@@ -121,13 +121,13 @@ sealed class EcAccess
             return 0;
         }
         ByteRefDelegate func = (ByteRefDelegate)Marshal.GetDelegateForFunctionPointer(temp, typeof(ByteRefDelegate));
-        func(iCmd, ref base64Outbuffer);
+        func(iCmd, ref outBuffer);
         FreeLibrary(lib);
         return 1;
 
     }
 
-    public static int InvokeIntIntByteRef(int iCmd, int input, int BufferSize, ref byte base64Outbuffer)
+    public static int InvokeIntIntByteRef(int iCmd, int input, int BufferSize, ref byte outBuffer)
     {
         IntPtr lib = IntPtr.Zero;
 
@@ -144,12 +144,12 @@ sealed class EcAccess
             return 0;
         }
         IntIntByteRefDelegate func = (IntIntByteRefDelegate)Marshal.GetDelegateForFunctionPointer(temp, typeof(IntIntByteRefDelegate));
-        func(iCmd, input, BufferSize, ref base64Outbuffer);
+        func(iCmd, input, BufferSize, ref outBuffer);
         FreeLibrary(lib);
         return 1;
     }
 
-    public static int InvokeCommandByteRef(int iCmd, int input, int BufferSize, ref byte base64Outbuffer)
+    public static int InvokeCommandByteRef(int iCmd, int input, int BufferSize, ref byte outBuffer)
     {
         IntPtr lib = IntPtr.Zero;
 
@@ -166,7 +166,7 @@ sealed class EcAccess
             return 0;
         }
         CommandByteRefDelegate func = (CommandByteRefDelegate)Marshal.GetDelegateForFunctionPointer(temp, typeof(CommandByteRefDelegate));
-        func(iCmd, input, BufferSize, ref base64Outbuffer);
+        func(iCmd, input, BufferSize, ref outBuffer);
         FreeLibrary(lib);
         return 1;
 
@@ -176,14 +176,14 @@ sealed class EcAccess
     /// Always passes 256 as the size, so both arrays are expected to hold at least 256 bytes. Any
     /// exception is turned into a 0 result, the same value as a missing library or export.
     /// </summary>
-    public static int TryInvokeBuffer(int iCmd, byte[] base64Buffer, ref byte[] base64Outbuffer)
+    public static int TryInvokeBuffer(int iCmd, byte[] buffer, ref byte[] outBuffer)
     {
         int retval = 0;
         try
         {
             // Passing element 0 by ref hands the driver the start of the array. An empty out array
             // throws here, and that is also caught and returned as 0.
-            retval = EcAccess.InvokeBufferByteRef(iCmd, base64Buffer, 256, ref base64Outbuffer[0]);
+            retval = EcAccess.InvokeBufferByteRef(iCmd, buffer, 256, ref outBuffer[0]);
         }
         catch
         {
@@ -196,12 +196,12 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
+        byte[] buffer = new byte[itemp];
         // In these reads the first two arguments form a high/low address pair (0x02, 0x23 is
         // address 0x223), and the third is the byte count. If the driver cannot be loaded, the
         // buffer stays zeroed and 0 is returned.
-        EcAccess.InvokeIntIntByteRef(0x02, 0x23, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x23, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand35(int iEnabled)
@@ -209,8 +209,8 @@ sealed class EcAccess
         // BitConverter uses machine byte order, which is little-endian on Windows x86/x64, so
         // element 0 is the low byte. Only one byte is sent, so values above 255 keep just their
         // low byte; for example, 300 is written as 44.
-        byte[] base64Buffer = BitConverter.GetBytes(iEnabled);
-        EcAccess.InvokeCommandByteRef(0x02, 0x23, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iEnabled);
+        EcAccess.InvokeCommandByteRef(0x02, 0x23, 1, ref buffer[0]);
 
     }
 
@@ -223,16 +223,16 @@ sealed class EcAccess
         int iCmd = 0x00;
         int InputBufferSize = 0x10;
         int OutBufferSize = 0x04;
-        byte[] base64Buffer = new byte[OutBufferSize];
-        base64Buffer[0] = (byte)Assembly.GetExecutingAssembly().GetName().Version.Major;
-        base64Buffer[1] = (byte)Assembly.GetExecutingAssembly().GetName().Version.Minor;
-        base64Buffer[2] = (byte)Assembly.GetExecutingAssembly().GetName().Version.Build;
-        base64Buffer[3] = (byte)Assembly.GetExecutingAssembly().GetName().Version.Revision;
+        byte[] buffer = new byte[OutBufferSize];
+        buffer[0] = (byte)Assembly.GetExecutingAssembly().GetName().Version.Major;
+        buffer[1] = (byte)Assembly.GetExecutingAssembly().GetName().Version.Minor;
+        buffer[2] = (byte)Assembly.GetExecutingAssembly().GetName().Version.Build;
+        buffer[3] = (byte)Assembly.GetExecutingAssembly().GetName().Version.Revision;
         // Sends to the same address pair (0x00, 0x10) that ReadFirmwareVersion reads back.
-        EcAccess.InvokeCommandByteRef(iCmd, InputBufferSize, OutBufferSize, ref base64Buffer[0]);
+        EcAccess.InvokeCommandByteRef(iCmd, InputBufferSize, OutBufferSize, ref buffer[0]);
         iCmd = 0x02;
         InputBufferSize = 0x0;
-        EcAccess.InvokeCommandByteRef(iCmd, InputBufferSize, OutBufferSize, ref base64Buffer[0]);
+        EcAccess.InvokeCommandByteRef(iCmd, InputBufferSize, OutBufferSize, ref buffer[0]);
 
 
     }
@@ -241,9 +241,9 @@ sealed class EcAccess
     {
 
         int itemp = 0x04;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x00, 0x10, itemp, ref base64Buffer[0]);
-        StringBuilder tempStringBuilder = new StringBuilder(base64Buffer[0].ToString() + "." + base64Buffer[1].ToString() + "." + base64Buffer[2].ToString() + "." + base64Buffer[3].ToString());
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x00, 0x10, itemp, ref buffer[0]);
+        StringBuilder tempStringBuilder = new StringBuilder(buffer[0].ToString() + "." + buffer[1].ToString() + "." + buffer[2].ToString() + "." + buffer[3].ToString());
         return tempStringBuilder.ToString();
     }
 
@@ -251,15 +251,15 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x7, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x7, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand7(int iValue)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(iValue);
-        EcAccess.InvokeCommandByteRef(0x02, 0x7, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iValue);
+        EcAccess.InvokeCommandByteRef(0x02, 0x7, 1, ref buffer[0]);
 
     }
 
@@ -267,15 +267,15 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x24, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x24, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand36(int iValue)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(iValue);
-        EcAccess.InvokeCommandByteRef(0x02, 0x24, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iValue);
+        EcAccess.InvokeCommandByteRef(0x02, 0x24, 1, ref buffer[0]);
 
     }
 
@@ -287,9 +287,9 @@ sealed class EcAccess
     {
 
         int itemp = (1 + 2);
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x25, itemp, ref base64Buffer[0]);
-        return (base64Buffer[0] * 60 * 60) + (base64Buffer[1] * 60) + base64Buffer[2];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x25, itemp, ref buffer[0]);
+        return (buffer[0] * 60 * 60) + (buffer[1] * 60) + buffer[2];
 
     }
 
@@ -299,11 +299,11 @@ sealed class EcAccess
     /// </summary>
     public static void WriteDuration(int iSeconds)
     {
-        byte[] base64Buffer = new byte[(1 + 2)];
-        base64Buffer[0] = (byte)(iSeconds / (60 * 60));
-        base64Buffer[1] = (byte)((iSeconds / 60) % 60);
-        base64Buffer[2] = (byte)(iSeconds % 60);
-        EcAccess.InvokeCommandByteRef(0x02, 0x25, (1 + 2), ref base64Buffer[0]);
+        byte[] buffer = new byte[(1 + 2)];
+        buffer[0] = (byte)(iSeconds / (60 * 60));
+        buffer[1] = (byte)((iSeconds / 60) % 60);
+        buffer[2] = (byte)(iSeconds % 60);
+        EcAccess.InvokeCommandByteRef(0x02, 0x25, (1 + 2), ref buffer[0]);
 
     }
 
@@ -311,15 +311,15 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x50, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x50, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand80(int iValue)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(iValue);
-        EcAccess.InvokeCommandByteRef(0x02, 0x50, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iValue);
+        EcAccess.InvokeCommandByteRef(0x02, 0x50, 1, ref buffer[0]);
 
     }
 
@@ -330,9 +330,9 @@ sealed class EcAccess
     public static Color ReadColor81()
     {
         int itemp = 3;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x51, itemp, ref base64Buffer[0]);
-        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x51, itemp, ref buffer[0]);
+        return Color.FromRgb(buffer[0], buffer[1], buffer[2]);
     }
 
     /// <summary>
@@ -341,30 +341,30 @@ sealed class EcAccess
     public static void WriteColor81(Color gColor)
     {
         int OutBufferSize = 0x3;
-        byte[] base64Buffer = new byte[OutBufferSize];
-        base64Buffer[0] = gColor.R;
-        base64Buffer[1] = gColor.G;
-        base64Buffer[2] = gColor.B;
-        EcAccess.InvokeCommandByteRef(0x02, 0x51, OutBufferSize, ref base64Buffer[0]);
+        byte[] buffer = new byte[OutBufferSize];
+        buffer[0] = gColor.R;
+        buffer[1] = gColor.G;
+        buffer[2] = gColor.B;
+        EcAccess.InvokeCommandByteRef(0x02, 0x51, OutBufferSize, ref buffer[0]);
 
     }
 
     public static Color ReadColor85()
     {
         int itemp = 3;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x55, itemp, ref base64Buffer[0]);
-        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x55, itemp, ref buffer[0]);
+        return Color.FromRgb(buffer[0], buffer[1], buffer[2]);
     }
 
     public static void WriteColor85(Color gColor)
     {
         int OutBufferSize = 0x3;
-        byte[] base64Buffer = new byte[OutBufferSize];
-        base64Buffer[0] = gColor.R;
-        base64Buffer[1] = gColor.G;
-        base64Buffer[2] = gColor.B;
-        EcAccess.InvokeCommandByteRef(0x02, 0x55, OutBufferSize, ref base64Buffer[0]);
+        byte[] buffer = new byte[OutBufferSize];
+        buffer[0] = gColor.R;
+        buffer[1] = gColor.G;
+        buffer[2] = gColor.B;
+        EcAccess.InvokeCommandByteRef(0x02, 0x55, OutBufferSize, ref buffer[0]);
 
     }
 
@@ -372,34 +372,34 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x54, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x54, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand84(int iMinute)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(iMinute);
-        EcAccess.InvokeCommandByteRef(0x02, 0x54, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iMinute);
+        EcAccess.InvokeCommandByteRef(0x02, 0x54, 1, ref buffer[0]);
 
     }
 
     public static Color ReadColor89()
     {
         int itemp = 3;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x59, itemp, ref base64Buffer[0]);
-        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x59, itemp, ref buffer[0]);
+        return Color.FromRgb(buffer[0], buffer[1], buffer[2]);
     }
 
     public static void WriteColor89(Color gColor)
     {
         int OutBufferSize = 0x3;
-        byte[] base64Buffer = new byte[OutBufferSize];
-        base64Buffer[0] = gColor.R;
-        base64Buffer[1] = gColor.G;
-        base64Buffer[2] = gColor.B;
-        EcAccess.InvokeCommandByteRef(0x02, 0x59, OutBufferSize, ref base64Buffer[0]);
+        byte[] buffer = new byte[OutBufferSize];
+        buffer[0] = gColor.R;
+        buffer[1] = gColor.G;
+        buffer[2] = gColor.B;
+        EcAccess.InvokeCommandByteRef(0x02, 0x59, OutBufferSize, ref buffer[0]);
 
     }
 
@@ -407,34 +407,34 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x58, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x58, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand88(int iMinute)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(iMinute);
-        EcAccess.InvokeCommandByteRef(0x02, 0x58, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iMinute);
+        EcAccess.InvokeCommandByteRef(0x02, 0x58, 1, ref buffer[0]);
 
     }
 
     public static Color ReadColor93()
     {
         int itemp = 3;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x5d, itemp, ref base64Buffer[0]);
-        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x5d, itemp, ref buffer[0]);
+        return Color.FromRgb(buffer[0], buffer[1], buffer[2]);
     }
 
     public static void WriteColor93(Color gColor)
     {
         int OutBufferSize = 0x3;
-        byte[] base64Buffer = new byte[OutBufferSize];
-        base64Buffer[0] = gColor.R;
-        base64Buffer[1] = gColor.G;
-        base64Buffer[2] = gColor.B;
-        EcAccess.InvokeCommandByteRef(0x02, 0x5d, OutBufferSize, ref base64Buffer[0]);
+        byte[] buffer = new byte[OutBufferSize];
+        buffer[0] = gColor.R;
+        buffer[1] = gColor.G;
+        buffer[2] = gColor.B;
+        EcAccess.InvokeCommandByteRef(0x02, 0x5d, OutBufferSize, ref buffer[0]);
 
     }
 
@@ -442,34 +442,34 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x5c, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x5c, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand92(int iMinute)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(iMinute);
-        EcAccess.InvokeCommandByteRef(0x02, 0x5c, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iMinute);
+        EcAccess.InvokeCommandByteRef(0x02, 0x5c, 1, ref buffer[0]);
 
     }
 
     public static Color ReadColor10()
     {
         int itemp = 3;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x0a, itemp, ref base64Buffer[0]);
-        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x0a, itemp, ref buffer[0]);
+        return Color.FromRgb(buffer[0], buffer[1], buffer[2]);
     }
 
     public static void WriteColor10(Color cColor)
     {
         int OutBufferSize = 0x3;
-        byte[] base64Buffer = new byte[OutBufferSize];
-        base64Buffer[0] = cColor.R;
-        base64Buffer[1] = cColor.G;
-        base64Buffer[2] = cColor.B;
-        EcAccess.InvokeCommandByteRef(0x02, 0x0a, OutBufferSize, ref base64Buffer[0]);
+        byte[] buffer = new byte[OutBufferSize];
+        buffer[0] = cColor.R;
+        buffer[1] = cColor.G;
+        buffer[2] = cColor.B;
+        EcAccess.InvokeCommandByteRef(0x02, 0x0a, OutBufferSize, ref buffer[0]);
 
     }
 
@@ -477,34 +477,34 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x09, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x09, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand9(int iValue)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(iValue);
-        EcAccess.InvokeCommandByteRef(0x02, 0x09, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iValue);
+        EcAccess.InvokeCommandByteRef(0x02, 0x09, 1, ref buffer[0]);
 
     }
 
     public static Color ReadColor27()
     {
         int itemp = 3;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x1b, itemp, ref base64Buffer[0]);
-        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x1b, itemp, ref buffer[0]);
+        return Color.FromRgb(buffer[0], buffer[1], buffer[2]);
     }
 
     public static void WriteColor27(Color cColor)
     {
         int OutBufferSize = 0x3;
-        byte[] base64Buffer = new byte[OutBufferSize];
-        base64Buffer[0] = cColor.R;
-        base64Buffer[1] = cColor.G;
-        base64Buffer[2] = cColor.B;
-        EcAccess.InvokeCommandByteRef(0x02, 0x1b, OutBufferSize, ref base64Buffer[0]);
+        byte[] buffer = new byte[OutBufferSize];
+        buffer[0] = cColor.R;
+        buffer[1] = cColor.G;
+        buffer[2] = cColor.B;
+        EcAccess.InvokeCommandByteRef(0x02, 0x1b, OutBufferSize, ref buffer[0]);
 
     }
 
@@ -512,34 +512,34 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x1a, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x1a, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand26(int iValue)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(iValue);
-        EcAccess.InvokeCommandByteRef(0x02, 0x1a, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iValue);
+        EcAccess.InvokeCommandByteRef(0x02, 0x1a, 1, ref buffer[0]);
 
     }
 
     public static Color ReadColor97()
     {
         int itemp = 3;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x61, itemp, ref base64Buffer[0]);
-        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x61, itemp, ref buffer[0]);
+        return Color.FromRgb(buffer[0], buffer[1], buffer[2]);
     }
 
     public static void WriteColor97(Color cColor)
     {
         int OutBufferSize = 0x3;
-        byte[] base64Buffer = new byte[OutBufferSize];
-        base64Buffer[0] = cColor.R;
-        base64Buffer[1] = cColor.G;
-        base64Buffer[2] = cColor.B;
-        EcAccess.InvokeCommandByteRef(0x02, 0x61, OutBufferSize, ref base64Buffer[0]);
+        byte[] buffer = new byte[OutBufferSize];
+        buffer[0] = cColor.R;
+        buffer[1] = cColor.G;
+        buffer[2] = cColor.B;
+        EcAccess.InvokeCommandByteRef(0x02, 0x61, OutBufferSize, ref buffer[0]);
 
     }
 
@@ -547,34 +547,34 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x60, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x60, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand96(int iValue)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(iValue);
-        EcAccess.InvokeCommandByteRef(0x02, 0x60, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iValue);
+        EcAccess.InvokeCommandByteRef(0x02, 0x60, 1, ref buffer[0]);
 
     }
 
     public static Color ReadColor101()
     {
         int itemp = 3;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x65, itemp, ref base64Buffer[0]);
-        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x65, itemp, ref buffer[0]);
+        return Color.FromRgb(buffer[0], buffer[1], buffer[2]);
     }
 
     public static void WriteColor101(Color cColor)
     {
         int OutBufferSize = 0x3;
-        byte[] base64Buffer = new byte[OutBufferSize];
-        base64Buffer[0] = cColor.R;
-        base64Buffer[1] = cColor.G;
-        base64Buffer[2] = cColor.B;
-        EcAccess.InvokeCommandByteRef(0x02, 0x65, OutBufferSize, ref base64Buffer[0]);
+        byte[] buffer = new byte[OutBufferSize];
+        buffer[0] = cColor.R;
+        buffer[1] = cColor.G;
+        buffer[2] = cColor.B;
+        EcAccess.InvokeCommandByteRef(0x02, 0x65, OutBufferSize, ref buffer[0]);
 
     }
 
@@ -582,34 +582,34 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x64, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x64, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand100(int iValue)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(iValue);
-        EcAccess.InvokeCommandByteRef(0x02, 0x64, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iValue);
+        EcAccess.InvokeCommandByteRef(0x02, 0x64, 1, ref buffer[0]);
 
     }
 
     public static Color ReadColor105()
     {
         int itemp = 3;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x69, itemp, ref base64Buffer[0]);
-        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x69, itemp, ref buffer[0]);
+        return Color.FromRgb(buffer[0], buffer[1], buffer[2]);
     }
 
     public static void WriteColor105(Color cColor)
     {
         int OutBufferSize = 0x3;
-        byte[] base64Buffer = new byte[OutBufferSize];
-        base64Buffer[0] = cColor.R;
-        base64Buffer[1] = cColor.G;
-        base64Buffer[2] = cColor.B;
-        EcAccess.InvokeCommandByteRef(0x02, 0x69, OutBufferSize, ref base64Buffer[0]);
+        byte[] buffer = new byte[OutBufferSize];
+        buffer[0] = cColor.R;
+        buffer[1] = cColor.G;
+        buffer[2] = cColor.B;
+        EcAccess.InvokeCommandByteRef(0x02, 0x69, OutBufferSize, ref buffer[0]);
 
     }
 
@@ -617,15 +617,15 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x68, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x68, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand104(int iValue)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(iValue);
-        EcAccess.InvokeCommandByteRef(0x02, 0x68, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iValue);
+        EcAccess.InvokeCommandByteRef(0x02, 0x68, 1, ref buffer[0]);
 
     }
 
@@ -633,15 +633,15 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x20, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x20, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand32(int iValue)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(iValue);
-        EcAccess.InvokeCommandByteRef(0x02, 0x20, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iValue);
+        EcAccess.InvokeCommandByteRef(0x02, 0x20, 1, ref buffer[0]);
 
     }
 
@@ -649,34 +649,34 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x22, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x22, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand34(int iValue)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(iValue);
-        EcAccess.InvokeCommandByteRef(0x02, 0x22, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iValue);
+        EcAccess.InvokeCommandByteRef(0x02, 0x22, 1, ref buffer[0]);
 
     }
 
     public static Color ReadColor66()
     {
         int itemp = 3;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x42, itemp, ref base64Buffer[0]);
-        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x42, itemp, ref buffer[0]);
+        return Color.FromRgb(buffer[0], buffer[1], buffer[2]);
     }
 
     public static void WriteColor66(Color sColor)
     {
         int OutBufferSize = 0x3;
-        byte[] base64Buffer = new byte[OutBufferSize];
-        base64Buffer[0] = sColor.R;
-        base64Buffer[1] = sColor.G;
-        base64Buffer[2] = sColor.B;
-        EcAccess.InvokeCommandByteRef(0x02, 0x42, OutBufferSize, ref base64Buffer[0]);
+        byte[] buffer = new byte[OutBufferSize];
+        buffer[0] = sColor.R;
+        buffer[1] = sColor.G;
+        buffer[2] = sColor.B;
+        EcAccess.InvokeCommandByteRef(0x02, 0x42, OutBufferSize, ref buffer[0]);
 
     }
 
@@ -684,15 +684,15 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x40, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x40, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand64(int iValue)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(iValue);
-        EcAccess.InvokeCommandByteRef(0x02, 0x40, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iValue);
+        EcAccess.InvokeCommandByteRef(0x02, 0x40, 1, ref buffer[0]);
 
     }
 
@@ -700,34 +700,34 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x41, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x41, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand65(int iSpeed)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(iSpeed);
-        EcAccess.InvokeCommandByteRef(0x02, 0x41, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iSpeed);
+        EcAccess.InvokeCommandByteRef(0x02, 0x41, 1, ref buffer[0]);
 
     }
 
     public static Color ReadColor53()
     {
         int itemp = 3;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x35, itemp, ref base64Buffer[0]);
-        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x35, itemp, ref buffer[0]);
+        return Color.FromRgb(buffer[0], buffer[1], buffer[2]);
     }
 
     public static void WriteColor53(Color cColor)
     {
         int OutBufferSize = 0x3;
-        byte[] base64Buffer = new byte[OutBufferSize];
-        base64Buffer[0] = cColor.R;
-        base64Buffer[1] = cColor.G;
-        base64Buffer[2] = cColor.B;
-        EcAccess.InvokeCommandByteRef(0x02, 0x35, OutBufferSize, ref base64Buffer[0]);
+        byte[] buffer = new byte[OutBufferSize];
+        buffer[0] = cColor.R;
+        buffer[1] = cColor.G;
+        buffer[2] = cColor.B;
+        EcAccess.InvokeCommandByteRef(0x02, 0x35, OutBufferSize, ref buffer[0]);
 
     }
 
@@ -735,53 +735,53 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x34, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x34, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand52(int iEnabled)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(iEnabled);
-        EcAccess.InvokeCommandByteRef(0x02, 0x34, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iEnabled);
+        EcAccess.InvokeCommandByteRef(0x02, 0x34, 1, ref buffer[0]);
 
     }
 
     public static Color ReadColor70()
     {
         int itemp = 3;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x46, itemp, ref base64Buffer[0]);
-        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x46, itemp, ref buffer[0]);
+        return Color.FromRgb(buffer[0], buffer[1], buffer[2]);
     }
 
     public static void WriteColor70(Color cColor)
     {
         int OutBufferSize = 0x3;
-        byte[] base64Buffer = new byte[OutBufferSize];
-        base64Buffer[0] = cColor.R;
-        base64Buffer[1] = cColor.G;
-        base64Buffer[2] = cColor.B;
-        EcAccess.InvokeCommandByteRef(0x02, 0x46, OutBufferSize, ref base64Buffer[0]);
+        byte[] buffer = new byte[OutBufferSize];
+        buffer[0] = cColor.R;
+        buffer[1] = cColor.G;
+        buffer[2] = cColor.B;
+        EcAccess.InvokeCommandByteRef(0x02, 0x46, OutBufferSize, ref buffer[0]);
 
     }
 
     public static Color ReadColor73()
     {
         int itemp = 3;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x49, itemp, ref base64Buffer[0]);
-        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x49, itemp, ref buffer[0]);
+        return Color.FromRgb(buffer[0], buffer[1], buffer[2]);
     }
 
     public static void WriteColor73(Color cColor)
     {
         int OutBufferSize = 0x3;
-        byte[] base64Buffer = new byte[OutBufferSize];
-        base64Buffer[0] = cColor.R;
-        base64Buffer[1] = cColor.G;
-        base64Buffer[2] = cColor.B;
-        EcAccess.InvokeCommandByteRef(0x02, 0x49, OutBufferSize, ref base64Buffer[0]);
+        byte[] buffer = new byte[OutBufferSize];
+        buffer[0] = cColor.R;
+        buffer[1] = cColor.G;
+        buffer[2] = cColor.B;
+        EcAccess.InvokeCommandByteRef(0x02, 0x49, OutBufferSize, ref buffer[0]);
 
     }
 
@@ -789,37 +789,37 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x45, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x45, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand69(int iValue)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(iValue);
-        EcAccess.InvokeCommandByteRef(0x02, 0x45, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iValue);
+        EcAccess.InvokeCommandByteRef(0x02, 0x45, 1, ref buffer[0]);
 
     }
 
     public static Color ReadColor57()
     {
         int itemp = 3;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x39, itemp, ref base64Buffer[0]);
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x39, itemp, ref buffer[0]);
         // Builds the same colour twice, once for console output and once as the return value.
-        Console.WriteLine("PowerOIW Get color:" + Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]).ToString());
-        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
+        Console.WriteLine("PowerOIW Get color:" + Color.FromRgb(buffer[0], buffer[1], buffer[2]).ToString());
+        return Color.FromRgb(buffer[0], buffer[1], buffer[2]);
     }
 
     public static void WriteColor57(Color oTColor)
     {
         Console.WriteLine("PowerOIW Set color" + oTColor.ToString());
         int OutBufferSize = 0x3;
-        byte[] base64Buffer = new byte[OutBufferSize];
-        base64Buffer[0] = oTColor.R;
-        base64Buffer[1] = oTColor.G;
-        base64Buffer[2] = oTColor.B;
-        EcAccess.InvokeCommandByteRef(0x02, 0x39, OutBufferSize, ref base64Buffer[0]);
+        byte[] buffer = new byte[OutBufferSize];
+        buffer[0] = oTColor.R;
+        buffer[1] = oTColor.G;
+        buffer[2] = oTColor.B;
+        EcAccess.InvokeCommandByteRef(0x02, 0x39, OutBufferSize, ref buffer[0]);
 
     }
 
@@ -827,34 +827,34 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x38, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x38, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand56(int oTemp)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(oTemp);
-        EcAccess.InvokeCommandByteRef(0x02, 0x38, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(oTemp);
+        EcAccess.InvokeCommandByteRef(0x02, 0x38, 1, ref buffer[0]);
 
     }
 
     public static Color ReadColor77()
     {
         int itemp = 3;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x4d, itemp, ref base64Buffer[0]);
-        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x4d, itemp, ref buffer[0]);
+        return Color.FromRgb(buffer[0], buffer[1], buffer[2]);
     }
 
     public static void WriteColor77(Color oIColor)
     {
         int OutBufferSize = 0x3;
-        byte[] base64Buffer = new byte[OutBufferSize];
-        base64Buffer[0] = oIColor.R;
-        base64Buffer[1] = oIColor.G;
-        base64Buffer[2] = oIColor.B;
-        EcAccess.InvokeCommandByteRef(0x02, 0x4d, OutBufferSize, ref base64Buffer[0]);
+        byte[] buffer = new byte[OutBufferSize];
+        buffer[0] = oIColor.R;
+        buffer[1] = oIColor.G;
+        buffer[2] = oIColor.B;
+        EcAccess.InvokeCommandByteRef(0x02, 0x4d, OutBufferSize, ref buffer[0]);
 
     }
 
@@ -862,34 +862,34 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x4c, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x4c, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand76(int oTemp)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(oTemp);
-        EcAccess.InvokeCommandByteRef(0x02, 0x4c, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(oTemp);
+        EcAccess.InvokeCommandByteRef(0x02, 0x4c, 1, ref buffer[0]);
 
     }
 
     public static Color ReadColor49()
     {
         int itemp = 3;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x31, itemp, ref base64Buffer[0]);
-        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x31, itemp, ref buffer[0]);
+        return Color.FromRgb(buffer[0], buffer[1], buffer[2]);
     }
 
     public static void WriteColor49(Color wTColor)
     {
         int OutBufferSize = 0x3;
-        byte[] base64Buffer = new byte[OutBufferSize];
-        base64Buffer[0] = wTColor.R;
-        base64Buffer[1] = wTColor.G;
-        base64Buffer[2] = wTColor.B;
-        EcAccess.InvokeCommandByteRef(0x02, 0x31, OutBufferSize, ref base64Buffer[0]);
+        byte[] buffer = new byte[OutBufferSize];
+        buffer[0] = wTColor.R;
+        buffer[1] = wTColor.G;
+        buffer[2] = wTColor.B;
+        EcAccess.InvokeCommandByteRef(0x02, 0x31, OutBufferSize, ref buffer[0]);
 
     }
 
@@ -897,34 +897,34 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x30, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x30, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand48(int iEnabled)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(iEnabled);
-        EcAccess.InvokeCommandByteRef(0x02, 0x30, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iEnabled);
+        EcAccess.InvokeCommandByteRef(0x02, 0x30, 1, ref buffer[0]);
 
     }
 
     public static Color ReadColor42()
     {
         int itemp = 3;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x2a, itemp, ref base64Buffer[0]);
-        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x2a, itemp, ref buffer[0]);
+        return Color.FromRgb(buffer[0], buffer[1], buffer[2]);
     }
 
     public static void WriteColor42(Color gColor)
     {
         int outputBufferSize = 0x3;
-        byte[] base64Buffer = new byte[outputBufferSize];
-        base64Buffer[0] = gColor.R;
-        base64Buffer[1] = gColor.G;
-        base64Buffer[2] = gColor.B;
-        EcAccess.InvokeCommandByteRef(0x02, 0x2a, outputBufferSize, ref base64Buffer[0]);
+        byte[] buffer = new byte[outputBufferSize];
+        buffer[0] = gColor.R;
+        buffer[1] = gColor.G;
+        buffer[2] = gColor.B;
+        EcAccess.InvokeCommandByteRef(0x02, 0x2a, outputBufferSize, ref buffer[0]);
 
     }
 
@@ -932,34 +932,34 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x29, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x29, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand41(int iEnabled)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(iEnabled);
-        EcAccess.InvokeCommandByteRef(0x02, 0x29, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iEnabled);
+        EcAccess.InvokeCommandByteRef(0x02, 0x29, 1, ref buffer[0]);
 
     }
 
     public static Color ReadColor61()
     {
         int itemp = 3;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x3d, itemp, ref base64Buffer[0]);
-        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x3d, itemp, ref buffer[0]);
+        return Color.FromRgb(buffer[0], buffer[1], buffer[2]);
     }
 
     public static void WriteColor61(Color sColor)
     {
         int OutBufferSize = 0x3;
-        byte[] base64Buffer = new byte[OutBufferSize];
-        base64Buffer[0] = sColor.R;
-        base64Buffer[1] = sColor.G;
-        base64Buffer[2] = sColor.B;
-        EcAccess.InvokeCommandByteRef(0x02, 0x3d, OutBufferSize, ref base64Buffer[0]);
+        byte[] buffer = new byte[OutBufferSize];
+        buffer[0] = sColor.R;
+        buffer[1] = sColor.G;
+        buffer[2] = sColor.B;
+        EcAccess.InvokeCommandByteRef(0x02, 0x3d, OutBufferSize, ref buffer[0]);
 
     }
 
@@ -967,34 +967,34 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x3c, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x3c, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand60(int iSpeed)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(iSpeed);
-        EcAccess.InvokeCommandByteRef(0x02, 0x3c, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iSpeed);
+        EcAccess.InvokeCommandByteRef(0x02, 0x3c, 1, ref buffer[0]);
 
     }
 
     public static Color ReadColor45()
     {
         int itemp = 3;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x2d, itemp, ref base64Buffer[0]);
-        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x2d, itemp, ref buffer[0]);
+        return Color.FromRgb(buffer[0], buffer[1], buffer[2]);
     }
 
     public static void WriteColor45(Color cTColor)
     {
         int OutBufferSize = 0x3;
-        byte[] base64Buffer = new byte[OutBufferSize];
-        base64Buffer[0] = cTColor.R;
-        base64Buffer[1] = cTColor.G;
-        base64Buffer[2] = cTColor.B;
-        EcAccess.InvokeCommandByteRef(0x02, 0x2d, OutBufferSize, ref base64Buffer[0]);
+        byte[] buffer = new byte[OutBufferSize];
+        buffer[0] = cTColor.R;
+        buffer[1] = cTColor.G;
+        buffer[2] = cTColor.B;
+        EcAccess.InvokeCommandByteRef(0x02, 0x2d, OutBufferSize, ref buffer[0]);
 
     }
 
@@ -1002,15 +1002,15 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x02, 0x21, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x02, 0x21, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     public static void WriteCommand33(int iEnabled)
     {
-        byte[] base64Buffer = BitConverter.GetBytes(iEnabled);
-        EcAccess.InvokeCommandByteRef(0x02, 0x21, 1, ref base64Buffer[0]);
+        byte[] buffer = BitConverter.GetBytes(iEnabled);
+        EcAccess.InvokeCommandByteRef(0x02, 0x21, 1, ref buffer[0]);
 
     }
 
@@ -1020,8 +1020,8 @@ sealed class EcAccess
     /// </summary>
     public static void ClearBlock128()
     {
-        byte[] base64Buffer = new byte[384];
-        EcAccess.InvokeCommandByteRef(0x02, 0x80, 0x180, ref base64Buffer[0]);
+        byte[] buffer = new byte[384];
+        EcAccess.InvokeCommandByteRef(0x02, 0x80, 0x180, ref buffer[0]);
     }
 
     /// <summary>
@@ -1037,9 +1037,9 @@ sealed class EcAccess
         var h = iAddr / 256;
         var l = iAddr % 256;
         int iSize = 0x3;
-        byte[] base64Buffer = new byte[iSize];
-        EcAccess.InvokeIntIntByteRef(h, l, iSize, ref base64Buffer[0]);
-        return Color.FromRgb(base64Buffer[0], base64Buffer[1], base64Buffer[2]);
+        byte[] buffer = new byte[iSize];
+        EcAccess.InvokeIntIntByteRef(h, l, iSize, ref buffer[0]);
+        return Color.FromRgb(buffer[0], buffer[1], buffer[2]);
 
     }
 
@@ -1051,11 +1051,11 @@ sealed class EcAccess
         var h = iAddr / 256;
         var l = iAddr % 256;
         int iSize = 0x3;
-        byte[] base64Buffer = new byte[iSize];
-        base64Buffer[0] = c.R;
-        base64Buffer[1] = c.G;
-        base64Buffer[2] = c.B;
-        EcAccess.InvokeCommandByteRef(h, l, iSize, ref base64Buffer[0]);
+        byte[] buffer = new byte[iSize];
+        buffer[0] = c.R;
+        buffer[1] = c.G;
+        buffer[2] = c.B;
+        EcAccess.InvokeCommandByteRef(h, l, iSize, ref buffer[0]);
 
 
     }
@@ -1095,9 +1095,9 @@ sealed class EcAccess
     {
 
         int itemp = 1;
-        byte[] base64Buffer = new byte[itemp];
-        EcAccess.InvokeIntIntByteRef(0x01, 0x02, itemp, ref base64Buffer[0]);
-        return base64Buffer[0];
+        byte[] buffer = new byte[itemp];
+        EcAccess.InvokeIntIntByteRef(0x01, 0x02, itemp, ref buffer[0]);
+        return buffer[0];
     }
 
     /// <summary>
@@ -1105,9 +1105,9 @@ sealed class EcAccess
     /// </summary>
     public static void WriteCommand8(int iEnabled)
     {
-        byte[] base64Buffer = new byte[1];
-        base64Buffer[0] = ((byte)iEnabled);
-        EcAccess.InvokeCommandByteRef(0x02, 0x08, 0x01, ref base64Buffer[0]);
+        byte[] buffer = new byte[1];
+        buffer[0] = ((byte)iEnabled);
+        EcAccess.InvokeCommandByteRef(0x02, 0x08, 0x01, ref buffer[0]);
     }
 
     /// <summary>
@@ -1117,19 +1117,19 @@ sealed class EcAccess
     /// </summary>
     public static double ReadScreenSizeInches()
     {
-        byte[] base64Buffer = new byte[256];
-        byte[] base64InBuffer = new byte[256];
+        byte[] buffer = new byte[256];
+        byte[] inBuffer = new byte[256];
         int iEventLogEntryCount = 0x00;
         int iEventFullEntryCount = 0x00;
 
-        base64Buffer[0] = 0x0C;
-        EcAccess.TryInvokeBuffer(0x04, base64Buffer, ref base64InBuffer);
+        buffer[0] = 0x0C;
+        EcAccess.TryInvokeBuffer(0x04, buffer, ref inBuffer);
 
         // The high nibble of byte 0x44 supplies bits 8-11 for the first value, and the low nibble
         // supplies them for the second. For example, 0x44 = 0x11, 0x42 = 0x58, 0x43 = 0xC2 give
         // 344 and 450.
-        iEventLogEntryCount = ((base64InBuffer[0x44] & 0xF0) << 4) + base64InBuffer[0x42];
-        iEventFullEntryCount = ((base64InBuffer[0x44] & 0x0F) << 8) + base64InBuffer[0x43];
+        iEventLogEntryCount = ((inBuffer[0x44] & 0xF0) << 4) + inBuffer[0x42];
+        iEventFullEntryCount = ((inBuffer[0x44] & 0x0F) << 8) + inBuffer[0x43];
         double iexpectValue = 15.5;
         if (iEventLogEntryCount != 0x00)
         {

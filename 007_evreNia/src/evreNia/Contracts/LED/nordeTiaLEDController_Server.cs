@@ -10,30 +10,30 @@ namespace evreNia.Contracts.LED
     {
         /// <summary>
         /// Starts the UDP listener once, or aborts it; always returns true. Calling with false
-        /// leaves Woker set, so a later true will not start a new thread.
+        /// leaves Worker set, so a later true will not start a new thread.
         /// </summary>
         public static bool Set(bool Flag)
         {
             if (Flag)
             {
-                if (Woker == null)
+                if (Worker == null)
                 {
-                    Woker = new Thread(Server);
-                    Woker.IsBackground = true;
-                    Woker.Start();
+                    Worker = new Thread(Server);
+                    Worker.IsBackground = true;
+                    Worker.Start();
                 }
             }
             else
             {
-                if (Woker != null)
+                if (Worker != null)
                 {
-                    Woker.Abort();
+                    Worker.Abort();
                 }
             }
             return true;
         }
 
-        static Thread Woker;
+        static Thread Worker;
 
         static void Server()
         {

@@ -62,7 +62,7 @@ namespace evreNia.Contracts.LED
         /// constructor, this keeps ordinary callers on one listener and one port.
         /// </summary>
         private static nordeTiaLEDSpaceCalc_Server nordeTiaLEDSpaceCalcServer;
-        private Thread Woker;
+        private Thread Worker;
         /// <summary>
         /// 端口数据共享
         /// </summary>
@@ -92,13 +92,13 @@ namespace evreNia.Contracts.LED
         public bool StartServer()
         {
             // A thread starts only on the first call, or on the first call after CloseService has
-            // cleared Woker. Resetting Index gives that thread a fresh allowance of three runs,
+            // cleared Worker. Resetting Index gives that thread a fresh allowance of three runs,
             // and the method always returns true.
-            if (Woker == null)
+            if (Worker == null)
             {
                 Index=0;
-                Woker=new Thread(Server);
-                Woker.Start();
+                Worker=new Thread(Server);
+                Worker.Start();
             }
             return true;
         }
@@ -182,8 +182,8 @@ namespace evreNia.Contracts.LED
             {
                 // Only an address-in-use error, while Index is below 3, leads to a retry: the
                 // socket is closed and cleared, the thread waits one second and calls Server
-                // again. Any other exception ends the worker; if Woker still refers to this thread,
-                // the socket is released and Woker cleared, so a later StartServer starts a new one.
+                // again. Any other exception ends the worker; if Worker still refers to this thread,
+                // the socket is released and Worker cleared, so a later StartServer starts a new one.
                 if((ex.Message.Contains("只允许使用一次") || (ex as SocketException)?.SocketErrorCode == SocketError.AddressAlreadyInUse)&&Index<3)
                 {
                     if (udpClient != null)
@@ -195,7 +195,7 @@ namespace evreNia.Contracts.LED
                     Thread.Sleep(1000);
                     Server();
                 }
-                else if (Woker == Thread.CurrentThread)
+                else if (Worker == Thread.CurrentThread)
                 {
                     if (udpClient != null)
                     {
@@ -203,7 +203,7 @@ namespace evreNia.Contracts.LED
                         udpClient.Dispose();
                         udpClient = null;
                     }
-                    Woker = null;
+                    Worker = null;
                 }
             }
         }
@@ -212,12 +212,12 @@ namespace evreNia.Contracts.LED
         /// </summary>
         public void CloseService()
         {
-            if (Woker != null)
+            if (Worker != null)
             {
                 // The worker is aborted first and the socket closed after. Both fields are
                 // cleared, so a later StartServer creates a fresh thread and a fresh binding.
-                Woker.Abort();
-                Woker = null;
+                Worker.Abort();
+                Worker = null;
             }
             if (udpClient != null)
             {

@@ -39,7 +39,7 @@ namespace torveNex.App
 
         ViewModels.GameField.GameFPSViewModel CreateGameFPSViewModel();
 
-        ViewModels.MonitorLog.ConfigurationListViewModel CrateConfigurationListViewModel();
+        ViewModels.MonitorLog.ConfigurationListViewModel CreateConfigurationListViewModel();
 
         GameLogViewModel CreateGameLogViewModel();
 

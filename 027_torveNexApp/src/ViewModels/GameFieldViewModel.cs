@@ -45,7 +45,7 @@ namespace torveNex.App.ViewModels
             GameFPSViewModel = viewModelFactory.CreateGameFPSViewModel();
             // Each child view model comes from the factory once, at construction; the setters
             // still notify so a later swap refreshes bound views.
-            ConfigurationListViewModel = viewModelFactory.CrateConfigurationListViewModel();
+            ConfigurationListViewModel = viewModelFactory.CreateConfigurationListViewModel();
         }
     }
 }

@@ -279,7 +279,7 @@ namespace dravoLia.Lite.Service
                     {
                         if (i < FansMode.Count())
                         {
-                            // Each saved value is cast straight to FanMode without a range check.
+                            // Each saved value is copied to FanMode without a range check.
                             FansMode[i] = fansMode[i];
                         }
                     }

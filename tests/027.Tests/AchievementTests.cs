@@ -14,8 +14,18 @@ using Xunit;
 namespace Tests.Part027
 {
     /// <summary>The player club's GPU badge, read from a card's product name.</summary>
-    public class AchievementTests
+    public class AchievementTests : System.IDisposable
     {
+        // xunit disposes the class only after the claim's async void has ended, so the server
+        // outlives the reply the claim still awaits.
+        private StandInServer server;
+
+        public void Dispose()
+        {
+            ConstConfig.UserDto = null;
+            server?.Dispose();
+        }
+
         [Fact]
         public void Rtx_model_number_gives_a_badge()
         {
@@ -28,35 +38,26 @@ namespace Tests.Part027
         [Fact]
         public void Task_without_trade_name_leaves_the_card_claimed()
         {
-            using (var server = new StandInServer())
+            server = new StandInServer();
+            ConstConfig.UserDto = new UserDto { UserId = "u1" };
+            var collection = new MyCollectionViewModel(new nordeTiaServerClient(new WebConfig { BaseUrl = server.Url }), null, new EventAggregator(), null);
+            collection.UserFavoriteAchievementDtos = new List<UserFavoriteAchievementDto>
             {
-                ConstConfig.UserDto = new UserDto { UserId = "u1" };
-                try
+                new UserFavoriteAchievementDto
                 {
-                    var collection = new MyCollectionViewModel(new nordeTiaServerClient(new WebConfig { BaseUrl = server.Url }), null, new EventAggregator(), null);
-                    collection.UserFavoriteAchievementDtos = new List<UserFavoriteAchievementDto>
+                    ClassNo = 1,
+                    UserFavoriteTask = new List<UserFavoriteTaskDto>
                     {
-                        new UserFavoriteAchievementDto
-                        {
-                            ClassNo = 1,
-                            UserFavoriteTask = new List<UserFavoriteTaskDto>
-                            {
-                                new UserFavoriteTaskDto { FavoriteTaskId = "t1", Type = "GPU", Detail = "4070" },
-                                new UserFavoriteTaskDto { FavoriteTaskId = "t2", Type = "GPU", TradeName = "GeForce", Detail = "4070" },
-                            }
-                        }
-                    };
-
-                    collection.LoadEquipment(new AchievementInfo { ClassNo = 1, Type = "GPU", TradeName = "GeForce", Detail = "4070", SNCode = "SN1" });
-
-                    Assert.True(SpinWait.SpinUntil(() => ((JArray)server.Store["achievement@1/exchange"]).Count > 0, 5000));
-                    Assert.Equal("t2", (string)Assert.Single((JArray)server.Store["achievement@1/exchange"])["favoriteTaskId"]);
+                        new UserFavoriteTaskDto { FavoriteTaskId = "t1", Type = "GPU", Detail = "4070" },
+                        new UserFavoriteTaskDto { FavoriteTaskId = "t2", Type = "GPU", TradeName = "GeForce", Detail = "4070" },
+                    }
                 }
-                finally
-                {
-                    ConstConfig.UserDto = null;
-                }
-            }
+            };
+
+            collection.LoadEquipment(new AchievementInfo { ClassNo = 1, Type = "GPU", TradeName = "GeForce", Detail = "4070", SNCode = "SN1" });
+
+            Assert.True(SpinWait.SpinUntil(() => ((JArray)server.Store["achievement@1/exchange"]).Count > 0, 5000));
+            Assert.Equal("t2", (string)Assert.Single((JArray)server.Store["achievement@1/exchange"])["favoriteTaskId"]);
         }
     }
 }

@@ -942,13 +942,13 @@ public class AmdOverclockingViewModel :  Screen, IMBoardOverclockingViewModel
             return;
         }
 
-        // Both 2 and 1 map to index 1, so after a sync "On The Fly" is shown as the Persistent
-        // entry; an unknown mode gives -1 and leaves the selection unchanged.
+        // The reverse of the mapping in SetEXPOMode: 2 is the Persistent entry and 1 the "On The
+        // Fly" entry; an unknown mode gives -1 and leaves the selection unchanged.
         int newIndex = mode switch
         {
             0xFF or 0 => 0,
             2 => 1,
-            1 => 1,
+            1 => 2,
             _ => -1
         };
         if (newIndex >= 0 && newIndex != ExpoModeIndex)

@@ -310,7 +310,7 @@ namespace torveNex.App.ViewModels.Login
                             }
                             else
                             {
-                                if (string.IsNullOrEmpty(result.Message))
+                                if (!string.IsNullOrEmpty(result.Message))
                                 {
                                     WindowManagerEx.ShowMessageBoxEx(windowManager, result.Message, "", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.None, System.Windows.MessageBoxResult.None, System.Windows.MessageBoxResult.None);
                                     return;
@@ -318,7 +318,7 @@ namespace torveNex.App.ViewModels.Login
                                 else
                                 {
                                     // 10025 is the one server code that gets a fixed localized
-                                    // message instead of the server's text.
+                                    // message when the server sends no text.
                                     if (result.Code == 10025)
                                     {
                                         WindowManagerEx.ShowMessageBoxEx(windowManager, Language.Forum_BS0029, "", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.None, System.Windows.MessageBoxResult.None, System.Windows.MessageBoxResult.None);
@@ -329,10 +329,9 @@ namespace torveNex.App.ViewModels.Login
 
                             }
                         }
-                        // This line is reached only after a non-zero code with no message, or
-                        // after any non-zero code other than 10025, or when the result is null. A
-                        // successful upload also reaches it, after the dialog has been asked to
-                        // close.
+                        // This line is reached only after a non-zero code other than 10025 with
+                        // no message, or when the result is null. A successful upload also
+                        // reaches it, after the dialog has been asked to close.
                         IsUploadFile = false;
                     }
                     else

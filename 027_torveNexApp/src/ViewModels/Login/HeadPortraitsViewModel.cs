@@ -437,7 +437,7 @@ namespace torveNex.App.ViewModels.Login
                         }
                         else
                         {
-                            if (string.IsNullOrEmpty(result.Message))
+                            if (!string.IsNullOrEmpty(result.Message))
                             {
                                 WindowManagerEx.ShowMessageBoxEx(windowManager, result.Message, "", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.None, System.Windows.MessageBoxResult.None, System.Windows.MessageBoxResult.None);
 

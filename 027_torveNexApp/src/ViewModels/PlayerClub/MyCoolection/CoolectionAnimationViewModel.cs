@@ -91,9 +91,9 @@ namespace torveNex.App.ViewModels.PlayerClub.MyCoolection
                     AnimationBehavior.SetAutoStart(view.imageControl1, true);
                     AnimationBehavior.SetSourceUri(view.imageControl1, new Uri(LeftImageUrl, UriKind.Relative));
 
-                    // Resets both flags after the second animation starts, so a completion
-                    // reported before this point is discarded.
-                    LeftCompleted = RighttCompleted = false;
+                    // Resets only the left flag as its animation starts; the right animation may
+                    // already have finished, and its completion is kept.
+                    LeftCompleted = false;
                 });
             });
         }

@@ -14,11 +14,11 @@ namespace torveNex.Contracts.LED
         /// <summary>
         /// Lighting device type
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]//64Bytes
         public evreNia_DeviceType DeviceType;
         /// <summary>
         /// Device's friendly name
         /// </summary>
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 64)]//64Bytes
         public string Name;
         /// <summary>
         /// Lighting version

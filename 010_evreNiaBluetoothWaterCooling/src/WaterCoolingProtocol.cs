@@ -225,10 +225,10 @@ namespace evreNia.Bluetooth.WaterCooling
 
                 fragments.Add(frameBuf);
                 payloadOffset += currentDataLen;
-                // The sequence number goes up for every frame, not once per message, and wraps
-                // from 15 to 0.
-                _currentSeqNum = (byte)((_currentSeqNum + 1) % 16);
             }
+            // All frames of one message carry the same sequence number, as reassembly requires;
+            // it goes up once per message and wraps from 15 to 0.
+            _currentSeqNum = (byte)((_currentSeqNum + 1) % 16);
 
             return fragments;
         }

@@ -102,6 +102,19 @@ namespace Tests.Part010
         }
 
         [Fact]
+        public void Long_payload_split_into_frames_is_assembled_again()
+        {
+            byte[] payload = Enumerable.Range(0, 40).Select(i => (byte)i).ToArray();
+            var sender = new WaterCoolingPacketHandler();
+            var receiver = new WaterCoolingPacketHandler();
+            var frames = sender.FragmentData((byte)EnumWaterCoolingCmd.OtaSendData, 0x01, payload, 20).ToList();
+            Assert.Equal(3, frames.Count);
+            Assert.Null(receiver.AssembleData(frames[0]));
+            Assert.Null(receiver.AssembleData(frames[1]));
+            Assert.Equal(payload, receiver.AssembleData(frames[2]).Payload);
+        }
+
+        [Fact]
         public async Task Fan_duty_is_sent_and_acknowledged()
         {
             var cooler = Cooler();

@@ -165,11 +165,10 @@ namespace torveNex.Hardware
                         }
                         #endregion
                         #region GPU
-                        if (UltraHardware.GPULoadInfo != null)
+                        if (UltraHardware.GPULoadInfo?.Count > 0)
                         {
                             gPULoadInfos = UltraHardware.GPULoadInfo;
-                            // Only the first GPU receives the notebook temperature. An empty GPU
-                            // list throws here.
+                            // Only the first GPU receives the notebook temperature.
                             gPULoadInfos.First().CoreTemp = notebookHardware?.GPUTemperature ?? gPULoadInfos.First().CoreTemp;
                         }
                         #endregion

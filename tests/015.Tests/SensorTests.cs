@@ -98,5 +98,24 @@ namespace Tests.Part015
             var low = polls.First(p => p.CPULoadInfo.Volt == 1.1).CPULoadInfo;
             Assert.Equal(1.3, low.VoltMax);
         }
+
+        [Fact]
+        public void Notebook_monitor_keeps_publishing_when_no_card_has_readings()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "hwinfo015nogpu");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "report.xml"), Report);
+            File.WriteAllText(Path.Combine(dir, "sensors.json"), Sensors(1.3).Replace("gpu [#0]", "video"));
+            Environment.SetEnvironmentVariable("HWINFO_STANDIN_DIR", dir);
+            var monitor = new UltrabookHardwareMonitor(null) { MonitorInterval = 50 };
+            var polls = new List<HardwareInfo>();
+            monitor.HardwareInfoObservable.Subscribe(p => { lock (polls) polls.Add(p); });
+            monitor.LoadHWAPI();
+            monitor.StartTimer();
+            Assert.True(SpinWait.SpinUntil(() => { lock (polls) return polls.Count >= 2; }, 5000));
+            monitor.StopTimer();
+            monitor.UnloadHWAPI();
+            Assert.Empty(polls[0].GPULoadInfo);
+        }
     }
 }

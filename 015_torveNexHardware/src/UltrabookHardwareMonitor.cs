@@ -418,9 +418,8 @@ namespace torveNex.Hardware
 
         public bool IsHardwareMonitorInit()
         {
-            // Only the ComputerMonitor reference is null-checked; a null HwinfoMonitor still
-            // throws here.
-            return ComputerMonitor?.HwinfoMonitor.hWrapper.Initialized ?? false;
+            // The wrapper is created by the first sensor API load, so before that this is false.
+            return ComputerMonitor?.HwinfoMonitor.hWrapper?.Initialized ?? false;
         }
 
         public void SetExtendFanData(List<MBoardDataModel> data)

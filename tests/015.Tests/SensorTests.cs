@@ -108,6 +108,7 @@ namespace Tests.Part015
             File.WriteAllText(Path.Combine(dir, "sensors.json"), Sensors(1.3).Replace("gpu [#0]", "video"));
             Environment.SetEnvironmentVariable("HWINFO_STANDIN_DIR", dir);
             var monitor = new UltrabookHardwareMonitor(null) { MonitorInterval = 50 };
+            Assert.False(monitor.IsHardwareMonitorInit());
             var polls = new List<HardwareInfo>();
             monitor.HardwareInfoObservable.Subscribe(p => { lock (polls) polls.Add(p); });
             monitor.LoadHWAPI();

@@ -25,13 +25,12 @@ namespace torveNex.Service.Util
 
         public static void Start()
         {
-            // Cleared before the restart check, so the Stop call below sets it again and the new
-            // thread must not depend on it being false at creation.
-            _isStopping = false;
             if (th_SendDeviceInfoToUDP != null && th_SendDeviceInfoToUDP.IsAlive)
             {
                 Stop();
             }
+            // Cleared after the restart check, since the Stop call above sets it.
+            _isStopping = false;
 
             th_SendDeviceInfoToUDP = new Thread(SendDeviceInfoToUDP);
             th_SendDeviceInfoToUDP.IsBackground = true; // 设置为后台线程

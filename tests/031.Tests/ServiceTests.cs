@@ -232,6 +232,21 @@ namespace Tests.Part031
             }
         }
 
+        [Fact]
+        public void Load_broadcast_goes_on_after_a_second_start()
+        {
+            torveNex.Service.Util.UDPHelper.Start();
+            using (var receiver = new UdpClient())
+            {
+                receiver.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+                receiver.Client.Bind(new IPEndPoint(IPAddress.Any, 17703));
+                receiver.JoinMulticastGroup(IPAddress.Parse("224.0.0.101"), IPAddress.Loopback);
+                receiver.Client.ReceiveTimeout = 4000;
+                var from = new IPEndPoint(IPAddress.Any, 0);
+                Assert.Contains("CPUName", System.Text.Encoding.UTF8.GetString(receiver.Receive(ref from)));
+            }
+        }
+
         class Observable : IInterceptor
         {
             readonly object value;

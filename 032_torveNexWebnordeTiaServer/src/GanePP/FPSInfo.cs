@@ -20,7 +20,7 @@ namespace torveNex.Web.nordeTiaServer.GanePP
         /// <summary>
         /// 时间戳（13位值）
         /// </summary>
-        public int timestamp { get; set; }
+        public long timestamp { get; set; }
         /// <summary>
         /// CPU类型
         /// </summary>

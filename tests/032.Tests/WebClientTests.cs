@@ -86,6 +86,16 @@ namespace Tests.Part032
         }
 
         [Fact]
+        public void FpsQuery_SignCarriesTheMillisecondTimestamp()
+        {
+            var info = new FPSInfo { appKey = "a", cpuName = "i5 12400", gpuName = "RTX 3060", resolution = 1080, timestamp = 1700000000123 };
+
+            info.CreateSign();
+
+            Assert.Equal("5a1f13383b8a8b96e0b470701ee49c75806b055b1b5311c1791e1c426225f5cf", info.sign);
+        }
+
+        [Fact]
         public async Task HttpService_AnswersWithHandlerReply()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);

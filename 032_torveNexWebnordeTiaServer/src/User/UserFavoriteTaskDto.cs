@@ -63,7 +63,7 @@ namespace torveNex.Web.nordeTiaServer.User
                 // The flag is stored without notification; listeners learn of the change only
                 // through the TaskStatu update below.
                 isUnlock = value;
-                // true maps to TaskStatu.Completed and false to TaskStatu.IsUnlock, so setting the
+                // true maps to TaskStatu.Completed and false to TaskStatu.Unclaimed, so setting the
                 // flag always overwrites any status assigned earlier.
                 if (isUnlock)
                 {
@@ -71,7 +71,7 @@ namespace torveNex.Web.nordeTiaServer.User
                 }
                 else
                 {
-                    TaskStatu = torveNex.Web.nordeTiaServer.User.TaskStatu.IsUnlock;
+                    TaskStatu = torveNex.Web.nordeTiaServer.User.TaskStatu.Unclaimed;
                 }
             }
         }

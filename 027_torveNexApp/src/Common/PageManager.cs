@@ -120,8 +120,7 @@ namespace torveNex.App.Common
 
                 isOpenLight = value;
                 NotifyOfPropertyChange(() => IsOpenLight);
-                // Switching the panel light on or off raises the same EffectParameterChanged event
-                // that the space-calculation trigger raises.
+                // Switching the panel light on or off raises EffectParameterChanged.
                 EffectParameterChanged?.Invoke(this, null);
             }
         }
@@ -152,7 +151,7 @@ namespace torveNex.App.Common
                 // fires again. Setting false does nothing beyond the notifications.
                 if (isTriggerSpaceCalcEffect)
                 {
-                    EffectParameterChanged?.Invoke(this, null);
+                    SpaceCalcEffectParameterChanged?.Invoke(this, null);
                 }
                 // The flag is cleared even when handlers ran, so the getter reads true only while
                 // those handlers are running.

@@ -129,9 +129,8 @@ public class AutoControlMonitorChart : Control
             return;
         }
 
-        // The temperature scale is at least 100 and gets 10% headroom above the peak: a 120 peak
-        // gives a top of 132, while the grid labels still read 0-100.
-        var maxTemp = Math.Max(100, samples.Max(s => s.EffectiveTemp) * 1.1);
+        // Temperatures are scaled to the 0-100 that the grid labels read.
+        var maxTemp = 100.0;
         Point? prevTempPoint = null;
         Point? prevDutyPoint = null;
 

@@ -2,7 +2,7 @@
  * Settings page for a graphics card's LCD, which can be enabled or disabled and given a switch
  * time. It talks to the LCD service through an EasyPipes client on a pipe named after the device
  * id. Both settings are loaded from the per-device config on the first view load. On each change,
- * the value is sent to the service before both values are copied into the config object.
+ * the value is sent to the service before both values are copied into the config and saved.
  */
 using Castle.Core.Logging;
 using torveNex.ConfigManager;
@@ -149,12 +149,14 @@ namespace torveNex.App.ViewModels.Devices.GCard
         }
 
         /// <summary>
-        /// Copies both values into configManager.Config whenever either one is sent to the service.
+        /// Copies both values into configManager.Config and saves it whenever either one is sent to
+        /// the service.
         /// </summary>
         private void PageChanged()
         {
             configManager.Config.SwitchTime = SwitchTime;
             configManager.Config.IsEnableLCD = IsEnableLCD;
+            configManager.SaveConfig();
         }
     }
 }

@@ -136,13 +136,14 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device.LCD
         }
 
         /// <summary>
-        /// Copies both values into the config object after each successful service call; values are
-        /// stored only once the device call has not thrown.
+        /// Copies both values into the config and saves it after each successful service call;
+        /// values are stored only once the device call has not thrown.
         /// </summary>
         private void PageChanged()
         {
             configManager.Config.SwitchTime = this.SwitchTime;
             configManager.Config.IsEnableLCD = this.IsEnableLCD;
+            configManager.SaveConfig();
         }
     }
 }

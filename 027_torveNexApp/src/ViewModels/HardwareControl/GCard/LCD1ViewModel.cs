@@ -133,6 +133,7 @@ namespace torveNex.App.ViewModels.HardwareControl.GCard
         {
             configManager.Config.SwitchTime = SwitchTime;
             configManager.Config.IsEnableLCD = IsEnableLCD;
+            configManager.SaveConfig();
         }
     }
 }

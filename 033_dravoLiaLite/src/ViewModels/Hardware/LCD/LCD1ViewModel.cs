@@ -169,14 +169,16 @@ namespace dravoLia.Lite.ViewModels.Hardware.LCD
         }
 
         /// <summary>
-        /// Copies the current values into the config object held by configManager. The handlers
-        /// reach it only after the service call inside the same delegate returns without throwing.
+        /// Copies the current values into the config held by configManager and saves it. The
+        /// handlers reach it only after the service call inside the same delegate returns without
+        /// throwing.
         /// </summary>
         private void PageChanged()
         {
             configManager.Config.SwitchTime = SwitchTime;
 
             configManager.Config.IsEnableLCD = IsEnableLCD;
+            configManager.SaveConfig();
         }
         #endregion
 

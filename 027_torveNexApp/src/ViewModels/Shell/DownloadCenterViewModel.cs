@@ -368,10 +368,7 @@ namespace torveNex.App.ViewModels.Shell
                         {
                             FileName = FilePath,
                             Verb = "runas",
-                            UseShellExecute = false,
-                            RedirectStandardInput = true,//接受来自调用程序的输入信息  
-                            RedirectStandardOutput = true,//由调用程序获取输出信息  
-                            RedirectStandardError = true,//重定向标准错误输出
+                            UseShellExecute = true,
                         };
                         System.Diagnostics.Process.Start(pi);
                     }

@@ -515,9 +515,9 @@ namespace torveNex.App.ViewModels.MonitorLog
             if (_languageManager.CurrentLanguage == "en") { CPUWidth = 160; GPUWidth = 160; } else { CPUWidth = 170; GPUWidth = 160; }
             if (MemTempFlag) { MemWidth = 150; } else { MemWidth = 110; }
             bool SetIconFlag = false;
-            // Icon bands: both temperatures at or below 50 gives normal; either in 51–75 gives
-            // heat; otherwise warn. The bands are tested in this order, so with CPU at 60 and GPU
-            // at 80 the heat icon wins. The sub-branches inside each band all set the same icon.
+            // Icon bands: both temperatures at or below 50 gives normal; either above 75 gives
+            // warn; otherwise heat, so with CPU at 60 and GPU at 80 the warn icon wins. The
+            // sub-branches inside each band all set the same icon.
             // Temperatures still count when their reading is hidden; they stay 0 until the first
             // reading arrives.
             if (GPUTemp <= 50 && CPUTemp <= 50)
@@ -558,7 +558,7 @@ namespace torveNex.App.ViewModels.MonitorLog
                 }
                 LogoState = 0;
             }
-            else if ((GPUTemp > 50 && GPUTemp <= 75) || (CPUTemp > 50 && CPUTemp <= 75))
+            else if (GPUTemp <= 75 && CPUTemp <= 75)
             {
                 
                 if ((GPUTemp > 50 && GPUTemp <= 75) ||(CPUTemp > 50 && CPUTemp <= 75) && MonitorGPU && MonitorCPU)

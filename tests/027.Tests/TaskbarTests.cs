@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reactive.Subjects;
 using System.Runtime.InteropServices;
@@ -45,6 +46,25 @@ namespace Tests.Part027
             strip.IsEnable = false;
             strip.Enable();
             Assert.EndsWith("↓ 500KB ↑ 2MB", Marshal.PtrToStringUni(TB_Stub_Item(0, new int[3])));
+        }
+
+        [Fact]
+        public void Cpu_above_75_shows_the_warning_icon_while_the_gpu_is_warm()
+        {
+            var monitor = new Monitor();
+            var path = Path.Combine(Path.GetTempPath(), "taskbar027icon.json");
+            File.Delete(path);
+            var config = new ConfigManagerFactory(new NullLogFactory()).CreateConfigManager<TaskbarMonitorConfig>(path);
+            var strip = new TaskbarViewModel(new ProxyGenerator().CreateInterfaceProxyWithoutTarget<IHardwareMonitor>(monitor), config, new English(), null);
+            strip.IsEnable = true;
+            strip.MonitorCPU = true;
+            strip.MonitorGPU = true;
+            strip.Enable();
+            monitor.Info.OnNext(new HardwareInfo { CPULoadInfo = new CPULoadInfo { CoreTemp = 90 }, GPULoadInfo = new List<GPULoadInfo> { new GPULoadInfo { CoreTemp = 60 } } });
+            strip.UpdateTimer_Elapsed(null, null);
+            strip.IsEnable = false;
+            strip.Enable();
+            Assert.EndsWith("star_warn.png", Marshal.PtrToStringUni(TB_Stub_Item(-1, new int[3])));
         }
     }
 }

@@ -406,10 +406,9 @@ namespace dravoLia.Lite.Service.Monitor
                 //reset icon
                 bool iconflag = false;
                 // The outer tests alone choose the tier, checked in order: both temperatures at or
-                // below 50 give normal, else either one in 50 to 75 gives heat, else warn. Every
-                // inner branch sends that tier's image, so CPU 80 with GPU 60 lands in heat, not
-                // warn, because the second test matches first. A deselected item's temperature
-                // still counts, at its last value or 0.
+                // below 50 give normal, else both at or below 75 give heat, else warn. Every inner
+                // branch sends that tier's image, so CPU 80 with GPU 60 gives warn. A deselected
+                // item's temperature still counts, at its last value or 0.
                 if (GPUTemp <= 50 && CPUTemp <= 50)
                 {
                     if (GPUTemp <= 50 && CPUTemp <= 50 && MonitorGPU && MonitorCPU)
@@ -448,7 +447,7 @@ namespace dravoLia.Lite.Service.Monitor
                     }
                     LogoState = 0;
                 }
-                else if ((GPUTemp > 50 && GPUTemp <= 75) || (CPUTemp > 50 && CPUTemp <= 75))
+                else if (GPUTemp <= 75 && CPUTemp <= 75)
                 {
                     if ((GPUTemp > 50 && GPUTemp <= 75) || (CPUTemp > 50 && CPUTemp <= 75) && MonitorGPU && MonitorCPU)
                     {

@@ -216,6 +216,9 @@ namespace Tests.Part034
             Assert.Equal(new[] { 1, 4, 110 }, state);
             Assert.EndsWith("star_heat.png", Item(-1, state));
             Assert.True(config.Config.IsLoadNET);
+            // The CPU at 80 °C with the GPU at 60 °C: the warning icon.
+            monitor.Info.OnNext(new HardwareInfo { CPULoadInfo = new CPULoadInfo { CoreTemp = 80 }, GPULoadInfo = new List<GPULoadInfo> { new GPULoadInfo { CoreTemp = 60 } } });
+            Assert.True(Until(() => Item(-1, state).EndsWith("star_warn.png")));
 
             strip.ItemChanged(all, false);
             Item(0, state);

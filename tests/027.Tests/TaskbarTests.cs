@@ -29,15 +29,20 @@ namespace Tests.Part027
             public string CurrentLanguage { get; set; } = "en";
         }
 
+        static TaskbarViewModel Strip(Monitor monitor, string file)
+        {
+            var path = Path.Combine(Path.GetTempPath(), file);
+            File.Delete(path);
+            var config = new ConfigManagerFactory(new NullLogFactory()).CreateConfigManager<TaskbarMonitorConfig>(path);
+            return new TaskbarViewModel(new ProxyGenerator().CreateInterfaceProxyWithoutTarget<IHardwareMonitor>(monitor), config, new English(), null);
+        }
+
         // The readings come in KB/s: 500 stays 500 KB, 2048 is 2 MB.
         [Fact]
         public void Network_speed_below_one_MB_shows_in_KB()
         {
             var monitor = new Monitor();
-            var path = Path.Combine(Path.GetTempPath(), "taskbar027.json");
-            File.Delete(path);
-            var config = new ConfigManagerFactory(new NullLogFactory()).CreateConfigManager<TaskbarMonitorConfig>(path);
-            var strip = new TaskbarViewModel(new ProxyGenerator().CreateInterfaceProxyWithoutTarget<IHardwareMonitor>(monitor), config, new English(), null);
+            var strip = Strip(monitor, "taskbar027.json");
             strip.IsEnable = true;
             strip.MonitorNET = true;
             strip.Enable();
@@ -52,10 +57,7 @@ namespace Tests.Part027
         public void Cpu_above_75_shows_the_warning_icon_while_the_gpu_is_warm()
         {
             var monitor = new Monitor();
-            var path = Path.Combine(Path.GetTempPath(), "taskbar027icon.json");
-            File.Delete(path);
-            var config = new ConfigManagerFactory(new NullLogFactory()).CreateConfigManager<TaskbarMonitorConfig>(path);
-            var strip = new TaskbarViewModel(new ProxyGenerator().CreateInterfaceProxyWithoutTarget<IHardwareMonitor>(monitor), config, new English(), null);
+            var strip = Strip(monitor, "taskbar027icon.json");
             strip.IsEnable = true;
             strip.MonitorCPU = true;
             strip.MonitorGPU = true;

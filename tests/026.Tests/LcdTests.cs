@@ -161,6 +161,10 @@ namespace Tests.Part026
             Assert.Equal(new byte[] { 7, 50, 0, 0, 0, 0, 0, 0 }, sent[0].Skip(7).Take(8));
             Assert.Equal(BE(DateTime.Now.Year).Skip(2), sent[1].Skip(7).Take(2));
             Assert.EndsWith("R7\0GPU\0", Encoding.ASCII.GetString(sent[1], 0, sent[1].Length - 2));
+
+            // The panel is gone, so no request is written: the queries come back empty.
+            Assert.Equal(0, lcd4.GetLCDSize());
+            Assert.Null(lcd4.GetSetting().StartIMG);
         }
 
         [Fact]

@@ -836,19 +836,20 @@ namespace evreNia.LCD.CSharp.LCD4.Core
 
                     // I2C reads return one byte more than the reply size (see ReadDataByI2C). When
                     // that first byte is 207 it is dropped so the frame starts at index 0. The
-                    // same step appears in every I2C read.
+                    // same step appears in every I2C read. A failed write gives an empty array.
                     if (LCD4ASerialPort == null || LCD4ASerialPort.IsOpen == false)
                     {
-                        if (comData[0] == 207)
+                        if (comData.Length > 0 && comData[0] == 207)
                         {
                             comData = comData.Skip(1).ToArray();
                         }
                     }
                     // The length field counts the command (2 bytes), the payload and the checksum
                     // (2 bytes). So the payload is bytes 7 through size + 2, which is size - 4
-                    // bytes.
-                    var size = comData[3] << 8;
-                    size += comData[4];
+                    // bytes. A reply too short to hold the length field counts as size 0, which
+                    // CheckDataEx rejects.
+                    var size = comData.Length > 4 ? comData[3] << 8 : 0;
+                    size += comData.Length > 4 ? comData[4] : 0;
                     if (CheckDataEx((int)LCD4ACmdID.ReadSetting, comData, size + 4))
                     {
                         List<byte> list = new List<byte>();
@@ -993,7 +994,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
 
                     if (LCD4ASerialPort == null || LCD4ASerialPort.IsOpen == false)
                     {
-                        if (comData[0] == 207)
+                        if (comData.Length > 0 && comData[0] == 207)
                         {
                             comData = comData.Skip(1).ToArray();
                         }
@@ -1288,7 +1289,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
 
             if (LCD4ASerialPort == null || LCD4ASerialPort.IsOpen == false)
             {
-                if (comData[0] == 207)
+                if (comData.Length > 0 && comData[0] == 207)
                 {
                     comData = comData.Skip(1).ToArray();
                 }

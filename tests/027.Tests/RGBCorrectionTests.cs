@@ -56,5 +56,28 @@ namespace Tests.Part027
                 File.Delete(SpecialPath.GetConfigPath<RGBCorrectionConfig>("MBoard"));
             }
         }
+
+        // A USB strip's page has its own config file, so its corrections are kept.
+        [Fact]
+        public void Usb_strip_corrections_are_saved()
+        {
+            var page = new RGBCorrectionViewModel(null, new NullLogFactory(), new ConfigManagerFactory(new NullLogFactory()), new Led(), null, null,
+                evreNia_DeviceType.USBLED, null, "USBLED");
+            var strip = new RGBCorrectionViewModel.DeviceViewModel { Id = "USB0", DeviceName = "USBLED_0" };
+            strip.ChannelViewModels.Add(new RGBCorrectionViewModel.ChannelViewModel { Index = 0, R = 1, G = 1, B = 1 });
+            page.DeviceViewModels.Add(strip);
+            var path = SpecialPath.GetConfigPath<RGBCorrectionConfig>("USBLED");
+            try
+            {
+                page.SetOfficialConfiguration();
+                page.PageChangedTimerCallback(null);
+
+                Assert.Contains("USBLED_0", File.ReadAllText(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }

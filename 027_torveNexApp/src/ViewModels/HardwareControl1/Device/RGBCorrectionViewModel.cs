@@ -55,8 +55,7 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device
         public RGBCorrectionViewModel(IWindowManager windowManager, ILoggerFactory logFactory, IConfigManagerFactory configManagerFactory, IServiceApi<ILEDAPIService> ledApiService, List<evreNia_LEDCalc_LightingDeviceInfo> deviceInfos, IiGameServerClient iiGameServerClient, evreNia_DeviceType evreNia_DeviceType, string ProductIdentifyId, string deviceName)
         {
             this.deviceInfos = deviceInfos;
-            // Each device type gets its own config file. An unlisted type, such as Keyboard,
-            // leaves configManager null, and SaveConfig would then throw inside the apply path.
+            // Each device type gets its own config file.
             switch (evreNia_DeviceType)
             {
                 case evreNia_DeviceType.GraphicsCard:
@@ -73,6 +72,14 @@ namespace torveNex.App.ViewModels.HardwareControl1.Device
 
                 case evreNia_DeviceType.WaterCooler:
                     this.configManager = configManagerFactory.CreateConfigManager<RGBCorrectionConfig>(SpecialPath.GetConfigPath<RGBCorrectionConfig>("VulcanWaterCooling"));
+                    break;
+
+                case evreNia_DeviceType.Keyboard:
+                    this.configManager = configManagerFactory.CreateConfigManager<RGBCorrectionConfig>(SpecialPath.GetConfigPath<RGBCorrectionConfig>("KeyBoard"));
+                    break;
+
+                case evreNia_DeviceType.USBLED:
+                    this.configManager = configManagerFactory.CreateConfigManager<RGBCorrectionConfig>(SpecialPath.GetConfigPath<RGBCorrectionConfig>("USBLED"));
                     break;
             }
             this.ledApiService = ledApiService;

@@ -298,6 +298,7 @@ namespace torveNex.App.ViewModels.Login
                                 {
                                     HeadImgUrl = result.Data;
                                     ConstConfig.UserDto.HeadImgUrl = result.Data;
+                                    IsUploadFile = false;
                                     // The publish and the close run synchronously on the UI
                                     // thread, because this method runs on a pool thread started by
                                     // Save.
@@ -329,10 +330,8 @@ namespace torveNex.App.ViewModels.Login
 
                             }
                         }
-                        // This line is reached only after a non-zero code other than 10025 with
-                        // no message, or when the result is null. A successful upload also
-                        // reaches it, after the dialog has been asked to close.
-                        IsUploadFile = false;
+                        // A failed upload keeps IsUploadFile set, so saving again uploads the
+                        // local file again instead of sending its path as the avatar URL.
                     }
                     else
                     {
@@ -342,15 +341,15 @@ namespace torveNex.App.ViewModels.Login
                         // and the dialog just closes.
                         if (HeadImgUrl != ConstConfig.UserDto.HeadImgUrl)
                         {
-                            // The shared user record is updated before the server call, so it
-                            // keeps the new URL even if the call fails.
-                            ConstConfig.UserDto.HeadImgUrl = HeadImgUrl;
+                            // The shared user record is changed only after the server confirms
+                            // with code 0, so a failed call can be saved again.
                             var result = await iiGameServerClient.UpdateUserAvatar(ConstConfig.UserDto.UserId,
-                                ConstConfig.UserDto.HeadImgUrl);
+                                HeadImgUrl);
                             if (result != null)
                             {
                                 if (result.Code == 0)
                                 {
+                                    ConstConfig.UserDto.HeadImgUrl = HeadImgUrl;
 
                                     // The view's dispatcher is used here, so this path relies on
                                     // the view still being attached when the server responds.

@@ -136,9 +136,10 @@ namespace torveNex.App.BindingModels
             set
             {
                 // Equality here is by reference: adding items to the current list raises no
-                // notification, only assigning a different list does.
+                // notification, only assigning a different list does. A null list, as a saved
+                // space-light model may hold, becomes an empty one, since the layouts fill it.
                 if (object.Equals(_coordinateDatas, value)) return;
-                _coordinateDatas = value;
+                _coordinateDatas = value ?? new List<CoordinateData>();
                 NotifyOfPropertyChange(() => CoordinateDatas);
             }
         }

@@ -539,8 +539,17 @@ namespace torveNex.App.Controls
         }
         private void NotifyCollectionChangedEventHandler(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            // Only screen positions are rebuilt here. Items added to or changed in the bound
-            // collection are not copied into m_lRealNodes.
+            // Items added to, removed from or replaced in the bound collection are copied into
+            // m_lRealNodes, within the same 1 to 8 points as a newly bound collection. The screen
+            // positions are then rebuilt from them.
+            if (sender is ObservableCollection<FanCurvePoint> value && value.Count > 0 && value.Count <= 8)
+            {
+                m_lRealNodes.Clear();
+                foreach (var item in value)
+                {
+                    m_lRealNodes.Add(new Point(item.X, item.Y));
+                }
+            }
             m_lCoorNodes.Clear();
             for (int i = 0; i < m_lRealNodes.Count; ++i)
             {

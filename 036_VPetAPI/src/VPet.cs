@@ -31,6 +31,9 @@ namespace VPetAPI
                 return;
             }
             IsConnect = false;
+            // A socket whose connection has dropped cannot connect again, so a fresh one is used.
+            sender.Close();
+            sender = new Socket(localEndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
             while (true)
             {
                 try
@@ -61,6 +64,7 @@ namespace VPetAPI
             }
             catch
             {
+                IsConnect = false;
                 return ResponseType.Error;
             }
         }

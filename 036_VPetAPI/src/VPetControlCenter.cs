@@ -22,7 +22,11 @@ namespace VPetAPI
                 if (vPet.IsConnect&&Reply.ExtendType == "0")//判断是否发送给VPet
                 {
                     iGCExtendsModels.VPet.Response response = (iGCExtendsModels.VPet.Response)Reply.Parameter;
-                    vPet.Send(response);
+                    // A failed send means the pet has gone, so the link is made again.
+                    if (vPet.Send(response) == VPet.ResponseType.Error)
+                    {
+                        Init();
+                    }
                 }
             }
         }

@@ -848,8 +848,7 @@ namespace evreNia.LCD.CSharp.LCD4.Core
                     // (2 bytes). So the payload is bytes 7 through size + 2, which is size - 4
                     // bytes. A reply too short to hold the length field counts as size 0, which
                     // CheckDataEx rejects.
-                    var size = comData.Length > 4 ? comData[3] << 8 : 0;
-                    size += comData.Length > 4 ? comData[4] : 0;
+                    var size = comData.Length > 4 ? (comData[3] << 8) + comData[4] : 0;
                     if (CheckDataEx((int)LCD4ACmdID.ReadSetting, comData, size + 4))
                     {
                         List<byte> list = new List<byte>();
